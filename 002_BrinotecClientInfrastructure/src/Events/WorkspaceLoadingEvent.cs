@@ -1,0 +1,9 @@
+namespace Brinotec.Client.Infrastructure.Events
+{
+    /// <summary>
+    /// A marker event that carries no data.
+    /// </summary>
+    public class WorkspaceLoadingEvent : ICompositeEvent
+    {
+    }
+}

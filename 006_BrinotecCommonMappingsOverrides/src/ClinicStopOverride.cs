@@ -1,0 +1,24 @@
+using FluentNHibernate.Automapping;
+using FluentNHibernate.Automapping.Alterations;
+using Brinotec.Common.Models;
+
+namespace Brinotec.Common.Mappings.Overrides
+{
+    /// <summary>
+    /// Only the table and one column name differ from the automapping conventions.
+    /// </summary>
+    public class ClinicStopOverride : IAutoMappingOverride<ClinicStop>
+    {
+        #region IAutoMappingOverride<ClinicStop> Members
+
+        public void Override(AutoMapping<ClinicStop> mapping)
+        {
+            // The schema is given as part of the table name.
+            mapping.Table("BMW.CLINIC_STOP");
+
+            mapping.Map(x => x.InactiveDate).Column("INACTIVE_DATE");
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brinotec.Common.Services
+{
+    /// <summary>
+    /// Evicts cached reference and master data entities.
+    /// </summary>
+    public interface ILevel2CacheService
+    {
+        void ClearCache();
+    }
+}

@@ -1,0 +1,43 @@
+using System.Web.Http;
+using System.Web.Mvc;
+using System.Web.Optimization;
+using System.Web.Routing;
+using Brinotec.Infrastructure.Channels;
+
+namespace Brinotec.Host
+{
+    public class WebApiApplication : System.Web.HttpApplication
+    {
+        /// <summary>
+        /// Extension mappings are set first, then areas, filters and routes; the Web API
+        /// configuration is finalised last so every registration is in place before it is locked.
+        /// </summary>
+        protected void Application_Start()
+        {
+            SetMappings( this );
+            AreaRegistration.RegisterAllAreas();
+            FilterConfig.RegisterGlobalFilters( GlobalFilters.Filters );
+            RouteConfig.RegisterRoutes( RouteTable.Routes );
+            BundleConfig.RegisterBundles( BundleTable.Bundles );
+
+            GlobalConfiguration.Configuration.EnsureInitialized();
+        }
+
+
+        /// <summary>
+        /// Maps URI extensions to media types, so that a request ending in ".json" is answered as
+        /// "text/json" whatever the Accept header says.
+        /// </summary>
+        private static void SetMappings( System.Web.HttpApplication application )
+        {
+            var uriMappings = new System.Collections.Generic.List<UriExtensionMapping>();
+            uriMappings.AddMapping( "xml", "application/xml" );
+            uriMappings.AddMapping( "json", "text/json" );
+            uriMappings.AddMapping( "bson", "application/bson" );
+            uriMappings.AddMapping( "binary", "application/binary" );
+            uriMappings.AddMapping( "png", "image/png" );
+
+            application.SetUriExtensionMappings( uriMappings );
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Brinotec.Infrastructure.Events;
+
+namespace Brinotec.Modules.Adt.Domain.Events
+{
+    /// <summary>
+    /// Carries no data; its handler takes no action.
+    /// </summary>
+    public class PatientMovementUpdated : IDomainEvent
+    {
+    }
+}

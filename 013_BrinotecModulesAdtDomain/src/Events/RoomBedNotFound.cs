@@ -1,0 +1,11 @@
+using Brinotec.Infrastructure.Events;
+
+namespace Brinotec.Modules.Adt.Domain.Events
+{
+    /// <summary>
+    /// Carries no data; its handler returns the RoomBedNotFound error code.
+    /// </summary>
+    public class RoomBedNotFound : IDomainEvent
+    {
+    }
+}

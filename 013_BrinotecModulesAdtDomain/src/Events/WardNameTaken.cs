@@ -1,0 +1,11 @@
+using Brinotec.Infrastructure.Events;
+
+namespace Brinotec.Modules.Adt.Domain.Events
+{
+    /// <summary>
+    /// Carries no data; its handler returns the WardNameTaken error code.
+    /// </summary>
+    public class WardNameTaken : IDomainEvent
+    {
+    }
+}

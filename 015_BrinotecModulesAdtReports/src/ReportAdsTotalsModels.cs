@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Brinotec.Infrastructure.Core;
+using Brinotec.Modules.Adt.Services;
+using Brinotec.Modules.Adt.Shared.Models;
+using Ninject;
+
+namespace Brinotec.Modules.Adt.Reports
+{
+    /// <summary>
+    /// Contains all the different models to bind to
+    /// </summary>
+    [DataObject]
+    public class ReportAdsTotalsModels : List<ReportAdsTotalsModel>
+    {
+        /// <summary>
+        /// Same steps as the client source; only the resolved service differs, and it yields totals
+        /// rows instead of client rows.
+        /// </summary>
+        public List<ReportAdsTotalsModel> GetClientAdsTotalModels(DateTime id, string serverId, string facilityId)
+        {
+            long longFacilityId = long.Parse(facilityId);
+            var requestContext = new RequestContext();
+            requestContext.Initialize(serverId, facilityId);
+            // Must run before Get, or the service is built with whatever context the previous
+            // report call left bound.
+            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
+            return ReportsContainerProvider.Instance.Container.Get<IAdsTotalService>().GetAdsStats(id, longFacilityId);
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brinotec.Common.Models;
+using Brinotec.Infrastructure.Repository;
+using Brinotec.Modules.Adt.Shared.Models;
+
+namespace Brinotec.Modules.Adt.Services
+{
+    /// <summary>
+    /// Builds one day's census row per treating specialty; a specialty appears only if at least one
+    /// of its counts is non-zero.
+    /// </summary>
+    public class AdsService : IAdsService 
+    {
+        private readonly IQueryRepository repository;
+
+        public AdsService(IQueryRepository repository)
+        {
+            this.repository = repository;
+        }
+
+
+
+        public List<ClientModel> GetAdsStats(DateTime date, long institutionId)
+        {
+            // Both ends are inclusive: for midnight of the 5th the window runs 00:00:01 to
+            // 23:59:59, so a movement stamped exactly at midnight falls in neither day.
+            DateTime startDate = date.AddSeconds(1);
+            DateTime endDate = date.AddDays(1).AddSeconds(-1);            
+
+            var admissions = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "1" && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            var transferOuts = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "3" && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            // Movements tied to the admission's own check-in are left out, so an admission is not
+            // also counted as a transfer in.
+            var transferIns = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "6" && x.FacilityTreatingSpecialty != null && (x.RelatedPhysicalMovement == null || (x.RelatedPhysicalMovement != null && x.RelatedPhysicalMovement != x.AdmissionCheckInMovement)) && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            
+            Dictionary<FacilityTreatingSpecialty, ClientModel> dict = new Dictionary<FacilityTreatingSpecialty, ClientModel>();
+
+            // Each specialty forms one group, so the counts below are assigned rather than added;
+            // null specialties are skipped throughout.
+            foreach (var admissionGroup in admissions.GroupBy(x => x.FacilityTreatingSpecialtyOnAdmission))
+            {
+                FacilityTreatingSpecialty service = admissionGroup.Key;
+                if (service != null)
+                {
+                    if (dict.ContainsKey(service))
+                    {
+                        ClientModel value = dict[service];
+                        value.AdmittedCount = admissionGroup.Count();
+                        dict[service] = value;
+                    }
+                    else
+                    {
+                        dict[service] = new ClientModel() {Service = service, AdmittedCount = admissionGroup.Count()};
+                    }
+                }
+            }
+
+            foreach (var transferInGroup in transferIns.GroupBy(x => x.FacilityTreatingSpecialty))
+            {
+                FacilityTreatingSpecialty service = transferInGroup.Key;
+                if (service != null)
+                {
+                    if (dict.ContainsKey(service))
+                    {
+                        ClientModel value = dict[service];
+                        value.TransferInCount = transferInGroup.Count();
+                        dict[service] = value;
+                    }
+                    else
+                    {
+                        dict[service] = new ClientModel() { Service = service, TransferInCount = transferInGroup.Count() };
+                    }
+                }
+            }
+
+            // Transfer-out counts come from the same transfer-in movements, keyed by the specialty
+            // the patient left.
+            foreach (var transferOutGroup in transferIns.GroupBy(x => x.PreviousFacilityTreatingSpecialty))
+            {
+                FacilityTreatingSpecialty service = transferOutGroup.Key;
+                if (service != null)
+                {
+                    if (dict.ContainsKey(service))
+                    {
+                        ClientModel value = dict[service];
+                        value.TransferOutCount = transferOutGroup.Count();
+                        dict[service] = value;
+                    }
+                    else
+                    {
+                        dict[service] = new ClientModel() { Service = service, TransferOutCount = transferOutGroup.Count() };
+                    }
+                }
+            }
+
+            // Transaction "3" movements are split by type: ID 12 counts as a death, every other
+            // type as a discharge.
+            foreach (var admissionGroup in transferOuts.GroupBy(x => x.CurrentFacilityTreatingSpecialty))
+            {
+                FacilityTreatingSpecialty service = admissionGroup.Key;
+                if (service != null)
+                {
+                    if (dict.ContainsKey(service))
+                    {
+                        ClientModel value = dict[service];
+                        value.DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == 12);
+                        value.DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != 12);
+                        dict[service] = value;
+                    }
+                    else
+                    {
+                        dict[service] = new ClientModel() { Service = service, DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == 12), DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != 12) };
+                    }
+                }
+            }
+
+            // Sorted by specialty name; every key here is non-null.
+            return new List<ClientModel>(dict.Values.OrderBy(x => x.Service.Name));
+        }
+    }
+}

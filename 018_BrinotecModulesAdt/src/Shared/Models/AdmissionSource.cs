@@ -1,0 +1,16 @@
+namespace Brinotec.Modules.Adt.Shared.Models
+{
+    using Brinotec.Common;
+
+    public class AdmissionSource : IReferenceData
+    {
+        #region Properties
+
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Code { get; set; }
+        public bool Inactive { get; set; }
+
+        #endregion Properties
+    }
+}

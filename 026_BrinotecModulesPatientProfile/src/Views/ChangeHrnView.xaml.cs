@@ -1,0 +1,35 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using Brinotec.Modules.PatientProfile.ViewModels;
+
+namespace Brinotec.Modules.PatientProfile.Views
+{
+    /// <summary>
+    /// Interaction logic for ChangeHrnView.xaml
+    /// </summary>
+    [Export("ChangeHrnView")]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class ChangeHrnView
+    {
+        /// <summary>
+        /// Builds the view from its XAML before MEF sets the imported view model.
+        /// </summary>
+        public ChangeHrnView()
+        {
+            InitializeComponent();
+        }
+        /// <summary>
+        /// MEF sets this import, which becomes the DataContext; NonShared gives each dialog a new
+        /// instance.
+        /// </summary>
+        [Import]
+        public ChangeHrnViewModel ViewModel
+        {
+            set
+            {
+                base.DataContext = value;
+            }
+        }
+    }
+}

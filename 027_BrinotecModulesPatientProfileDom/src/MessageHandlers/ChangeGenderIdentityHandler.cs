@@ -1,0 +1,103 @@
+using System;
+using System.Globalization;
+using Brinotec.Common.Constants;
+using Brinotec.Common.Messages;
+using Brinotec.Common.Models;
+using Brinotec.Infrastructure.Core;
+using Brinotec.Infrastructure.Events;
+using Brinotec.Infrastructure.Repository;
+using Brinotec.Modules.PatientProfile.Messages;
+using Brinotec.Modules.PatientProfile.Services;
+using DPatient = Brinotec.Modules.PatientProfile.Domain.Domain.Patient;
+using Brinotec.Modules.PatientProfile.Domain.Events;
+using NHibernate;
+using NHibernate.Cache.Extensions.Exceptions;
+
+namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
+{
+    public class ChangeGenderIdentityHandler : IMessageHandler<ChangeGenderIdentity>
+    {
+        private readonly IDomainRepository repository;
+
+        private readonly IBus bus;
+
+        private readonly RequestContext context;
+
+        private readonly IPatientProfileService patientProfileService;
+
+        public ChangeGenderIdentityHandler(IDomainRepository repository, IBus bus, RequestContext context, IPatientProfileService patientProfileService)
+        {
+            this.repository = repository;
+            this.bus = bus;
+            this.context = context;
+            this.patientProfileService = patientProfileService;
+        }
+
+        /// <summary>
+        /// Passes the new gender identity to the profile service. A result of the form
+        /// "code^message" with code "0" gives a Failed reply. Anything else replies with the
+        /// patient id.
+        /// </summary>
+        public void Handle(ChangeGenderIdentity message)
+        {
+            var user = new Person();
+            if (this.context.User.HasValue)
+            {
+                user = this.repository.GetById<Person>(this.context.User.Value.ToString());
+            }
+
+            // The result must not be null, because Split on the next line would throw.
+            var errorMessage = patientProfileService.SetGenderIdentity(message.PatientId, message.GenderIdentityText, message.Other, message.DateEntered);
+
+            // Example: "0^bad value" gives code "0" and message "bad value". With no '^', the
+            // whole result is the code.
+            string[] errorSplit = errorMessage.Split(new char[] { '^' });
+            if (errorSplit.Length >= 2)
+            {
+                errorMessage = errorSplit[1];   // Set all errors into first error so that proper response is pushed
+            }
+
+            // Raised before the reply, even on failure.
+            DomainEvents.Raise(new PatientUpdatedEvent { PatientId = message.PatientId });
+
+            if (errorMessage != null && errorSplit[0] == "0")
+            {
+                try
+                {
+                    // Reads errorSplit[1] directly. This needs at least two parts, which a code of
+                    // "0" alone does not give.
+                    this.bus.Reply(new MessageResponse(null, null, ResponseType.Failed, errorSplit[1].ToString(CultureInfo.InvariantCulture)));
+                }
+                catch (Exception ex)
+                {
+                    if (ex.InnerException != null && ex.InnerException.GetType() == typeof(RowLockingException))
+                    {
+                        this.bus.Reply(new MessageResponse(null, null, ResponseType.Failed, CommonErrorCodes.LockingError.ToString()));
+                    }
+                    else
+                    {
+                        if (ex.InnerException != null && ((ex.InnerException.Message.ToUpper().Contains("CANNOT ACQUIRE LOCK")) || (ex.InnerException.Message.ToUpper().Contains("LOCKING CONFLICT"))))
+                        {
+                            this.bus.Reply(new MessageResponse(null, null, ResponseType.Failed, CommonErrorCodes.LockingError.ToString()));
+                        }
+                        else
+                        {
+                            if (ex.InnerException != null && ex.InnerException.GetType().IsSubclassOf(typeof(ADOException)))
+                            {
+                                this.bus.Reply(new MessageResponse(null, null, ResponseType.Failed, CommonErrorCodes.DatabaseError.ToString()));
+                            }
+                            else
+                            {
+                                this.bus.Reply(new MessageResponse(CommonErrorCodes.UnhandledException.ToString(), null));
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                this.bus.Reply(new MessageResponse(message.MessageId, message.PatientId));
+            }
+        }
+    }
+}

@@ -1,0 +1,63 @@
+namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
+{
+    using Common.Messages;
+    using Common.Models;
+    using Infrastructure.Core;
+    using Infrastructure.Events;
+    using Infrastructure.Repository;
+    using Messages;
+    using Services;
+    using Domain;
+    using Events;
+    using Models;
+
+    public class ChangePronounsHandler : IMessageHandler<ChangePronouns>
+    {
+        private readonly IDomainRepository repository;
+
+        private readonly IBus bus;
+
+        private readonly RequestContext context;
+
+        private readonly IPatientProfileService patientProfileService;
+
+        public ChangePronounsHandler(IDomainRepository repository, IBus bus, RequestContext context, IPatientProfileService patientProfileService)
+        {
+            this.repository = repository;
+            this.bus = bus;
+            this.context = context;
+            this.patientProfileService = patientProfileService;
+        }
+
+        /// <summary>
+        /// Replaces the patient's pronouns and saves through the repository, then raises the update
+        /// event and replies with the patient's id. PronounsText is used as the key when loading
+        /// Pronouns.
+        /// </summary>
+        public void Handle(ChangePronouns message)
+        {
+            // With no user in the request context, the change is recorded against a new, empty
+            // Person.
+            var user = new Person();
+            if (this.context.User.HasValue)
+            {
+                user = this.repository.GetById<Person>(this.context.User.Value.ToString());
+            }
+
+            // long.Parse throws on a PatientId that is not an integer, so nothing is saved or
+            // replied.
+            var patient = this.repository.GetById<Patient>(long.Parse(message.PatientId));
+
+            var pronouns = this.repository.GetById<Pronouns>(message.PronounsText);
+
+            patient.UpdatePronouns(user, pronouns, message.PronounOther);
+            this.repository.SaveChanges(patient);
+            DomainEvents.Raise(new PatientUpdatedEvent { PatientId = message.PatientId });
+
+            var response = new MessageResponse(message.MessageId, patient.Id.ToString());
+
+
+            this.bus.Reply(response);
+        }
+    }
+}

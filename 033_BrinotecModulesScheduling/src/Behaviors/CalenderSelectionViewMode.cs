@@ -1,0 +1,12 @@
+namespace Brinotec.Modules.Scheduling.Behaviors
+{
+    /// <summary>
+    /// Range of dates a calendar selection covers.
+    /// </summary>
+    public enum CalenderSelectionViewMode
+    {
+        Day,
+        Week,
+        Month
+    }
+}

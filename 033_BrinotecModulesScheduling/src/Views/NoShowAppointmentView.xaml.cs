@@ -1,0 +1,27 @@
+using System.ComponentModel.Composition;
+using Brinotec.Modules.Scheduling.ViewModels;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+using Telerik.Windows.Controls;
+using Brinotec.Client.Infrastructure.Interactivity;
+
+namespace Brinotec.Modules.Scheduling.Views
+{
+    [Export("NoShowAppointmentView")]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class NoShowAppointmentView : RadWindow
+    {
+        /// <summary>
+        /// NonShared gives each no-show dialog its own window and view model instance.
+        /// </summary>
+        public NoShowAppointmentView()
+        {
+            InitializeComponent();
+        }
+
+        [Import]
+        public NoShowAppointmentViewModel ViewModel
+        {
+            set { this.DataContext = value; }
+        }
+    }
+}

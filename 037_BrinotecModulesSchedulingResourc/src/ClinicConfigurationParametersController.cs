@@ -1,0 +1,52 @@
+using System.Web.Http;
+using Brinotec.Infrastructure.Core;
+using Brinotec.Infrastructure.Documentation;
+using Brinotec.Infrastructure.Service;
+using Brinotec.Modules.Scheduling.Models;
+using Brinotec.Modules.Scheduling.Service;
+using Brinotec.Modules.Scheduling.Services;
+
+namespace Brinotec.Modules.Scheduling.Resources
+{
+    public class ClinicConfigurationParametersController : ApiController
+    {
+        private readonly RequestContext context;
+        private readonly ILevel2Cache cache;
+        private readonly ISchedulingService schedulingService;
+
+        public ClinicConfigurationParametersController(RequestContext context,
+            ILevel2Cache cache, 
+            ISchedulingService schedulingService)
+        {
+            this.context = context;
+            this.cache = cache;
+            this.schedulingService = schedulingService;
+        }
+
+        /// <summary>
+        ///     Gets scheduling configuration parameters by id from the BMW.BSDX_RESOURCE table
+        /// </summary>
+        /// <param name="id">
+        ///     HOSPITAL_LOCATION IEN
+        /// </param>
+        [ApiDoc("Gets scheduling configuration parameters by id from the BMW.BSDX_RESOURCE table")]
+        [ApiParameterDoc("id", "HOSPITAL_LOCATION IEN")]
+        public SchedulingConfigurationParameters Get(string id)
+        {
+            // The parameters are cached per server under the bare location id.
+            var ret = cache.Get<SchedulingConfigurationParameters>(id, context.Server);
+
+            if (ret == null)
+            {
+                ret = schedulingService.GetSchedulingConfigurationParameters(id);
+
+                // The result is cached even when the service returns nothing. Whether a null is
+                // stored or read back depends on the cache.
+                cache.Add(id, context.Server, ret);
+            }
+
+            return ret;
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace Brinotec.Modules.Scheduling.Models
+{
+    /// <summary>
+    /// AllDay is 0, so it is the value when unset.
+    /// </summary>
+    public enum SearchTime
+    {
+        AllDay,
+        AM,
+        PM,
+    }
+}

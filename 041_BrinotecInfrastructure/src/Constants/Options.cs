@@ -1,0 +1,6 @@
+namespace Brinotec.Infrastructure.Constants
+{
+    public class Options
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using FluentNHibernate.Cfg;
+using FluentNHibernate.Cfg.Db;
+using NHibernate.Caches.SysCache2;
+
+namespace Brinotec.Infrastructure.FluentNHibernate
+{
+    /// <summary>
+    /// Fixed connection to a test namespace; no second-level cache is configured here.
+    /// </summary>
+    public class TestDatabaseConfigurer : IDatabaseConfigurer
+    {
+        public IPersistenceConfigurer Database()
+        {
+            return
+                CacheConfiguration.Standard.ConnectionString(
+                    c => c.Server("203.0.113.10").Database("TESTNS").Username("sa").Password("<password>").Port(1972))
+                    .DefaultSchema("BMW")
+                    .ShowSql();
+        }
+    }
+}

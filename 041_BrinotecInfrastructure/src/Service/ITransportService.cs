@@ -1,0 +1,10 @@
+namespace Brinotec.Infrastructure.Service
+{
+    public interface ITransportService
+    {
+        /// <summary>
+        /// Sends the given content as a string.
+        /// </summary>
+        void Transport(string content);
+    }
+}
