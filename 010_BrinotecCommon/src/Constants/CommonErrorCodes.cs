@@ -1,0 +1,50 @@
+namespace Brinotec.Common.Constants
+{
+    /// <summary>
+    /// Error codes shared by every module; a reply carries the name as its ResponseCode.
+    /// </summary>
+    public enum CommonErrorCodes
+    {
+        ApplicationError503,
+        BusinessRulesNotSatisfied,
+        CommonErrorDataBaseException,
+        ConcurancyLockConflict,
+        ConcurrencyError,
+        DATABASE_EXCEPTION,
+        DBError,
+        DBSERVERERROR,
+        DatabaseConnectionError,
+        DatabaseConstraintViolated501,
+        DatabaseError,
+        DatabaseNotAvailableError,
+        DomainRepositoryException,
+        DomainUnderLockingReplicationInProcess,
+        EMPLOYER_DB_EXCEPTION_OCCURED,
+        EMPLOYER_LOCKED,
+        EXCEPTIONFORREPROCESSING,
+        ErrorOccurred502,
+        GeneralException,
+        HibernateError,
+        InternalException,
+        LockingError,
+        LockingException,
+        PARAMETERNOTAVAILABLE,
+        RECORD_LOCKING_ISSUE,
+        RaceConditionOccurred,
+        RecordUpdateConflict,
+        RecordUpdateFailed,
+        RowLocking,
+        SYSTEM_EXCEPTION,
+        SchedulingModuleDomainDatabaseConnectionError,
+        SchedulingModuleDomainDatabaseOperationFailed,
+        SchedulingModuleDomainOptimisticLocking,
+        SystemErrorWhenCreatingClinic,
+        UNEXPECTED_ERROR_NO_MODIFICATION,
+        UnHandledException,
+        UnhandledException,
+        Unknown,
+        UnknownError,
+        UnknownException,
+        ValidationExecption,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brinotec.Common
+{
+    /// <summary>
+    /// Marks master-data records: cached read-write and kept writable.
+    /// </summary>
+    public interface IMasterData
+    {
+    }
+}

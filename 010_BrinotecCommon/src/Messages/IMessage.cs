@@ -1,0 +1,7 @@
+namespace Brinotec.Common.Messages
+{
+    public interface IMessage
+    {
+        string MessageId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brinotec.Common.Messages
+{
+    /// <summary>
+    /// A message about one patient; the command service audits it.
+    /// </summary>
+    public interface IPatientMessage
+    {
+        string PatientId { get; set; }
+    }
+}
