@@ -1,9 +1,0 @@
-namespace Brinotec.Common
-{
-    /// <summary>
-    /// Marks an event raised through DomainEvents.
-    /// </summary>
-    public interface IDomainEvent
-    {
-    }
-}

@@ -1,0 +1,14 @@
+namespace Brinotec.Common.Models
+{
+    /// <summary>
+    /// A patient's street address.
+    /// </summary>
+    public class GarralinPatient : Model<string>
+    {
+        public string Street1 { get; set; }
+
+        public string Street2 { get; set; }
+
+        public string Street3 { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brinotec.Common.Models
+{
+    /// <summary>
+    /// A patient as other records refer to him: his IEN as text and his name.
+    /// </summary>
+    public class Patient : Model<string>
+    {
+        public string Name { get; set; }
+    }
+}
