@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using NHibernate.Event;
 
 namespace Brinotec.Infrastructure
@@ -19,6 +21,12 @@ namespace Brinotec.Infrastructure
                     instance.OnPostUpdate();
                 }
             }
+        }
+
+        public Task OnPostUpdateAsync(PostUpdateEvent @event, CancellationToken cancellationToken)
+        {
+            OnPostUpdate(@event);
+            return Task.CompletedTask;
         }
 
         private static bool IsLifeCycleEntity(object entity)

@@ -15,13 +15,15 @@ namespace Brinotec.Infrastructure.Channels
     public class BrinotecActionInvoker : ApiControllerActionInvoker
     {
         private readonly ILogger logger;
-        private readonly IBusaTrackingService busaTrackingService;
         private readonly IKernel kernel;
 
-        public BrinotecActionInvoker(ILogger logger, IBusaTrackingService busaTrackingService, IKernel kernel)
+        /// <summary>
+        /// Web API keeps one invoker for all requests, so the request's services are taken from
+        /// the kernel when a request needs them.
+        /// </summary>
+        public BrinotecActionInvoker(ILogger logger, IKernel kernel)
         {
             this.logger = logger;
-            this.busaTrackingService = busaTrackingService;
             this.kernel = kernel;
         }
 
@@ -49,7 +51,7 @@ namespace Brinotec.Infrastructure.Channels
 
                     try
                     {
-                        busaTrackingService.SetBusaTracking(userId, context.Facility, hrn, action,
+                        this.kernel.Get<IBusaTrackingService>().SetBusaTracking(userId, context.Facility, hrn, action,
                             GetControllerDescription(actionContext), "Q");
                     }
                     catch (Exception e)

@@ -4,7 +4,7 @@ using Ninject;
 
 namespace Brinotec.Infrastructure.Core
 {
-    public sealed class MessageBus : IMessageBus
+    public sealed class MessageBus : IMessageBus, IBus
     {
         private readonly ILogger log;
         private bool inError;
@@ -49,6 +49,7 @@ namespace Brinotec.Infrastructure.Core
             inError = true;
             var response = new MessageResponse(currentMessage.MessageId)
             {
+                ResponseType = ResponseType.ContainsErrors,
                 ResponseCode = errorCode
             };
             responseDelegate(response);

@@ -31,7 +31,7 @@ namespace Brinotec.Infrastructure.Core
             return Roles.Contains(role);
         }
 
-        public void Initialize(string server, string facility, long? user, IEnumerable<string> role, string sessionId = null)
+        public void Initialize(string server, string facility, long? user = null, IEnumerable<string> role = null, string sessionId = null)
         {
             Server = server;
             Facility = facility;

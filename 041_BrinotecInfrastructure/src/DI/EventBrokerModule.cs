@@ -1,4 +1,3 @@
-using Ninject.Extensions.Interception.Infrastructure.Language;
 using Ninject.Infrastructure.Language;
 using Ninject.Modules;
 using Ninject.Parameters;

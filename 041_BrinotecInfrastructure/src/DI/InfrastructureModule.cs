@@ -4,7 +4,6 @@ using Brinotec.Infrastructure.Repository;
 using Brinotec.Infrastructure.Service;
 using Ninject.Modules;
 using System.Web.Http.Controllers;
-using Ninject.Extensions.Interception.Infrastructure.Language;
 using Ninject.Web.Common;
 using NLog;
 using NHibernate.Cache;

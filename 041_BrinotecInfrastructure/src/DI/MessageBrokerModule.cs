@@ -3,7 +3,6 @@ using Ninject.Extensions.Conventions;
 using Ninject.Extensions.Conventions.Syntax;
 using Ninject.Modules;
 using Ninject.Web.Common;
-using Ninject.Extensions.Interception.Infrastructure.Language;
 using Brinotec.Infrastructure.Ninject;
 
 namespace Brinotec.Infrastructure.DI

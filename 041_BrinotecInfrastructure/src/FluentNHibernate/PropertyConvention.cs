@@ -15,8 +15,8 @@ namespace Brinotec.Infrastructure.FluentNHibernate
         public void Apply(IPropertyInstance instance)
         {
             // Component properties are skipped here because ComponentConvention names their
-            // columns with a prefix.
-            if (!instance.Property.DeclaringType.GetInterfaces().Any(x=>x == typeof(IModelComponent)))
+            // columns with a prefix; formula properties have no column.
+            if (!instance.Property.DeclaringType.GetInterfaces().Any(x=>x == typeof(IModelComponent)) && ((IPropertyInspector)instance).Formula == null)
             {
                 instance.Column(instance.Name.CamelToUnderscore());
             }

@@ -8,11 +8,8 @@ using FluentNHibernate.Mapping;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brinotec.Infrastructure.Caching;
 using Brinotec.Infrastructure.Util;
 using NHibernate;
-using NHibernate.Caches.Prevalence;
-using NHibernate.Caches.Prevalence.Hash;
 using NHibernate.Event;
 using NHibernate.Cache;
 
@@ -58,7 +55,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
 
             foreach (var assembly in mappingAssemblies)
             {
-                mapping.AddMappingAssembly(assembly);
+                mapping.UseOverridesFromAssembly(assembly);
             }
 
             var cfg = Fluently.Configure()
@@ -78,9 +75,9 @@ namespace Brinotec.Infrastructure.FluentNHibernate
 
                 })
                 .ExposeConfiguration(c => c.SetProperty("generate_statistics", "true")
-                                           .SetProperty("regionPrefix", server)
+                                           .SetProperty("cache.region_prefix", server)
                                            .SetProperty("sql_exception_converter", "NHibernate.Cache.Extensions.Dialect.CacheSQLStateConverter, NHibernate.Cache.Extensions")
-                                                  .SetProperty("proxyfactory.factory_class", "NHibernate.ByteCode.Castle.ProxyFactoryFactory, NHibernate.Bytecode.Castle"))
+                                                  .SetProperty("proxyfactory.factory_class", "NHibernate.Bytecode.StaticProxyFactoryFactory, NHibernate"))
                 .BuildConfiguration();
 
             // Listeners must be registered before the factory is built; PostUpdate is wired only

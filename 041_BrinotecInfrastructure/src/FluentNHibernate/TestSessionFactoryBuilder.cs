@@ -51,7 +51,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
 
             foreach (Assembly assembly in assemblies)
             {
-                mapping.AddMappingAssembly(assembly);
+                mapping.UseOverridesFromAssembly(assembly);
             }
 
             Configuration cfg = Fluently.Configure()
@@ -69,7 +69,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
                     // ones.
                     m.HbmMappings.AddFromAssemblyOf<SessionFactoryBuilder>();
                 })
-                .ExposeConfiguration(c=>c.SetProperty("proxyfactory.factory_class","NHibernate.ByteCode.Castle.ProxyFactoryFactory, NHibernate.ByteCode.Castle"))
+                .ExposeConfiguration(c=>c.SetProperty("proxyfactory.factory_class","NHibernate.Bytecode.StaticProxyFactoryFactory, NHibernate"))
                 .BuildConfiguration();
 
             // The listeners are set on the built configuration and must come before

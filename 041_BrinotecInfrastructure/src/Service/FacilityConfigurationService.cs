@@ -20,7 +20,7 @@ namespace Brinotec.Infrastructure.Service
 
 		public string RootPath
 		{
-			get { return HostingEnvironment.ApplicationPhysicalPath + @"Config\"; }
+			get { return HostingEnvironment.ApplicationPhysicalPath + "Config/"; }
 		}
 
 		private List<ServerConfiguration> Configurations

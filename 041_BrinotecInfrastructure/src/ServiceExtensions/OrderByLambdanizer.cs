@@ -3,7 +3,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Generic;
 using System.Reflection;
-using Microsoft.Data.OData.Query;
+using OrderByDirection = System.ComponentModel.ListSortDirection;
 
 namespace Brinotec.Infrastructure.ServiceExtensions
 {

@@ -5,6 +5,6 @@ namespace Brinotec.Infrastructure.Signal
         /// <summary>
         /// Sends the message to clients of the named hub.
         /// </summary>
-        void Notfiy(string hub, object message);
+        void Notfiy(string signalRHubName, object signalObject);
     }
 }

@@ -8,7 +8,7 @@ namespace Brinotec.Infrastructure.Util
 		/// Parses a three-digit year offset from 1700, then MMDD, then an optional .HHMM. Example:
 		/// "3240115.1430" gives 2024-01-15 14:30. A null or empty input gives 1700-01-01.
 		/// </summary>
-		public static DateTime FromInternal(string date)
+		public static DateTime FromInternal(this string date)
 		{
 			if (!String.IsNullOrEmpty(date))
 			{

@@ -1,0 +1,64 @@
+using System;
+using Brinotec.Infrastructure.Core;
+using Brinotec.Infrastructure.Domain;
+using NHibernate;
+using NHibernate.Exceptions;
+
+namespace Brinotec.Infrastructure.Repository
+{
+    /// <summary>
+    /// Loads and saves aggregate roots through the session of the request's unit of work. GetById
+    /// locks the row for the rest of the transaction; GetByIdWithoutLocking reads it plainly.
+    /// A database failure comes out as the inner exception of the exception thrown here, where
+    /// the message handlers look for it (a RowLockingException when the row stayed locked).
+    /// </summary>
+    public class DomainRepository : IDomainRepository
+    {
+        private readonly IUnitOfWork unitOfWork;
+
+        public DomainRepository(IUnitOfWork unitOfWork)
+        {
+            this.unitOfWork = unitOfWork;
+        }
+
+        public T GetById<T, TId>(TId id)
+        {
+            return Run(() => unitOfWork.Session.Get<T>(id, LockMode.Upgrade));
+        }
+
+        public T GetById<T>(object id)
+        {
+            return Run(() => unitOfWork.Session.Get<T>(id, LockMode.Upgrade));
+        }
+
+        public T GetByIdWithoutLocking<T>(object id)
+        {
+            return Run(() => unitOfWork.Session.Get<T>(id));
+        }
+
+        public T LoadById<T>(object id)
+        {
+            return Run(() => unitOfWork.Session.Load<T>(id));
+        }
+
+        /// <summary>
+        /// The changes are written when the unit of work commits.
+        /// </summary>
+        public void SaveChanges<TId>(AggregateRoot<TId> ar)
+        {
+            Run(() => { unitOfWork.Session.SaveOrUpdate(ar); return ar; });
+        }
+
+        private static T Run<T>(Func<T> work)
+        {
+            try
+            {
+                return work();
+            }
+            catch (ADOException exception)
+            {
+                throw new GenericADOException(exception.Message, exception);
+            }
+        }
+    }
+}
