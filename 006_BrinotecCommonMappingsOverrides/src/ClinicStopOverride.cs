@@ -13,8 +13,8 @@ namespace Brinotec.Common.Mappings.Overrides
 
         public void Override(AutoMapping<ClinicStop> mapping)
         {
-            // The schema is given as part of the table name.
-            mapping.Table("BMW.CLINIC_STOP");
+            // The table lies in the default schema, BMW.
+            mapping.Table("CLINIC_STOP");
 
             mapping.Map(x => x.InactiveDate).Column("INACTIVE_DATE");
         }

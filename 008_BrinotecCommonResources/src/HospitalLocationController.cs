@@ -4,7 +4,6 @@ namespace Brinotec.Common.Resources
     using System.Web.Http;
     using Brinotec.Common.Models;
     using Brinotec.Infrastructure.Domain;
-    using Brinotec.Infrastructure.Domain.Specification;
     using Brinotec.Infrastructure.Documentation;
     using Brinotec.Infrastructure.Repository;
 

@@ -3,7 +3,6 @@ namespace Brinotec.Common.Resources
     using System.Linq;
     using System.Web.Http;
     using Brinotec.Common.Models;
-    using Brinotec.Infrastructure.Domain.Specification;
     using Brinotec.Infrastructure.Documentation;
     using Brinotec.Infrastructure.Repository;
 

@@ -22,8 +22,13 @@ namespace Brinotec.Common.Resources
         {
             // ReferenceDataController maps repository results onto ReferenceData through this map,
             // so every type registered below must implement IReferenceData.
-            Mapper.CreateMap<IReferenceData, ReferenceData>();
-            Mapper.CreateMap<ServerConfiguration, ConfiguredFacility>();
+            // The static mapper takes one configuration; Reset lets a second kernel in the process configure it again.
+            Mapper.Reset();
+            Mapper.Initialize(cfg =>
+            {
+                cfg.CreateMap<IReferenceData, ReferenceData>();
+                cfg.CreateMap<ServerConfiguration, ConfiguredFacility>();
+            });
 
             // Each key is the dataType segment of the ReferenceData route; a key not added here
             // yields an empty result rather than an error. Keys are matched as written, so

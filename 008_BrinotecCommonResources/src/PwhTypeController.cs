@@ -4,7 +4,6 @@ using System.Web.Http;
 using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
-using Brinotec.Modules.PatientProfile.Shared.Resource;
 
 namespace Brinotec.Common.Resources
 {

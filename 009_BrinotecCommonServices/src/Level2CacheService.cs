@@ -17,7 +17,7 @@ namespace Brinotec.Common.Services
             // evicted; other cached entities stay in the second-level cache.
             foreach (var meta in sessionFactory.GetAllClassMetadata())
             {
-                var mappedClass = meta.Value.GetMappedClass(EntityMode.Poco);
+                var mappedClass = meta.Value.MappedClass;
                 var interfaces = mappedClass.GetInterfaces();
 
                 foreach (var interfase in interfaces)

@@ -79,6 +79,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
                                            .SetProperty("sql_exception_converter", "NHibernate.Cache.Extensions.Dialect.CacheSQLStateConverter, NHibernate.Cache.Extensions")
                                                   .SetProperty("proxyfactory.factory_class", "NHibernate.Bytecode.StaticProxyFactoryFactory, NHibernate"))
                 .BuildConfiguration();
+            ReadOnlyRepeatedColumns(cfg);
 
             // Listeners must be registered before the factory is built; PostUpdate is wired only
             // here, not in the test builder.
@@ -87,6 +88,32 @@ namespace Brinotec.Infrastructure.FluentNHibernate
             cfg.SetListener(ListenerType.PostUpdate, new PostUpdateListener());
             var sessionFactory = cfg.BuildSessionFactory();
             return sessionFactory;
+        }
+
+        /// <summary>
+        /// Several classes map a property to the column of their id (a code table whose id is its
+        /// code) or two properties to one column. NHibernate writes each column once, so a property
+        /// that repeats a column already written only reads it.
+        /// </summary>
+        private static void ReadOnlyRepeatedColumns(Configuration cfg)
+        {
+            foreach (var classMapping in cfg.ClassMappings)
+            {
+                var written = new HashSet<string>(classMapping.Key.ColumnIterator.OfType<NHibernate.Mapping.Column>().Select(c => c.Name.ToUpperInvariant()));
+                foreach (var property in classMapping.PropertyIterator.Where(p => p.IsInsertable || p.IsUpdateable))
+                {
+                    var columns = property.ColumnIterator.OfType<NHibernate.Mapping.Column>().Select(c => c.Name.ToUpperInvariant()).ToList();
+                    if (columns.Any(written.Contains))
+                    {
+                        property.IsInsertable = false;
+                        property.IsUpdateable = false;
+                    }
+                    else
+                    {
+                        written.UnionWith(columns);
+                    }
+                }
+            }
         }
     }
 }

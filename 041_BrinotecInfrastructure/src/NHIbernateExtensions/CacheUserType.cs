@@ -9,9 +9,10 @@ namespace Brinotec.Infrastructure.NHIbernateExtensions
 {
     /// <summary>
     /// Base of the immutable column types: each type only says how a database value becomes a
-    /// property value and back.
+    /// property value and back. LINQ queries that compare such a property with a constant get the
+    /// constant as its column value.
     /// </summary>
-    public abstract class CacheUserType : IUserType
+    public abstract class CacheUserType : IEnhancedUserType
     {
         public abstract SqlType[] SqlTypes { get; }
 
@@ -71,6 +72,22 @@ namespace Brinotec.Infrastructure.NHIbernateExtensions
         public object Disassemble(object value)
         {
             return value;
+        }
+
+        public string ObjectToSQLString(object value)
+        {
+            var column = value == null ? null : ToDatabase(value);
+            return column == null ? "null" : "'" + Text(column).Replace("'", "''") + "'";
+        }
+
+        public string ToXMLString(object value)
+        {
+            return Text(value);
+        }
+
+        public object FromXMLString(string xml)
+        {
+            return FromDatabase(xml);
         }
 
         protected static string Text(object value)
