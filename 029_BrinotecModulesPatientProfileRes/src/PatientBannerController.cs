@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Web.Http;
 using Brinotec.Common.Models;
-using Brinotec.Infrastructure.Annotations;
 using Brinotec.Infrastructure.Channels;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Documentation;

@@ -13,7 +13,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
     /// BrinotecSetupCheckResult. Success gives Complete with an empty Message. Any exception gives
     /// Incomplete with a Message naming the object. Region is always "Patient Profile".
     /// </summary>
-    public class PatientProfileSetupCheck
+    public class PatientProfileSetupCheck : IBrinotecSetupChecks
     {
         /// <summary>
         /// Copied into the Region of every result, so callers can group this module's checks

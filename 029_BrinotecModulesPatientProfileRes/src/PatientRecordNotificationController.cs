@@ -10,6 +10,7 @@ using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Modules.PatientProfile.Domain.Domain;
+using Patient = Brinotec.Modules.PatientProfile.Domain.Domain.Patient;
 
 namespace Brinotec.Modules.PatientProfile.Resources
 {

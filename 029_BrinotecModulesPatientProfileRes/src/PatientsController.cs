@@ -4,7 +4,6 @@ using System.Web.Http.OData.Query;
 using NHibernate;
 using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Util;
-using Brinotec.Infrastructure.Annotations;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Documentation;
 

@@ -2,7 +2,6 @@ using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Infrastructure.Util;
 using Brinotec.Modules.PatientProfile.Models;
-using Brinotec.Server.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,5 @@
 using Brinotec.Infrastructure.Domain;
-using Brinotec.Common.Shared;
 using Brinotec.Modules.PatientProfile.Services;
-using Brinotec.Modules.PatientProfile.Shared;
 
 using Brinotec.Modules.PatientProfile.Models;
 

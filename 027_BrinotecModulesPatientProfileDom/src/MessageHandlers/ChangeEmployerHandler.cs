@@ -3,7 +3,6 @@ using System.Linq;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Domain;
 using Brinotec.Infrastructure.Repository;
-using Brinotec.Infrastructure.StateMachine;
 using Brinotec.Infrastructure.Events;
 using Brinotec.Modules.PatientProfile.Messages;
 

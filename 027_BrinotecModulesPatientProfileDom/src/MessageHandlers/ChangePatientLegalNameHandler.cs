@@ -5,6 +5,7 @@ using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Events;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Modules.PatientProfile.Domain.Domain;
+using Patient = Brinotec.Modules.PatientProfile.Domain.Domain.Patient;
 using Brinotec.Modules.PatientProfile.Domain.Events;
 using Brinotec.Modules.PatientProfile.Messages;
 using Brinotec.Modules.PatientProfile.Models;

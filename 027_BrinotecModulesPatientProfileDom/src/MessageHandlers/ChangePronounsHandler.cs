@@ -8,6 +8,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
     using Messages;
     using Services;
     using Domain;
+    using Patient = Domain.Patient;
     using Events;
     using Models;
 

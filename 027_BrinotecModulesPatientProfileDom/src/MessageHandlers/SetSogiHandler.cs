@@ -116,8 +116,8 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
                         break;
                 }
 
-                // Once any service part succeeds, the parts after it are not attempted.
-                if (complete)
+                // Once a service part is refused ("0^text"), the parts after it are not attempted.
+                if (errorSplit != null && errorSplit[0] == "0")
                 {
                     break;
                 }

@@ -3,6 +3,7 @@ using Brinotec.Common.Models;
 using Brinotec.Common.Services;
 using Brinotec.Infrastructure;
 using Brinotec.Modules.PatientProfile.Domain.Domain;
+using Patient = Brinotec.Modules.PatientProfile.Domain.Domain.Patient;
 
 namespace Brinotec.Modules.PatientProfile.Domain.PatientRecordChecks
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Brinotec.Common.Services;
 using Brinotec.Infrastructure;
 using Brinotec.Modules.PatientProfile.Domain.Domain;
+using Patient = Brinotec.Modules.PatientProfile.Domain.Domain.Patient;
 
 namespace Brinotec.Modules.PatientProfile.Domain.PatientRecordChecks
 {

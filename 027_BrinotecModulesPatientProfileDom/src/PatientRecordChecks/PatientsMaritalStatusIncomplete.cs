@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Brinotec.Common.Models;
 using Brinotec.Infrastructure;
 using Brinotec.Modules.PatientProfile.Domain.Domain;
+using Patient = Brinotec.Modules.PatientProfile.Domain.Domain.Patient;
 
 namespace Brinotec.Modules.PatientProfile.Domain.PatientRecordChecks
 {

@@ -5,6 +5,7 @@ using Brinotec.Modules.PatientProfile.Domain.Domain;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Common.Models;
 using System.ComponentModel.Design;
+using RestrictedHealthInformation = Brinotec.Modules.PatientProfile.Domain.Domain.RestrictedHealthInformation;
 
 namespace Brinotec.Modules.PatientProfile.Mappings.Mappers
 {

@@ -12,7 +12,7 @@ namespace Brinotec.Modules.PatientProfile.Mappings.Overrides
     {
         public void Override(AutoMapping<LegalSexDetails> mapping)
         {
-            mapping.Map(x => x.DateEntered).Column("EFFECTIVE_DATE").CustomType<CacheDateType>();
+            mapping.Map(x => x.EffectiveDate).Column("EFFECTIVE_DATE").CustomType<CacheDateType>();
             mapping.Map(x => x.DateEntered).Column("DATE_ENTERED").CustomType<CacheDateType>();
             // Name points to the LegalSex code table, and an unknown code leaves it null instead
             // of failing the load.

@@ -16,7 +16,8 @@ namespace Brinotec.Modules.PatientProfile.Mappings.Overrides {
         {
 			mapping.Id(x => x.Id).Column("CODE");
 			mapping.Map(x => x.Name).Column("MEANING");
-			mapping.Table("MIGRANT_WORKER_QUESTION_DATE_9000001C9000001_84_SOC_MIGRANT_WORKER_TYPE");
+			// PostgreSQL keeps the first 63 characters of a name, where the full name is the status table's.
+			mapping.Table("MIGRANT_WORKER_QUESTION_DATE_9000001C9000001_84_SOC_WORKER_TYPE");
 
         }
     }

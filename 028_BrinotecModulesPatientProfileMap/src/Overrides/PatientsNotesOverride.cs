@@ -1,3 +1,4 @@
+using FluentNHibernate.Automapping;
 using FluentNHibernate.Automapping.Alterations;
 using Brinotec.Modules.PatientProfile.Models;
 
@@ -9,6 +10,9 @@ namespace Brinotec.Modules.PatientProfile.Mappings.Overrides
     public class PatientsNotesOverride : IAutoMappingOverride<PatientsNotes>
     {
         public PatientsNotesOverride()
+        { }
+
+        public void Override(AutoMapping<PatientsNotes> mapping)
         { }
     }
 }

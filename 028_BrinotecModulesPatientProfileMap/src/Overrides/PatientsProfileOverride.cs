@@ -113,12 +113,12 @@ namespace Brinotec.Modules.PatientProfile.Mappings.Overrides
             mapping.Component(x => x.RHI, rhi =>
             {
                 // ReSharper disable PossibleNullReferenceException
-                rhi.References(x => x.ApprovalEnteredupdatedBy, "RHI_PENDINGENTEREDUPDATEDBY_ID").Fetch.Select().NotFound.Ignore();
-                rhi.Map(x => x.ApprovalEnteredupdatedDate, "RHI_PENDING_ENTEREDUPDATED_DATE").CustomType(typeof(CacheDateType)).Nullable();
+                rhi.References(x => x.ApprovalEnteredupdatedBy, "RHI_APPROVALENTEREDUPDATEDBY_ID").Fetch.Select().NotFound.Ignore();
+                rhi.Map(x => x.ApprovalEnteredupdatedDate, "RHI_APPROVAL_ENTEREDUPDATED_DATE").CustomType(typeof(CacheDateType)).Nullable();
                 rhi.Map(x => x.ApprovedDate, "RHI_APPROVED_DATE").CustomType(typeof(CacheDateType)).Nullable();
                 rhi.Map(x => x.ApprovingOfficial, "RHI_APPROVING_OFFICIAL").CustomType(typeof(NullStringType)).Nullable();
-                rhi.References(x => x.EieEnteredupdatedBy, "RHI_APPROVALENTEREDUPDATEDBY_ID").Fetch.Select().NotFound.Ignore();
-                rhi.Map(x => x.EieEnteredupdatedDate, "RHI_APPROVAL_ENTEREDUPDATED_DATE").CustomType(typeof(CacheDateType)).Nullable();
+                rhi.References(x => x.EieEnteredupdatedBy, "RHI_EIEENTEREDUPDATEDBY_ID").Fetch.Select().NotFound.Ignore();
+                rhi.Map(x => x.EieEnteredupdatedDate, "RHI_EIE_ENTEREDUPDATED_DATE").CustomType(typeof(CacheDateType)).Nullable();
                 rhi.References(x => x.NotApprovedEnteredUpdatedBy, "RHI_NOTAPPROVEDENTEREDUPDATEDBY_ID").Fetch.Select().NotFound.Ignore();
                 rhi.Map(x => x.NotApprovedEnteredUpdatedDate, "RHI_NOT_APPROVED_ENTERED_UPDATED_DATE").CustomType(typeof(CacheDateType)).Nullable();
                 rhi.Map(x => x.NotApprovedOfficial, "RHI_NOT_APPROVED_OFFICIAL").CustomType(typeof(NullStringType)).Nullable();

@@ -16,6 +16,13 @@ namespace Brinotec.Infrastructure.FluentNHibernate
         {
             instance.Table(instance.EntityType.Name.CamelToUnderscore());
             instance.Not.LazyLoad();
+
+            // Caching and mutability concern the auto-mapped models of the Shared assemblies; the
+            // class maps of the Mappings assemblies keep their own settings.
+            if (!instance.EntityType.Assembly.GetName().Name.EndsWith("Shared"))
+            {
+                return;
+            }
             
             // Reference data gets a read-only second-level cache but, lacking IMasterData, also
             // falls through to the read-only class mapping below.

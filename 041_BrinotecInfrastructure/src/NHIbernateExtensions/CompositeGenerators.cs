@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -67,6 +68,8 @@ namespace Brinotec.Infrastructure.NHIbernateExtensions
     /// </summary>
     public class CompositeIncrementGenerator : CompositeGenerator
     {
+        private static readonly ConditionalWeakTable<ISessionImplementor, Dictionary<string, long>> Generated = new ConditionalWeakTable<ISessionImplementor, Dictionary<string, long>>();
+
         public override object Generate(ISessionImplementor session, object obj)
         {
             string schema, catalog;
@@ -84,6 +87,15 @@ namespace Brinotec.Infrastructure.NHIbernateExtensions
             {
                 reader = session.Batcher.ExecuteReader(command);
                 var max = reader.Read() && !reader.IsDBNull(0) ? Convert.ToInt64(reader.GetValue(0)) : 0;
+                // Rows given a number in this session are not in the table before the flush.
+                var generated = Generated.GetOrCreateValue(session);
+                var key = Parameters["target_table"] + "|" + parent;
+                long last;
+                if (generated.TryGetValue(key, out last) && last > max)
+                {
+                    max = last;
+                }
+                generated[key] = max + 1;
                 return parent + "||" + (max + 1);
             }
             finally

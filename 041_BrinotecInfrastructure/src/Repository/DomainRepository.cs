@@ -23,12 +23,12 @@ namespace Brinotec.Infrastructure.Repository
 
         public T GetById<T, TId>(TId id)
         {
-            return Run(() => unitOfWork.Session.Get<T>(id, LockMode.Upgrade));
+            return Run(() => unitOfWork.Session.Get<T>(id, LockModeOf<T>()));
         }
 
         public T GetById<T>(object id)
         {
-            return Run(() => unitOfWork.Session.Get<T>(id, LockMode.Upgrade));
+            return Run(() => unitOfWork.Session.Get<T>(id, LockModeOf<T>()));
         }
 
         public T GetByIdWithoutLocking<T>(object id)
@@ -47,6 +47,15 @@ namespace Brinotec.Infrastructure.Repository
         public void SaveChanges<TId>(AggregateRoot<TId> ar)
         {
             Run(() => { unitOfWork.Session.SaveOrUpdate(ar); return ar; });
+        }
+
+        /// <summary>
+        /// Read-only classes (reference data) are never written, so they are read without a lock.
+        /// </summary>
+        private LockMode LockModeOf<T>()
+        {
+            var metadata = unitOfWork.Session.SessionFactory.GetClassMetadata(typeof(T));
+            return metadata != null && metadata.IsMutable ? LockMode.Upgrade : LockMode.None;
         }
 
         private static T Run<T>(Func<T> work)

@@ -1,0 +1,8 @@
+using Brinotec.Infrastructure.Events;
+
+namespace Brinotec.Modules.PatientProfile.Domain.Events
+{
+    public class HRNGenerationFailed : IDomainEvent
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Brinotec.Infrastructure.Events;
+
+namespace Brinotec.Modules.PatientProfile.Domain.Events
+{
+    public class PrfAssignmentAdded : IDomainEvent
+    {
+        public long PrfAssignmentId { get; set; }
+
+        public string Comments { get; set; }
+
+        public string ApproverId { get; set; }
+    }
+}
