@@ -16,6 +16,7 @@ namespace Brinotec.Common.Mappings.Overrides
             mapping.Map(x => x.Street1).Column("STREET_ADDRESS_LINE_1");
             mapping.Map(x => x.Street2).Column("STREET_ADDRESS_LINE_2");
             mapping.Map(x => x.Street3).Column("STREET_ADDRESS_LINE_3");
+            mapping.Map(x => x.ZipCode).Column("ZIP4");
 
             mapping.Table("VA_PATIENT");
         }

@@ -6,5 +6,13 @@ namespace Brinotec.Common
     public abstract class Model<T>
     {
         public virtual T ID { get; set; }
+
+        /// <summary>
+        /// True while the record is not stored yet (no id).
+        /// </summary>
+        public virtual bool Transient
+        {
+            get { return Equals(ID, default(T)); }
+        }
     }
 }

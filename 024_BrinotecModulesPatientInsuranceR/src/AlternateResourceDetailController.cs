@@ -4,8 +4,6 @@ using Brinotec.Infrastructure.Channels;
 using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Modules.PatientInsurance.Models;
-using Brinotec.Infrastructure.Context;
-using Brinotec.Infrastructure.Veteran;
 
 namespace Brinotec.Modules.PatientInsurance.Resources
 {

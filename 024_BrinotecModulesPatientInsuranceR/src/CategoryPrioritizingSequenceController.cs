@@ -2,7 +2,6 @@ using System.Linq;
 using System.Web.Http;
 using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
-using Brinotec.Infrastructure.Context;
 using Brinotec.Modules.PatientInsurance.Models;
 
 namespace Brinotec.Modules.PatientInsurance.Resources
@@ -22,7 +21,7 @@ namespace Brinotec.Modules.PatientInsurance.Resources
 
         public CategoryPrioritizingSequence Get(long id)
         {
-            return repository.GetById<CategoryPrioritizingSequence>(id);
+            return repository.Query<CategoryPrioritizingSequence>().FirstOrDefault(x => x.ID == id);
         }
 
         /// <summary>

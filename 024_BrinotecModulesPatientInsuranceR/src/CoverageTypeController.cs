@@ -2,7 +2,6 @@ using System.Linq;
 using System.Web.Http;
 using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
-using Brinotec.Infrastructure.Context;
 using Brinotec.Infrastructure.Util;
 using Brinotec.Modules.PatientInsurance.Models;
 

@@ -158,7 +158,7 @@ namespace Brinotec.Modules.PatientInsurance.Resources {
 
     #region ResourceSequenceGroupController
     /// <summary>
-    /// Coverage-order groups, fetched by key or by patient.
+    /// Coverage-order groups of a patient.
     /// </summary>
     public class ResourceSequenceGroupController : ApiController {
         private readonly IQueryRepository repository;
@@ -167,10 +167,11 @@ namespace Brinotec.Modules.PatientInsurance.Resources {
             this.repository = repository;
         }
 
-        [ApiDoc("Gets an insurer sequncing by id")]
-        [ApiParameterDoc("id", "Resource sequence group id")]
-        public ResourceSequenceGroup Get(string id) {
-            return repository.GetById<ResourceSequenceGroup>(id);
+        [Queryable]
+        [ApiDoc("Gets an IQueryable of a patient's insurer sequencing groups")]
+        [ApiParameterDoc("id", "VA_PATIENT IEN")]
+        public IQueryable<ResourceSequenceGroup> Get(string id) {
+            return repository.Query<ResourceSequenceGroup>().Where(a => a.Patient.ID == id);
         }
 
         [Queryable]

@@ -7,11 +7,11 @@ namespace Brinotec.Modules.PatientInsurance.Services
         /// <summary>
         /// Dates are sent as text. Eligibility dates are optional.
         /// </summary>
-        string AddCategorySequence(string patient, string insurer, string category, DateTime Effec, DateTime? eligb, DateTime? elige, string person, int priority, string coverage,
-                                                      string policyNumber, string policyHolder, string plan, string recordPtr, bool deletePrevious);
+        string AddCategorySequence(string patientId, string insurerId, string categoryId, DateTime effectiveDateOfPriority, DateTime? eligStartDate, DateTime? eligEndDate, string user, int priority, string coverageType,
+                                                      string policyNumber, string policyHolder, string planId, string recordPtr, bool deletePrevious);
         /// <summary>
         /// The third argument is used as the category to remove.
         /// </summary>
-        string RemoveCategorySequence(string patient, DateTime Effec, string coverage);
+        string RemoveCategorySequence(string patientId, DateTime effectiveDateOfPriority, string categoryId);
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Brinotec.Common.Models
 {
     /// <summary>
@@ -6,5 +8,7 @@ namespace Brinotec.Common.Models
     public class Patient : Model<string>
     {
         public string Name { get; set; }
+
+        public DateTime DateOfBirth { get; set; }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Domain;
-using Brinotec.Infrastructure.Logging;
 using Brinotec.Modules.PatientInsurance.Models;
 
 namespace Brinotec.Modules.PatientInsurance.Domain.Domain

@@ -5,8 +5,6 @@ using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Infrastructure.Events;
 using Brinotec.Common.Messages;
-using Brinotec.Modules.PatientInsurance.Common;
-using Brinotec.Modules.PatientInsurance.Events;
 using Brinotec.Modules.PatientInsurance.Messages;
 using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Modules.PatientInsurance.Services;

@@ -30,9 +30,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
             var sex = string.IsNullOrEmpty(message.SexOfInsuredId) ? null : repository.LoadById<Brinotec.Common.Models.Sex>(message.SexOfInsuredId);
             var rel = string.IsNullOrEmpty(message.RelationshipToInsuredId) ? null : repository.LoadById<Brinotec.Common.Models.Relationship>(message.RelationshipToInsuredId);
             var state = string.IsNullOrEmpty(message.StateId) ? null : repository.LoadById<Brinotec.Common.Models.State>(message.StateId);
-            // Any InsurerId value loads insurer 3; the value itself only decides whether an
-            // insurer is set.
-            var insurer = message.InsurerId.HasValue ? repository.LoadById<Brinotec.Common.Models.Insurer>(3L) : null;
+            var insurer = message.InsurerId.HasValue ? repository.LoadById<Brinotec.Common.Models.Insurer>(message.InsurerId) : null;
             var plan = message.PlanId.HasValue ? repository.LoadById<Common.Models.Insurer>(message.PlanId) : null;
             // Convert.ToInt64 throws on a non-numeric group id, so a bad id fails the whole
             // message before anything is saved.

@@ -6,7 +6,6 @@ using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Common.Messages;
 using Brinotec.Infrastructure.Util;
-using Brinotec.Modules.PatientInsurance.Common;
 using Brinotec.Modules.PatientInsurance.Messages;
 using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Modules.PatientInsurance.Services;

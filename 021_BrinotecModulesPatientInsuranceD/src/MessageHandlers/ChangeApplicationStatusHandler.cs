@@ -88,9 +88,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
                 }
                 else
                 {
-                    // Unknown errors are sent with ResponseType.Ok and the error code in the
-                    // message id slot, unlike the Error replies above.
-                    bus.Reply(new MessageResponse(CommonErrorCodes.UnknownError.ToString(), null, ResponseType.Ok));
+                    bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.Error, CommonErrorCodes.UnknownError.ToString()));
                 }                
             }
         }

@@ -62,8 +62,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
                 }
                 else
                 {
-                    // Anything else is replied as Ok with the error code in the message id slot.
-                    bus.Reply(new MessageResponse(CommonErrorCodes.UnknownError.ToString(), null, ResponseType.Ok));
+                    bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.Error, CommonErrorCodes.UnknownError.ToString()));
                 }
 
             }

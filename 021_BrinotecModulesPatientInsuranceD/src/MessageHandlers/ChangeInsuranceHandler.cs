@@ -28,10 +28,10 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
     {
         private readonly IQueryRepository queryRepository;
         private readonly IBus bus;
-        private readonly Services.IPatientInsurance patientInsurance;
+        private readonly IPatientInsurance patientInsurance;
         public ChangeInsuranceHandler(IQueryRepository queryRepository
                                            , IBus bus
-                                           , Services.IPatientInsurance patientInsurance)
+                                           , IPatientInsurance patientInsurance)
         {
             this.queryRepository = queryRepository;
             this.bus = bus;
@@ -115,9 +115,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
                 }
                 else
                 {
-                    // Any other failure is replied with ResponseType.Ok, carrying the
-                    // unknown-exception code in the message id position.
-                    bus.Reply((new MessageResponse(CommonErrorCodes.UnknownException.ToString(),null, ResponseType.Ok)));
+                    bus.Reply((new MessageResponse(message.MessageId, null, ResponseType.Fault, CommonErrorCodes.UnknownException.ToString())));
                 }
             }
         }

@@ -22,8 +22,8 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
 
         public void Handle(RemoveMedicareEligibility message)
         {
-            // ParentId must parse as a long, or long.Parse throws.
-            var MedicareEntity = repository.GetById<PatientMedicareEligible>(long.Parse(message.ParentId));
+            // ParentId is the patient's IEN, the Medicare record's key.
+            var MedicareEntity = repository.GetById<PatientMedicareEligible>(message.ParentId);
             MedicareEntity.RemoveMedicareEligibility(message.EligibilityId);
             repository.SaveChanges(MedicareEntity);
             var response = new MessageResponse(message.MessageId, MedicareEntity.Id.ToString(), ResponseType.Ok, null);

@@ -48,13 +48,12 @@ namespace Brinotec.Modules.PatientInsurance.Mappings.Overrides
             mapping.HasMany(x => x.GroupItems)
                    .Schema("BMW_BSF_VW")
                    .Table("AG_SEQUENCE_VIEW")
-                   .Key(x => x.Columns.Add("PATIENT", "EFFECTIVE_DATE_OF_PRIORITY", "CATEGORY"))
+                   .KeyColumns.Add("PATIENT", "EFFECTIVE_DATE_OF_PRIORITY", "CATEGORY")
                    .Access.CamelCaseField()
                    .Not.LazyLoad();
 
-            // Mapped after the composite key; the later Id call may take precedence, so reordering
-            // changes which key is used.
-            mapping.Id(x => x.ID).Column("IEN");
+            // The group's IEN is a plain column: the composite key above identifies the group.
+            mapping.Map(x => x.ID).Column("IEN");
         }
 
         public string Name

@@ -27,9 +27,7 @@ namespace Brinotec.Modules.PatientInsurance.Mappings.Overrides
 			mapper.References(x => x.MedicareSecondaryReason).Column("MEDICARE_SECONDARY_REASON").NotFound.Ignore();
 			mapper.References(x => x.WhoCompletedTheForm).Column("WHO_COMPLETED_THE_FORM").NotFound.Ignore();
 			mapper.Map(x=>x.SignatureDate).Column("SIGNATURE_DATE").CustomType(typeof(CacheDateType));
-			// This property is mapped as YesNoType, not CacheDateType as the other date columns
-			// are, so the column is read and written as a yes/no flag.
-			mapper.Map(x => x.P1DateBlackLungBenefitsBegan).Column("DATE_BLACK_LUNG_BENEFITS_BEGAN").CustomType(typeof(YesNoType));
+			mapper.Map(x => x.P1DateBlackLungBenefitsBegan).Column("DATE_BLACK_LUNG_BENEFITS_BEGAN").CustomType(typeof(CacheDateType));
 			mapper.Map(x => x.P1DateOfInjuryIllness).Column("DATE_OF_INJURYILLNESS").CustomType(typeof(CacheDateType));
 			mapper.Map(x => x.P1HasTheDvaAgreedToPay).Column("HAS_THE_DVA_AGREED_TO_PAY").CustomType(typeof(YesNoType));
 			mapper.References(x => x.P1NameOfPatientsEmployer).Column("NAME_OF_PATIENTS_EMPLOYER").NotFound.Ignore();

@@ -24,5 +24,14 @@ namespace Brinotec.Modules.PatientInsurance.Mappings.Overrides
     public ResourceSequenceOverride()
     {
     }
+
+    /// <summary>
+    /// AlternateResourceDetailOverride maps the item's view and columns; the entries of a sequence
+    /// group are the rows of that view that carry the group's id in PRIORITY_KEY, so nothing is
+    /// added here.
+    /// </summary>
+    public void Override(AutoMapping<ResourceSequenceItem> mapping)
+    {
+    }
   }
 }

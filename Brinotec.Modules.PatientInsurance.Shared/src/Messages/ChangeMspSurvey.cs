@@ -1,0 +1,28 @@
+using System;
+using Brinotec.Common.Messages;
+
+namespace Brinotec.Modules.PatientInsurance.Messages
+{
+    /// <summary>
+    /// Changes a short Medicare secondary payer survey of a patient.
+    /// </summary>
+    [MessageDoc("For changing a Medicare Secondary Payer Survey")]
+    public class ChangeMspSurvey : IMessage, IPatientMessage
+    {
+        public string MessageId { get; set; }
+
+        public string PatientId { get; set; }
+
+        public string SurveyId { get; set; }
+
+        public DateTime DateSurveyGiven { get; set; }
+
+        public bool IsMspPatient { get; set; }
+
+        public string MedicareSecondaryReasonId { get; set; }
+
+        public string WhoCompletedTheFormId { get; set; }
+
+        public DateTime? SignatureDate { get; set; }
+    }
+}

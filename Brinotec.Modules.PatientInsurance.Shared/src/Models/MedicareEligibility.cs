@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using Brinotec.Common;
+using Brinotec.Common.Models;
+
+namespace Brinotec.Modules.PatientInsurance.Models
+{
+    /// <summary>
+    /// One Medicare eligibility period (ELIGIBILITY_9000003C9000003_11).
+    /// </summary>
+    public class MedicareEligibility : Model<string>
+    {
+        public DateTime? StartDate { get; set; }
+
+        public DateTime? EndDate { get; set; }
+
+        public string CoverageType { get; set; }
+
+        public Insurer Plan { get; set; }
+
+        public EmployerGroupInsurance GroupInsurance { get; set; }
+
+        public Sex Gender { get; set; }
+
+        public DateTime? DateOfBirth { get; set; }
+
+        public string IdNumber { get; set; }
+
+        public string MedicareName { get; set; }
+
+        public string PersonCode { get; set; }
+    }
+}
