@@ -1,6 +1,5 @@
 using System;
 using Brinotec.Common.Models;
-using Brinotec.Common.Extenders;
 
 public static class InternalStringExtension
 {

@@ -217,7 +217,7 @@ namespace Brinotec.Modules.Scheduling.Resources
                         x.AppointmentDateTime < slot.End && x.AppointmentDateTime.AddMinutes(x.LengthOfAppt) >= slot.End ||
                         x.AppointmentDateTime >= slot.Start && x.AppointmentDateTime.AddMinutes(x.LengthOfAppt) < slot.Start ||
                         x.AppointmentDateTime >= slot.Start && x.AppointmentDateTime.AddMinutes(x.LengthOfAppt) <= slot.End)
-                    .Where(x => x.BrinotecStatus == BrinotecStatus.V || x.BrinotecStatus == BrinotecStatus.I || x.BrinotecStatus == BrinotecStatus.P)
+                    .Where(x => x.Status == null)
                     .Count();
 
                 // A slot is offered only while it still has room. For example, 3 slots and 2

@@ -12,7 +12,7 @@ namespace Brinotec.Modules.Scheduling.Resources
     /// Setup check for the Scheduling region that probes the database and reports one result per
     /// probed object, Complete or Incomplete.
     /// </summary>
-    public class SchedulingSetupCheck
+    public class SchedulingSetupCheck : IBrinotecSetupChecks
     {
         public const string Region = "Scheduling";
         public const string Complete = "Complete";

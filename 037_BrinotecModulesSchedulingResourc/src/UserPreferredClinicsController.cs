@@ -6,7 +6,6 @@ using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Documentation;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Modules.Scheduling.Models;
-using Brinotec.Modules.Scheduling.Shared.Models;
 
 namespace Brinotec.Modules.Scheduling.Resources
 {

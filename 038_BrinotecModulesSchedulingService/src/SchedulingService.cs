@@ -111,7 +111,9 @@ namespace Brinotec.Modules.Scheduling.Services
 
         public bool IsClinicExist(string name, string clinicId)
         {
-            return repository.Query<HospitalLocation>().Count(x => x.Name.Equals(name) && x.ID != clinicId) > 0;
+            // An empty clinic id (a new clinic) excludes no location; the id is a number in the database.
+            var clinics = repository.Query<HospitalLocation>().Where(x => x.Name.Equals(name));
+            return (string.IsNullOrEmpty(clinicId) ? clinics : clinics.Where(x => x.ID != clinicId)).Count() > 0;
         }
 
         /// <summary>

@@ -15,8 +15,6 @@ using Brinotec.Modules.Scheduling.Service;
 using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Common;
 using Brinotec.Modules.Scheduling.Services;
-using Brinotec.Infrastructure.Utility;
-using Brinotec.Modules.Scheduling.Messages.Events;
 
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 {    

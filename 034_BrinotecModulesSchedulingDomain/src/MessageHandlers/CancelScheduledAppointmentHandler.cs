@@ -55,10 +55,10 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             {
                 if (clinic != null)
                 {
-                    // An unprivileged user gets no reply at all; the handler returns before any
-                    // bus reply.
+                    // An unprivileged user gets the UserIsNotPrivileged error.
                     if (!clinic.IsUserPrivileged(appointmentQueryService, this.context))
                     {
+                        DomainEvents.Raise(new UserIsNotPrivileged());
                         return;
                     }
                 }

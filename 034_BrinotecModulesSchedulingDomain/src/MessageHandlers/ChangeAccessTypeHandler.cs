@@ -80,7 +80,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                 }
                 else
                 {
-                    bus.Reply(new MessageResponse(CommonErrorCodes.SchedulingModuleDomainDatabaseOperationFailed.ToString(), null));
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Error, CommonErrorCodes.SchedulingModuleDomainDatabaseOperationFailed.ToString()));
                 }
             }
         }

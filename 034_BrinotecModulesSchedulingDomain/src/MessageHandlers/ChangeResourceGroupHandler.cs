@@ -74,7 +74,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                     else
                     {
 
-                        bus.Reply(new MessageResponse(CommonErrorCodes.Unknown.ToString(), null, ResponseType.Success, null));
+                        bus.Reply(new MessageResponse(null, null, ResponseType.Exception, CommonErrorCodes.Unknown.ToString()));
                     }
                 }
             }

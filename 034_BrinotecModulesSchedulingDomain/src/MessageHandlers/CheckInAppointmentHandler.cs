@@ -47,10 +47,12 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
             if (clinic != null)
             {
-                // An unprivileged user gets no reply at all, so the caller sees no response rather
-                // than an error code.
+                // An unprivileged user gets the UserIsNotPrivileged error.
                 if (!clinic.IsUserPrivileged(appointmentQueryService, context))
+                {
+                    DomainEvents.Raise(new UserIsNotPrivileged());
                     return;
+                }
 
                 // Both times are converted to the internal date-time string format before being
                 // passed to CreateVisit.

@@ -8,7 +8,6 @@ using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Infrastructure.Events;
 using System;
-using Brinotec.Infrastructure.Core.Extensions;
 
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 {
@@ -40,9 +39,12 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
             if (clinic != null)
             {
-                // An unprivileged user gets no reply at all.
+                // An unprivileged user gets the UserIsNotPrivileged error.
                 if (!clinic.IsUserPrivileged(appointmentQueryService, context))
+                {
+                    DomainEvents.Raise(new UserIsNotPrivileged());
                     return;
+                }
 
                 // A PatientId that is not numeric throws here, before any change is saved.
                 var pId = Convert.ToInt64(message.PatientId);

@@ -4,7 +4,6 @@ using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Scheduling.Domain.Domain;
 using Brinotec.Modules.Scheduling.Domain.Events;
-using Brinotec.Modules.Scheduling.Domain.Exceptions;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Services;
 using Brinotec.Infrastructure.Core;
@@ -72,19 +71,18 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             }
             catch (Exception ex)
             {
-                // Failures reply Success with the error code in the first field, unlike
-                // ChangeResourceGroupHandler, which replies with ResponseType.Exception.
+                // Failures reply Failure with the error code, so the command service rolls back.
                 if (ex.InnerException != null && ex.InnerException.GetType() == typeof(NHibernate.Cache.Extensions.Exceptions.RowLockingException))
                 {
-                    bus.Reply(new MessageResponse(CommonErrorCodes.RecordUpdateConflict.ToString(), null, ResponseType.Success));
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.RecordUpdateConflict.ToString()));
                 }
                 else if (ex.InnerException != null && ex.InnerException.GetType().IsSubclassOf(typeof(NHibernate.ADOException)))
                 {
-                    bus.Reply(new MessageResponse(CommonErrorCodes.RecordUpdateFailed.ToString(), null, ResponseType.Success));
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.RecordUpdateFailed.ToString()));
                 }
                 else
                 {
-                    bus.Reply(new MessageResponse(CommonErrorCodes.Unknown.ToString(), null, ResponseType.Success));
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.Unknown.ToString()));
                 }
             }
         }

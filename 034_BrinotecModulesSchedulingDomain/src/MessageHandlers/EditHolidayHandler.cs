@@ -8,7 +8,6 @@ using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.Domain.Events;
 using Brinotec.Common.Messages;
 using Brinotec.Infrastructure.Events;
-using Brinotec.Modules.Scheduling.Models.QueryModelViews;
 using Brinotec.Infrastructure;
 using NHibernate.Cache.Extensions.Exceptions;
 using Brinotec.Common.Constants;
@@ -59,9 +58,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                 }
                 else
                 {
-                    // Any other failure replies Success with an error code in the id slot, so
-                    // callers must check that value as well as the response type.
-                    bus.Reply(new MessageResponse(CommonErrorCodes.SystemErrorWhenCreatingClinic.ToString(), null, ResponseType.Success));
+                    // Any other failure replies Failure with the SystemErrorWhenCreatingClinic code.
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.SystemErrorWhenCreatingClinic.ToString()));
                 }
             }
         }

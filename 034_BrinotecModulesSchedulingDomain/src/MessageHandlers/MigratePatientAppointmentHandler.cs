@@ -9,8 +9,6 @@ using Brinotec.Modules.Scheduling.Domain.Services;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.Services;
-using Brinotec.Modules.Scheduling.Services.Clinics;
-using Brinotec.Modules.Scheduling.Models.QueryModelViews;
 using Brinotec.Infrastructure.Events;
 
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers

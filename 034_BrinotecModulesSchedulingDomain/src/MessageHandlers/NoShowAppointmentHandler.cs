@@ -39,8 +39,10 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             {
                
                 if (clinic != null && !clinic.IsUserPrivileged(appointmentQueryService, context))
-
+                {
+                    DomainEvents.Raise(new UserIsNotPrivileged());
                     return;
+                }
                 else
                 {
                     PatientAppointmentEntity pat = patient.MarkAppointmentAsNoShow(appointmentQueryService, message.AppointmentDateTime, status, person, message.NoShowRemarks);

@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brinotec.Common.Messages;
-using Brinotec.Common.Services.Iface;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Events;
 using Brinotec.Infrastructure.Repository;
-using Brinotec.Modules.Scheduling.Domain.CQRS.Query;
 using Brinotec.Modules.Scheduling.Domain.Domain;
 using Brinotec.Modules.Scheduling.Domain.Events;
-using Brinotec.Modules.Scheduling.Domain.QueryView;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.Services;
 using Brinotec.Modules.Scheduling.Service;
-using Brinotec.Modules.Scheduling.Models.QueryModelViews;
 
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 {

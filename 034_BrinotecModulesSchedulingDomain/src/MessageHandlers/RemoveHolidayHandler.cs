@@ -6,7 +6,6 @@ using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.Domain.Events;
 using Brinotec.Common.Messages;
 using Brinotec.Infrastructure.Events;
-using Brinotec.Modules.Scheduling.Models.QueryModelViews;
 using Brinotec.Infrastructure;
 using NHibernate.Cache.Extensions.Exceptions;
 using Brinotec.Common.Constants;

@@ -11,6 +11,7 @@ using Brinotec.Modules.Scheduling.Domain.Events;
 using Brinotec.Infrastructure;
 using Brinotec.Common.Constants;
 using Brinotec.Modules.Scheduling.Domain.Domain;
+using Brinotec.Modules.Scheduling.Models;
 
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 {

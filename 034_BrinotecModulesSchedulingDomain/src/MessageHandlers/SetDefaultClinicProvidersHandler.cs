@@ -10,18 +10,11 @@ using Brinotec.Infrastructure.Events;
 using Brinotec.Common.Constants;
 using NHibernate;
 using System.Data.Common;
-using Brinotec.Modules.Scheduling.Models.MappingViewEntities;
-using Brinotec.Modules.Scheduling.Models.QueryModelViews;
 using Brinotec.Infrastructure;
 using NHibernate.Cache.Extensions.Exceptions;
 using Brinotec.Modules.Scheduling.Services;
-using Brinotec.Common.Rules;
-using Brinotec.Modules.Scheduling.Rules;
-using Brinotec.Modules.Scheduling.Services.Clinics;
 using Brinotec.Common;
 using Brinotec.Modules.Scheduling.Domain.Services;
-using Brinotec.Services.Logging;
-using Brinotec.Common.Services.Iface;
 using Brinotec.Common.Models;
 
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers

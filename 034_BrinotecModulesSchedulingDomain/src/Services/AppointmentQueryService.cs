@@ -56,14 +56,14 @@ namespace Brinotec.Modules.Scheduling.Domain.Services
         public bool CanScheduleAppointment(string clinicId, DateTime appointmentDateTime, int slots)
         {
              // The status filter runs in memory after ToList, so every appointment at this time
-             // and clinic is loaded first. Canceled, no-show and rejected appointments free their
+             // and clinic is loaded first. Appointments cancelled by clinic or patient and no-shows free their
              // slot; with slots at 0 or below the result is always false.
              return  this.queryRepository.Query<Appointment>()
                                  .Where(x => x.AppointmentDateTime == appointmentDateTime && x.ClinicId == clinicId)
                                  .ToList()
-                                 .Count(x => x.BrinotecStatus != BrinotecStatus.Canceled &&  
+                                 .Count(x => x.BrinotecStatus != BrinotecStatus.CancelledByClinic &&  
                                              x.BrinotecStatus != BrinotecStatus.NoShow   && 
-                                             x.BrinotecStatus != BrinotecStatus.Rejected) < slots ? true : false;
+                                             x.BrinotecStatus != BrinotecStatus.CancelledByPatient) < slots ? true : false;
         }
     }
 }

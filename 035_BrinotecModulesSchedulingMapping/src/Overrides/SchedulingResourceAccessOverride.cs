@@ -13,7 +13,7 @@ namespace Brinotec.Modules.Scheduling.Mappings.Overrides
     {
         public void Override(AutoMapping<SchedulingResourceAccess> mapping)
         {
-            mapping.Map(x => x.CanModifySchedule).Column("MODIFY_SCHEDULE");
+            mapping.Map(x => x.CanModifySchedule).Column("MODIFY_SCHEDULE").CustomType(typeof(ZeroOneType));
             mapping.Map(x => x.CanOverbook).Column("OVERBOOK").CustomType(typeof(ZeroOneType));
             mapping.Map(x => x.MasterOverbook).Column("MASTEROVERBOOK").CustomType(typeof(ZeroOneType));
             mapping.Map(x => x.CanModifyAppointments).Column("MODIFY_APPOINTMENTS").CustomType(typeof(ZeroOneType));

@@ -1,0 +1,10 @@
+namespace Brinotec.Modules.Scheduling.Messages
+{
+    /// <summary>
+    /// A clinic provider to remove, by its id.
+    /// </summary>
+    public class RemoveClinicProvider
+    {
+        public string ClinicProviderId { get; set; }
+    }
+}
