@@ -11,7 +11,7 @@ namespace Brinotec.Modules.Adt.Resources
     /// Checks whether the ADT database procedures are present. Each check reports one result under
     /// the "ADT" region.
     /// </summary>
-    public class AdmissionDischargeTransferSetupCheck
+    public class AdmissionDischargeTransferSetupCheck : IBrinotecSetupChecks
     {
         public const string Region = "ADT";
         public const string Complete = "Complete";
@@ -24,7 +24,7 @@ namespace Brinotec.Modules.Adt.Resources
 
             var admissionConnection = BrinotecSetupChecksContainerProvider.Instance.GetDataBaseConnection(configurations.First());
 
-            var results = new List<BrinotecSetupCheckResult>();
+            var results = CheckStoredProcedures(admissionConnection);
 
             return results;
         }

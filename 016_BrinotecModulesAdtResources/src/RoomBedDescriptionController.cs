@@ -19,7 +19,7 @@ namespace Brinotec.Modules.Adt.Resources
 
         public RoomBedDescription Get(long id)
         {
-            return repository.GetById<RoomBedDescription>(id);
+            return repository.GetById<RoomBedDescription>(id.ToString());
         }
 
         [Queryable]

@@ -1,7 +1,6 @@
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Modules.Adt.Shared.Models;
-using Brinotec.Modules.Adt.Shared.Services;
 using NHibernate;
 using System;
 using System.Globalization;

@@ -94,7 +94,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                         {
                             // Anything else, including an exception with no inner exception, is
                             // answered as a repository error with no message id.
-                            this.bus.Reply(new MessageResponse(CommonErrorCodes.DomainRepositoryException.ToString()));
+                            this.bus.Reply(new MessageResponse(null, null, ResponseType.ApplicationError, CommonErrorCodes.DomainRepositoryException.ToString()));
                         }
                     }
                 }

@@ -106,7 +106,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
           bus.Reply(new MessageResponse(null, null, ResponseType.Error, CommonErrorCodes.DATABASE_EXCEPTION.ToString()));
         }
         else
-          bus.Reply(new MessageResponse(CommonErrorCodes.UNEXPECTED_ERROR_NO_MODIFICATION.ToString(), null, ResponseType.Success));
+          bus.Reply(new MessageResponse(null, null, ResponseType.Error, CommonErrorCodes.UNEXPECTED_ERROR_NO_MODIFICATION.ToString()));
       }
     }
   }

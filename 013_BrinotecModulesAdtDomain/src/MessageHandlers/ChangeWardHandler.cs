@@ -125,9 +125,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                     }
                     else
                     {
-                        // This branch replies with ResponseType.Success and puts the error code
-                        // where the message id goes elsewhere.
-                        this.bus.Reply(new MessageResponse(CommonErrorCodes.InternalException.ToString(), null, ResponseType.Success, null));
+                        this.bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.InternalException.ToString()));
                     }
                 }
 

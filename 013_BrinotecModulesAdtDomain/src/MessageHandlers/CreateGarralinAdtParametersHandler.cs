@@ -39,7 +39,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
             // A new entity is built for every message, so the same message handled twice creates
             // two parameter sets.
             var garralinAdtParameters = new GarralinAdtParametersEntity();
-            var medicalDivision = this.repository.GetById<MedicalCenterDivision>(message.DivisionId);
+            var medicalDivision = this.repository.GetById<MedicalCenterDivision>(message.DivisionId.ToString());
             var defaultadmissionRequestClinicId = string.IsNullOrWhiteSpace(message.AdmissionRequestClinicId) ? null : this.repository.GetById<HospitalLocation>(message.AdmissionRequestClinicId);
             // A format id of zero or below means no default admission request form.
             var defaultAdmissionRequest = message.ClinicalRecordBriefFormatId > 0 ? this.repository.GetById<Shared.Models.AdtForms>(message.ClinicalRecordBriefFormatId) : null;

@@ -70,8 +70,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                 catch (Exception e)
                 {
                     // Same failure mapping as ChangeWardHandler: lock errors go to RowLocking, ADO
-                    // errors to DBError, and anything else to a Success reply carrying
-                    // InternalException.
+                    // errors to DBError, and anything else to InternalException.
                     if (e.InnerException != null && e.InnerException.GetType() == typeof(RowLockingException))
                     {
                         this.bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.RowLocking.ToString()));
@@ -93,7 +92,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                         }
                         else
                         {
-                            this.bus.Reply(new MessageResponse(CommonErrorCodes.InternalException.ToString(), null, ResponseType.Success, null));
+                            this.bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.InternalException.ToString()));
                         }
                     }
                 }

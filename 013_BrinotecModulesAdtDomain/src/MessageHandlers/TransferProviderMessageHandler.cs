@@ -44,6 +44,12 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                 // TreatingSpecialtyId is passed where the specialty handler passes
                 // FacilityTreatingSpecialtyId.
                 var transferMessageResponse = this.adtVisitService.TransferSpecialty(user, this.context.Facility, message.PatientId, message.TransferDateTime, message.TreatingSpecialtyId, message.AttendingPhysicianId, message.Diagnosis, message.AdmissionId.ToString());               
+                // A "code^text" result is an error reply with the text, as in the specialty handler.
+                if (transferMessageResponse != null && transferMessageResponse.Contains("^"))
+                {
+                    this.bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.ApplicationError, transferMessageResponse.Split('^')[1]));
+                    return;
+                }
                 // A null result skips the events and falls through to the empty reply with the
                 // message id.
                 if (transferMessageResponse != null)
@@ -89,7 +95,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                             }
                             else
                             {
-                                this.bus.Reply(new MessageResponse(CommonErrorCodes.DomainRepositoryException.ToString()));
+                                this.bus.Reply(new MessageResponse(null, null, ResponseType.ApplicationError, CommonErrorCodes.DomainRepositoryException.ToString()));
                             }
                         }
                     }                   

@@ -97,7 +97,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                             }
                             else
                             {
-                                this.bus.Reply(new MessageResponse(CommonErrorCodes.DomainRepositoryException.ToString()));
+                                this.bus.Reply(new MessageResponse(null, null, ResponseType.ApplicationError, CommonErrorCodes.DomainRepositoryException.ToString()));
                             }
                         }
                     }
@@ -107,9 +107,8 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                 }
                 else
                 {
-                    // On this path no return follows, so the empty reply at the end is also sent
-                    // and the sender gets two replies.
                     this.bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.ApplicationError, errorResponse[1]));
+                    return;
                 }
 
             }

@@ -1,5 +1,4 @@
 using System;
-using Brinotec.Common.Models.Axis2;
 using Brinotec.Common.Messages;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Events;
@@ -87,11 +86,11 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
               transferSpecialtyResultNEW = result[1];
             }
 
-            // A specialty error sends an Error reply but does not stop the flow. The events below
-            // are still raised, and a second Success reply follows.
+            // A specialty error sends an Error reply and stops, so the batch is rolled back.
             if ((transferSpecialtyResultNEW != null) && (result.Length >= 2))
             {            
               bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.Error, result[1]));
+              return;
             }            
           }
 
@@ -123,7 +122,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
             bus.Reply(new MessageResponse(null, null, ResponseType.Error, CommonErrorCodes.DATABASE_EXCEPTION.ToString()));
           }
           else
-            bus.Reply(new MessageResponse(CommonErrorCodes.UNEXPECTED_ERROR_NO_MODIFICATION.ToString(), null, ResponseType.Success));
+            bus.Reply(new MessageResponse(null, null, ResponseType.Error, CommonErrorCodes.UNEXPECTED_ERROR_NO_MODIFICATION.ToString()));
         }
       }
       else

@@ -1,5 +1,6 @@
 using FluentNHibernate.Automapping.Alterations;
 using Brinotec.Infrastructure;
+using NHIbernateExtensions = Brinotec.Infrastructure.NHIbernateExtensions;
 using Brinotec.Modules.Adt.Shared.Models;
 
 namespace Brinotec.Modules.Adt.Mappings.Overrides

@@ -1,5 +1,6 @@
 using System;
 using Brinotec.Common.Messages;
+using Brinotec.Modules.Adt.Models;
 
 namespace Brinotec.Modules.Adt.Messages
 {
@@ -23,5 +24,14 @@ namespace Brinotec.Modules.Adt.Messages
 		public DateTime AdmissionDateTime { get; set; }
 
 		public int Transaction { get; set; }
+
+		/// <summary>
+		/// The values of Transaction: the MAS transaction type of the movement to cancel.
+		/// </summary>
+		public static class TransactionType
+		{
+			public const int Admission = (int)CancelMovementToIndicate.Admission;
+			public const int Discharge = (int)CancelMovementToIndicate.Discharge;
+		}
 	}
 }

@@ -8,6 +8,12 @@ namespace Brinotec.Modules.Adt.Shared.Signals
         Admission,
         Transfer,
         Discharge,
-        Misc
+        Misc,
+        Admit,
+        Move,
+        BedType,
+        AdmittedPatientReverted,
+        AdmittedPatientArrived,
+        PatientDemographicChanged
     }
 }
