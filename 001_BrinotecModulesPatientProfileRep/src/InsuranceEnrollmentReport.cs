@@ -4,9 +4,8 @@ namespace Brinotec.Modules.PatientProfile.Reports {
     using Telerik.Reporting;
     using Telerik.Reporting.Drawing;
     using Brinotec.Modules.PatientProfile.Reports;
-    using Brinotec.Modules.PatientInsurance.Shared;
+    using Brinotec.Modules.PatientInsurance.Reports;
     using Brinotec.Infrastructure.Core;
-    using Brinotec.Common.Shared;
     using InterSystems.Data.CacheClient;
 
 

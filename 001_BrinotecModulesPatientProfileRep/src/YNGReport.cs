@@ -6,12 +6,7 @@ namespace Brinotec.Modules.PatientProfile.Reports {
     using Ninject;
     using System.Collections.Generic;
     using System.Linq;
-    using Configurations;
-    using Shared.DataServices;
-    using Brinotec.Modules.PatientInsurance.Shared.DataServices;
-    using Brinotec.Modules.PatientInsurance.Shared.Entities;
-    using Brinotec.Common.Shared.Entities;
-    using Brinotec.Shared.Collections;
+    using Brinotec.Modules.PatientInsurance.Reports;
     using System.Data;
     using System.Text;
 

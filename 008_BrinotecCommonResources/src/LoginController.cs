@@ -176,7 +176,7 @@ namespace Brinotec.Common.Resources
             user.LogoutTime = siteParameters.GetSystemLogoutTime();
 
             //there is a dependency in the services for UserId in the request scope ... so updating this scope once it has been set
-            container.Rebind<User>().ToConstant(user).InRequestScope();
+            this.context.Initialize(facilityConfiguration.Id, facilityId, returnedUserId, roles);
             return user;
         }
         #endregion

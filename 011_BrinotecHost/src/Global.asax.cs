@@ -1,6 +1,6 @@
+using System.Web;
 using System.Web.Http;
 using System.Web.Mvc;
-using System.Web.Optimization;
 using System.Web.Routing;
 using Brinotec.Infrastructure.Channels;
 
@@ -18,9 +18,19 @@ namespace Brinotec.Host
             AreaRegistration.RegisterAllAreas();
             FilterConfig.RegisterGlobalFilters( GlobalFilters.Filters );
             RouteConfig.RegisterRoutes( RouteTable.Routes );
-            BundleConfig.RegisterBundles( BundleTable.Bundles );
+            GlobalConfiguration.Configuration.Filters.Add( new RequestHttpContextAttribute() );
 
             GlobalConfiguration.Configuration.EnsureInitialized();
+        }
+
+        /// <summary>
+        /// Web API ends a request on another thread than the one that began it, where Mono's ASP.NET
+        /// has no HttpContext.Current: it is put back for the modules that end the request (the
+        /// kernel's request scope is released at EndRequest).
+        /// </summary>
+        protected void Application_PostRequestHandlerExecute()
+        {
+            HttpContext.Current = Context;
         }
 
 

@@ -17,9 +17,18 @@ namespace Brinotec.Host
                 new { controller = "BrinotecSetup", action = "Index", id = "1" }
             );
 
+            // The "web/" prefix keeps MVC help pages apart from the Web API routes below, which would
+            // otherwise take one to three segment "web/..." paths first.
+            routes.MapRoute(// Help Pages Route
+                "HelpPage",
+                "web/{controller}/{action}/{id}",
+                new { controller = "Help", action = "Index", id = UrlParameter.Optional }
+            );
+
             // Attribute routes are mapped before the convention routes so they take precedence.
             GlobalConfiguration.Configuration.MapHttpAttributeRoutes(); // Enable AttributeRouting
             routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            routes.IgnoreRoute("{resource}.svc/{*pathInfo}");
 
             // Matches any two-segment path, so it shadows SearchApi and CodesetApi for paths of
             // that length; their three and four segment templates are what keep them reachable.
@@ -43,13 +52,6 @@ namespace Brinotec.Host
                 routeTemplate: "{controller}/{action}/{codeCategory}/{search}",
                 defaults: null,
                 constraints: new { controller = "CodeSet" }
-            );
-
-            // The "web/" prefix keeps MVC help pages apart from the Web API routes above.
-            routes.MapRoute(// Help Pages Route
-                "HelpPage",
-                "web/{controller}/{action}/{id}",
-                new { controller = "Help", action = "Index", id = UrlParameter.Optional }
             );
         }
     }

@@ -3,20 +3,10 @@ using System.Linq;
 using System.Text;
 using Telerik.Reporting;
 using Telerik.Reporting.Drawing;
-using Brinotec.Modules.Adt.Shared.CustomReports.ViewModels;
 using System.Data;
-using Brinotec.Infrastructure.Web;
-using Brinotec.Infrastructure.Web.Pluggable;
 using Telerik.Reporting.Processing;
-using Brinotec.Module.Adt;
-using Brinotec.Common.Extensions;
 using Ninject;
-using Brinotec.Common.Shared.SiteSettings;
-using Brinotec.Common.Services.Logging;
-using Brinotec.Infrastructure.ControlPanel.Core;
 using Brinotec.Modules.Adt.Services;
-using Brinotec.Common.Shared.Helpers;
-using Brinotec.Database.CacheSharp;
 using InterSystems.Data.CacheClient;
 
 namespace Brinotec.Modules.Adt.Reports
@@ -148,8 +138,8 @@ namespace Brinotec.Modules.Adt.Reports
                         toDate.ToString("yyyy-MM-dd") + "') OM,");
                   sb.Append(" (select nvl(SUM(CD.ADULTS_REMAINING),0) + nvl(SUM(CD.ADULT_ONE_DAY_PATIENTS),0) + nvl(SUM(CD.PEDS_REMAINING),0) + nvl(SUM(CD.PEDS_ONE_DAY_PATIENTS),0) Days from BMW.CENSUS_DATE_9009016_6c9009016_61 CD where CD.ADT_CENSUSTREATING_SPECIALTY=7 and CD.CENSUS_DATE between '" + fromDate.ToString("yyyy-MM-dd") + "' and '" +
                         toDate.ToString("yyyy-MM-dd") + "') ONB,(select nvl(sum(CW.PATIENTS_REMAINING),0) + nvl(SUM(CW.ONE_DAY_PATIENTS),0) OI " +
-                      "from bmw.GARRALIN_WARD_DEFINITION WD, bmw.CENSUS_DATE_9009016_2c9009016_21 CW, BMW.Ward_Location WL, BMW.MEdical_Center_Division MCD where WL.division=MCD.IEN and IW.WARD_NAME=WL.IEN and MCD.INSTITUTION_FILE_POINTER='"+escapedFacilityId+"' and CW.ADT_CENSUSWARD=WD.WARD_NAME and WD.ICUSCU_WARD=1 and CW.CENSUS_DATE between '" + fromDate.ToString("yyyy-MM-dd") + "' and '" +
-                        toDate.ToString("yyyy-MM-dd") + "') OICU,(select nvl(sum(CW.PATIENTS_REMAINING),0) + nvl(SUM(CW.ONE_DAY_PATIENTS),0) OP from bmw.GARRALIN_WARD_DEFINITION WD, bmw.CENSUS_DATE_9009016_2c9009016_21 CW, BMW.Ward_Location WL, BMW.MEdical_Center_Division MCD where WL.division=MCD.IEN and IW.WARD_NAME=WL.IEN and MCD.INSTITUTION_FILE_POINTER='"+escapedFacilityId+"' and CW.ADT_CENSUSWARD=WD.WARD_NAME and WD.PROGRESSIVE_CARE_UNIT=1 and CW.CENSUS_DATE between '" + fromDate.ToString("yyyy-MM-dd") + "' and '" +
+                      "from bmw.GARRALIN_WARD_DEFINITION WD, bmw.CENSUS_DATE_9009016_2c9009016_21 CW, BMW.Ward_Location WL, BMW.MEdical_Center_Division MCD where WL.division=MCD.IEN and WD.WARD_NAME=WL.IEN and MCD.INSTITUTION_FILE_POINTER='"+escapedFacilityId+"' and CW.ADT_CENSUSWARD=WD.WARD_NAME and WD.ICUSCU_WARD=1 and CW.CENSUS_DATE between '" + fromDate.ToString("yyyy-MM-dd") + "' and '" +
+                        toDate.ToString("yyyy-MM-dd") + "') OICU,(select nvl(sum(CW.PATIENTS_REMAINING),0) + nvl(SUM(CW.ONE_DAY_PATIENTS),0) OP from bmw.GARRALIN_WARD_DEFINITION WD, bmw.CENSUS_DATE_9009016_2c9009016_21 CW, BMW.Ward_Location WL, BMW.MEdical_Center_Division MCD where WL.division=MCD.IEN and WD.WARD_NAME=WL.IEN and MCD.INSTITUTION_FILE_POINTER='"+escapedFacilityId+"' and CW.ADT_CENSUSWARD=WD.WARD_NAME and WD.PROGRESSIVE_CARE_UNIT=1 and CW.CENSUS_DATE between '" + fromDate.ToString("yyyy-MM-dd") + "' and '" +
                         toDate.ToString("yyyy-MM-dd") + "') OPCU");
                   // Bed counts are limited to the facility through ward, then division, then
                   // institution. Without this join, beds from every institution would be summed

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using InterSystems.Data.CacheClient;
-using ReportsContainerProvider = Brinotec.Modules.Adt.Reports.Infrastructure.ReportsContainerProvider;
+using ReportsContainerProvider = Brinotec.Modules.Adt.Reports.ReportsContainerProvider;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Util;
 using System.Text;

@@ -226,6 +226,7 @@ namespace Brinotec.Modules.Adt.Reports
             DataTable dtMonths = new DataTable();
             dtMonths.Columns.Add("Months", typeof(int));
             dtMonths.Columns.Add("Patient", typeof(string));
+            dtMonths.Columns.Add("Name", typeof(string));
             dtMonths.Rows.Add(25, "Indocin", "David");
             dtMonths.Rows.Add(50, "Enebrel", "Sam");
             using (var unitOfWork = ReportsContainerProvider.Instance.GetUnitOfWork())

@@ -6,7 +6,6 @@ using Ninject;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.Services;
-using Brinotec.Modules.Scheduling.Shared;
 
 namespace Brinotec.Modules.Scheduling.Reports
 {

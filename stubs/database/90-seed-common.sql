@@ -87,7 +87,7 @@ insert into bmw.insurer_type (ien, name, code, patient_insurer_type, inactive) v
     (1, 'PRIVATE', 'P', 'Private', 'N'), (2, 'COMPLEMENTARY', 'C', 'ComplementaryInsurer', 'N');
 insert into bmw.relationship_9999999_36 (ien, relationship, x12_code, inactive) values
     (1, 'SELF', '18', 'N'), (2, 'SPOUSE', '01', 'N'), (3, 'CHILD', '19', 'N'), (4, 'OTHER', 'G8', 'N');
-insert into bmw.location_type (ien, name, designation, inactive) values (1, 'HOSPITAL', 'H', 'N'), (2, 'CLINIC', 'C', 'N');
+insert into bmw.location_type (ien, name, designation, inactive) values (1, 'CLINIC', 'C', 'N'), (2, 'HOSPITAL', 'H', 'N');
 insert into bmw.icd_diagnosis (ien, code_number) values (1, 'I10'), (2, 'E11.9');
 insert into bmw.clinic_stop (ien, name, code, inactive) values (1, 'GENERAL INTERNAL MEDICINE', '301', 'N');
 insert into bmw.health_summary_pwh_type (ien, name) values (1, 'ADULT REGULAR'), (2, 'PEDIATRIC'), (3, 'WOMENS HEALTH');

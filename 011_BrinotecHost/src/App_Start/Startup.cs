@@ -1,4 +1,3 @@
-using Microsoft.Owin;
 using Owin;
 using Brinotec.Infrastructure;
 using Brinotec.Common.Messages;

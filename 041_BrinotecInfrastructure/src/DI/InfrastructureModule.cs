@@ -1,7 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Channels;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Infrastructure.Repository;
 using Brinotec.Infrastructure.Service;
+using Ninject;
 using Ninject.Modules;
 using System.Web.Http.Controllers;
 using Ninject.Web.Common;
@@ -41,6 +46,8 @@ namespace Brinotec.Infrastructure.DI
             Bind<ILevel2Cache>().To<PrevalenceCache>().InSingletonScope();
             Bind<IMemCache>().To<MemCache>().InSingletonScope();
             Bind<RequestContext>().ToSelf().InRequestScope();
+            // The signed-in user of the request, as its context names him (id and roles).
+            Bind<User>().ToMethod(x => { var context = x.Kernel.Get<RequestContext>(); return new User { Id = Convert.ToString(context.User), Roles = context.Roles == null ? new List<string>() : context.Roles.ToList() }; }).InRequestScope();
             Bind<IHttpActionInvoker>().To<BrinotecActionInvoker>().InRequestScope();
             Bind<IPatientContextService>().To<PatientContextService>();
 

@@ -42,11 +42,12 @@ namespace Brinotec.Infrastructure.Repository
         }
 
         /// <summary>
-        /// The changes are written when the unit of work commits.
+        /// The changes are written to the database here (in the unit of work's transaction), so the
+        /// routines a handler calls next see them.
         /// </summary>
         public void SaveChanges<TId>(AggregateRoot<TId> ar)
         {
-            Run(() => { unitOfWork.Session.SaveOrUpdate(ar); return ar; });
+            Run(() => { unitOfWork.Session.SaveOrUpdate(ar); unitOfWork.Session.Flush(); return ar; });
         }
 
         /// <summary>

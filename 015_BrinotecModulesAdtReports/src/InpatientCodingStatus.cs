@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using Brinotec.Modules.Adt.Services;
+using Brinotec.Modules.Adt.Shared.Models;
+using Ninject;
+using Telerik.Reporting;
+
+namespace Brinotec.Modules.Adt.Reports
+{
+    /// <summary>
+    /// The coding status of the facility's inpatient charts, month by month from the start date through the end date:
+    /// discharged, coded, not coded, exported and in error (IIncompleteChartService).
+    /// </summary>
+    public class InpatientCodingStatus : ListReport
+    {
+        public InpatientCodingStatus()
+            : base("Inpatient Coding Status Report", typeof(InpatientCodingStatus), "GetCodingStatus", "ID", "Discharged", "Coded", "NotCoded", "Exported", "Errors")
+        {
+            AddParameter("rpStartDate", ReportParameterType.DateTime, "= Now()", true);
+            AddParameter("rpEndDate", ReportParameterType.DateTime, "= Now()", true);
+            Bind("facilityId", typeof(string), "= Parameters.rpFacilityId.Value");
+            Bind("fromDate", typeof(DateTime), "= Parameters.rpStartDate.Value");
+            Bind("toDate", typeof(DateTime), "= Parameters.rpEndDate.Value");
+        }
+
+        public static List<IncompleteChartStatus> GetCodingStatus(string facilityId, DateTime fromDate, DateTime toDate)
+        {
+            return ReportsContainerProvider.Instance.Container.Get<IIncompleteChartService>().IncompleteChartsStatisticsCounts(fromDate, toDate, facilityId);
+        }
+    }
+}
