@@ -138,7 +138,7 @@ end $$;
 -- CheckSensitivePatientRecordAccess(patient, menu option, user, facility): "0" not sensitive; "2^message"
 -- sensitive, access is recorded; "3^message" the user's own record while MAS PARAMETERS restrict it, "4^message"
 -- the same for a sensitive record.
-create or replace function bmw.bmw_ag_sp_checksensitivepatientrecordaccessq(patientien text, menuoption text, userid text, facility text) returns text
+create or replace function bmw.bmw_ag_sp_checksensitivepatientrecordaccessq(patientien text = null, menuoption text = null, userid text = null, facility text = null) returns text
     language plpgsql as $$
 declare
     sensitive boolean := exists (select from bmw.dg_security_log s where s.patient_name::text = patientien and s.security_level = '1');
@@ -155,10 +155,11 @@ begin
 end $$;
 
 -- TrackSensitivePatientRecordAccess(patient, menu option, user, facility): records a view, returns "1".
-create or replace function bmw.bmw_ag_sp_tracksensitivepatientrecordaccessq(patientien text, menuoption text, userid text, facility text) returns text
+-- Like the Caché routines, these four can be called without arguments (the setup checks do); no patient, no record.
+create or replace function bmw.bmw_ag_sp_tracksensitivepatientrecordaccessq(patientien text = null, menuoption text = null, userid text = null, facility text = null) returns text
     language sql as $$
     insert into bmw.dg_security_log_access (patient_name, user_ien, facility, menu_option, silent)
-    values (patientien, userid, facility, menuoption, false)
+    select patientien, userid, facility, menuoption, false where patientien is not null
     returning '1'::text $$;
 
 -- CheckAndSilentTrackSensitivePatientRecordAccess: the check, and a silent record when it asks for one.
@@ -215,14 +216,14 @@ end $$;
 
 -- PatientUpdateEvent(patient) and PatientRegisterEvent(patient): stamp the patient's last update, which the
 -- client's patient update check reads.
-create or replace function bmw.bmw_ag_sp_patientupdateeventq(patientid text) returns text
+create or replace function bmw.bmw_ag_sp_patientupdateeventq(patientid text = null) returns text
     language plpgsql as $$
 begin
     update bmw.patient set datetime_of_last_update = localtimestamp where ien::text = patientid;
     return '1';
 end $$;
 
-create or replace function bmw.bmw_ag_sp_patientregistereventq(patientid text) returns text
+create or replace function bmw.bmw_ag_sp_patientregistereventq(patientid text = null) returns text
     language plpgsql as $$
 begin
     return bmw.bmw_ag_sp_patientupdateeventq(patientid);

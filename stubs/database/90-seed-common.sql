@@ -1,7 +1,8 @@
 -- Stand-in data for the Caché namespace (Caché can't be had; PostgreSQL 15 stands in): one institution with its
--- division, ward and locations, the code tables the common jobs read, the site parameters, and one user:
+-- division, ward and locations, the code tables the common jobs read, the site parameters, and the users:
 --   access code BRINO1234, verify code BRINOTEC#1, electronic signature code ESIG1234, division 500
---   (Facilities.xml server 500), holding every security key of bmw.role_mapping (15-infrastructure.sql).
+--   (Facilities.xml server 500), holding every security key of bmw.role_mapping (15-infrastructure.sql),
+--   and a registration clerk with one key.
 -- IENs stay below 1000, where the files' sequences start.
 
 -- The institution the server's facility id (500) names, as institution, location and medical center division.
@@ -29,6 +30,14 @@ insert into bmw.division_200c200_02 (rowid, ien, new_person, division, default1)
 insert into bmw.keys_200c200_051 (new_person, key_01_name)
     select distinct 1, name from bmw.role_mapping;
 insert into bmw.option_19 (ien, name, lock) values (1, 'BPRM MAIN MENU', null);
+
+-- A registration clerk holding one key: access code REGIS1234, verify code REGISTER#1, division 500.
+insert into bmw.new_person (ien, name, initial, provider_key, ssn, primary_menu_option_name,
+                            access_code, verify_code, date_verify_code_last_changed) values
+    (4, 'CLERK,REGISTRATION', 'RC', '0', '666000004', 'BPRM MAIN MENU',
+     bmw_bsf_sp.core_codehash('REGIS1234'), bmw_bsf_sp.core_codehash('REGISTER#1'), current_date);
+insert into bmw.division_200c200_02 (rowid, ien, new_person, division, default1) values ('4||1', 1, 4, 500, '1');
+insert into bmw.keys_200c200_051 (new_person, key_01_name) values (4, 'BPRM REGISTRATION CLERK');
 
 -- Providers and staff the person searches find.
 insert into bmw.new_person (ien, name, initial, title, servicesection, provider_key, code, ssn, npi, dea, va) values

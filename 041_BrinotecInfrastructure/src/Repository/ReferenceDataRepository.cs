@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using Brinotec.Common;
 using Brinotec.Infrastructure.Core;
 using NHibernate.Criterion;
@@ -24,12 +25,14 @@ namespace Brinotec.Infrastructure.Repository
         }
 
         /// <summary>
-        /// Entries whose Name starts with the value, ignoring case.
+        /// Entries whose Name starts with the value, ignoring case; by Code where the type keeps
+        /// no Name (IcdDiagnosis stores only its code).
         /// </summary>
         public IList List(string value, Type type)
         {
+            var property = unitOfWork.Session.SessionFactory.GetClassMetadata(type).PropertyNames.Contains("Name") ? "Name" : "Code";
             return unitOfWork.Session.CreateCriteria(type)
-                .Add(Restrictions.InsensitiveLike("Name", value, MatchMode.Start))
+                .Add(Restrictions.InsensitiveLike(property, value, MatchMode.Start))
                 .List();
         }
 
