@@ -37,6 +37,16 @@ namespace Telerik.Windows.Controls
             remove { this.RemoveHandler(ItemClickEvent, value); }
         }
 
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new RadMenuItem();
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return item is RadMenuItem;
+        }
+
         /// <summary>
         /// The element the menu was last opened on.
         /// </summary>
@@ -135,9 +145,20 @@ namespace Telerik.Windows.Controls
             topItem.RaiseEvent(args);
         }
 
+        public event RadRoutedEventHandler ItemClick
+        {
+            add { this.AddHandler(RadContextMenu.ItemClickEvent, value); }
+            remove { this.RemoveHandler(RadContextMenu.ItemClickEvent, value); }
+        }
+
         protected override DependencyObject GetContainerForItemOverride()
         {
             return new RadMenuItem();
+        }
+
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            return item is RadMenuItem;
         }
     }
 }
