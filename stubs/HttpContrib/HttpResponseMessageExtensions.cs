@@ -1,7 +1,8 @@
 // Stand-in for HttpContrib's HttpResponseMessage.ReadAsObject<T, TResult>: reads the JSON body, written by the
-// server with PreserveReferencesHandling.Objects, into TResult.
+// server with PreserveReferencesHandling.Objects, into TResult; an XML body (the module catalog) into an XElement.
 using System.IO;
 using System.Net.Http;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 
 namespace HttpContrib.Http
@@ -24,6 +25,15 @@ namespace HttpContrib.Http
             if (response.Content == null)
             {
                 return default(TResult);
+            }
+
+            var mediaType = response.Content.Headers.ContentType == null ? null : response.Content.Headers.ContentType.MediaType;
+            if (typeof(TResult) == typeof(XElement) && mediaType != null && mediaType.EndsWith("xml"))
+            {
+                using (var stream = response.Content.ReadAsStreamAsync().Result)
+                {
+                    return (TResult)(object)XElement.Load(stream);
+                }
             }
 
             using (var stream = response.Content.ReadAsStreamAsync().Result)

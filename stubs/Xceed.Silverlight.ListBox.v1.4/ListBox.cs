@@ -23,6 +23,15 @@ namespace Xceed.Silverlight.ListBox
         /// <summary>
         /// How the items are grouped, e.g. a PropertyGroupDescription on "Section".
         /// </summary>
+        /// <summary>
+        /// Takes any object, as the vendor's list does; what is not a sequence lists nothing.
+        /// </summary>
+        public new object ItemsSource
+        {
+            get { return base.ItemsSource; }
+            set { base.ItemsSource = value as System.Collections.IEnumerable; }
+        }
+
         public ObservableCollection<GroupDescription> GroupDescriptions
         {
             get { return this.Items.GroupDescriptions; }

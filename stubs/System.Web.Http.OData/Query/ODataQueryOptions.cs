@@ -108,7 +108,18 @@ namespace System.Web.Http.OData.Query
 
             public override Task ExecuteBindingAsync(ModelMetadataProvider metadataProvider, HttpActionContext actionContext, CancellationToken cancellationToken)
             {
-                var options = Activator.CreateInstance(Descriptor.ParameterType, actionContext.Request);
+                object options;
+                try
+                {
+                    options = Activator.CreateInstance(Descriptor.ParameterType, actionContext.Request);
+                }
+                catch (System.Reflection.TargetInvocationException exception)
+                {
+                    // A malformed option answers as the constructor says (400), not as a failed call.
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(exception.InnerException).Throw();
+                    throw;
+                }
+
                 SetValue(actionContext, options);
                 return Task.FromResult(0);
             }
