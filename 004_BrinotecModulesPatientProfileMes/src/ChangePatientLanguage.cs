@@ -11,7 +11,7 @@ namespace Brinotec.Modules.PatientProfile.Messages
 
         public string PatientId { get; set; }
 
-        public DateTime LanguagesEntryDate { get; set; }
+        public DateTime? LanguagesEntryDate { get; set; }
 
         public string PrimaryLanguageId { get; set; }
 

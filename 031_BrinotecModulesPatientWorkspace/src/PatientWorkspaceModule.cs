@@ -3,6 +3,7 @@ using System.ComponentModel.Composition.Hosting;
 using AutoMapper;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
+using ModuleExportAttribute = Microsoft.Practices.Prism.MefExtensions.Modularity.ModuleExportAttribute;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Client.Infrastructure;

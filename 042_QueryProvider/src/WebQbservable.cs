@@ -145,13 +145,13 @@ namespace QueryProvider {
                             }
                         }
                         else if (!t.IsFaulted && t.Result == null) {
-                            foreach (var observer in observers) {
+                            foreach (var observer in observers.ToList()) {
                                 observer.OnCompleted();
                             }
                         }
                         else {
                             logger.ErrorException(string.Format("Exception in Single Subscribe."), t.Exception);
-                            foreach (var observer in observers) {
+                            foreach (var observer in observers.ToList()) {
                                 observer.OnError(t.Exception);
                             }
                         }
@@ -179,7 +179,7 @@ namespace QueryProvider {
                         else {
                             logger.ErrorException(string.Format("Exception in Multiple Subscribe."), t.Exception);
 
-                            foreach (var observer in observers) {
+                            foreach (var observer in observers.ToList()) {
                                 observer.OnError(t.Exception);
                             }
                         }

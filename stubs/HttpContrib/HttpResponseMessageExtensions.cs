@@ -11,7 +11,9 @@ namespace HttpContrib.Http
     {
         private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
         {
-            PreserveReferencesHandling = PreserveReferencesHandling.Objects
+            PreserveReferencesHandling = PreserveReferencesHandling.Objects,
+            // Lists a model fills in its constructor are replaced by the ones the server sent, not added to.
+            ObjectCreationHandling = ObjectCreationHandling.Replace
         };
 
         /// <summary>

@@ -46,7 +46,11 @@ alter table bmw.va_patient
     add column if not exists service_entry_date_last date,
     add column if not exists service_separation_date_last date,
     add column if not exists vietnam_service_indicated varchar(255),
-    add column if not exists service_branch_last bigint;
+    add column if not exists service_branch_last bigint,
+    -- kept by ADT (40-adt-*.sql), read by the banner
+    add column if not exists current_admission bigint,
+    add column if not exists condition varchar(255),
+    add column if not exists ward_location varchar(255);
 
 alter table bmw.patient
     add column if not exists date_established date,
@@ -532,6 +536,21 @@ create table bmw_bsf_vw.location_of_home_9000001c9000001_12 (
     rowid varchar(255) primary key,
     patient bigint,
     location_of_home varchar(255));
+
+-- PATIENT's LOCATION OF HOME column (LocationOfHomeMap, written at registration) is the same field: writing it
+-- replaces the lines, one a line of its text.
+create function bmw_bsf_sp.ag_setlocationofhomelinesq() returns trigger
+    language plpgsql as $$
+begin
+    delete from bmw_bsf_vw.location_of_home_9000001c9000001_12 where patient = new.ien;
+    insert into bmw_bsf_vw.location_of_home_9000001c9000001_12 (rowid, patient, location_of_home)
+        select new.ien || '||' || n, new.ien, line
+        from regexp_split_to_table(new.location_of_home, E'\r\n|\r|\n') with ordinality as t(line, n)
+        where coalesce(new.location_of_home, '') <> '';
+    return new;
+end $$;
+create trigger setlocationofhomelines after insert or update of location_of_home on bmw.patient
+    for each row execute function bmw_bsf_sp.ag_setlocationofhomelinesq();
 
 create table bmw_bsf_vw.ag_patient_notes (
     rowid varchar(255) primary key,

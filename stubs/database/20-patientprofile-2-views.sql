@@ -48,9 +48,9 @@ create view bmw_bsf_vw.ag_patient_search_view as
            u.name as last_updated_by,
            null::bigint as primary_care_provider,
            v.phone_number_residence as residence_phone,
-           null::varchar(255) as condition,
-           null::bigint as current_admission,
-           null::varchar(255) as ward_location
+           v.condition,
+           v.current_admission,
+           v.ward_location
     from bmw.va_patient v
     left join bmw.patient p on p.ien = v.ien
     left join bmw.ssn_status s on s.ien = p.ssn_verification_status
@@ -65,6 +65,10 @@ create view bmw_bsf_vw.ag_patient_demographics_view as
            p.reason_for_no_ssn,
            p.ssn_verification_status,
            v.date_of_birth,
+           v.date_of_death,
+           case when v.social_security_number ~ '^\d{9}' then substr(v.social_security_number, 1, 3) || '-'
+                || substr(v.social_security_number, 4, 2) || '-' || substr(v.social_security_number, 6)
+                else v.social_security_number end as printable_ssn,
            v.sex,
            v.marital_status,
            v.place_of_birth_city as birth_city,
@@ -109,6 +113,10 @@ create view bmw_bsf_vw.ag_patient_demographics_view as
     left join bmw.patient p on p.ien = v.ien
     left join lateral (select * from bmw.languages_entry_date_9000001c9000001_86 e where e.patient = v.ien
                        order by e.ien desc limit 1) l on true;
+
+-- The same view under BMW, as the reports read it; the face sheet (PatientFaceSheet) keyed by the patient.
+create view bmw.ag_patient_demographics_view as select * from bmw_bsf_vw.ag_patient_demographics_view;
+create view bmw.patient_face_sheet as select ien as rowid from bmw.va_patient;
 
 -- AG_PATIENT_OTHER_LANGUAGES_VIEW: the other languages of each patient's latest languages entry.
 create view bmw_bsf_vw.ag_patient_other_languages_view as
@@ -196,10 +204,18 @@ create view bmw_bsf_vw.ag_patient_profile_view as
            v.service_entry_date_last,
            v.service_separation_date_last,
            v.service_branch_last as service_branchlast_id,
-           p.pronouns,
-           p.pronouns_other
+           p.pronouns::varchar(255) as pronouns,
+           p.pronouns_other,
+           case when n.ien is not null or p.privacy_act is not null
+                then coalesce(n.was_npp_recd_by_patient_, 'N') end::char(1) as npp_received_by_patient,
+           case when n.ien is not null or p.privacy_act is not null
+                then coalesce(n.acknowledgement_signed_, 'N') end::char(1) as npp_acknowledgement_signed,
+           n.date_03 as npp_received_date,
+           n.reason as npp_reason,
+           p.privacy_act as npp_privacy_act
     from bmw.va_patient v
     left join bmw.patient p on p.ien = v.ien
+    left join bmw.notice_of_privacy_practices n on n.ien = v.ien
     left join lateral (select * from bmw.restricted_health_information h where h.patient = v.ien
                        order by h.ien limit 1) r on true;
 
@@ -213,9 +229,9 @@ create view bmw_bsf_vw.ag_patient_sexual_orientation_view as
     select s.rowid, s.ien as sexual_orientation_ien, s.patient, s.sexual_orientation, s.other, s.date_entered
     from bmw.sexual_orientation_9000001c9000001_9203 s;
 
--- AG_PRONOUNS_VIEW: the pronoun choices.
+-- AG_PRONOUNS_VIEW: the pronoun choices, keyed by text: a look-up by an empty or unknown id (RemovePronouns) finds none.
 create view bmw_bsf_vw.ag_pronouns_view as
-    select ien as rowid, name, code, inactive from bmw.pronouns;
+    select ien::varchar(255) as rowid, name, code, inactive from bmw.pronouns;
 
 -- AG_PRF_ASSIGNMENT_VIEW (PrfAssignment): each flag assignment with its latest history entry.
 create view bmw_bsf_vw.ag_prf_assignment_view as

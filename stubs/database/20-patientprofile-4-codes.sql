@@ -96,3 +96,6 @@ insert into bmw.registration_parameters (ien, site_name, ask_for_tribal_blood_qu
         ssn_letter_address_position)
     values (500, 500, 'Y', 'Y', 'N', 'Y', 'Y', 'Y', 'Y', 'Y', 'N', 'Y', 'Y', 'Y', '1', '0', 'N', 'N', 'Y', 'L5', '1', '1', 'N', 'N', 'N',
             '10:66');
+
+-- A second site with no registration parameters yet (SetDefaultRegistrationParameters gives it the defaults).
+insert into bmw.location (ien, name, name_name, short_name, code) values (501, 501, 'BRINOTEC EAST CLINIC', 'EAST', '501');

@@ -499,7 +499,7 @@ namespace Brinotec.Client.Infrastructure.Controls
         /// it moves to a different item while the drop-down is closed. Example: A is recorded, then
         /// B arrives while closed, so the selection goes back to A.
         /// </summary>
-        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        protected override void OnSelectionChanged(System.Windows.Controls.SelectionChangedEventArgs e)
         {
             if (this.Visibility == Visibility.Collapsed || !this.IsEnabled || this.IsReadOnly
                 || this.hasUnloaded)

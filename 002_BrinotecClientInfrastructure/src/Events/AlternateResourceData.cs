@@ -1,7 +1,7 @@
 namespace Brinotec.Client.Infrastructure.Events
 {
     /// <summary>
-    /// Names mirror PatientRecordErrorRegions, but the values are implicit integers 0 to 8, not
+    /// Names mirror PatientRecordErrorRegions, but the values are implicit integers 0 to 9, not
     /// those codes.
     /// </summary>
     public enum AlternateResourceData
@@ -14,6 +14,7 @@ namespace Brinotec.Client.Infrastructure.Events
         WorkmanComp,
         Guarantor,
         AOBandROI,
-        MSP
+        MSP,
+        HealthPlan
     }
 }

@@ -7,6 +7,7 @@ namespace Brinotec.Client.Infrastructure.Events
     {
         Connected,
         Disconnected,
-        ConnectionSlow
+        ConnectionSlow,
+        None
     }
 }

@@ -14,5 +14,16 @@ namespace Brinotec.Client.Infrastructure.Extensions
         {
             collection.Where(condition).ToList().ForEach(x=>collection.Remove(x));
         }
+
+        /// <summary>
+        /// Adds the items in order, each through Add, so an observable collection announces each one.
+        /// </summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
     }
 }

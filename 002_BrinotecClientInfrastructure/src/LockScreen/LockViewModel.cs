@@ -5,8 +5,6 @@ using System.Windows.Input;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Client.Infrastructure.Services.ClinicalDataAccess.Interface;
-using Brinotec.Client.Infrastructure.Services.ClinicalDataAccess.Reference;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;

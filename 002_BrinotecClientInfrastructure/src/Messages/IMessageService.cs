@@ -9,6 +9,6 @@ namespace Brinotec.Client.Infrastructure.Messages
         /// <summary>
         /// Each emission carries a whole list of responses rather than one response.
         /// </summary>
-        IObservable<List<MessageResponse>> Execute(IMessage[] messages);
+        IObservable<List<MessageResponse>> Execute(params IMessage[] messages);
     }
 }

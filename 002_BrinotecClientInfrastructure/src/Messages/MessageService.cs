@@ -24,7 +24,7 @@ namespace Brinotec.Client.Infrastructure.Messages
 		[Import(AllowDefault = true, AllowRecomposition = true)]
 		public ApplicationContext AppContext { get; set; }
 
-		public IObservable<List<MessageResponse>> Execute(IMessage[] messages)
+		public IObservable<List<MessageResponse>> Execute(params IMessage[] messages)
 		{
 			var serviceUri = new Uri(AppContext.HostUri, "/").ToString().TrimEnd('/') + "/CommandService" + CreateDivisionQuery();
 

@@ -9,9 +9,7 @@ using global::QueryProvider;
 
 using Brinotec.Client.Analytics;
 using Brinotec.Common;
-using Brinotec.Common.Events;
 using Brinotec.Common.Models;
-using Brinotec.Common.Services;
 
 using NLog;
 
@@ -84,6 +82,43 @@ namespace Brinotec.Client.Infrastructure.Services
             }
 
             return this.GetDataItemInternal<T>(resourceName, uniqueId, minutesInCache);
+        }
+
+        /// <summary>
+        /// Reads GET ReferenceData/{resourceName}/{searchText} as one list. A full list ("~all") is
+        /// kept in the persistent cache under resourceName and served from there while it holds
+        /// items; a search is always sent to the server.
+        /// </summary>
+        public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = All)
+        {
+            var cacheable = searchText == All;
+            if (cacheable)
+            {
+                var cached = this.CacheManager.PersistantCache.Get<List<ReferenceData>>(resourceName);
+                if (cached != null && cached.Count > 0)
+                {
+                    return Observable.Return<IList<ReferenceData>>(cached).ObserveOnDispatcher();
+                }
+            }
+
+            var divisionId = this.AppContext.CurrentDivision != null ? this.AppContext.CurrentDivision.ID : 0;
+            this.UpdateWebQbservableContext();
+            var result = WebQbservableContext.Query<ReferenceData>("ReferenceData", divisionId, null, "application/json", resourceName, searchText)
+                .AsObservable()
+                .ToList();
+
+            if (!cacheable)
+            {
+                return result;
+            }
+
+            return result.Do(list =>
+                {
+                    if (list.Count > 0)
+                    {
+                        this.CacheManager.PersistantCache.Add(resourceName, list);
+                    }
+                });
         }
 
         /// <summary>

@@ -173,7 +173,7 @@ namespace Brinotec.Client.Infrastructure.Services
         {
             try
             {
-                using (IsolatedStorageFile userStorage = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile userStorage = IsolatedStorageFile.GetUserStoreForAssembly())
                 {
                     // FileMode.Create truncates the existing zip, so a failure partway through can
                     // lose the previous cache; the error is logged and rethrown to the caller.
@@ -205,7 +205,7 @@ namespace Brinotec.Client.Infrastructure.Services
         {
             try
             {
-                using (IsolatedStorageFile userStorage = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile userStorage = IsolatedStorageFile.GetUserStoreForAssembly())
                 {
                     // Remove Legacy Picture Cache To Save Space
                     if (userStorage.FileExists(GetFileName()))

@@ -16,7 +16,7 @@ namespace Brinotec.Client.Infrastructure.Util
         /// Shift counts only when it is the sole modifier; D7 is allowed, and because the
         /// comparisons are strict, D1 to D8 and NumPad1 to NumPad8 are reserved.
         /// </summary>
-        public static bool IsUrlReserved(Key key)
+        public static bool IsUrlReserved(this Key key)
         {
 
             //if shift was held, check special keys
@@ -50,7 +50,7 @@ namespace Brinotec.Client.Infrastructure.Util
             return false;
         }
 
-        public static bool IsUrlUnsafe(Key key, int platformKeyCode, bool isShiftPressed)
+        public static bool IsUrlUnsafe(this Key key, int platformKeyCode, bool isShiftPressed)
         {
             var shiftOn = Keyboard.Modifiers == ModifierKeys.Shift;
 

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Browser;
 using Microsoft.Practices.Prism.Commands;
 using Brinotec.Client.Infrastructure.Constants;
-using Brinotec.Client.Infrastructure.Data;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 

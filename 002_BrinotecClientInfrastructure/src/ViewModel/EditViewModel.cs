@@ -11,8 +11,6 @@ namespace Brinotec.Client.Infrastructure.ViewModel
 {
     using Microsoft.Practices.Prism.Regions;
 
-    using Models;
-
     /// <summary>
     /// Base for editable screens. It tracks unsaved changes and asks the user before navigating
     /// away or cancelling while changes exist.

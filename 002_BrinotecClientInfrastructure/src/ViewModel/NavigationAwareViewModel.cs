@@ -164,6 +164,22 @@ namespace Brinotec.Client.Infrastructure.ViewModel
             }
         }
 
+        /// <summary>
+        /// Returns the region to the previous view of its journal, queued on the dispatcher like
+        /// GoForward; with nothing to go back to it does nothing.
+        /// </summary>
+        protected virtual void GoBack()
+        {
+            if (NavigationJournal != null && NavigationJournal.CanGoBack)
+            {
+                Deployment.Current.Dispatcher.BeginInvoke(
+                    () =>
+                    {
+                        this.NavigationJournal.GoBack();
+                    });
+            }
+        }
+
         public bool KeepAlive
         {
             get { return this.keepAlive; }

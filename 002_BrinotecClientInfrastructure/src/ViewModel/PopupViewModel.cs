@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.ServiceLocation;
 
 using Brinotec.Client.Infrastructure.Events;
-using Brinotec.Client.Infrastructure.Data;
 
 using System.ComponentModel.Composition;
 

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.ViewModel;
 using Brinotec.Client.Infrastructure.Events;
-using Brinotec.Client.Infrastructure.Workflow;
-using Brinotec.Client.Infrastructure.Workflow.Contracts;
 using Microsoft.Practices.Prism.Commands;
 using Brinotec.Client.Infrastructure.Services;
 using Telerik.Windows.Controls;

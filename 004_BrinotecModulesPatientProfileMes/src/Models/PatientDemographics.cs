@@ -121,6 +121,23 @@ namespace Brinotec.Modules.PatientProfile.Models
         public bool HasNotes { get; set; }
 
         /// <summary>
+        /// Whether the address has street, city, state and ZIP code.
+        /// </summary>
+        public bool HasValidAddress()
+        {
+            return Address != null && !string.IsNullOrWhiteSpace(Address.StreetLine1) && !string.IsNullOrWhiteSpace(Address.City)
+                   && Address.State != null && !string.IsNullOrWhiteSpace(Address.ZipCode);
+        }
+
+        /// <summary>
+        /// Whether the patient is younger than 18 years.
+        /// </summary>
+        public bool IsMinor()
+        {
+            return DateOfBirth > DateTime.Now.AddYears(-18);
+        }
+
+        /// <summary>
         /// The place of birth on one line: city and state abbreviation.
         /// </summary>
         public string PlaceOfBirth

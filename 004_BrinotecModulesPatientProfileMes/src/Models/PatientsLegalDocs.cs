@@ -8,7 +8,7 @@ namespace Brinotec.Modules.PatientProfile.Models
     /// <summary>
     /// A legal document on file for a patient.
     /// </summary>
-    public class PatientsLegalDocs : Model<long>
+    public class PatientsLegalDocs : Model<string>
     {
         public EligibilityModifiers LegalDocument { get; set; }
 

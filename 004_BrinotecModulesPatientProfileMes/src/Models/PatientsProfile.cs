@@ -73,6 +73,8 @@ namespace Brinotec.Modules.PatientProfile.Models
 
         public RestrictedHealthInformation RHI { get; set; }
 
+        public NoticeOfPrivacyPractices NoticeOfPrivacyPractices { get; set; }
+
         public VeteranInformation Veteran { get; set; }
 
         public ServiceInformation Service { get; set; }
@@ -125,6 +127,14 @@ namespace Brinotec.Modules.PatientProfile.Models
         public string PronounsView
         {
             get { return DisplayPronouns; }
+        }
+
+        /// <summary>
+        /// Whether the family names a father or a mother, as the guarantor of a minor needs.
+        /// </summary>
+        public bool HasValidFamilyInformation()
+        {
+            return Family != null && (!string.IsNullOrWhiteSpace(Family.FathersName) || !string.IsNullOrWhiteSpace(Family.MothersMaidenName));
         }
     }
 }

@@ -135,6 +135,17 @@ namespace Brinotec.Modules.PatientProfile.Mappings.Overrides
                 // ReSharper restore PossibleNullReferenceException
             });
 
+            // The notice of privacy practices under short NPP_ names (the automapped ones pass 63
+            // characters).
+            mapping.Component(x => x.NoticeOfPrivacyPractices, npp =>
+            {
+                npp.Map(x => x.ReceivedByPatient, "NPP_RECEIVED_BY_PATIENT").CustomType(typeof(NHibernate.Type.YesNoType));
+                npp.Map(x => x.AcknowledgementSigned, "NPP_ACKNOWLEDGEMENT_SIGNED").CustomType(typeof(NHibernate.Type.YesNoType));
+                npp.Map(x => x.ReceivedDate, "NPP_RECEIVED_DATE").CustomType(typeof(CacheDateType)).Nullable();
+                npp.Map(x => x.Reason, "NPP_REASON").CustomType(typeof(NullStringType)).Nullable();
+                npp.Map(x => x.PrivacyAct, "NPP_PRIVACY_ACT").CustomType(typeof(CacheDateType)).Nullable();
+            });
+
             mapping.Component(x => x.Veteran, vet =>
             {
                 // ReSharper disable PossibleNullReferenceException

@@ -11,7 +11,6 @@ using Microsoft.Practices.Prism.Logging;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Client.Infrastructure.Services;
 using Telerik.Windows.Controls.Navigation;
-using Brinotec.Client.Infrastructure.Interactivity;
 using Telerik.ReportViewer.Silverlight;
 using Telerik.Reporting.Service;
 

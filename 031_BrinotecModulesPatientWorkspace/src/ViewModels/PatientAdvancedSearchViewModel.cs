@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using Brinotec.Client.Infrastructure;
-using Brinotec.Client.Infrastructure.DataStore;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Models;

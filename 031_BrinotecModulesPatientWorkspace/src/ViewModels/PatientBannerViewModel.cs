@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Globalization;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -250,6 +251,17 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
                                                      IsEligibilityReason = true;
                                               },
                                              () => { this.IsBusy = false; });
+        }
+
+        /// <summary>
+        /// Loads the active record flags of the patient shown when the flag menu opens.
+        /// </summary>
+        void ExecutePrfMenuOpeningCommand()
+        {
+            var flags = new List<PatientRecordFlag>();
+            this.DataQueryService.GetDataItems<PatientRecordFlag>("PatientRecordFlags", this.Patient.ID)
+                .Where(x => x.Active == true)
+                .Subscribe(flags.Add, () => { this.PatientRecordFlags = flags; });
         }
 
         bool CanExecutePrfMenuOpeningCommand()

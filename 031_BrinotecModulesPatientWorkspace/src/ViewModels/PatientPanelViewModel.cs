@@ -8,6 +8,7 @@ using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure.Extensions;
 using Microsoft.Practices.Prism.Regions;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
@@ -28,7 +29,26 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
         public PatientPanelViewModel()
         {
             this.PrintPatientProfileReportCommand = new DelegateCommand<RadRoutedEventArgs>(ExecutePrintPatientProfileReportCommand);
+            this.PrintFaceSheetCommand = new DelegateCommand<RadRoutedEventArgs>(ExecutePrintFaceSheetCommand);
             CanViewFaceSheet = false;
+        }
+
+        /// <summary>
+        /// The panel is the patient's workspace: its scoped region manager holds the patient's tabs, one per
+        /// workspace item the user's rules allow, in SortOrder.
+        /// </summary>
+        public override void Initialize(NavigationContext navigationContext)
+        {
+            base.Initialize(navigationContext);
+            this.EventAggregator.Subscribe<PatientRecordCheckStatusLoadedEvent>(OnWarningsChanged);
+            this.PatientWorkspaceService.AddPatientRegionManager(this.PatientId, this.PatientRegionManager);
+            foreach (var item in this.PatientWorkspaceItems.Where(x => string.IsNullOrEmpty(x.Rule) || this.ActionCatalog.CanExecute(x.Rule)).OrderBy(x => x.SortOrder))
+            {
+                this.PatientWorkspaceService.AddPatientWorkspaceItem(this.PatientId, item.NavigationView);
+            }
+
+            this.CanViewFaceSheet = this.ActionCatalog.CanExecute("CanViewFacesheetRule", this.PatientWorkspaceService.OpenPatientTiles[this.PatientId]);
+            this.DataQueryService.GetCachedDataItems<PwhType>("PwhType/Search", "~all", false, 1440).Subscribe(p => this.PwhTypes = p.ToList());
         }
 
         /// <summary>

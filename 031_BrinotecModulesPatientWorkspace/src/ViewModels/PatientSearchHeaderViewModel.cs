@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
@@ -7,8 +8,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Client.Infrastructure;
-using Brinotec.Client.Infrastructure.Attributes;
-using Brinotec.Client.Infrastructure.Authentication;
 using Brinotec.Client.Infrastructure.Commands;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
@@ -159,6 +158,28 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
         }
 
         /// <summary>
+        /// Searches patients by the text typed in the search box, ten at a time; a page number of -1 means no
+        /// paging. A new search drops the results of the one before.
+        /// </summary>
+        private void OnSearchPatientCommand(AutoCompleteSearchCommandArgs args)
+        {
+            if (subscription != null)
+            {
+                subscription.Dispose();
+            }
+
+            var found = new List<PatientSearch>();
+            var query = DataQueryService.GetDataItems<PatientSearch>("Patients", "Search", args.SearchText).Take(10);
+            if (args.PageNumber > 0)
+            {
+                query = query.Skip(args.PageNumber * 10);
+            }
+
+            results = query;
+            subscription = results.Subscribe(found.Add, () => { PatientSearchResults = new ObservableCollection<PatientSearch>(found); });
+        }
+
+        /// <summary>
         /// Helper method for Patient selected command
         /// </summary>
         /// <param name="selectedPatient"></param>
@@ -206,7 +227,8 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
         /// </summary>
         private void OnQuickRegisterPatient()
         {
-            WorkspaceService.OpenApplicationUseCase("QuickRegisterPatientView");
+            // A RadWindow is a window of its own and opens as a popup, not in a region.
+            PopupUseCaseService.OpenChildUseCase<Views.QuickRegisterPatientView>("QuickRegisterPatientView");
         }
         #endregion
     }

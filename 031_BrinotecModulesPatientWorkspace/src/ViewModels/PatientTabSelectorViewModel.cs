@@ -12,8 +12,6 @@ using Microsoft.Practices.Prism.Regions;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Client.Infrastructure.Security;
-using Brinotec.Common.Selection;
 
 namespace Brinotec.Modules.PatientWorkspace.ViewModels
 {

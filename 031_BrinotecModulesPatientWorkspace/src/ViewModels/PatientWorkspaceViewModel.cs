@@ -19,8 +19,6 @@ using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Common.Enums;
-using Brinotec.Common.Extensions;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientWorkspace.Resources;
 using Brinotec.Modules.PatientWorkspace.Services;

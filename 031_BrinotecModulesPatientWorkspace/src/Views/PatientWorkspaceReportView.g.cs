@@ -17,15 +17,7 @@ namespace Brinotec.Modules.PatientWorkspace.Views {
     /// </summary>
     [System.ComponentModel.Composition.ExportAttribute("PatientWorkspaceReportView")]
     [System.ComponentModel.Composition.PartCreationPolicyAttribute(System.ComponentModel.Composition.CreationPolicy.NonShared)]
-    public class PatientWorkspaceReportView : System.Windows.Controls.UserControl {
-        
-        internal System.Windows.Controls.Grid LayoutRoot;
-        
-        internal System.Windows.Controls.Grid HeaderGrid;
-        
-        internal Telerik.ReportViewer.Silverlight.ReportViewer PatientWorkspaceReportViewer;
-        
-        private bool _contentLoaded;
+    public partial class PatientWorkspaceReportView : System.Windows.Controls.UserControl {
         
         /// <summary>
         /// PatientWorkspaceReportView Constructor
@@ -53,22 +45,6 @@ namespace Brinotec.Modules.PatientWorkspace.Views {
             args.ParameterValues["rpLetterType"] = "P";
             args.ParameterValues["rpAppointments"] = viewmodel.PatientId;
             args.ParameterValues["PatientHrcn"] = viewmodel.PatientHrcn;
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Windows.Application.LoadComponent(this, new System.Uri("/Brinotec.Modules.PatientWorkspace;component/Views/PatientWorkspaceReportView.x" +
-                        "aml", System.UriKind.Relative));
-            this.LayoutRoot = ((System.Windows.Controls.Grid)(this.FindName("LayoutRoot")));
-            this.HeaderGrid = ((System.Windows.Controls.Grid)(this.FindName("HeaderGrid")));
-            this.PatientWorkspaceReportViewer = ((Telerik.ReportViewer.Silverlight.ReportViewer)(this.FindName("PatientWorkspaceReportViewer")));
         }
     }
 }

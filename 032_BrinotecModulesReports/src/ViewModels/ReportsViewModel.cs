@@ -8,12 +8,7 @@ using Microsoft.Practices.Prism.Regions;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Models;
-using Brinotec.Common.Shared;
-using Brinotec.Common.Shared.Enums;
-using Brinotec.Common.Shared.Events;
-using Brinotec.Common.Shared.ReferenceData;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Common.Services.Contracts;
 using System.Reactive.Linq;
 using Microsoft.Practices.Prism;
 

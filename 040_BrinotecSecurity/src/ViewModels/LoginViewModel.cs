@@ -16,7 +16,6 @@ using System;
 using System.IO;
 using System.Xml;
 using FluentValidation;
-using Brinotec.Common.Shared;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Infrastructure.Constants;
 using System.Windows.Controls;

@@ -34,6 +34,7 @@ namespace Brinotec.Security.ViewModels
             // assigned.
             Validator = new ModifyVerifyCodeViewModelValidator();
             ValidationFailed = false;
+            VerifyCodeBoxKeyReleasedCommand = new Microsoft.Practices.Prism.Commands.DelegateCommand<KeyEventArgs>(OnVerifyCodeBoxKeyReleased);
         }
 
         #endregion

@@ -199,14 +199,18 @@ namespace QueryProvider.ExpressionParsers
                         else if (methodInfo.Name == "Contains")
                         {
                             whereFilterOperator = WhereFilterOperator.Contains;
-                            // Contains is written as substringof(field,value), placing the field
-                            // first; the WhereClause operator string for it is "contains".
+                            // Contains is written as substringof(value,field): true when the
+                            // field contains the value. The WhereClause operator string for it is
+                            // "contains".
                             this.commandBuilder.Append("substringof(");
                         }
 
                         if (whereFilterOperator != null)
                         {
-                            commandBuilder.Append(memberName).Append(",");
+                            if (whereFilterOperator != WhereFilterOperator.Contains)
+                            {
+                                commandBuilder.Append(memberName).Append(",");
+                            }
 
                             if (methodExpression.Arguments != null && methodExpression.Arguments.Count == 1)
                             {
@@ -217,7 +221,12 @@ namespace QueryProvider.ExpressionParsers
                                     // The string test is compared with true, for example
                                     // startswith(Name,'a') eq true, so that it combines with
                                     // "and"/"or" like the comparisons do.
-                                    commandBuilder.Append(ConstantValueHelper.Value(argumentExpression.Value)).Append(") eq true ");
+                                    commandBuilder.Append(ConstantValueHelper.Value(argumentExpression.Value));
+                                    if (whereFilterOperator == WhereFilterOperator.Contains)
+                                    {
+                                        commandBuilder.Append(",").Append(memberName);
+                                    }
+                                    commandBuilder.Append(") eq true ");
 
                                     clause = new WhereClause(new WhereFilterPropertyMember(memberName, caseSensitivity),
                                                              new WhereFilterConstantMember(argumentExpression.Value),

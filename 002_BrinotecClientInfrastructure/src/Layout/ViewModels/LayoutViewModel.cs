@@ -16,7 +16,7 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Brinotec.Client.Infrastructure.Descriptions;
+using Microsoft.Practices.Prism;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.Events;
@@ -76,11 +76,11 @@ namespace Brinotec.Client.Infrastructure.Layout.ViewModels
 
             // These handlers are attached to the application and are never detached, so they keep
             // this shared instance alive.
-            Application.Current.Exit += new EventHandler(ApplicationExit);
+            Application.Current.Exit += ApplicationExit;
             Application.Current.UnhandledException += new EventHandler<ApplicationUnhandledExceptionEventArgs>(ApplicationUnhandledException);
             if (Application.Current.IsRunningOutOfBrowser)
             {
-                Application.Current.MainWindow.Closing += new EventHandler<ClosingEventArgs>(MainWindowClosing);
+                Application.Current.MainWindow.Closing += (s, e) => MainWindowClosing(s, new ClosingEventArgs(true));
             }
 
             IsInitialized = false;
