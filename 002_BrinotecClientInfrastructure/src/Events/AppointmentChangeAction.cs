@@ -1,7 +1,7 @@
 namespace Brinotec.Client.Infrastructure.Events
 {
     /// <summary>
-    /// Implicit values run 0 to 8 in declaration order; reordering changes stored or compared
+    /// Implicit values run 0 to 18 in declaration order; reordering changes stored or compared
     /// integers.
     /// </summary>
     public enum AppointmentChangeAction
@@ -14,6 +14,17 @@ namespace Brinotec.Client.Infrastructure.Events
         UndoAction,
         UndoCheckOut,
         Data,
-        Schedule
+        Schedule,
+        // The changes the scheduling screens publish and switch on.
+        Modified,
+        Checked_Out,
+        UndoCancel,
+        MoveToBooked,
+        MoveToCheckedIn,
+        MoveToInProgress,
+        MoveToCharted,
+        MoveToReadyForCheckout,
+        MoveToPostCare,
+        MoveToDischarged
     }
 }

@@ -6,6 +6,9 @@ namespace Brinotec.Client.Infrastructure.Events
     public enum AppointmentChangeStatus
     {
         ActionCompleted,
-        ActionCancelled
+        ActionCancelled,
+        // The outcomes the scheduling screens publish and check.
+        Succeeded,
+        Failed
     }
 }

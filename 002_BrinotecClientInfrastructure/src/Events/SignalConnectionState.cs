@@ -8,6 +8,8 @@ namespace Brinotec.Client.Infrastructure.Events
         Connected,
         Disconnected,
         ConnectionSlow,
-        None
+        None,
+        Reconnecting,
+        Reconnected
     }
 }

@@ -7,6 +7,13 @@ namespace Brinotec.Client.Infrastructure.ViewModel
     {
         Manual,
         InitializeImmediately,
-        InitializeWhenActivated
+        InitializeWhenActivated,
+        // Names the modules' screens give their strategies; each loads as the one it stands for.
+        InitializeWhenViewed = InitializeWhenActivated,
+        WhenIsNavTarget = InitializeWhenActivated,
+        DataContextAndChildRegions = InitializeWhenActivated,
+        LoadAndRefresh = InitializeWhenActivated,
+        WithCount = InitializeWhenActivated,
+        PreLoad = InitializeImmediately
     }
 }

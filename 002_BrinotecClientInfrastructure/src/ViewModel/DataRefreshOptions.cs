@@ -7,6 +7,9 @@ namespace Brinotec.Client.Infrastructure.ViewModel
     {
         Manual,
         RefreshOnActivate,
-        RefreshOnSchedule
+        RefreshOnSchedule,
+        // Names the modules' screens give their strategies.
+        Never = Manual,
+        RefreshWhenViewed = RefreshOnActivate
     }
 }

@@ -48,8 +48,8 @@ namespace Brinotec.Client.Infrastructure.Controls.ListBoxEx
             Mode = mode;
         }
 
-        public FilterExpression(string text, FilterMode mode)
-            : this(text, null, mode)
+        public FilterExpression(string text, FilterMode filterMode)
+            : this(text, null, filterMode)
         {
         }
 
