@@ -28,7 +28,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 .WithName("Legal Document");
 
             // This cross-field date check runs in addition to the property rules above.
-            Custom(EndDateAfterEffectiveDate);
+            this.Custom(EndDateAfterEffectiveDate);
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
         {
             this.RuleFor(viewModel => viewModel.OtherTribe).NotEmpty().WithMessage(ValidationResources.RequiredField).WithName("Other Tribe");
             RuleFor(viewModel => viewModel.TribeQuantum).NotEmpty().WithMessage(ValidationResources.RequiredField).Matches(@"^{1}[1-9]{1}[0-9]*/{1}[1-9]{1}[0-9]*$|^FULL$|^F$|^NONE$|^N$|^UNKNOWN$|^UNK$|^UNSPECIFIED$|^UNS$").WithMessage(ValidationResources.MatchesValidationFormat, "Tribe Quantum", "a fraction (ex. 1/1)").WithName("Tribe Quantum");
-            Custom(viewModel => TribeQuantumRule(viewModel.TribeQuantum));
+            this.Custom(viewModel => TribeQuantumRule(viewModel.TribeQuantum));
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 .When(viewModel => !string.IsNullOrEmpty(viewModel.DeathCertificateNo) && !viewModel.IsClearingDeathInfo)    // This rule not applied when clearing death info
                 .WithName("Death Certificate Number");
 
-            Custom(x => DateValidation(x, x.DeathTime, "DeathTime"));
+            this.Custom(x => DateValidation(x, x.DeathTime, "DeathTime"));
         }
 
         /// <summary>

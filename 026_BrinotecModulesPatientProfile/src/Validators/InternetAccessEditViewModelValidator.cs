@@ -34,7 +34,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
             
             // Runs after the property rules and yields at most one failure, tied to the view
             // model's EntityErrorIdentifier rather than a single property.
-            Custom(ValidateInternetAccessMethods);
+            this.Custom(ValidateInternetAccessMethods);
         }
 
         /// <summary>

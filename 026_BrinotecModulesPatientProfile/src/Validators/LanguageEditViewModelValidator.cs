@@ -56,7 +56,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
                             .WithName("Interpreter");
 
             // Runs for its side effects on the view model and never returns a failure.
-            Custom(EnglishProficiencyValidation);
+            this.Custom(EnglishProficiencyValidation);
         }
 
         private static FluentValidation.Results.ValidationFailure EnglishProficiencyValidation(LanguagesEditViewModel vm)

@@ -13,12 +13,11 @@ namespace Brinotec.Modules.PatientProfile.Validators
     {
         public MigrantEditViewModelValidator()
         {                      
-            // ApplyConditionTo.CurrentValidator attaches the When only to NotEmpty, so NotNull
-            // still fails on a null status even when DisplayMigrant is false.
+            // The When covers NotNull as well, so a hidden section never blocks the save.
             RuleFor(viewModel => viewModel.MigrantWorkerStatusId)
                 .NotNull()
                 .NotEmpty()
-                .When(viewModel => viewModel.DisplayMigrant, ApplyConditionTo.CurrentValidator)
+                .When(viewModel => viewModel.DisplayMigrant)
                 .WithMessage(ValidationResources.ConditionalRequiredField, "Migrant Worker Status", "Homeless Status")
                 .WithName("Migrant Worker Status");
             // The type is required only when the status is exactly "Y"; any other non-blank
@@ -26,7 +25,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
             RuleFor(viewModel => viewModel.MigrantWorkerTypeId)
                 .NotNull()
                 .NotEmpty()
-                .When(viewModel => viewModel.DisplayMigrant && !string.IsNullOrWhiteSpace(viewModel.MigrantWorkerStatusId) && viewModel.MigrantWorkerStatusId == "Y", ApplyConditionTo.CurrentValidator)
+                .When(viewModel => viewModel.DisplayMigrant && !string.IsNullOrWhiteSpace(viewModel.MigrantWorkerStatusId) && viewModel.MigrantWorkerStatusId == "Y")
                 .WithMessage(ValidationResources.DoubleRequiredField, "Migrant Worker Type", "Migrant Worker Status")
                 .WithName("Migrant Worker Type");            
             // Any non-blank status, including a "no" answer, requires the date the question was
@@ -42,14 +41,14 @@ namespace Brinotec.Modules.PatientProfile.Validators
             RuleFor(viewModel => viewModel.HomelessStatusId)
                 .NotNull()
                 .NotEmpty()
-                .When(viewModel => viewModel.DisplayHomeless, ApplyConditionTo.CurrentValidator)
+                .When(viewModel => viewModel.DisplayHomeless)
                 .WithMessage(ValidationResources.ConditionalRequiredField, "Homeless Status", "Migrant Worker Status")
                 .WithName("Homeless Status");            
             // Case-sensitive match on "Y"; a null or blank status skips this rule.
             RuleFor(viewModel => viewModel.HomelessTypeId)
                 .NotNull()
                 .NotEmpty()
-                .When(viewModel => viewModel.DisplayHomeless && !string.IsNullOrWhiteSpace(viewModel.HomelessStatusId) && viewModel.HomelessStatusId == "Y", ApplyConditionTo.CurrentValidator)
+                .When(viewModel => viewModel.DisplayHomeless && !string.IsNullOrWhiteSpace(viewModel.HomelessStatusId) && viewModel.HomelessStatusId == "Y")
                 .WithMessage(ValidationResources.DoubleRequiredField, "Homeless Type", "Homeless Status")
                 .WithName("Homeless Type");  
             // Shares the null caveat below: NotEmpty treats null and a default date as missing.

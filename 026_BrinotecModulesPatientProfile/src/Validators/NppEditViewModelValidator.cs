@@ -30,7 +30,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 .When(viewModel => !viewModel.AcknowledgementSigned)
                 .WithMessage(ValidationResources.PatientNppEditReasonRequired)
                 .Length(3, 80)
-                .When(viewModel => !string.IsNullOrEmpty(viewModel.Reason))
+                .When(viewModel => !string.IsNullOrEmpty(viewModel.Reason), ApplyConditionTo.CurrentValidator)
                 .WithName("Reason")
                 .WithMessage(ValidationResources.StringRange);
         }

@@ -30,10 +30,10 @@ namespace Brinotec.Modules.PatientProfile.Validators
 
             // A handout date that matches any history entry fails, including null against a null
             // history date, because lifted equality treats two nulls as equal.
-            Custom(DateAlreadyExist);
+            this.Custom(DateAlreadyExist);
 
-            Custom(vm => DateMinMax(vm, vm.PhrAccessDate, "PhrAccessDate", "PHR Access Date"));
-            Custom(vm => DateMinMax(vm, vm.PhrHandoutDate, "PhrHandoutDate", "PHR Handout Date"));
+            this.Custom(vm => DateMinMax(vm, vm.PhrAccessDate, "PhrAccessDate", "PHR Access Date"));
+            this.Custom(vm => DateMinMax(vm, vm.PhrHandoutDate, "PhrHandoutDate", "PHR Handout Date"));
         }
 
         private static FluentValidation.Results.ValidationFailure DateAlreadyExist(PhrAccessViewModel viewModel)

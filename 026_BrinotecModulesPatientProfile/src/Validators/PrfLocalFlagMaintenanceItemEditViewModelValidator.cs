@@ -1,8 +1,6 @@
 using FluentValidation;
-using Brinotec.Common.Shared.UnivData;
 using Brinotec.Modules.PatientProfile.Resources;
 using Brinotec.Modules.PatientProfile.ViewModels;
-using Brinotec.Common.Shared.Models;
 
 namespace Brinotec.Modules.PatientProfile.Validators
 {

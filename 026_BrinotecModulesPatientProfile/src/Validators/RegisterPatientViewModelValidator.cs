@@ -231,10 +231,10 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 .WithName("Tribal Enrollment Number");
 
             // NATIVE
-            Custom(viewModel => EnsureNative(viewModel.IndianBloodQuantum, viewModel));
+            this.Custom(viewModel => EnsureNative(viewModel.IndianBloodQuantum, viewModel));
 
             //Indian Blood Quantum Logic
-            Custom(viewmodel =>
+            this.Custom(viewmodel =>
             {
                 // An empty IBQ skips the cross-check. Its own required rules above report it
                 // instead.
@@ -244,7 +244,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
             });
 
             // Tribe Quantum Logic
-            Custom(viewModel =>
+            this.Custom(viewModel =>
             {
                 // The tribe check runs when either quantum is given, so a lone IBQ still reaches
                 // the empty-tribe branch in TribeQuantumRule.
@@ -255,8 +255,8 @@ namespace Brinotec.Modules.PatientProfile.Validators
             });
             // The race and ethnicity combination checks always run. The checks that a value is
             // present are added only by AddRequiredRules.
-            Custom(ValidateMultipleRaceInfo);
-            Custom(ValidateMultipleEthncityInfo);
+            this.Custom(ValidateMultipleRaceInfo);
+            this.Custom(ValidateMultipleEthncityInfo);
         }
 
         private static ValidationFailure EnsureNative(string value, RegisterPatientViewModel ctx)
@@ -478,10 +478,10 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 switch (requiredfield)
                 {
                     case "ETHNICITY INFORMATION":
-                        Custom(ValidateEthnicityInfo);
+                        this.Custom(ValidateEthnicityInfo);
                         break;
                     case "RACE":
-                        Custom(ValidateRaceInfo);
+                        this.Custom(ValidateRaceInfo);
                         break;
                     case "PRIMARY LANGUAGE":
                         break;

@@ -51,11 +51,11 @@ namespace Brinotec.Modules.PatientProfile.Validators
 
             // Runs only when a blood quantum was entered. A blank blood quantum is handled by
             // TribeQuantumRule through its tribe-only path.
-            Custom(viewModel => !string.IsNullOrEmpty(viewModel.IndianBloodQuantum) ? IndianBloodQuantumRule(viewModel.IndianBloodQuantum, viewModel) : null);
+            this.Custom(viewModel => !string.IsNullOrEmpty(viewModel.IndianBloodQuantum) ? IndianBloodQuantumRule(viewModel.IndianBloodQuantum, viewModel) : null);
 
             // Runs when either field has a value, so a filled blood quantum with a blank tribe
             // quantum still reaches the tribe checks.
-            Custom(viewModel => !string.IsNullOrEmpty(viewModel.TribeQuantum) || !string.IsNullOrEmpty(viewModel.IndianBloodQuantum) ? TribeQuantumRule(viewModel.TribeQuantum, viewModel) : null);
+            this.Custom(viewModel => !string.IsNullOrEmpty(viewModel.TribeQuantum) || !string.IsNullOrEmpty(viewModel.IndianBloodQuantum) ? TribeQuantumRule(viewModel.TribeQuantum, viewModel) : null);
         }
 
         /// <summary>

@@ -17,10 +17,10 @@ namespace Brinotec.Modules.PatientProfile.Validators
             RuleFor(viewModel => viewModel.DescriptionOfVaDisability).Length(3, 60).When(viewModel => !string.IsNullOrEmpty(viewModel.DescriptionOfVaDisability)).WithMessage(ValidationResources.StringRange).WithName("Description of VA Disibility");
             // Entry-before-separation is checked apart from the per-date bounds below, so one bad
             // date can produce two failures on the same property.
-            Custom(ServiceEntryDateChecks);
-            Custom(viewModel => DateMinMax(viewModel.ServiceEntryDate, viewModel, nameof(VeteranEditViewModel.ServiceEntryDate), "Service Entry Date"));
-            Custom(viewModel => DateMinMax(viewModel.ServiceSeparationDate, viewModel, nameof(VeteranEditViewModel.ServiceSeparationDate), "Service Separation Date"));
-            Custom(viewModel => DateMinMax(viewModel.DateVaCardCopyObtained, viewModel, nameof(VeteranEditViewModel.DateVaCardCopyObtained), "Date VA Card Copy Obtained"));
+            this.Custom(ServiceEntryDateChecks);
+            this.Custom(viewModel => DateMinMax(viewModel.ServiceEntryDate, viewModel, nameof(VeteranEditViewModel.ServiceEntryDate), "Service Entry Date"));
+            this.Custom(viewModel => DateMinMax(viewModel.ServiceSeparationDate, viewModel, nameof(VeteranEditViewModel.ServiceSeparationDate), "Service Separation Date"));
+            this.Custom(viewModel => DateMinMax(viewModel.DateVaCardCopyObtained, viewModel, nameof(VeteranEditViewModel.DateVaCardCopyObtained), "Date VA Card Copy Obtained"));
         }
 
         /// <summary>

@@ -13,7 +13,6 @@ using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
-using Brinotec.Common.Types;
 using Brinotec.Modules.PatientProfile.Messages;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Modules.PatientProfile.Resources;

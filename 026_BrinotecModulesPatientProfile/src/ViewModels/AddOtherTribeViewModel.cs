@@ -140,7 +140,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                             // On success the profile-changed event is published before the
                             // workspace is reset, and KeepAlive is cleared so the view is not
                             // kept.
-                            EventAggregator.Publish(new PatientProfileChangedEvent(PatientId, Client.Infrastructure.Events.ProfileData.Allergies));
+                            EventAggregator.Publish(new PatientProfileChangedEvent(PatientId, Client.Infrastructure.Events.ProfileData.OtherTribes));
                             KeepAlive = false;
                             PatientWorkspaceService.ResetPatientWorkspace(PatientId);
                         }

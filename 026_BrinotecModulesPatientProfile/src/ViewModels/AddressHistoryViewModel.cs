@@ -11,6 +11,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
     using Microsoft.Practices.Prism.Regions;
 
     using Brinotec.Client.Infrastructure.Commands;
+    using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.ViewModel;
     using Brinotec.Modules.PatientProfile.Models;
 

@@ -18,7 +18,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 using Microsoft.Practices.Prism;
-using Brinotec.Client.Infrastructure.DataItems;
 using Brinotec.Modules.PatientProfile.Models;
 
 namespace Brinotec.Modules.PatientProfile.ViewModels

@@ -95,7 +95,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             IsBusy = true;
 
             var profileObservable = DataQueryService.GetDataItem<PatientsProfile>("PatientProfile", PatientId, false,
-                    MenuSecureFilter.PatientProfile);
+                    5);
             // The facility shown is always the current division, and the record number is looked
             // up for that division.
             Facility = AppContext.CurrentDivision.Name;

@@ -14,7 +14,6 @@ using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
-using Brinotec.Common.Services.Message;
 using Brinotec.Modules.PatientProfile.Messages;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Modules.PatientProfile.Resources;
@@ -24,8 +23,6 @@ using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism;
 using Telerik.Windows.Controls;
 using System.Windows.Input;
-using Brinotec.Client.Infrastructure.MessageMapping;
-using Brinotec.Common.Services.Data;
 
 namespace Brinotec.Modules.PatientProfile.ViewModels
 {

@@ -414,7 +414,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         xlist.InternetAccessQuestion.InternetAccessMethod != null &&
                         xlist.InternetAccessQuestion.InternetAccessMethod.ToList().Count > 0)
                     {
-                        xlist.InternetAccessQuestion.InternetAccessMethod.ForEach(method =>
+                        xlist.InternetAccessQuestion.InternetAccessMethod.ToList().ForEach(method =>
                         {
                             accessMethodString.Append(method).Append(" ");
                         });

@@ -1,6 +1,7 @@
 using AutoMapper;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Modules.PatientProfile.Messages;

@@ -1,5 +1,6 @@
 using AutoMapper;
 using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;

@@ -146,10 +146,10 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
       IsBusy = true;
 
-      var demographicsListQueryObservable = DataQueryService.GetDataItem<PatientDemographics>("PatientDemographics", PatientId, includeExtendedData: false);
+      var demographicsListQueryObservable = DataQueryService.GetDataItem<PatientDemographics>("PatientDemographics", PatientId, false);
       // CombineLatest emits only after all three sources have produced a value, so every list and
       // the demographics are present when the handler runs.
-      Observable.CombineLatest(Ref.AccessTheWebFrom, demographicsListQueryObservable, Ref.PreferredReminderMethod)
+      Observable.CombineLatest<object>(Ref.AccessTheWebFrom, demographicsListQueryObservable, Ref.PreferredReminderMethod)
         .Subscribe(xList =>
         {
           // AccessTheWebFromList must be assigned before Demographics, because the Demographics

@@ -14,15 +14,12 @@ using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
-using Brinotec.Common.Services.Message;
 using Brinotec.Modules.PatientProfile.Messages;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Modules.PatientProfile.Resources;
-using Brinotec.Modules.PatientProfile.Shared.Messages.Patient;
 using System.Windows.Input;
 using System.Windows;
 using Microsoft.Practices.Prism;
-using Brinotec.Modules.PatientProfile.Converters.Notes;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
 
@@ -89,7 +86,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         msg.PatientId = this.PatientId;
                         
 
-                        msg.PatientLegalDocumentId = obj.ID;
+                        msg.PatientLegalDocumentId = obj.ID.ToString();
 
 
                         Messages.Add(msg);

@@ -161,7 +161,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
     	/// </summary>
     	private void LoadData(DataLoadParameters loadParams)
     	{
-            this.Assignments = new DataGridCollectionView<PrfAssignment>("PatientPrfAssignments", AppContext.CurrentDivision.ID, this.PatientId, PageSize, criteria: null, defaultSortExpression: DefaultSortExpression, parameters: new object[] { PatientId });
+            this.Assignments = new DataGridCollectionView<PrfAssignment>("PatientPrfAssignments", AppContext.CurrentDivision.ID, this.PatientId, PageSize, null, DefaultSortExpression, PatientId);
 
 			// OnCompleted runs right after the view is constructed, not after its first page
 			// arrives.

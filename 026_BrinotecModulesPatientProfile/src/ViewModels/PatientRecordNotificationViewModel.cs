@@ -103,7 +103,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
         {
             // The first activation runs the load command. KeepAlive refresh keeps the existing
             // instance between navigations instead of rebuilding it.
-            LoadStrategy = new DataLoadStrategy { InitializeOption = DataInitializeOptions.ExecuteCommand, RefreshOption = DataRefreshOptions.KeepAlive, DataLoadCommand = DataLoadCommand };
+            LoadStrategy = new DataLoadStrategy { InitializeOption = DataInitializeOptions.InitializeWhenActivated, RefreshOption = DataRefreshOptions.Manual, DataLoadCommand = DataLoadCommand };
 
             FixPatientErrorCommand = new DelegateCommand<RecordNotificationWrapper>(OnFixPatientErrorCommand);
             PatientRecordNotifications = new List<RecordNotificationWrapper>();
@@ -240,16 +240,16 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     case AlternateResourceData.Medicare:
                         regionToRefresh = "MCD";
                         break;
-                    case AlternateResourceData.RailRoad:
+                    case AlternateResourceData.Railroad:
                         regionToRefresh = "RLD";
                         break;
-                    case AlternateResourceData.PrivateInsurance:
+                    case AlternateResourceData.Private:
                         regionToRefresh = "PVT";
                         break;
                     case AlternateResourceData.ThirdPartyLiability:
                         regionToRefresh = "TPL";
                         break;
-                    case AlternateResourceData.WorkmenCompensation:
+                    case AlternateResourceData.WorkmanComp:
                         regionToRefresh = "WRK";
                         break;
                     case AlternateResourceData.Guarantor:
@@ -258,7 +258,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     case AlternateResourceData.HealthPlan:
                         regionToRefresh = "PVT";
                         break;
-                    case AlternateResourceData.Other:
+                    case AlternateResourceData.MSP:
                         regionToRefresh = "MSP";
                         break;
                 }

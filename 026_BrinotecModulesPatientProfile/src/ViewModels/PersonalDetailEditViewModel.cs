@@ -14,15 +14,12 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.Regions;
     using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-    using Brinotec.Client.Infrastructure.Catalog;
     using Brinotec.Client.Infrastructure.Commands;
     using Brinotec.Client.Infrastructure.Events;
     using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.ViewModel;
     using Brinotec.Common.Messages;
     using Brinotec.Common.Models;
-    using Brinotec.Common.Models.Contracts;
-    using Brinotec.Logging;
     using Brinotec.Modules.PatientProfile.Messages;
     using Brinotec.Modules.PatientProfile.Models;
     using Brinotec.Modules.PatientProfile.Resources;

@@ -6,7 +6,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
 using System.ComponentModel.Composition;
-using Microsoft.Practices.Prism.Mef.Modularity;
 using FluentValidation;
 using Microsoft.Practices.Prism.Modularity;
 

@@ -10,16 +10,12 @@ using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common;
-using Brinotec.Common.Extensions;
-using Brinotec.Common.InjectionKeys;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientProfile.Messages;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Modules.PatientProfile.Resources;
 using Brinotec.Modules.PatientProfile.Validators;
-using Brinotec.Modules.Shared;
-using Brinotec.Modules.Shared.Messages.QueryMessages;
 using AutoMapper;
 
 namespace Brinotec.Modules.PatientProfile.ViewModels

@@ -16,9 +16,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
     using Microsoft.Practices.Prism.Regions;
 
     using Brinotec.Client.Infrastructure.Events;
+    using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.ViewModel;
     using Brinotec.Common;
-    using Brinotec.Common.Helpers;
     using Brinotec.Common.Messages;
     using Brinotec.Common.Models;
     using Brinotec.Modules.PatientProfile.Messages;
@@ -1227,7 +1227,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     // sources have emitted. The completion handler runs only after every source
                     // has completed, so the edit fields are filled from the final lists and
                     // profile.
-                    Observable.CombineLatest(Ref.Pronouns, demogrphics)
+                    Observable.CombineLatest<object>(Ref.Pronouns, demogrphics)
                         .Subscribe(
                         xlist =>
                         {                            
@@ -1249,7 +1249,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 else if (navigationContext.Parameters != null && !string.IsNullOrEmpty(navigationContext.Parameters["PatientLegalSexId"]))
                 {
                     SogiEditDisplay = "Legal Sex";
-                    Observable.CombineLatest(Ref.LegalSex, Eligibility, demogrphics)
+                    Observable.CombineLatest<object>(Ref.LegalSex, Eligibility, demogrphics)
                         .Subscribe(
                         xlist =>
                         {
@@ -1288,7 +1288,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 else if (navigationContext.Parameters != null && !string.IsNullOrEmpty(navigationContext.Parameters["PatientGenderIdentityId"]))
                 {
                     SogiEditDisplay = "Gender Identity";
-                    Observable.CombineLatest(Ref.GenderIdentity, demogrphics)
+                    Observable.CombineLatest<object>(Ref.GenderIdentity, demogrphics)
                         .Subscribe(
                         xlist =>
                         {
@@ -1355,7 +1355,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 else if (navigationContext.Parameters != null && !string.IsNullOrEmpty(navigationContext.Parameters["PatientSexualOrientationId"]))
                 {
                     SogiEditDisplay = "Sexual Orientation";
-                    Observable.CombineLatest(Ref.SexualOrientation, demogrphics)
+                    Observable.CombineLatest<object>(Ref.SexualOrientation, demogrphics)
                         .Subscribe(
                         xlist =>
                         {
@@ -1416,7 +1416,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     GIListText = "Gender Identity";
                     SOListText = "Sexual Orientation";
                     SogiEditDisplay = "Sexual Orientation/Gender Identity";
-                    Observable.CombineLatest(Ref.Pronouns, Ref.LegalSex, Ref.GenderIdentity, Ref.SexualOrientation, Eligibility, demogrphics)
+                    Observable.CombineLatest<object>(Ref.Pronouns, Ref.LegalSex, Ref.GenderIdentity, Ref.SexualOrientation, Eligibility, demogrphics)
                         .Subscribe(
                         xlist =>
                         {

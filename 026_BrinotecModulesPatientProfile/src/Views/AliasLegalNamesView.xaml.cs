@@ -2,9 +2,7 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.Regions;
-using Brinotec.Client.Infrastructure.Conventions;
 using Brinotec.Client.Infrastructure.Events;
-using Brinotec.Modules.PatientProfile.Conventions;
 using Brinotec.Modules.PatientProfile.ViewModels;
 
 namespace Brinotec.Modules.PatientProfile.Views

@@ -20,8 +20,8 @@ namespace Brinotec.Modules.PatientProfile.Views
         public RegisterPatientView()
         {
             this.InitializeComponent();
-            RaceItemsControl.Items.CollectionChanged += SelectedRaceListCollectionChanged;
-            EthnicityItemsControl.Items.CollectionChanged += SelectedEthnicityListCollectionChanged;
+            ((INotifyCollectionChanged)RaceItemsControl.Items).CollectionChanged += SelectedRaceListCollectionChanged;
+            ((INotifyCollectionChanged)EthnicityItemsControl.Items).CollectionChanged += SelectedEthnicityListCollectionChanged;
         }
 
         private void SelectedRaceListCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

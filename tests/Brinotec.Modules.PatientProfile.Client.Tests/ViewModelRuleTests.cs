@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using Brinotec.Common.Models;
+using Brinotec.Modules.PatientProfile.Models;
+using Brinotec.Modules.PatientProfile.ViewModels;
+using Xunit;
+
+namespace Brinotec.Modules.PatientProfile.Client.Tests
+{
+    /// <summary>
+    /// The rules the module's view models apply to what they show. The AutoMapper maps of the
+    /// module are not run here: AutoMapper reflects over every view model member, some of which
+    /// are WPF types Mono does not have.
+    /// </summary>
+    public class ViewModelRuleTests
+    {
+
+        [Fact]
+        public void ProfileShowsRhiStatusLatestLegalSexAndGenderIdentities()
+        {
+            var profile = new PatientsProfile
+            {
+                RHI = new RestrictedHealthInformation { Status = new RhiStatus { Code = "A", Name = "APPROVED" }, ApprovedDate = new DateTime(2020, 1, 2), ApprovingOfficial = "DOE,JANE" },
+                LegalSexDetails = new List<LegalSexDetails>
+                {
+                    new LegalSexDetails { EffectiveDate = new DateTime(2001, 1, 1), Name = new LegalSex { Name = "MALE" } },
+                    new LegalSexDetails { EffectiveDate = new DateTime(2010, 1, 1), Name = new LegalSex { Name = "FEMALE" }, Source = new EligibilityModifiers { Name = "PASSPORT" } },
+                },
+                GenderIdentities = new List<GenderIdentities>
+                {
+                    new GenderIdentities { DateEntered = new DateTime(2010, 1, 1), Name = new GenderIdentity { Code = "F", Name = "WOMAN" }, Other = "X" },
+                    new GenderIdentities { DateEntered = new DateTime(2010, 1, 1), Name = new GenderIdentity { Code = "OTH", Name = "OTHER" }, Other = "TWO-SPIRIT" },
+                    new GenderIdentities { DateEntered = new DateTime(2005, 1, 1), Name = new GenderIdentity { Code = "M", Name = "MAN" } },
+                },
+            };
+            var vm = new SogiViewModel { Demographics = profile };
+            Assert.Equal("APPROVED on " + new DateTime(2020, 1, 2).ToShortDateString() + " by DOE,JANE", vm.RhiStatus);
+            Assert.Equal("FEMALE (PASSPORT)", profile.LegalSex);
+            Assert.Equal("WOMAN\nTWO-SPIRIT (OTH)", profile.GenderIdentity);
+        }
+
+        [Fact]
+        public void DemographicsShortensLongTextsAndShowsTheLatestPhrAccess()
+        {
+            var demographics = new PatientDemographics
+            {
+                LocationOfHome = new string('A', 120),
+                EligibilityModifierReason = new List<EligibilityModifierReason>
+                {
+                    new EligibilityModifierReason { EligibilityModifier = new EligibilityModifiers { Name = "ALPHA" } },
+                    new EligibilityModifierReason { EligibilityModifier = new EligibilityModifiers { Name = "BETA" } },
+                },
+                PhrAccessHistory = new List<PhrAccess>
+                {
+                    new PhrAccess { ID = "1", PhrAccessDate = new DateTime(2019, 3, 7), Access = false },
+                    new PhrAccess { ID = "2", PhrAccessDate = new DateTime(2021, 3, 7), Access = true },
+                },
+            };
+            var vm = new DemographicsViewModel { Demographics = demographics };
+            Assert.Equal(new string('A', 110) + " ....", vm.LocationOfHome);
+            Assert.Equal("(ALPHA, BETA)", vm.PatientEligibilityReasonsTooltip);
+            Assert.Equal("YES on 03/07/2021", vm.PhrAccess);
+            Assert.Null(vm.PhrHandout);
+        }
+
+        [Fact]
+        public void PersonalDetailAddsRaceRowsFromTheLastAndKeepsOne()
+        {
+            var vm = new PersonalDetailEditViewModel();
+            var first = new RaceInformation { RaceId = "1" };
+            vm.SelectedRaceList.Add(first);
+            Assert.False(vm.RemoveRaceCommand.CanExecute(first));
+            vm.AddRaceCommand.Execute(first);
+            var added = vm.SelectedRaceList[1];
+            Assert.Equal("1", added.CollectionMethodId);
+            Assert.False(vm.AddRaceCommand.CanExecute(first));
+            Assert.True(vm.AddRaceCommand.CanExecute(added));
+            Assert.True(vm.RemoveRaceCommand.CanExecute(first));
+        }
+    }
+}
