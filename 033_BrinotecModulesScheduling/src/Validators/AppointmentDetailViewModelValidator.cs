@@ -21,7 +21,7 @@ namespace Brinotec.Modules.Scheduling.Validators
                     .WithName("Other Info");
 
             // This runs as well as the length rule, so one value can produce both messages.
-            Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
+            this.Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
         }
 
         /// <summary>

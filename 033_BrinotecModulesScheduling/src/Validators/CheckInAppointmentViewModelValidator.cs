@@ -22,8 +22,8 @@ namespace Brinotec.Modules.Scheduling.Validators
             RuleFor(vm => vm.SelectedProvider).NotNull().When(x => x.VisitProviderRequired).WithMessage(ValidationResources.RequiredField).WithName("Provider");
             
             // Returns null when no appointment is loaded, so the date checks are skipped.
-            Custom(vm => DateMinMax(vm.CheckinTime, vm, "CheckinTime", "Check-In Time"));
-            Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
+            this.Custom(vm => DateMinMax(vm.CheckinTime, vm, "CheckinTime", "Check-In Time"));
+            this.Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
         }
 
         private static ValidationFailure OtherInfoSpecialCharacters(string otherInfo)

@@ -20,8 +20,8 @@ namespace Brinotec.Modules.Scheduling.Validators
 
             // The checks inside run in order and stop at the first failure, so only one date
             // message shows at a time.
-            Custom(vm => DateMinMax(vm.CheckOutTime, vm, "CheckOutTime", "Check-Out Time"));
-            Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
+            this.Custom(vm => DateMinMax(vm.CheckOutTime, vm, "CheckOutTime", "Check-Out Time"));
+            this.Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
         }
 
         private static ValidationFailure OtherInfoSpecialCharacters(string otherInfo)

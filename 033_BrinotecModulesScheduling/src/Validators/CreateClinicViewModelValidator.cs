@@ -25,7 +25,7 @@ namespace Brinotec.Modules.Scheduling.Validators
             RuleFor(viewModel => viewModel.LengthOfAppointment).NotNull().WithMessage(ValidationResources.RequiredField).NotEmpty().WithMessage(ValidationResources.RequiredField).Must((viewModel, value) => value >= 10).WithMessage(ValidationResources.ValueGreaterThanOrEqualTo, "Length of Appointment", "10").Must((viewModel, value) => value <= 240).WithMessage(ValidationResources.ValueLessThanOrEqualTo, "Length of Appointment", "240").WithName("Length of Appointment");
             // This check runs apart from the LengthOfAppointment rule chain, so a value such as 5
             // gets both the minimum-length failure and the multiple-of failure.
-            Custom(vm => IsLenghtOfAppointmentAMultiple(vm.LengthOfAppointment));
+            this.Custom(vm => IsLenghtOfAppointmentAMultiple(vm.LengthOfAppointment));
 
             RuleFor(viewModel => viewModel.DisplayIncrementsPerHourId).NotNull().WithMessage(ValidationResources.RequiredField).NotEmpty().WithMessage(ValidationResources.RequiredField).WithName("Display Increments Per Hour");
             RuleFor(viewModel => viewModel.MaxOverbooksPerDay).NotNull().WithMessage(ValidationResources.RequiredField).NotEmpty().WithMessage(ValidationResources.RequiredField).Must((viewModel, value) => value >= 0).WithMessage(ValidationResources.ValueGreaterThanOrEqualTo, "Max Overbooks Per Day", "0").WithName("Max Overbooks Per Day");

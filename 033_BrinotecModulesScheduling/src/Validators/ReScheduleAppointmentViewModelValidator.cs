@@ -28,7 +28,7 @@ namespace Brinotec.Modules.Scheduling.Validators
                 Length(2, 155).When(viewModel => !string.IsNullOrEmpty(viewModel.NewAppointmentOtherInfo)).WithMessage(ValidationResources.StringRange).WithName("Other Info");
             // Runs separately from the length rule, so text with a colon or semicolon fails even
             // when its length is valid.
-            Custom(vm => OtherInfoSpecialCharacters(vm.NewAppointmentOtherInfo));
+            this.Custom(vm => OtherInfoSpecialCharacters(vm.NewAppointmentOtherInfo));
         }
 
         private static ValidationFailure OtherInfoSpecialCharacters(string otherInfo)

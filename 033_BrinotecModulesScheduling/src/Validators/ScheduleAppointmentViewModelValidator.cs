@@ -34,7 +34,7 @@ namespace Brinotec.Modules.Scheduling.Validators
                 .WithName("Other Info");
 
             // The character check is independent of length, so one value can produce two failures.
-            Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
+            this.Custom(vm => OtherInfoSpecialCharacters(vm.OtherInfo));
         }
 
 

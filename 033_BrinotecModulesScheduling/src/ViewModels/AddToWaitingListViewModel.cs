@@ -15,7 +15,6 @@ using Brinotec.Client.Infrastructure.Commands;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
-using Brinotec.Common.Shared.Extensions;
 using Brinotec.Modules.Scheduling.Events;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Models;
@@ -208,6 +207,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             IsBusy = true;
 
             ClinicId = clinic.Resource.HospitalLocation.ID;
+            ResourceId = ClinicId;
 
             // GetParameters is passed SetClinicParameters as a callback and may also return
             // parameters directly. Both paths go through SetClinicParameters, which ignores null.

@@ -6,7 +6,6 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using System.Reactive.Linq;
     using System.Windows;
 
-    using Brinotec.Client.Infrastructure.Observables;
     using Brinotec.Client.Infrastructure.ViewModel;
     using Brinotec.Common.Messages;
     using Brinotec.Common.Models;
@@ -19,7 +18,6 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
     using System.ComponentModel.Composition;
     using Brinotec.Client.Infrastructure.Extensions;
-    using Brinotec.Client.Infrastructure.Models;
 
     using Telerik.Windows.Controls;
 

@@ -8,8 +8,6 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using System.Windows;
 
     using Brinotec.Client.Infrastructure.Extensions;
-    using Brinotec.Client.Infrastructure.Models;
-    using Brinotec.Client.Infrastructure.Observables;
     using Brinotec.Common.Messages;
     using Brinotec.Common.Models;
     using Brinotec.Modules.Scheduling.Events;
@@ -18,7 +16,6 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using Brinotec.Modules.Scheduling.Resources;
 
     using Telerik.Windows.Controls;
-    using Brinotec.Client.Infrastructure.Authorization;
 
     /// <summary>
     ///     View model for <see cref="EditWaitingListItemView" />

@@ -55,10 +55,10 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             var letterType = args[1] as string;
             clinicId = args[2] as string;
 
-            var letterTypes = DataQueryService.GetDataItems<LetterType>("LetterType", null).Buffered(500);
+            var letterTypes = DataQueryService.GetDataItems<LetterType>("LetterType", (string)null).Buffered(500);
 
             var letters =
-            (from x in DataQueryService.GetDataItems<Letter>("Letter", null)
+            (from x in DataQueryService.GetDataItems<Letter>("Letter", (string)null)
              where x.Type.ID == letterType
              select x).Buffered(500);
 

@@ -23,13 +23,11 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.Services;
     using Brinotec.Client.Infrastructure.ViewModel;
-    using Brinotec.Common.Exceptions;
     using Brinotec.Common.Messages;
     using Brinotec.Common.Models;
     using Brinotec.Modules.Scheduling.Messages;
     using Brinotec.Modules.Scheduling.Model;
     using Brinotec.Modules.Scheduling.Models;
-    using Brinotec.Modules.Scheduling.Utilities;
     using Brinotec.Modules.Scheduling.Views;
 
     using Telerik.Windows;
@@ -43,6 +41,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
     using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
     using Microsoft.Practices.Prism.Events;
+    using DelegateCommand = Microsoft.Practices.Prism.Commands.DelegateCommand;
 
     #endregion
 
@@ -197,7 +196,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                         this.SelectedAppointments.Clear();
                         // Every case reads DataSource, so it must already be loaded. Only ALL and
                         // NONE update SelectAllChecked; the status cases leave it unchanged.
-                        this.SelectedAppointments.AddRange(this.DataSource.SourceCollection);
+                        this.SelectedAppointments.AddRange(this.DataSource.SourceCollection.Cast<Appointment>());
                         // The guard avoids raising another change notification when the value is
                         // already set.
                         if (!this.SelectAllChecked)
@@ -271,7 +270,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             this.SelectedAppointments.Clear();
 
             if (this.SelectAllChecked)
-                this.SelectedAppointments.AddRange(this.DataSource.SourceCollection);
+                this.SelectedAppointments.AddRange(this.DataSource.SourceCollection.Cast<Appointment>());
         }
 
         #endregion

@@ -250,7 +250,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 {
                     case ("ALL"):
                         SelectedAppointments.Clear();
-                        SelectedAppointments.AddRange(DataSource.SourceCollection);
+                        SelectedAppointments.AddRange(DataSource.SourceCollection.Cast<Appointment>());
                         if (SelectAllChecked != true)
                         {
                             SelectAllChecked = true;
@@ -312,7 +312,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             // selection is rebuilt to match the new checkbox state.
             SelectedAppointments.Clear();
             if (SelectAllChecked)
-                SelectedAppointments.AddRange(DataSource.SourceCollection);
+                SelectedAppointments.AddRange(DataSource.SourceCollection.Cast<Appointment>());
         }
 
         #endregion

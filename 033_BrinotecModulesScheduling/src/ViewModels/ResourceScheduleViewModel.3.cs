@@ -22,6 +22,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using Brinotec.Modules.Scheduling.Models;
     using Brinotec.Modules.Scheduling.Resources;
     using Brinotec.Modules.Scheduling.Views;
+    using ViewNames = Brinotec.Modules.Scheduling.Constants.SchedulingViewNames;
 
     public partial class ResourceScheduleViewModel : ScheduleViewModelBase
     {

@@ -9,27 +9,20 @@ using FluentDateTime;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Microsoft.Practices.Prism.Logging;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Events;
-using Brinotec.Client.Infrastructure.Models;
-using Brinotec.Client.Infrastructure.Navigation;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Common;
 using Brinotec.Common.Messages;
-using Brinotec.Common.ViewModels;
 using Brinotec.Modules.Scheduling.Events;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Model;
 using Brinotec.Modules.Scheduling.Models;
-using Brinotec.Modules.Scheduling.Requests;
 using Brinotec.Modules.Scheduling.Resources;
-using Brinotec.Modules.Scheduling.Schedule.State;
 using Brinotec.Modules.Scheduling.Views;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.ScheduleView;
-using Brinotec.Common.Utilities;
 using Telerik.Windows.Data;
 
 namespace Brinotec.Modules.Scheduling.ViewModels
@@ -202,7 +195,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                     }
                     else
                     {
-                        var message = new EditAppointment
+                        var editMessage = new EditAppointment
                         {
                             PatientId = appointment.AppointmentData.Patient.ID,
                             AppointmentId = appointment.AppointmentData.ID,
@@ -217,7 +210,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                         {
                             if (c.Confirmed)
                             {
-                                ExecuteMessage(message);
+                                ExecuteMessage(editMessage);
                             }
                         });
                     }

@@ -12,6 +12,7 @@ using AutoMapper;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Scheduling.Model;
 using Brinotec.Modules.Scheduling.Models;

@@ -13,14 +13,13 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 	using Telerik.Windows.Controls.ExtensionMethods;
 	using Telerik.Windows.Controls.ScheduleView;
 
-	using Brinotec.Common.Extensions;
 	using Brinotec.Modules.Scheduling.ExtensionMethods;
+	using Brinotec.Client.Infrastructure.Extensions;
 	using Brinotec.Modules.Scheduling.Model;
 	using Brinotec.Modules.Scheduling.Models;
 	using Brinotec.Modules.Scheduling.Resources;
 	using Brinotec.Modules.Scheduling.Services;
 
-	[Export]
 	public partial class ResourceScheduleViewModel : ScheduleViewModelBase
 	{
 		private void ProcessAddClinicView(SchedulingResourceAccess resourceAccess)

@@ -6,10 +6,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Common;
     using Brinotec.Common.Messages;
-    using Brinotec.Common.Model;
-    using Brinotec.Common.UI;
     // ReSharper disable RedundantNameQualifier
-    using Brinotec.Modules.Scheduling.Accessors;
     using Brinotec.Modules.Scheduling.Events;
     // ReSharper restore RedundantNameQualifier
     using Brinotec.Modules.Scheduling.Model;
@@ -94,7 +91,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         {
             // Counts overbooked appointments for one clinic on one calendar day. Only those with a
             // null Status are considered.
-            var apts = Appointments.Where(x => x.AppointmentData.OverBook && x.Start.Date == date.Date && x.AppointmentData.ClinicId == clinicId);
+            var apts = Appointments.Where(x => x.AppointmentData.OverBook == true && x.Start.Date == date.Date && x.AppointmentData.ClinicId == clinicId);
 
             int count = 0;
 
@@ -148,7 +145,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         /// Before showing the error, a dragged waiting-list item is reported as not scheduled, so
         /// the waiting list can restore it.
         /// </summary>
-        private void ShowErrorMessage(string title, string error, ClinicWaitingList waitListItem)
+        private void ShowErrorMessage(string title, string error, ClinicWaitingList waitListItem = null)
         {
             if(waitListItem != null)
             {

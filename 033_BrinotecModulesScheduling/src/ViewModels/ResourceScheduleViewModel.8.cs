@@ -9,8 +9,6 @@ using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
 
 using Brinotec.Client.Infrastructure;
-using Brinotec.Common.ExtensionMethods;
-using Brinotec.Common.Helpers;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Scheduling.ExtensionMethods;

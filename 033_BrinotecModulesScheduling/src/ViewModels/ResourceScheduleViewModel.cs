@@ -20,7 +20,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Modules.Scheduling.Enums;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Model;
 using Brinotec.Modules.Scheduling.Services;
@@ -272,7 +271,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
       this.CreateParallelAppointmentCommand = new DelegateCommand<Object>(this.ExecuteCreateParallelAppointmentCommand, this.CanExecuteCreateParallelAppointmentCommand);
       this.ParallelWalkinAppointmentCommand = new DelegateCommand<Object>(this.ExecuteParallelWalkinAppointmentCommand, this.CanExecuteParallelWalkinAppointmentCommand);
-      this.CanScheduleParallelAppointmentForCommand = new DelegateCommand<Object>(this.ExecuteCanScheduleParallelAppointmentForCommand, this.CanExecuteCanScheduleParallelAppointmentForCommand);
+      this.CanScheduleParallelAppointmentForCommand = new DelegateCommand<Object>(ExecuteCanScheduleParallelAppointmentForCommand, this.CanExecuteCanScheduleParallelAppointmentForCommand);
       this.ScheduleParallelAppointmentForCommand = new DelegateCommand<RadRoutedEventArgs>(this.ExecuteScheduleParallelAppointmentForCommand);
       this.CreateAppointmentCommand = new DelegateCommand<Object>(this.OnCreateAppointment, this.CanExecuteCreateAppointment);
       this.CreateBlockCommand = new DelegateCommand<Object>(this.OnCreateBlock, this.CanExecuteCreateBlock);
@@ -287,14 +286,14 @@ namespace Brinotec.Modules.Scheduling.ViewModels
       this.UndoCancelAppointmentCommand = new DelegateCommand<Object>(this.OnUndoCancelAppointment, this.CanExecuteUndoCancel);
       this.SavingAppointment = new DelegateCommand<AppointmentSavingEventArgs>(this.OnSavingAppointment);
       this.ScheduleAppointmentForCommand = new DelegateCommand<RadRoutedEventArgs>(this.OnScheduleAppointmentFor);
-      this.CanScheduleAppointmentForCommand = new DelegateCommand<Object>(this.OnCanScheduleAppointmentFor, this.CanExecuteScheduleAppointmentFor);
-      this.ViewAppointmentDetailCommand = new DelegateCommand<Object>(this.OnViewAppointmentDetail, this.CanViewAppointmentDetail);
+      this.CanScheduleAppointmentForCommand = new DelegateCommand<Object>(OnCanScheduleAppointmentFor, this.CanExecuteScheduleAppointmentFor);
+      this.ViewAppointmentDetailCommand = new DelegateCommand<Object>(this.OnViewAppointmentDetail, CanViewAppointmentDetail);
       this.FixAppointmentCommand = new DelegateCommand<Object>(this.ExecuteFixAppointmentCommand, this.CanExecuteFixAppointmentCommand);
       // Must exist before the copy and paste commands are created, since they work on this
       // collection.
       this.CopiedPatients = new ObservableCollection<CopiedAppointmentData>();
-      this.CopyPatientCommand = new DelegateCommand<Object>(this.ExecuteCopyPatientCommand, this.CanExecuteCopyPatientCommand);
-      this.CanPastePatientCommand = new DelegateCommand<Object>(this.ExecuteCanPasteCommand, this.CanExecuteCanPasteCommand);
+      this.CopyPatientCommand = new DelegateCommand<Object>(this.ExecuteCopyPatientCommand, CanExecuteCopyPatientCommand);
+      this.CanPastePatientCommand = new DelegateCommand<Object>(ExecuteCanPasteCommand, this.CanExecuteCanPasteCommand);
       this.PastePatientCommand = new DelegateCommand<RadRoutedEventArgs>(this.ExecutePastePatientCommand);
       // The Prism DelegateCommand is fully qualified here because the Telerik namespace also
       // defines a DelegateCommand.
@@ -313,16 +312,16 @@ namespace Brinotec.Modules.Scheduling.ViewModels
       this.NextDateCommand = new Telerik.Windows.Controls.DelegateCommand(this.OnNextDateCommand, this.CanExecuteNextDate);
       this.PreviousDateCommand = new Telerik.Windows.Controls.DelegateCommand(this.OnPreviousDateCommand, this.CanExecutePreviousDate);
 
-      this.PrintPreAppointmentLetterCommand = new DelegateCommand<Object>(this.ExecutePrintPreAppointmentLetterCommand, this.CanExecutePrintPreAppointmentLetterCommand);
-      this.PrintNoShowLetterCommand = new DelegateCommand<Object>(this.ExecutePrintNoShowLetterCommand, this.CanExecutePrintNoShowLetterCommand);
-      this.PrintClinicCancelledLetterCommand = new DelegateCommand<Object>(this.ExecutePrintClinicCancelledLetterCommand, this.CanExecutePrintClinicCancelledLetterCommand);
-      this.PrintPatientCancelledLetterCommand = new DelegateCommand<Object>(this.ExecutePrintPatientCancelledLetterCommand, this.CanExecutePrintPatientCancelledLetterCommand);
-      this.PrintFutureAppointmentLetterCommand = new DelegateCommand<Object>(this.ExecutePrintFutureAppointmentLetterCommand, this.CanExecutePrintFutureAppointmentLetterCommand);
+      this.PrintPreAppointmentLetterCommand = new DelegateCommand<Object>(this.ExecutePrintPreAppointmentLetterCommand, CanExecutePrintPreAppointmentLetterCommand);
+      this.PrintNoShowLetterCommand = new DelegateCommand<Object>(this.ExecutePrintNoShowLetterCommand, CanExecutePrintNoShowLetterCommand);
+      this.PrintClinicCancelledLetterCommand = new DelegateCommand<Object>(this.ExecutePrintClinicCancelledLetterCommand, CanExecutePrintClinicCancelledLetterCommand);
+      this.PrintPatientCancelledLetterCommand = new DelegateCommand<Object>(this.ExecutePrintPatientCancelledLetterCommand, CanExecutePrintPatientCancelledLetterCommand);
+      this.PrintFutureAppointmentLetterCommand = new DelegateCommand<Object>(this.ExecutePrintFutureAppointmentLetterCommand, CanExecutePrintFutureAppointmentLetterCommand);
       this.PrintWellnessHandoutReportCommand = new DelegateCommand<RadRoutedEventArgs>(this.ExecutePrintWellnessHandoutReportCommand);
-      this.CanPrintWellnessHandoutReportCommand = new DelegateCommand<Object>(this.ExecuteCanPrintWellnessHandoutReportCommand, this.CanExecuteCanPrintWellnessHandoutReportCommand);
-      this.PrintRoutingSlipReportCommand = new DelegateCommand<Object>(this.ExecutePrintRoutingSlipReportCommand, this.CanExecutePrintRoutingSlipReportCommand);
+      this.CanPrintWellnessHandoutReportCommand = new DelegateCommand<Object>(this.ExecuteCanPrintWellnessHandoutReportCommand, CanExecuteCanPrintWellnessHandoutReportCommand);
+      this.PrintRoutingSlipReportCommand = new DelegateCommand<Object>(this.ExecutePrintRoutingSlipReportCommand, CanExecutePrintRoutingSlipReportCommand);
 
-      this.SetRemotePatientContextCommand = new DelegateCommand<Object>(this.ExecuteSetRemotePatientContextCommand, this.CanExecuteSetRemotePatientContextCommand);
+      this.SetRemotePatientContextCommand = new DelegateCommand<Object>(this.ExecuteSetRemotePatientContextCommand, CanExecuteSetRemotePatientContextCommand);
     }
 #endregion Constructor
 

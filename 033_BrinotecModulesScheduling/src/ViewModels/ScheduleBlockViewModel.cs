@@ -3,10 +3,9 @@ using System.ComponentModel.Composition;
 using System.Linq.Expressions;
 using System.Windows;
 
-using Brinotec.Common.ExtensionMethods;
-using Brinotec.Common.Helpers;
 using Brinotec.Common.Messages;
 using Brinotec.Modules.Scheduling.ExtensionMethods;
+using FluentDateTime;
 using Brinotec.Modules.Scheduling.Messages;
 
 using Telerik.Windows.Controls;

@@ -12,11 +12,9 @@ using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
-using Brinotec.Modules.Scheduling.Commands;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Model;
 using Brinotec.Modules.Scheduling.Services;
-using Brinotec.Modules.Scheduling.Shared.Messages;
 
 namespace Brinotec.Modules.Scheduling.ViewModels
 {

@@ -7,6 +7,7 @@ using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 
 using Brinotec.Client.Infrastructure;
+using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Modules.Scheduling.Models;
 
 namespace Brinotec.Modules.Scheduling.ViewModels

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Brinotec.Client.Infrastructure.Helpers;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Scheduling.Models;

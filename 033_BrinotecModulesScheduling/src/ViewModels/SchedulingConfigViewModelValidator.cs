@@ -22,7 +22,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
             // A value passes if it divides by 10 or by 15, so 45 and 50 pass but 25 fails; null is
             // left to the required-field rule.
-            Custom(vm => IsLenghtOfAppointmentAMultiple(vm.LengthOfAppointment));
+            this.Custom(vm => IsLenghtOfAppointmentAMultiple(vm.LengthOfAppointment));
 
             RuleFor(viewModel => viewModel.DisplayIncrementsPerHourId)
                 .NotNull().WithMessage(ValidationResources.RequiredField)

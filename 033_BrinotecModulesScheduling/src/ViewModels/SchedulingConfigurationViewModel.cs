@@ -16,7 +16,6 @@ using Brinotec.Client.Infrastructure.Controls.ListBoxEx;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Client.Infrastructure.Services.Model;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common;
 using Brinotec.Infrastructure.Util;

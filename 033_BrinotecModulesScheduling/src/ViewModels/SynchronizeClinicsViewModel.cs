@@ -17,8 +17,6 @@ using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
-using Brinotec.Common.Shared;
-using Brinotec.Common.Utility;
 using Brinotec.Modules.Scheduling.Messages;
 using Brinotec.Modules.Scheduling.Models;
 
@@ -333,7 +331,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 // Only clinics of the current division are kept; active ones are added in batches
                 // of up to 500, each batch sorted by name on its own, so the list as a whole is
                 // ordered only within each batch.
-                DataQueryService.GetDataItems<HospitalLocation>("HospitalLocation", new[] { LocationType, SearchTextAll }).Where(x => x.Institution.ID == AppContext.CurrentDivision.ID)
+                DataQueryService.GetDataItems<HospitalLocation>("HospitalLocation", new[] { "Search", SearchTextAll }).Where(x => x.Institution.ID == AppContext.CurrentDivision.ID)
                                                                             .Buffered(500).Subscribe(x =>
                                                                             {
                                                                                 ClinicSource.AddRange(
@@ -347,7 +345,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             {
                 // Resources are matched to the division through their hospital location, so a
                 // resource whose HospitalLocation or Institution is null throws here.
-                DataQueryService.GetDataItems<SchedulingResource>("SchedulingResource", null).Where(x => x.HospitalLocation.Institution.ID == AppContext.CurrentDivision.ID)
+                DataQueryService.GetDataItems<SchedulingResource>("SchedulingResource", "SearchByDivision", SearchTextAll).Where(x => x.HospitalLocation.Institution.ID == AppContext.CurrentDivision.ID)
                                                                             .Buffered(500).Subscribe(x =>
                                                                             {
                                                                                 ResourceSource.AddRange(

@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using Brinotec.Modules.Scheduling.ViewModels;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Telerik.Windows.Controls;
-using Brinotec.Client.Infrastructure.Interactivity;
 
 namespace Brinotec.Modules.Scheduling.Views
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Client.Infrastructure.Constants;
-using Brinotec.Client.Infrastructure.Interactivity;
 using Telerik.Windows.Controls;
 using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.ViewModels;

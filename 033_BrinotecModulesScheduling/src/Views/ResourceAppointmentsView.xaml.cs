@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using Brinotec.Modules.Scheduling.ViewModels;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Telerik.Windows.Controls;
-using Brinotec.Client.Infrastructure.Interactivity;
 using Telerik.Windows.Controls.GridView;
 
 namespace Brinotec.Modules.Scheduling.Views

@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Brinotec.Client.Infrastructure.Controls;
-using Brinotec.Client.Infrastructure.Interactivity;
-using Brinotec.Client.Infrastructure.Model;
-using Brinotec.Common.Resources;
 using Brinotec.Modules.Scheduling.ViewModels;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Telerik.Windows.Controls;

@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Interactivity;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Client.Infrastructure.Constants;
-using Brinotec.Client.Infrastructure.Interactivity;
 using Brinotec.Modules.Scheduling.ViewModels;
 using Telerik.ReportViewer.Silverlight;
 

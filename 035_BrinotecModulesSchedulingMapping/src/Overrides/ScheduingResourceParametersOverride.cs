@@ -15,6 +15,7 @@ namespace Brinotec.Modules.Scheduling.Mappings.Overrides
             mapping.IgnoreProperty(x => x.Version);
             mapping.IgnoreProperty(x => x.CombinedId);
             mapping.References(x => x.ClinicParameters).Column("HOSPITAL_LOCATION");
+            mapping.Map(x => x.TimeScale).Column("TIME_SCALE");
             mapping.Table("BSDX_RESOURCE");
         }
     }

@@ -6,7 +6,8 @@ namespace Brinotec.Modules.Scheduling.Models
 {
     /// <summary>
     /// A patient appointment in a clinic as the appointment view shows it. BrinotecStatus is
-    /// worked out from Status and the check-in and check-out times.
+    /// worked out from Status and the check-in and check-out times. Two with the same id are the
+    /// same appointment (a refresh brings new instances of the ones the client holds).
     /// </summary>
     public class Appointment : Model<string>
     {
@@ -36,7 +37,7 @@ namespace Brinotec.Modules.Scheduling.Models
 
         public HospitalLocation Clinic { get; set; }
 
-        public Patient Patient { get; set; }
+        public PatientBanner Patient { get; set; }
 
         /// <summary>
         /// The user who made the appointment, else the clerk who entered the patient.
@@ -82,6 +83,17 @@ namespace Brinotec.Modules.Scheduling.Models
                         return BrinotecStatus.CancelledByClinic;
                 }
             }
+        }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as Appointment;
+            return other != null && other.ID == ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID == null ? 0 : ID.GetHashCode();
         }
     }
 }

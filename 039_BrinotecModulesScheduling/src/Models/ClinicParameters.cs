@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Brinotec.Common;
 using Brinotec.Common.Models;
 
@@ -30,9 +31,13 @@ namespace Brinotec.Modules.Scheduling.Models
 
         public bool? ScheduleOnHolidays { get; set; }
 
-        public IList<ClinicProvider> Providers
+        /// <summary>
+        /// A copy of the providers (as ClinicConfigurationParameters.Providers): change them by
+        /// assigning a whole list.
+        /// </summary>
+        public List<ClinicProvider> Providers
         {
-            get { return providers; }
+            get { return providers.ToList(); }
             set { providers = value; }
         }
 

@@ -11,7 +11,7 @@ namespace Brinotec.Modules.Scheduling.Models
     {
         public HospitalLocation Clinic { get; set; }
 
-        public Patient Patient { get; set; }
+        public PatientBanner Patient { get; set; }
 
         public WaitingListPriority Priority { get; set; }
 

@@ -16,7 +16,7 @@ namespace Brinotec.Modules.Scheduling.Models
 
         public HospitalLocation HospitalLocation { get; set; }
 
-        public int? TimeScale { get; set; }
+        public long TimeScale { get; set; }
 
         public string CombinedId
         {

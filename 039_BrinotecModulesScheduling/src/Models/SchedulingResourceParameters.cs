@@ -12,6 +12,9 @@ namespace Brinotec.Modules.Scheduling.Models
 
         public ClinicParameters ClinicParameters { get; set; }
 
+        /// <summary>The length of the clinic's slots in minutes (the resource's TIME_SCALE).</summary>
+        public long TimeScale { get; set; }
+
         public string CombinedId
         {
             get { return ID + "-" + (ClinicParameters == null ? null : ClinicParameters.ID); }

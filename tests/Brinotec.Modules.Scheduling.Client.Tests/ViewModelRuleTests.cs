@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Brinotec.Common.Models;
+using Brinotec.Modules.Scheduling.ExtensionMethods;
+using Brinotec.Modules.Scheduling.Model;
+using Brinotec.Modules.Scheduling.Models;
+using Brinotec.Modules.Scheduling.ViewModels;
+using Telerik.Windows.Controls;
+using Xunit;
+
+namespace Brinotec.Modules.Scheduling.Client.Tests
+{
+    /// <summary>
+    /// The rules the schedule applies before it books, places slots and saves blocks, without
+    /// WPF drawing anything.
+    /// </summary>
+    public class ViewModelRuleTests
+    {
+        private static readonly IResource Clinic = new GroupHeaderModel { ResourceName = "7-10", DisplayName = "PRIMARY CARE", ResourceType = "Resource" };
+
+        [Fact]
+        public void BookingIsAnOverbookOutsideTheBlocksOrWhenTheBlockIsFull()
+        {
+            Assert.False(new OverbookCheck { Allowed = 2, Conflicts = 1 }.IsOverbookRequired());
+            Assert.True(new OverbookCheck { Allowed = 2, Conflicts = 2 }.IsOverbookRequired());
+            Assert.True(new OverbookCheck { Allowed = -1 }.IsOverbookRequired());
+            Assert.True(new OverbookCheck { Allowed = 2, IsPreventAccess = true }.IsOverbookRequired());
+            Assert.True(new OverbookCheck { Allowed = 2, IsHoliday = true }.IsOverbookRequired());
+        }
+
+        [Fact]
+        public void OnlyAMasterOverbookGoesPastTheDayLimitOrOutsideTheBlocks()
+        {
+            string reason;
+            var full = new OverbookCheck { Allowed = 1, Conflicts = 1, Overbook = true, MaxOverbooksPerDay = 2, OverbookCount = 1 };
+            Assert.True(full.CanOverbook(out reason));
+            Assert.Equal("Maximum number of appointments reached. Do you want to continue scheduling?", reason);
+
+            full.OverbookCount = 2;
+            Assert.False(full.CanOverbook(out reason));
+            Assert.Equal("Maximum number of overbooks reached. Unable to schedule appointment.", reason);
+
+            full.MasterOverbook = true;
+            Assert.True(full.CanOverbook(out reason));
+            Assert.Equal("Maximum number of overbooks reached. Would you like to continue.", reason);
+
+            var outside = new OverbookCheck { Allowed = -1, Overbook = true, MaxOverbooksPerDay = 5 };
+            Assert.False(outside.CanOverbook(out reason));
+            Assert.False(outside.CanOverbook(out reason, ScheduleAction.Reschedule));
+            Assert.StartsWith("We are sorry but this slot is at its maximum number of over-books", reason);
+
+            Assert.False(new OverbookCheck { Allowed = 1, Conflicts = 1, MaxOverbooksPerDay = 5 }.CanOverbook(out reason));
+        }
+
+        [Fact]
+        public void ScheduleItemsFollowTheAppointmentStatus()
+        {
+            var item = new ScheduleViewAppointment { Start = DateTime.Today.AddHours(9), AppointmentData = new Appointment() };
+            Assert.True(item.IsScheduled());
+            Assert.False(item.IsInFuture());
+
+            item.AppointmentData.CheckedIn = DateTime.Today.AddHours(9);
+            Assert.True(item.IsCheckedIn());
+            item.AppointmentData.CheckedOut = DateTime.Today.AddHours(10);
+            Assert.True(item.IsCheckedOut());
+
+            item.AppointmentData.Status = new PatientAppointmentStatus { Id = "PC" };
+            Assert.True(item.IsCancelled() && item.IsCancelledBypatient() && !item.IsCancelledByClininc());
+            item.AppointmentData.Status = new PatientAppointmentStatus { Id = "N" };
+            Assert.True(item.IsNoShow());
+
+            Assert.True(new ScheduleViewAppointment { Start = DateTime.Today.AddDays(1) }.IsInFuture());
+        }
+
+        [Fact]
+        public void AccessBlocksAreRepeatedByWeekdayAndHolidaysGetTheirDay()
+        {
+            var sunday = new DateTime(2024, 1, 7);
+            var pattern = new List<AccessBlock>
+                {
+                    new AccessBlock { ID = "1", StartTime = sunday.AddDays(1).AddHours(8), EndTime = sunday.AddDays(1).AddHours(12), Slots = 2, AccessType = new AccessType { Name = "OPEN" } },
+                    new AccessBlock { ID = "2", StartTime = sunday.AddDays(3).AddHours(13), EndTime = sunday.AddDays(3).AddHours(16), Slots = 1, AccessType = new AccessType { Name = "BLOCKED", PreventAccess = true } }
+                };
+            var laterWeek = sunday.AddDays(14);
+            var holidays = new[] { new Holiday { DateTime = laterWeek.AddDays(1), Name = "MARTIN LUTHER KING JR DAY" } };
+
+            List<HolidaySlot> holidaySlots;
+            var slots = ResourceSlotUtility.GetAvailabilitySlots(pattern, laterWeek, laterWeek.AddDays(6), Clinic, holidays, out holidaySlots).Cast<AccessBlockSlot>().ToList();
+
+            Assert.Equal(2, slots.Count);
+            Assert.Equal(laterWeek.AddDays(1).AddHours(8), slots[0].Start);
+            Assert.Equal(laterWeek.AddDays(1).AddHours(12), slots[0].End);
+            Assert.Equal(2, slots[0].NumberOfSlots);
+            Assert.Equal(laterWeek.AddDays(3).AddHours(13), slots[1].Start);
+            Assert.True(slots[1].PreventAccess);
+            Assert.Same(Clinic, slots[0].Resources.Single());
+
+            Assert.Equal(laterWeek.AddDays(1), holidaySlots.Single().Start);
+            Assert.Equal(laterWeek.AddDays(2), holidaySlots.Single().End);
+        }
+
+        [Fact]
+        public void AnAccessBlockStaysWithinOneDayAndOverlapsNoOther()
+        {
+            var day = new DateTime(2024, 1, 8);
+            var others = new[] { new ScheduleViewAppointment { Start = day.AddHours(8), End = day.AddHours(12) } };
+
+            Assert.Null(AvailabilityConfigurationViewModel.CheckBlock(day.AddHours(13), day.AddHours(16), others));
+            Assert.Equal("AccessBlock cannot span mutiple days.", AvailabilityConfigurationViewModel.CheckBlock(day.AddHours(20), day.AddDays(1).AddHours(2), others));
+            Assert.StartsWith("Your changes overlap with existing AccessBlocks", AvailabilityConfigurationViewModel.CheckBlock(day.AddHours(11), day.AddHours(13), others));
+        }
+
+        [Fact]
+        public void FederalHolidaysAlreadyListedAreNotAddedAgain()
+        {
+            var missing = SchedulingFederalHolidayEditViewModel.MissingFederalHolidays(2022, new[] { new Holiday { DateTime = new DateTime(2022, 7, 4) } });
+
+            Assert.Equal(9, missing.Count);
+            Assert.DoesNotContain(missing, x => x.Name == "INDEPENDENCE DAY");
+            Assert.Equal(new DateTime(2021, 12, 31), missing.Single(x => x.Name == "NEW YEARS DAY").DateTime);
+            Assert.Equal(new DateTime(2022, 11, 24), missing.Single(x => x.Name == "THANKSGIVING DAY").DateTime);
+        }
+
+        [Fact]
+        public void TheScheduleLoadsTheDayTheWeekOrTheMonthOfTheSelectedDate()
+        {
+            var state = new SchedulerStateViewModel { SelectedDate = new DateTime(2024, 1, 10, 15, 0, 0) };
+            DateTime start, end;
+
+            state.GetDateRange(out start, out end);
+            Assert.Equal(new DateTime(2024, 1, 10), start);
+            Assert.Equal(new DateTime(2024, 1, 10), end.Date);
+
+            state.CurrentViewMode = ScheduleViewMode.Week;
+            state.GetDateRange(out start, out end);
+            Assert.Equal(new DateTime(2024, 1, 7), start);
+            Assert.Equal(new DateTime(2024, 1, 13), end.Date);
+
+            state.CurrentViewMode = ScheduleViewMode.Month;
+            state.GetDateRange(out start, out end);
+            Assert.Equal(new DateTime(2024, 1, 1), start);
+            Assert.Equal(new DateTime(2024, 1, 31), end.Date);
+        }
+
+        [Fact]
+        public void ClinicUsersTabIsDirtyWhenARightChanges()
+        {
+            var user = new ResourceUserModel { User = new Person { Id = "1" }, CanModifyAppointments = true };
+            var vm = new UsersConfigViewModel { ResourceUsers = new ObservableCollection<ResourceUserModel> { user } };
+            Assert.False(vm.Dirty());
+
+            user.CanOverbook = true;
+            Assert.True(vm.Dirty());
+        }
+    }
+}
