@@ -1,7 +1,5 @@
 using System.ComponentModel.Composition;
 using Brinotec.Client.Infrastructure;
-using Brinotec.Client.Infrastructure.Security;
-using Brinotec.Common.Shared;
 
 namespace Brinotec.Modules.PatientInsurance
 {

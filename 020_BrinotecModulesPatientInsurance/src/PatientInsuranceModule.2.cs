@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Modularity;
 
 namespace Brinotec.Modules.PatientInsurance
 {
-    [ModuleExport(typeof(PatientInsuranceModule))]
     public partial class PatientInsuranceModule : IModule
     {
         /// <summary>

@@ -4,16 +4,7 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Microsoft.Practices.Prism.Modularity;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Common.Shared.Security;
-using Brinotec.Modules.PatientInsurance.Queries.Activate;
-using Brinotec.Modules.PatientInsurance.Shared;
 using Brinotec.Modules.PatientInsurance.Views;
-using Brinotec.Modules.PatientInsurance.Views.Options;
-using Brinotec.Modules.PatientInsurance.Views.Options.Names;
-using Brinotec.Modules.PatientInsurance.Views.PatientInsurance;
-using Brinotec.Modules.PatientInsurance.Views.PatientInsurance.Names;
-using Brinotec.Modules.PatientInsurance.Views.PatientInsuranceFilters;
-using Brinotec.Modules.PatientInsurance.Views.PatientInsuranceFilters.Names;
 
 namespace Brinotec.Modules.PatientInsurance
 {

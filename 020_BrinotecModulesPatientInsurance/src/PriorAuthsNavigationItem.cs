@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
 using Brinotec.Client.Infrastructure;
-using Brinotec.Common.Security;
 
 namespace Brinotec.Modules.PatientInsurance
 {

@@ -4,66 +4,82 @@
 
 -- AG_ALTERNATE_RESOURCE_VIEW: every coverage of a patient (AlternateResource, PatientBenefits.AlternateResources),
 -- keyed "<record id>:<insurer>:<file>" (the record id comes first, the client opens the record by it); TYPE tells
--- the file it comes from.
+-- the file it comes from. The file marks are the ones the insurance reports (001) look for in the key: "MC" Medicare,
+-- "MD" Medicaid, "R" railroad, "P" private. SUBSCRIBER is the name on the card, INSURER_NAME the insurer's.
 create view bmw_bsf_vw.ag_alternate_resource_view as
     select m.ien || ':' || coalesce(m.insurer_pointer::text, '') || ':MCR' as rowid, m.patient_name as patient,
-           m.insurer_pointer as insurer, 'MEDICARE'::varchar(255) as type, m.medicare_number as policy_number
+           m.insurer_pointer as insurer, 'MEDICARE'::varchar(255) as type, m.medicare_number as policy_number,
+           m.medicare_name as subscriber, n.name as insurer_name
     from bmw.medicare_eligible m
+    left join bmw.insurer n on n.ien = m.insurer_pointer
     union all
     select r.ien || ':' || coalesce(r.insurer_pointer::text, '') || ':RR', r.patient_name, r.insurer_pointer, 'RAIL ROAD',
-           r.railroad_number
+           r.railroad_number, r.railroad_name, n.name
     from bmw.railroad_eligible r
+    left join bmw.insurer n on n.ien = r.insurer_pointer
     union all
-    select d.ien || ':' || coalesce(d.insurer_pointer::text, '') || ':MCD', d.patient_name, d.insurer_pointer, 'MEDICAID',
-           d.medicaid_number
+    select d.ien || ':' || coalesce(d.insurer_pointer::text, '') || ':MD', d.patient_name, d.insurer_pointer, 'MEDICAID',
+           d.medicaid_number, d.medicaid_name, n.name
     from bmw.medicaid_eligible d
+    left join bmw.insurer n on n.ien = d.insurer_pointer
     union all
     select i.rowid || ':' || coalesce(i.insurer::text, '') || ':PVT', i.private_insurance_eligible, i.insurer, 'PRIVATE',
-           coalesce(i.policy_number, h.policy_number)
+           coalesce(i.policy_number, h.policy_number), i.name_of_insured, n.name
     from bmw.insurer_9000006c9000006_11 i
     left join bmw.policy_holder h on h.ien = i.policy_holder
+    left join bmw.insurer n on n.ien = i.insurer
     union all
     select w.rowid || ':' || coalesce(w.entity::text, '') || ':WC', w.workmans_compensation, w.entity, 'WORKMANS COMPENSATION',
-           w.claim_number
+           w.claim_number, null, n.name
     from bmw.date_of_wc_injury_9000042c9000042_11 w
+    left join bmw.insurer n on n.ien = w.entity
     union all
     select t.rowid || ':' || coalesce(t.insurer::text, '') || ':TPL', t.third_party_liability, t.insurer, 'THIRD PARTY LIABILITY',
-           t.policy_number
+           t.policy_number, t.responsible_party_name, n.name
     from bmw.date_of_injury_9000041c9000041_0101 t
+    left join bmw.insurer n on n.ien = t.insurer
     union all
     select g.rowid || ':' || coalesce(g.guarantor0_checking_in_insurer_file::text, '') || ':GUR', g.guarantor,
-           g.guarantor0_checking_in_insurer_file, 'GUARANTOR', g.reference_number
-    from bmw.guarantor_9000043c9000043_0101 g;
+           g.guarantor0_checking_in_insurer_file, 'GUARANTOR', g.reference_number, null, n.name
+    from bmw.guarantor_9000043c9000043_0101 g
+    left join bmw.insurer n on n.ien = g.guarantor0_checking_in_insurer_file;
 
--- AG_RESOURCE_ELIGIBILITY_VIEW: the eligibility periods of those coverages, PARENT_ID naming the coverage.
--- (A private, injury or guarantor record is its own period.)
+-- AG_RESOURCE_ELIGIBILITY_VIEW: the eligibility periods of those coverages, PARENT_ID naming the coverage, COVERAGE
+-- its part or plan. (A private, injury or guarantor record is its own period.)
 create view bmw_bsf_vw.ag_resource_eligibility_view as
     select 'MCR:' || e.rowid as rowid, e.medicare_eligible || ':' || coalesce(m.insurer_pointer::text, '') || ':MCR' as parent_id,
-           e.elig__date as start_date, e.elig__end_date as end_date
+           e.elig__date as start_date, e.elig__end_date as end_date, e.coverage_type as coverage
     from bmw.eligibility_9000003c9000003_11 e
     join bmw.medicare_eligible m on m.ien = e.medicare_eligible
     union all
-    select 'RR:' || e.rowid, e.railroad_eligible || ':' || coalesce(r.insurer_pointer::text, '') || ':RR', e.elig__date, e.elig__end_date
+    select 'RR:' || e.rowid, e.railroad_eligible || ':' || coalesce(r.insurer_pointer::text, '') || ':RR', e.elig__date, e.elig__end_date,
+           e.coverage_type
     from bmw.eligibility_9000005c9000005_11 e
     join bmw.railroad_eligible r on r.ien = e.railroad_eligible
     union all
-    select 'MCD:' || e.rowid, e.medicaid_eligible || ':' || coalesce(d.insurer_pointer::text, '') || ':MCD', e.elig__date, e.elig__end_date
+    select 'MCD:' || e.rowid, e.medicaid_eligible || ':' || coalesce(d.insurer_pointer::text, '') || ':MD', e.elig__date, e.elig__end_date,
+           e.coverage_type
     from bmw.eligibility_dates_9000004c9000004_11 e
     join bmw.medicaid_eligible d on d.ien = e.medicaid_eligible
     union all
-    select 'PVT:' || i.rowid, i.rowid || ':' || coalesce(i.insurer::text, '') || ':PVT', i.elig__date, i.elig__end_date
+    select 'PVT:' || i.rowid, i.rowid || ':' || coalesce(i.insurer::text, '') || ':PVT', i.elig__date, i.elig__end_date, c.name
     from bmw.insurer_9000006c9000006_11 i
+    left join bmw.coverage_type c on c.ien = i.coverage
     union all
-    select 'WC:' || w.rowid, w.rowid || ':' || coalesce(w.entity::text, '') || ':WC', w.effective_date, w.expiration_date
+    select 'WC:' || w.rowid, w.rowid || ':' || coalesce(w.entity::text, '') || ':WC', w.effective_date, w.expiration_date, null
     from bmw.date_of_wc_injury_9000042c9000042_11 w
     union all
-    select 'TPL:' || t.rowid, t.rowid || ':' || coalesce(t.insurer::text, '') || ':TPL', t.effective_date, t.ending_date
+    select 'TPL:' || t.rowid, t.rowid || ':' || coalesce(t.insurer::text, '') || ':TPL', t.effective_date, t.ending_date, null
     from bmw.date_of_injury_9000041c9000041_0101 t
     union all
     select 'GUR:' || e.rowid, g.rowid || ':' || coalesce(g.guarantor0_checking_in_insurer_file::text, '') || ':GUR', e.effective_date,
-           e.ending_date
+           e.ending_date, null
     from bmw.effective_date_9000043_0101c9000043_0111 e
     join bmw.guarantor_9000043c9000043_0101 g on g.rowid = e.guarantor_9000043c9000043_0101;
+
+-- The same two views under schema BMW, where the young patients report (001 YNGReport) reads them.
+create view bmw.ag_alternate_resource_view as select * from bmw_bsf_vw.ag_alternate_resource_view;
+create view bmw.ag_resource_eligibility_view as select * from bmw_bsf_vw.ag_resource_eligibility_view;
 
 -- AG_ALTERNATE_RESOURCE_DETAIL_VIEW (ResourceSequenceItem): the coverages a patient can put in a sequence, one row
 -- an eligibility period (RECORD_PTR names it), and the entries of each sequence group, which carry the group's id

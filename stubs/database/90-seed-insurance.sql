@@ -12,10 +12,15 @@ insert into bmw.va_patient (ien, name, date_of_birth, social_security_number, se
     (301, 'INSURED,ALICE', date '1950-03-04', '666000301', 'F', '12 ELM ST', 'PHOENIX', 4, '85003'),
     (302, 'UNINSURED,BOB', date '1980-06-07', '666000302', 'M', '34 OAK ST', 'TUCSON', 4, '85702'),
     (303, 'RAILWAY,CAROL', date '1948-09-10', '666000303', 'F', '56 PINE ST', 'MESA', 4, '85201');
-insert into bmw.patient (ien, name, datetime_of_last_update, date_of_last_update, date_of_last_reg__update, outpt_medrr_release_date) values
-    (301, 301, timestamp '2024-01-02 03:04:05', date '2024-01-02', date '2024-01-02', date '2024-01-02'),
-    (302, 302, timestamp '2024-01-02 03:04:05', date '2024-01-02', date '2024-01-02', date '2024-01-02'),
-    (303, 303, timestamp '2024-01-02 03:04:05', date '2024-01-02', date '2024-01-02', date '2024-01-02');
+-- Registered as the registration screen leaves a patient (established and updated by user 1, eligibility
+-- status D, a health record at division 500), so their record opens and its checks run.
+insert into bmw.patient (ien, name, datetime_of_last_update, date_of_last_update, date_of_last_reg__update, outpt_medrr_release_date,
+                         date_established, userlast_update, establishing_user, eligibility_status, classificationbeneficiary) values
+    (301, 301, current_date, current_date, current_date, date '2024-01-02', date '2024-01-02', 1, 1, 'D', 1),
+    (302, 302, current_date, current_date, current_date, date '2024-01-02', date '2024-01-02', 1, 1, 'D', 1),
+    (303, 303, current_date, current_date, current_date, date '2024-01-02', date '2024-01-02', 1, 1, 'D', 1);
+insert into bmw.health_record_no__9000001c9000001_41 (rowid, ien, patient, health_record_fac, health_record_no_) values
+    ('301||1', '1', 301, 500, '000301'), ('302||1', '1', 302, 500, '000302'), ('303||1', '1', 303, 500, '000303');
 
 -- The railroad retirement board and a state Medicaid program, and the plans.
 insert into bmw.insurer (ien, name, long_name, insurer_type, street, city, state, zip, status, screen_display, type_of_insurer) values

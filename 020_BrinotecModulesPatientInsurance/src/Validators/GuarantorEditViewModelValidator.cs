@@ -6,7 +6,6 @@ using FluentValidation;
 using FluentValidation.Results;
 
 using Brinotec.Common.Models;
-using Brinotec.Common.Utilities;
 using Brinotec.Modules.PatientInsurance.Resources;
 using Brinotec.Modules.PatientInsurance.ViewModels;
 
@@ -49,7 +48,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                 .WithMessage(ValidationResources.ValueLaterThanOrEqualTo, "Date of Birth", string.Format("{0:d}", DateTime.Today.AddYears(-150)))
                 .WithName("Date of Birth");
 
-            Custom(ValidateEligibilities);
+            this.Custom(ValidateEligibilities);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System;
 using FluentValidation;
 using FluentValidation.Results;
 
-using Brinotec.Common.Extensions;
 using Brinotec.Modules.PatientInsurance.ViewModels;
 using Brinotec.Modules.PatientInsurance.Resources;
 
@@ -26,7 +25,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             
             // The end date is optional; it is checked only when present, against bounds taken from
             // the same view model.
-            Custom(viewModel => EndDateMinMaxRule(viewModel.EndDate, viewModel));
+            this.Custom(viewModel => EndDateMinMaxRule(viewModel.EndDate, viewModel));
         }
 
         private static ValidationFailure EndDateMinMaxRule(DateTime? date, GuarantorEligibilityViewModel viewModel)

@@ -1,9 +1,7 @@
 using FluentValidation;
 using FluentValidation.Results;
-using Brinotec.Common.Helpers;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Modules.PatientInsurance.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,7 +75,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
 
             // Runs after the field rules and reports under EntityErrorIdentifier, so the failure
             // is tied to the whole entity rather than one property.
-            Custom(ValidateEligibilities);
+            this.Custom(ValidateEligibilities);
         }
 
         private static ValidationFailure ValidateEligibilities(MedicaidEditViewModel viewModel)

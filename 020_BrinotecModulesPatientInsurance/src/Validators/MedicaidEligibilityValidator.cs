@@ -17,12 +17,12 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                 .GreaterThan(DateTime.Parse("1/1/1960")).WithMessage(ValidationResources.ValueLaterThan, "Start Date", "1/1/1960")
                 .LessThanOrEqualTo(DateTime.Today.AddYears(2)).WithMessage(ValidationResources.ValueEarlierThanOrEqualTo, "Start Date", DateTime.Today.AddYears(2).ToShortDateString()).WithName("Start Date");
 
-            Custom(ValidateStartAndEndDates);
+            this.Custom(ValidateStartAndEndDates);
             // StartDate is DateTime and EndDate is DateTime?, so these two calls pick different
             // DateMinAndMax overloads. Each Custom call reports at most one failure.
-            Custom(viewModel => DateAlreadyExist(viewModel.StartDate, viewModel));
-            Custom(viewModel => DateMinAndMax(viewModel.StartDate, viewModel));
-            Custom(viewModel => DateMinAndMax(viewModel.EndDate, viewModel));
+            this.Custom(viewModel => DateAlreadyExist(viewModel.StartDate, viewModel));
+            this.Custom(viewModel => DateMinAndMax(viewModel.StartDate, viewModel));
+            this.Custom(viewModel => DateMinAndMax(viewModel.EndDate, viewModel));
         }
 
         private static ValidationFailure ValidateStartAndEndDates(MedicaidEligibilityViewModel viewModel)

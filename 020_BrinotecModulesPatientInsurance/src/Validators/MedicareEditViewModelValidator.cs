@@ -90,17 +90,17 @@ namespace Brinotec.Modules.PatientInsurance.Validators
 
             // These checks run on the whole view model after the property rules above. Each
             // returns null to pass or a single failure.
-            Custom(MbiOrHicn);
-            Custom(ValidateEligibilities);
+            this.Custom(MbiOrHicn);
+            this.Custom(ValidateEligibilities);
   
-            Custom(ValidateStartAndEndDates);
+            this.Custom(ValidateStartAndEndDates);
             // Each date is checked against the view model's MinDate and TodayDate, and both bounds
             // are inclusive. Nullable dates that are empty pass; MedReleaseDate is not nullable
             // and is always checked.
-            Custom(viewModel => NullableDateMinMax(viewModel.MedicareDateOfBirth, viewModel, "MedicareDateOfBirth", "Date of Birth"));
-            Custom(viewModel => NullableDateMinMax(viewModel.DateMedicareCcWasObtained, viewModel, "DateMedicareCcWasObtained", "Date Card Copy Was Obtained"));
-            Custom(viewModel => DateMinMax(viewModel.MedReleaseDate, viewModel, "MedReleaseDate", "Medicare Release Date"));
-            Custom(viewModel => NullableDateMinMax(viewModel.MgrSigObtained, viewModel, "MgrSigObtained", "IMP MSG FORM SIGN OBTAINED"));
+            this.Custom(viewModel => NullableDateMinMax(viewModel.MedicareDateOfBirth, viewModel, "MedicareDateOfBirth", "Date of Birth"));
+            this.Custom(viewModel => NullableDateMinMax(viewModel.DateMedicareCcWasObtained, viewModel, "DateMedicareCcWasObtained", "Date Card Copy Was Obtained"));
+            this.Custom(viewModel => DateMinMax(viewModel.MedReleaseDate, viewModel, "MedReleaseDate", "Medicare Release Date"));
+            this.Custom(viewModel => NullableDateMinMax(viewModel.MgrSigObtained, viewModel, "MgrSigObtained", "IMP MSG FORM SIGN OBTAINED"));
         }
 
         /// <summary>

@@ -32,12 +32,12 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             RuleFor(model => model.Plan).NotNull().When(model => model.IsDCoverageType)
                 .WithMessage(ValidationResources.DoubleRequiredField, "Plan", "D Coverage").WithName("Plan");
 
-            Custom(ValidateStartAndEndDates);
+            this.Custom(ValidateStartAndEndDates);
             // StartDate overload choice depends on its declared type; a DateTime start date takes
             // the non-nullable overload and is always checked against the eligibility window.
-            Custom(viewModel => DateMinMax(viewModel.StartDate, viewModel, true, "StartDate", "Start Date"));
-            Custom(viewModel => DateMinMax(viewModel.EndDate, viewModel, true, "EndDate", "End Date"));
-            Custom(viewModel => DateMinMax(viewModel.DateOfBirth, viewModel, false, "DateOfBirth", "Date of Birth"));
+            this.Custom(viewModel => DateMinMax(viewModel.StartDate, viewModel, true, "StartDate", "Start Date"));
+            this.Custom(viewModel => DateMinMax(viewModel.EndDate, viewModel, true, "EndDate", "End Date"));
+            this.Custom(viewModel => DateMinMax(viewModel.DateOfBirth, viewModel, false, "DateOfBirth", "Date of Birth"));
         }
 
         private static ValidationFailure ValidateStartAndEndDates(MedicareEligibilityViewModel viewModel)

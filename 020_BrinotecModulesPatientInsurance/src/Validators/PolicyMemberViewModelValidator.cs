@@ -17,7 +17,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // Insured Name is required only while ID is null or empty. Once an ID is set, a
             // missing Member passes.
             RuleFor(viewModel => viewModel.Member).NotNull().WithMessage(ValidationResources.RequiredField).WithName("Insured Name").When(viewModel => string.IsNullOrEmpty(viewModel.ID));
-            Custom(EligibilityEndDateAfterStart);
+            this.Custom(EligibilityEndDateAfterStart);
         }
 
         private static ValidationFailure EligibilityEndDateAfterStart(PolicyMemberViewModel viewModel)

@@ -62,7 +62,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
 
             // Cross-field rule: a failure is raised only when an end date exists and the start
             // date is strictly after it, so equal start and end dates pass.
-            Custom(ValidateStartAndEndDates);
+            this.Custom(ValidateStartAndEndDates);
         }
 
         private static ValidationFailure ValidateStartAndEndDates(PrivateInsuranceEditViewModel viewModel)

@@ -34,17 +34,17 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             RuleFor(x => x.PrefixId).NotEmpty().When(viewModel => !string.IsNullOrEmpty(viewModel.RailroadNumber)).WithMessage(ValidationResources.RequiredField).NotNull().When(viewModel => !string.IsNullOrEmpty(viewModel.RailroadNumber)).WithMessage(ValidationResources.RequiredField).WithName("Prefix");
 
             // Whole-entity rules report under EntityErrorIdentifier, not a single field.
-            Custom(MbiOrHicn);
+            this.Custom(MbiOrHicn);
 
-            Custom(ValidateEligibilities);
+            this.Custom(ValidateEligibilities);
 
             // Runs beside the per-date range checks, so one bad date can raise both a range error
             // and an ordering error.
-            Custom(ValidateStartAndEndDates);
+            this.Custom(ValidateStartAndEndDates);
 
-            Custom(viewModel => DateMinMax(viewModel.RailroadDateOfBirth, viewModel, "RailroadDateOfBirth", "Date of Birth"));
+            this.Custom(viewModel => DateMinMax(viewModel.RailroadDateOfBirth, viewModel, "RailroadDateOfBirth", "Date of Birth"));
 
-            Custom(viewModel => DateMinMax(viewModel.DateRailroadCcWasObtained, viewModel, "DateRailroadCcWasObtained", "Date Obtained"));
+            this.Custom(viewModel => DateMinMax(viewModel.DateRailroadCcWasObtained, viewModel, "DateRailroadCcWasObtained", "Date Obtained"));
         }
 
         /// <summary>

@@ -38,12 +38,12 @@ namespace Brinotec.Modules.PatientInsurance.Validators
 
             // These custom checks run in addition to the rules above, so Start Date can report
             // both a fixed-range failure and an eligibility-range failure.
-            Custom(viewModel => DateMinMax(viewModel.StartDate, viewModel, true, "StartDate", "Start Date"));
-            Custom(viewModel => DateMinMax(viewModel.EndDate, viewModel, true, "EndDate", "End Date"));
-            Custom(viewModel => DateMinMax(viewModel.DateOfBirth, viewModel, false, "DateOfBirth", "Date of Birth"));
+            this.Custom(viewModel => DateMinMax(viewModel.StartDate, viewModel, true, "StartDate", "Start Date"));
+            this.Custom(viewModel => DateMinMax(viewModel.EndDate, viewModel, true, "EndDate", "End Date"));
+            this.Custom(viewModel => DateMinMax(viewModel.DateOfBirth, viewModel, false, "DateOfBirth", "Date of Birth"));
             // Runs after the per-date range checks and adds at most one failure about date
             // ordering.
-            Custom(ValidateStartAndEndDates);
+            this.Custom(ValidateStartAndEndDates);
         }
 
         /// <summary>

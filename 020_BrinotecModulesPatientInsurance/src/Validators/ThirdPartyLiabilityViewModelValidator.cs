@@ -83,10 +83,10 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // Custom runs on the whole model rather than one property, so the failure is attached
             // to the property name passed in here. That name must match the view model property
             // for the error to show against the End Date field.
-            Custom(viewModel => ValidateStartAndEndDates(viewModel.EffectiveDate, viewModel.EndingDate, "EndingDate",
+            this.Custom(viewModel => ValidateStartAndEndDates(viewModel.EffectiveDate, viewModel.EndingDate, "EndingDate",
                     string.Format(ValidationResources.ValueLaterThanOrEqualTo, "End Date" , "Effective Date")));
 
-            Custom(viewModel => ValidateStartAndEndDates(viewModel.DisabilityStartDate, viewModel.WorkReturnAuthDate, "WorkReturnAuthDate", 
+            this.Custom(viewModel => ValidateStartAndEndDates(viewModel.DisabilityStartDate, viewModel.WorkReturnAuthDate, "WorkReturnAuthDate", 
                     string.Format(ValidationResources.ValueLaterThanOrEqualTo, "Authorized To Return To Work", "Disability Date")));
         }
 

@@ -11,7 +11,6 @@ using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common;
-using Brinotec.Common.Extensions;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientInsurance.Messages;
@@ -697,7 +696,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 // CombineLatest waits until each source has produced a value and then calls the
                 // handler again on every later emission. If a source emits more than once, the
                 // form is re-populated and dirty tracking restarts.
-                Observable.CombineLatest(
+                Observable.CombineLatest<object>(
                     Ref.AuthorizationStatus,
                     Ref.AuthorizationType,
                     DataQueryService.GetDataItem<PriorAuthorization>("PriorAuthorization", PriorAuthorizationId, true, 5)
@@ -730,7 +729,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 
                 CanGoBack = true;  
                 
-                Observable.CombineLatest(
+                Observable.CombineLatest<object>(
                     Ref.AuthorizationStatus,
                     Ref.AuthorizationType,
                     DataQueryService.GetDataItem<PriorAuthorization>("PriorAuthorization", PriorAuthorizationId, true, 5)
@@ -1261,5 +1260,21 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             }
         }
         #endregion
+
+        /// <summary>
+        /// Patients whose name, HRN or SSN match the text (Patients/Search).
+        /// </summary>
+        private void OnSearchPatientCommand(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<PatientSearch>("Patients", "Search", SearchResults.Text(args)), args, PatientSearchResults);
+        }
+
+        /// <summary>
+        /// Insurers whose name, long name, tax id or control number match the text (Insurer/Search).
+        /// </summary>
+        private void OnInsurerSearchCommand(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
+        }
     }
 }

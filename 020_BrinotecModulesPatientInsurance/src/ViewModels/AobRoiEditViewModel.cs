@@ -8,11 +8,11 @@ using Brinotec.Common.Models;
 using Brinotec.Modules.PatientInsurance.Messages;
 using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Client.Infrastructure.UI.Dialogs;
 using Brinotec.Modules.PatientInsurance.Resources;
 using System.Reactive.Linq;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
+using Microsoft.Practices.Prism.Regions;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels
 {
@@ -90,6 +90,20 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
       }
     }
 
+    /// <summary>
+    /// Lists the patient's earlier AOB and ROI dates (newest first), then starts tracking edits so
+    /// that a changed date is saved.
+    /// </summary>
+    public override void Initialize(NavigationContext navigationContext)
+    {
+      base.Initialize(navigationContext);
+      this.DataQueryService.GetDataItems<AssignmentOfBenefits>("AssignmentOfBenefits", this.PatientId).Buffered(500)
+          .Subscribe(items => this.AssignmentOfBenefits.AddRange(items));
+      this.DataQueryService.GetDataItems<ReleaseOfInformation>("ReleaseOfInformation", this.PatientId).Buffered(500)
+          .Subscribe(items => this.ReleaseOfInformations.AddRange(items));
+      this.BeginDirtyTracking();
+    }
+
     public override string ToString()
     {
       return "AOB & ROI";
@@ -124,7 +138,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             {
               // Other screens learn that both AOB and ROI may have changed for this patient before
               // this workspace resets.
-              EventAggregator.Publish<PatientAlternateResourcesChangedEvent>(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.AOB | AlternateResourceData.ROI));
+              EventAggregator.Publish<PatientAlternateResourcesChangedEvent>(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.AOBandROI));
               this.KeepAlive = false;
               this.PatientWorkspaceService.ResetPatientWorkspace(this.PatientId);
             }

@@ -1273,5 +1273,41 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         private string _Notes;
 
         #endregion
+
+        /// <summary>
+        /// Patients whose name, HRN or SSN match the text (Patients/Search).
+        /// </summary>
+        private void OnPatientSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<PatientSearch>("Patients", "Search", SearchResults.Text(args)), args, PatientSearchResults);
+        }
+
+        /// <summary>
+        /// The people a case can be assigned to, by name, initials or code (PersonSearch/Search); the same search serves every person box below.
+        /// </summary>
+        private void OnAssignedToSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, AssignedToSearchResults);
+        }
+
+        private void OnAssignedBySearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, AssignedBySearchResults);
+        }
+
+        private void OnCompletedBySearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, CompletedBySearchResults);
+        }
+
+        private void OnPersonReceivingSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, PersonReceivingSearchResults);
+        }
+
+        private void OnSubmittedBySearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, SubmittedBySearchResults);
+        }
     }
 }

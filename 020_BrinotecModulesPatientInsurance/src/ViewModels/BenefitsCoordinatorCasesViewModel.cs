@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Prism.Commands;
-using Brinotec.Common.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Modules.PatientInsurance.Models;
@@ -37,7 +36,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             this.LoadStrategy = new DataLoadStrategy
             {
 
-                InitializeOption = DataInitializeOptions.OnActivate,
+                InitializeOption = DataInitializeOptions.InitializeWhenActivated,
                 DataLoadCommand = this.DataLoadCommand
             };
         }

@@ -20,7 +20,6 @@ using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 using System.Windows.Controls;
-using Brinotec.Client.Infrastructure.UIModel;
 using Brinotec.Modules.PatientInsurance.Messages;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels

@@ -13,6 +13,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 
 using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
@@ -471,7 +472,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 return;
             }
 
-            var employerGroupInsurance = this.DataQueryService.GetDataItem<EmployerGroupInsurance>("EmployerGroupInsurance", GroupInsuranceId, refresh: true, priority: 5);
+            var employerGroupInsurance = this.DataQueryService.GetDataItem<EmployerGroupInsurance>("EmployerGroupInsurance", GroupInsuranceId, refresh: true, minutesInCache: 5);
             var visitTypeQuery = this.DataQueryService.GetDataItems<VisitType>("VisitTypes", "Search", "~all").Buffered(500);
 
             // Waits for both the visit type list and the saved record. The mode is inferred from

@@ -6,9 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;
 using Brinotec.Client.Infrastructure.Controls.ListBoxEx;
-using Brinotec.Client.Infrastructure.DataGridFilters;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Common.Logging;
 using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Infrastructure.Util;
 using Microsoft.Practices.Prism;
@@ -16,10 +14,8 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections.ObjectModel;
-using Brinotec.Infrastructure.Validation;
 using System.Windows.Input;
 using Brinotec.Client.Infrastructure.Events;
-using Brinotec.Client.Infrastructure.UseCase;
 using Brinotec.Client.Infrastructure;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels

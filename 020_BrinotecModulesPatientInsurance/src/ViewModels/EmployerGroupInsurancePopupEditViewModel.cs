@@ -14,6 +14,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
     using Brinotec.Modules.PatientInsurance.Models;
     using Brinotec.Modules.PatientInsurance.Resources;
 
+    using Brinotec.Client.Infrastructure;
     using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.Events;
     using Brinotec.Modules.PatientInsurance.Messages;

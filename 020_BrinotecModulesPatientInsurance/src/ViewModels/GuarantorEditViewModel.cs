@@ -13,7 +13,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Client.Infrastructure.Commands;
-using Brinotec.Client.Infrastructure.Modularity;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Common;
 using Brinotec.Client.Infrastructure;
@@ -21,7 +20,6 @@ using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Client.Infrastructure.Events;
 using Telerik.Windows.Controls;
 using System.Collections.ObjectModel;
-using Brinotec.Client.Infrastructure.EventArgs;
 using Brinotec.Client.Infrastructure.Extensions;
 using Microsoft.Practices.Prism;
 using Brinotec.Modules.PatientInsurance.Messages;
@@ -286,7 +284,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
             if (selectedInsurer.Type == "PATIENT")
             {
-                DateOfBirth = selectedInsurer.DateOfBirth;
+                DateOfBirth = selectedInsurer.DateOfBirth.GetValueOrDefault();
                 if (selectedInsurer.Sex != null)
                 {
                     GenderId = selectedInsurer.Sex.Id;
@@ -744,7 +742,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 var getGuarantorFromServerQuery =
                     DataQueryService.GetDataItem<Guarantor>("Guarantor", InsuranceId);
                 var resultStream =
-                    Observable.CombineLatest(Ref.Sex, Ref.Relationship, Ref.State, getGuarantorFromServerQuery);
+                    Observable.CombineLatest<object>(Ref.Sex, Ref.Relationship, Ref.State, getGuarantorFromServerQuery);
                 resultStream.Subscribe(xlist =>
                     {
                         GenderList = xlist[0] as List<ReferenceData>;
@@ -764,7 +762,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 var getGuarantorInsurerQuery =
                     DataQueryService.GetDataItem<GuarantorInsurer>("GuarantorInsurer", AddInsurerId, false);
                 var resultStream =
-                    Observable.CombineLatest(Ref.Sex, Ref.Relationship, Ref.State, getGuarantorInsurerQuery);
+                    Observable.CombineLatest<object>(Ref.Sex, Ref.Relationship, Ref.State, getGuarantorInsurerQuery);
                 resultStream.Subscribe(xlist =>
                     {
                         GenderList = xlist[0] as List<ReferenceData>;
@@ -777,7 +775,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             {
                                 GenderId = GuarantorInsurer.Sex.Id;    
                             }
-                            DateOfBirth = GuarantorInsurer.DateOfBirth;
+                            DateOfBirth = GuarantorInsurer.DateOfBirth.GetValueOrDefault();
                         }
                         // New guarantors open straight into the add-eligibility form.
                         OnAddEligibility("");
@@ -992,5 +990,13 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             ((GuarantorEditViewModelValidator)this.Validator).AddRequiredRules(sites);
         }
         #endregion
+
+        /// <summary>
+        /// Patients, employers and insurers whose name starts with the text (GuarantorInsurer/Search).
+        /// </summary>
+        private void OnGuarantorInsurerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<GuarantorInsurer>("GuarantorInsurer", "Search", SearchResults.Text(args)), args, GuarantorInsurerSearchResults);
+        }
     }
 }

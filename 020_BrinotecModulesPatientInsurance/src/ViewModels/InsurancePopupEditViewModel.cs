@@ -10,8 +10,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Client.Security;
-using Brinotec.Common.Application;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientInsurance.Messages;

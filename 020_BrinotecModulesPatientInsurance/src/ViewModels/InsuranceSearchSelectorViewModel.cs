@@ -229,5 +229,13 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             KeepAlive = false;
             this.PatientWorkspaceService.ResetPatientWorkspace(this.PatientId);
         }
+
+        /// <summary>
+        /// Insurers whose name, long name, tax id or control number match the text (Insurer/Search).
+        /// </summary>
+        private void OnInsurerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
+        }
     }
 }

@@ -10,6 +10,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
     using AutoMapper;
     using Brinotec.Client.Infrastructure.Commands;
     using Brinotec.Client.Infrastructure.Events;
+    using Brinotec.Client.Infrastructure;
     using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.Services;
     using Brinotec.Common.Messages;
@@ -1017,6 +1018,27 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 // Validate once the whole list has changed.
                 Eligibilities = new ObservableCollection<MedicaidEligibility>(copyList);
             });
+        }
+
+        /// <summary>
+        /// Group plans whose name or number contain the text (EmployerGroupInsurance/Search).
+        /// </summary>
+        private void OnGroupInsuranceSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args)), args, GroupInsuranceSearchResults);
+        }
+
+        /// <summary>
+        /// A Medicaid plan is an insurer (MedicaidEligible.Plan): Insurer/Search, as for the insurer box.
+        /// </summary>
+        private void OnPlanSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, PlanSearchResults);
+        }
+
+        private void OnInsurerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
         }
     }
 }

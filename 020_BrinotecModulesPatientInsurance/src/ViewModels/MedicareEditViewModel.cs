@@ -289,7 +289,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             // CombineLatest emits only after all five streams have produced a value. The items in
             // xlist follow the argument order, so reordering the arguments breaks the casts. The
             // completion handler runs once every stream has completed.
-            Observable.CombineLatest(
+            Observable.CombineLatest<object>(
                 Ref.MedicareSuffix,
                 Ref.MedicareBeneficiary,
                 Ref.Sex,
@@ -333,7 +333,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         {
             var insuranceStream = DataQueryService.GetDataItem<Insurer>("Insurer", AddInsurerId, false);
 
-            Observable.CombineLatest(
+            Observable.CombineLatest<object>(
                 Ref.MedicareSuffix,
                 Ref.MedicareBeneficiary,
                 Ref.Sex,
@@ -1276,11 +1276,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                                            // eligibility, survey and profile data for this
                                            // patient.
                                            EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId,
-                                                                                                             AlternateResourceData.MedicareEligibility));
+                                                                                                             AlternateResourceData.Medicare));
                                            EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId,
-                                                                                                             AlternateResourceData.MedicareSurvey));
+                                                                                                             AlternateResourceData.MSP));
                                            EventAggregator.Publish(new PatientProfileChangedEvent(PatientId,
-                                                                                                  ProfileData.OriginalProfile));
+                                                                                                  ProfileData.Profile));
                                            KeepAlive = false;
                                            PatientWorkspaceService.ResetPatientWorkspace(PatientId);
                                        }
@@ -1319,5 +1319,29 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             base.ExecuteCancelCommand();
         }
         #endregion
+
+        /// <summary>
+        /// Group plans whose name or number contain the text (EmployerGroupInsurance/Search).
+        /// </summary>
+        private void OnGroupInsuranceSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args)), args, GroupInsuranceSearchResults);
+        }
+
+        /// <summary>
+        /// Insurers whose name, long name, tax id or control number match the text (Insurer/Search).
+        /// </summary>
+        private void OnInsurerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
+        }
+
+        /// <summary>
+        /// The people who may have completed the survey (PersonSearch/Search).
+        /// </summary>
+        private void OnPersonSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, PersonSearchResults);
+        }
     }
 }

@@ -8,16 +8,12 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Commands;
 
 using Brinotec.Common;
-using Brinotec.Common.Model;
 using Brinotec.Common.Models;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.ViewModel;
 
 using Brinotec.Modules.PatientInsurance.Model;
-using Brinotec.Modules.PatientInsurance.Services;
-using Brinotec.Modules.PatientInsurance.Shared.ViewModelModels;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Modules.PatientInsurance.Shared;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels
 {

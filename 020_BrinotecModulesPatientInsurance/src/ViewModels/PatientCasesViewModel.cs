@@ -12,7 +12,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Commands;
 
 using Brinotec.Common;
-using Brinotec.Common.Model;
 using Brinotec.Common.Models;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Events;

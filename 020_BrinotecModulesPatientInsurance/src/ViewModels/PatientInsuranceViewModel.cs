@@ -12,7 +12,6 @@ using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Common;
-using Brinotec.Common.Shared;
 using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Modules.PatientProfile.Models;
 using Microsoft.Practices.Prism.Commands;
@@ -402,8 +401,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels {
 
                     DataSource.Reset ( pat.AlternateResources );
 
-                    AssignmentOfBenefits = pat.CurrentAobDate;
-                    ReleaseOfInformation = pat.CurrentRoiDate;
+                    AssignmentOfBenefits = pat.CurrentAobDate.GetValueOrDefault();
+                    ReleaseOfInformation = pat.CurrentRoiDate.GetValueOrDefault();
 
                     OnDataLoaded ( );
                 },

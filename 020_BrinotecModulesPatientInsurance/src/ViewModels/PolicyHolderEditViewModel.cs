@@ -1023,11 +1023,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             {
                                 if (t.Patient != null)
                                 {
-                                    EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(t.Patient.ID, AlternateResourceData.PrivateInsurance));
+                                    EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(t.Patient.ID, AlternateResourceData.Private));
                                 }
                                 else
                                 {
-                                    EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(t.PatientKey, AlternateResourceData.PrivateInsurance));
+                                    EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(t.PatientKey, AlternateResourceData.Private));
                                 }
                             }
                         }
@@ -1464,6 +1464,38 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 RaisePropertyChanged(() => CardName);
                 Validate();
             }
+        }
+
+        /// <summary>
+        /// Patients whose name, HRN or SSN match the text (Patients/Search): the holder when the holder is a patient.
+        /// </summary>
+        private void OnPolicyHolderPatientSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<PatientSearch>("Patients", "Search", SearchResults.Text(args)), args, PolicyHolderPatientSearchResults);
+        }
+
+        /// <summary>
+        /// Employers whose name or abbreviation match the text (Employer/Search).
+        /// </summary>
+        private void OnEmployerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Employer>("Employer", "Search", SearchResults.Text(args)), args, EmployerResults);
+        }
+
+        /// <summary>
+        /// Group plans whose name or number contain the text (EmployerGroupInsurance/Search).
+        /// </summary>
+        private void OnEmployerGroupSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args)), args, EmployerGroupResults);
+        }
+
+        /// <summary>
+        /// Patients to add as members of the policy (Patients/Search).
+        /// </summary>
+        private void OnSearchPatient(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<PatientSearch>("Patients", "Search", SearchResults.Text(args)), args, PatientSearchResults);
         }
     }
 }

@@ -4,8 +4,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
     using Brinotec.Client.Infrastructure.Events;
     using Brinotec.Client.Infrastructure.ViewModel;
-    using Brinotec.Common.Shared;
-    using Brinotec.Modules.PatientInsurance.Shared;    
 
     /// <summary>
     /// MEF exports this type so it can be composed by type.

@@ -18,7 +18,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 
 using Brinotec.Common;
-using Brinotec.Common.Shared;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Events;
@@ -51,7 +50,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
             LoadStrategy = new DataLoadStrategy
             {
-                InitializeOption = DataInitializeOptions.LoadOnNavigatedTo,
+                InitializeOption = DataInitializeOptions.InitializeWhenActivated,
                 DataLoadCommand = DataLoadCommand
             };
         }

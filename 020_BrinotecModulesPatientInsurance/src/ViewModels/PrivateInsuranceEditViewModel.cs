@@ -15,7 +15,6 @@ using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 
 using Brinotec.Common;
-using Brinotec.Common.Interfaces;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 
@@ -24,7 +23,6 @@ using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Modules.PatientInsurance.Resources;
 using Brinotec.Modules.PatientInsurance.Validators;
 
-using Brinotec.Common.Utilities;
 using Brinotec.Modules.PatientProfile.Models;
 
 using Telerik.Windows.Controls;
@@ -507,9 +505,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         public void OnPolicyHolderSearch(AutoCompleteSearchCommandArgs args)
         {
             // args is not null-checked here, unlike the employer searches.
-            var policyHolderName = args.SearchTerm;
+            var policyHolderName = args.SearchText;
             DataQueryService
-                .GetDataItems<PolicyHolder>("PolicyHolder", policyHolderName, AddInsurerId)
+                .GetDataItems<PolicyHolder>("PolicyHolder", "Search", SearchResults.Text(args)).Where(x => x.InsuranceCompany.ID == Insurer.ID)
                 .Buffered(500)
                 .Subscribe(temp =>
                 {
@@ -534,10 +532,10 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         {
             // A null argument or search term becomes an empty string, so the query always receives
             // a string.
-            var groupsStartingWith = (args != null && args.SearchTerm != null) ? args.SearchTerm : string.Empty;
+            var groupsStartingWith = (args != null && args.SearchText != null) ? args.SearchText : string.Empty;
 
             DataQueryService
-                .GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", AddInsurerId, Get<string>(groupsStartingWith))
+                .GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args))
                 .Buffered(500)
                 .Subscribe(temp =>
                 {
@@ -559,8 +557,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
         public void OnEmployerSearch(AutoCompleteSearchCommandArgs args)
         {
-            var query = (args != null && args.SearchTerm != null) ? args.SearchTerm : string.Empty;
-            DataQueryService.GetDataItems<Employer>("Employer", query)
+            var query = (args != null && args.SearchText != null) ? args.SearchText : string.Empty;
+            DataQueryService.GetDataItems<Employer>("Employer", "Search", SearchResults.Text(args))
                 .Buffered(500)
                 .Subscribe(temp =>
                 {
@@ -816,7 +814,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         //Guidelines say just publish the event if that is what is needed
                         EventAggregator.Publish(
                             new PatientAlternateResourcesChangedEvent(PatientId,
-                                                                      AlternateResourceData.Insurance));
+                                                                      AlternateResourceData.Private));
                         // Closing is allowed only after success; on failure the screen stays open
                         // with the entered data.
                         KeepAlive = false;

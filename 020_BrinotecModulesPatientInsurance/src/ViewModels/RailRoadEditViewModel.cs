@@ -6,6 +6,7 @@ using System.Linq;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 using Brinotec.Client.Infrastructure.Commands;
+using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Common;
@@ -509,59 +510,20 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
 
         /// <summary>
-        /// The current cached results are handed to the box immediately, filtered if a predicate is
-        /// given. The server query for up to 10 matches then refreshes the cache for the next
-        /// keystroke.
+        /// Group plans whose name or number contain the text (EmployerGroupInsurance/Search, the
+        /// server's group plan search).
         /// </summary>
         private void OnGroupInsuranceSearch(AutoCompleteSearchCommandArgs args)
         {
-            if (!string.IsNullOrEmpty(args.Parameter))
-            {
-                args.ItemsSource = args.FilterPredicate == null
-                    ? GroupInsuranceSearchResults
-                    : new ObservableCollection<EmployerGroupInsurance>(
-                        GroupInsuranceSearchResults.Where(args.FilterPredicate));
-                args.PopulateComplete();
-
-                base.DataQueryService.GetDataItems<EmployerGroupInsurance>(
-                    "MedicareGroupInsuranceOrTpl",
-                    string.Empty,
-                    false,
-                    args.Parameter,
-                    10)
-                    .Subscribe(i =>
-                    {
-                        List<EmployerGroupInsurance> temp = new List<EmployerGroupInsurance>(i);
-                        GroupInsuranceSearchResults.Clear();
-                        GroupInsuranceSearchResults.AddRange(temp);
-                    });
-            }
+            SearchResults.Fill(base.DataQueryService.GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args)), args, GroupInsuranceSearchResults);
         }
 
         /// <summary>
-        /// Same two-step pattern as the group insurance search: cached results are shown at once,
-        /// and up to 10 insurers are fetched to refresh the cache.
+        /// Insurers whose name, long name, tax id or control number match the text (Insurer/Search).
         /// </summary>
         private void OnInsurerSearch(AutoCompleteSearchCommandArgs args)
         {
-            if (!string.IsNullOrEmpty(args.Parameter))
-            {
-                args.ItemsSource = args.FilterPredicate == null ? InsurerSearchResults : new ObservableCollection<Insurer>(InsurerSearchResults.Where(args.FilterPredicate));
-
-                args.PopulateComplete();
-
-                base.DataQueryService.GetDataItems<Insurer>("Insurer",
-                    string.Empty,
-                    false,
-                    args.Parameter,
-                    10)
-                    .Subscribe(i =>
-                    {
-                        List<Insurer> temp = new List<Insurer>(i);
-                        InsurerSearchResults.Clear();
-                        InsurerSearchResults.AddRange(temp);
-                    });
-            }
+            SearchResults.Fill(base.DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
         }
 
         private void OnAddEligibility(string obj)
@@ -1235,9 +1197,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 {
                     if (res[0].ResponseType == ResponseType.Success)
                     {
-                        EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.RailroadInsurance));
-                        EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.MspSurvey));
-                        EventAggregator.Publish(new PatientProfileChangedEvent(PatientId, ProfileData.Insurance));
+                        EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.Railroad));
+                        EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.MSP));
+                        EventAggregator.Publish(new PatientProfileChangedEvent(PatientId, ProfileData.PatientInsurance));
                         KeepAlive = false;
                         PatientWorkspaceService.ResetPatientWorkspace(PatientId);
                     }
@@ -1261,5 +1223,13 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         }
 
         #endregion
+
+        /// <summary>
+        /// The people who may have completed the survey (PersonSearch/Search).
+        /// </summary>
+        private void OnPersonSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Person>("PersonSearch", "Search", SearchResults.Text(args)), args, PersonSearchResults);
+        }
     }
 }

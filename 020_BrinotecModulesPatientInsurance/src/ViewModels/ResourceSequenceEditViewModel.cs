@@ -20,6 +20,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.Regions;
 
+    using Brinotec.Client.Infrastructure;
     using Brinotec.Client.Infrastructure.Extensions;
     using Brinotec.Client.Infrastructure.Services;
     using Brinotec.Common.Messages;
@@ -319,7 +320,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             // Combines the category reference stream with the per-insurer item stream. Each
             // emission adds the latest insurer to temp, and the category list is reassigned every
             // time. The completion handler only runs once both sources complete.
-            Observable.CombineLatest(Ref.SequenceCategory, item)
+            Observable.CombineLatest<object>(Ref.SequenceCategory, item)
                 .Subscribe(xlist =>
                 {
                     this.SequenceCategories = xlist[0] as List<ReferenceData>;
@@ -473,6 +474,16 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             IsBusy = false;
             this.SetDefaultFocus = true;
             this.SetSecondaryFocus = false;
+        }
+
+        /// <summary>
+        /// A priority picked in the attached list puts that list in priority order.
+        /// </summary>
+        private void OnSequenceSelected(RadRoutedEventArgs args)
+        {
+            var ordered = this.AttachedSequence.OrderBy(x => x.Priority).ToList();
+            this.AttachedSequence.RemoveAll();
+            this.AttachedSequence.AddRange(ordered);
         }
     }
 }

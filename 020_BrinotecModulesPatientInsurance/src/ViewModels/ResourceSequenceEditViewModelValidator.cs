@@ -2,7 +2,6 @@ using System;
 using FluentValidation;
 using FluentValidation.Results;
 using Brinotec.Modules.PatientInsurance.Resources;
-using Brinotec.Utilities.Extensions;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels
 {

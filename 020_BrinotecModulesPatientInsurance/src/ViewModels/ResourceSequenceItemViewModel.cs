@@ -1,13 +1,9 @@
 using System;
 using System.Reactive.Linq;
-using Brinotec.Client.Infrastructure.Utilities;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Client.Infrastructure.Utilities;
 using Brinotec.Modules.PatientInsurance.Models;
-using Brinotec.Utilities.Extensions;
 using Telerik.Windows.Controls.GridView;
 using System.Windows;
-using Entities = Brinotec.Modules.PatientInsurance.Entities;
 using Brinotec.Client.Infrastructure.ViewModel;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels
@@ -89,7 +85,13 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             }
         }
 
+        /// <summary>
+        /// The entry's coverage type, policy number and policy holder, which the validator requires.
+        /// </summary>
+        public string CoverageType { get; set; }
 
+        public string PolicyNumber { get; set; }
 
+        public string PolicyHolder { get; set; }
     }
 }

@@ -523,5 +523,21 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 PatientWorkspaceService.ResetPatientWorkspace(PatientId);
             }
         }
+
+        /// <summary>
+        /// Group plans whose name or number contain the text (EmployerGroupInsurance/Search).
+        /// </summary>
+        private void OnGroupInsuranceSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args)), args, GroupInsuranceSearchResults);
+        }
+
+        /// <summary>
+        /// Insurers whose name, long name, tax id or control number match the text (Insurer/Search).
+        /// </summary>
+        private void OnInsurerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
+        }
     }
 }

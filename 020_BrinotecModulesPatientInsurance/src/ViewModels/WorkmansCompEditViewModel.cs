@@ -7,7 +7,6 @@ using System.Reactive.Linq;
 using Microsoft.Practices.Prism.Commands;
 
 using Brinotec.Client.Infrastructure.Commands;
-using Brinotec.Client.Infrastructure.Models;
 using Microsoft.Practices.Prism.Regions;
 using System.Windows.Input;
 using Brinotec.Common;
@@ -17,13 +16,13 @@ using Brinotec.Common.Messages;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Brinotec.Modules.PatientInsurance.Models;
-using Brinotec.Modules.PatientInsurance.Shared.Models;
 using Brinotec.Modules.PatientInsurance.Messages;
 using FluentValidation;
 using Brinotec.Modules.PatientInsurance.Resources;
 
 using Brinotec.Modules.PatientInsurance.Validators;
 using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure.Extensions;
 
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
@@ -591,7 +590,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 {
                     // The workspace is refreshed only on success. On failure the screen stays open
                     // with the user's edits.
-                    EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.WorkmansComp));
+                    EventAggregator.Publish(new PatientAlternateResourcesChangedEvent(PatientId, AlternateResourceData.WorkmanComp));
                     KeepAlive = false;
                     PatientWorkspaceService.ResetPatientWorkspace(PatientId);
                 }
@@ -613,6 +612,30 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         protected override void AddSiteValidationRules()
         {
            
+        }
+
+        /// <summary>
+        /// Group plans whose name or number contain the text (EmployerGroupInsurance/Search).
+        /// </summary>
+        private void OnGroupInsuranceSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args)), args, GroupInsuranceSearchResults);
+        }
+
+        /// <summary>
+        /// Employers whose name or abbreviation match the text (Employer/Search).
+        /// </summary>
+        private void OnEmployerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Employer>("Employer", "Search", SearchResults.Text(args)), args, EmployerSearchResults);
+        }
+
+        /// <summary>
+        /// Insurers whose name, long name, tax id or control number match the text (Insurer/Search).
+        /// </summary>
+        private void OnInsurerSearch(AutoCompleteSearchCommandArgs args)
+        {
+            SearchResults.Fill(DataQueryService.GetDataItems<Insurer>("Insurer", "Search", SearchResults.Text(args)), args, InsurerSearchResults);
         }
     }
 }

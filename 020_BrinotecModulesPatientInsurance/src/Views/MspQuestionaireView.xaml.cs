@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Client.Infrastructure.Core;
 
 namespace Brinotec.Modules.PatientInsurance.Views
 {

@@ -3,13 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Client.Infrastructure.Core;
-using Brinotec.Client.Infrastructure.ServiceLocator;
-using Brinotec.Common.Shared.Entities.Clinical;
-using Brinotec.Common.Shared.Enums;
 using Brinotec.Modules.PatientInsurance.Events;
-using Brinotec.Modules.PatientInsurance.ViewModels.Convertors;
-using Brinotec.Modules.PatientInsurance.ViewModels.DataItems;
 
 namespace Brinotec.Modules.PatientInsurance.Views
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Client.Infrastructure.Core;
 
 namespace Brinotec.Modules.PatientInsurance.Views
 {

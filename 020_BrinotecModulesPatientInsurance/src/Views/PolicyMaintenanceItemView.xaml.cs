@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Microsoft.Practices.Prism.MefExtensions;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Client.Infrastructure.Core;
 
 namespace Brinotec.Modules.PatientInsurance.Views
 {

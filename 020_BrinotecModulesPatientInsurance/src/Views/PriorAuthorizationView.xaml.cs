@@ -5,8 +5,6 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.MefExtensions;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Client.Infrastructure.Core;
-using Brinotec.Client.Infrastructure.ServiceLocator;
 
 namespace Brinotec.Modules.PatientInsurance.Views
 {

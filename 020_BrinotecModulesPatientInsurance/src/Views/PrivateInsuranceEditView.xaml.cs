@@ -3,10 +3,6 @@ using System.ComponentModel.Composition;
 
 #region Module Usings
 using Brinotec.Modules.PatientInsurance.ViewModels;
-using Brinotec.Common.Shared.Services.Security;
-using Brinotec.Common.Shared.Enums;
-using Brinotec.Client.Infrastructure.Helpers;
-using Brinotec.Modules.PatientInsurance.Shared.Services;
 #endregion
 
 

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Brinotec.Client.Infrastructure.Events;
-using Brinotec.Client.Infrastructure.Helpers;
 using Brinotec.Modules.PatientInsurance.ViewModels;
 
 namespace Brinotec.Modules.PatientInsurance.Views

@@ -8,7 +8,7 @@ namespace Brinotec.Modules.PatientInsurance.Models
     /// </summary>
     public class MedicaidEligibility : Model<string>
     {
-        public DateTime? StartDate { get; set; }
+        public DateTime StartDate { get; set; }
 
         public DateTime? EndDate { get; set; }
 
