@@ -27,7 +27,7 @@ namespace Brinotec.Modules.Adt.Resources
             foreach (var admission in withoutCheckout)
             {
                 var lastMovementRecord = admission.InpatientMovements
-                    .OrderByDescending(x => x.ID).FirstOrDefault(x => x.WardLocation != null && x.WardLocation.ID == id);
+                    .OrderByDescending(x => x.ID).FirstOrDefault(x => x.WardLocation != null);
 
                 if (lastMovementRecord == null)
                 {
@@ -36,7 +36,8 @@ namespace Brinotec.Modules.Adt.Resources
 
                     continue;
                 }
-                finalList.Add(admission);
+                if (lastMovementRecord.WardLocation.ID == id)
+                    finalList.Add(admission);
             }
 
             return finalList.AsQueryable();

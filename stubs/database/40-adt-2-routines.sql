@@ -164,6 +164,17 @@ create function bmw_bsf_sp.bdg_openadmissionq(p_patient bigint, p_admission bigi
     select * from bmw.patient_movement
     where ien = p_admission and transaction_02 = 1 and patient = p_patient and dischargecheckout_movement is null $$;
 
+-- PROVIDER_NAME of an incomplete chart's deficiency is the provider's name (NEW PERSON), as the chart search reads it;
+-- a provider not on file (yet) keeps the name given.
+create function bmw_bsf_sp.bdg_setprovidernameq() returns trigger
+    language plpgsql as $$
+begin
+    new.provider_name := coalesce((select p.name from bmw.new_person p where p.ien = new.provider), new.provider_name);
+    return new;
+end $$;
+create trigger setprovidername before insert or update of provider on bmw.provider_9009016_1c9009016_11
+    for each row execute function bmw_bsf_sp.bdg_setprovidernameq();
+
 -- Why a ward and bed can't take the patient, or null when they can. The bed must be one the ward can assign, in
 -- service, and not the current bed of another patient's open stay.
 create function bmw_bsf_sp.bdg_wardbederrorq(p_patient bigint, p_ward bigint, p_bed bigint) returns text
@@ -546,3 +557,26 @@ create function bmw_bsf_sp.ag_getincompletechartstatisticscountq(p_from text def
          and (nullif(p_facility, '') is null or c.location = p_facility::bigint)
     group by m
     order by m $$;
+
+-- BDG_GetRangeOfMonthCensusQ(from, to, facility) ('Mar 01, 2024'): Part III of the inpatient services reports, one
+-- row a month of the range: the facility's authorized and operating beds, its patient days from the ward census, and
+-- the occupancy (patient days over operating beds times days, in percent).
+create function bmw_bsf_sp.bdg_getrangeofmonthcensusq(p_from text default null, p_to text default null, p_facility text default null)
+    returns table (month text, authorized_beds integer, operating_beds integer, patient_days integer, occupancy numeric)
+    language plpgsql stable as $$
+begin
+    return query
+    select to_char(m, 'Mon YYYY'), b.authorized::integer, b.operating::integer, coalesce(c.days, 0)::integer,
+           round(coalesce(c.days, 0) * 100.0 / nullif(b.operating * extract(day from m + interval '1 month' - interval '1 day'), 0), 2)
+    from generate_series(date_trunc('month', to_date(p_from, 'Mon DD, YYYY')), to_date(p_to, 'Mon DD, YYYY'), interval '1 month') m
+    cross join (select coalesce(sum(w.authorized_beds), 0) as authorized, coalesce(sum(w.operating_beds), 0) as operating
+                from bmw.ward_location w join bmw.medical_center_division d on d.ien = w.division
+                where d.institution_file_pointer::text = p_facility) b
+    left join lateral (select sum(c.patients_remaining + c.one_day_patients) as days
+                       from bmw.census_date_9009016_2c9009016_21 c
+                       join bmw.ward_location w on w.ien = c.adt_censusward
+                       join bmw.medical_center_division d on d.ien = w.division
+                       where d.institution_file_pointer::text = p_facility
+                         and c.census_date >= m and c.census_date < m + interval '1 month') c on true
+    order by m;
+end $$;

@@ -45,7 +45,8 @@ create view bmw.current_inpatient_admission as
 
 -- ADS_MOVEMENT (AdsMovement): every movement with the state of its stay at that moment, for the admission and
 -- discharge statistics: the specialty given at admission, the current and previous treating specialty (latest
--- provider/specialty movement at that time, and the one before it), the current and previous ward and bed (latest
+-- provider/specialty movement at that time or made with the movement, and the one before it, else the current one),
+-- the current and previous ward and bed (latest
 -- admission or transfer, and the one before it), and for a physical movement the next one, which ends it. Dates
 -- are days, as the statistics compare them with days.
 create view bmw.ads_movement as
@@ -58,14 +59,11 @@ create view bmw.ads_movement as
             where s.admissioncheckin_movement = m.admissioncheckin_movement and s.transaction_02 = 6
               and s.related_physical_movement = m.admissioncheckin_movement
             order by s.datetime, s.ien limit 1) as facility_treating_specialty_on_admission,
-           (select s.facility_treating_specialty from bmw.patient_movement s
-            where s.admissioncheckin_movement = m.admissioncheckin_movement and s.transaction_02 = 6
-              and (s.datetime < m.datetime or (s.datetime = m.datetime and s.ien <= m.ien))
-            order by s.datetime desc, s.ien desc limit 1) as current_facility_treating_specialty,
-           (select s.facility_treating_specialty from bmw.patient_movement s
-            where s.admissioncheckin_movement = m.admissioncheckin_movement and s.transaction_02 = 6
-              and (s.datetime < m.datetime or (s.datetime = m.datetime and s.ien < m.ien))
-            order by s.datetime desc, s.ien desc limit 1) as previous_facility_treating_specialty,
+           c.facility_treating_specialty as current_facility_treating_specialty,
+           coalesce((select s.facility_treating_specialty from bmw.patient_movement s
+                     where s.admissioncheckin_movement = m.admissioncheckin_movement and s.transaction_02 = 6
+                       and (s.datetime < m.datetime or (s.datetime = m.datetime and s.ien < m.ien))
+                     order by s.datetime desc, s.ien desc limit 1), c.facility_treating_specialty) as previous_facility_treating_specialty,
            m.facility_treating_specialty,
            w.ward_location as current_ward_location,
            (select s.ward_location from bmw.patient_movement s
@@ -90,6 +88,10 @@ create view bmw.ads_movement as
                 order by s.datetime, s.ien limit 1) end as transfer_check_out_movement
     from bmw.patient_movement m
     left join bmw.patient_movement a on a.ien = m.admissioncheckin_movement
+    left join lateral (select s.facility_treating_specialty from bmw.patient_movement s
+                       where s.admissioncheckin_movement = m.admissioncheckin_movement and s.transaction_02 = 6
+                         and (s.datetime < m.datetime or (s.datetime = m.datetime and s.ien <= m.ien) or s.related_physical_movement = m.ien)
+                       order by s.datetime desc, s.ien desc limit 1) c on true
     left join lateral (select s.* from bmw.patient_movement s
                        where s.admissioncheckin_movement = m.admissioncheckin_movement and s.transaction_02 in (1, 2)
                          and (s.datetime < m.datetime or (s.datetime = m.datetime and s.ien <= m.ien))
@@ -153,3 +155,64 @@ create view bmw_bsf_vw.bdg_incomplete_chart_statistics_view as
     from bmw.incomplete_chart c
     where c.delete_date is null and c.discharge_date is not null
     group by date_trunc('month', c.discharge_date), c.location;
+
+-- The midnight census the inpatient services reports read (Caché's census job keeps it in CENSUS DATE): one row a
+-- stay and day, from its admission day to its discharge day (today while open), with the ward and treating
+-- specialty the stay has at the end of that day. BDG_CENSUS_DAY is the calendar the report's day ranges select from.
+create table bmw.bdg_census_day (day date primary key);
+insert into bmw.bdg_census_day select generate_series(date '1990-01-01', date '2049-12-31', interval '1 day')::date;
+
+create view bmw.bdg_census_stay_day as
+    select d.day,
+           a.ien as admission,
+           coalesce(age(d.day, v.date_of_birth) < interval '18 years', false) as pediatric,
+           a.datetime::date = d.day as admitted,
+           coalesce(x.datetime::date = d.day, false) as left_today,
+           coalesce(x.mas_movement_type = 12, false) as died,
+           (select m.ward_location from bmw.patient_movement m
+            where m.admissioncheckin_movement = a.ien and m.transaction_02 in (1, 2) and m.datetime < d.day + 1
+            order by m.datetime desc, m.ien desc limit 1) as ward,
+           (select nullif(regexp_replace(f.garralin_code, '\D', '', 'g'), '')::integer
+            from bmw.patient_movement m join bmw.facility_treating_specialty f on f.ien = m.facility_treating_specialty
+            where m.admissioncheckin_movement = a.ien and m.transaction_02 = 6 and m.datetime < d.day + 1
+            order by m.datetime desc, m.ien desc limit 1) as specialty
+    from bmw.patient_movement a
+    join bmw.bdg_census_day d on d.day between a.datetime::date and coalesce(a.dischargecheckout_movement_datetime::date, current_date)
+    left join bmw.patient_movement x on x.ien = a.dischargecheckout_movement
+    left join bmw.va_patient v on v.ien = a.patient
+    where a.transaction_02 = 1;
+
+-- CENSUS DATE per treating specialty (ADT CENSUS TREATING SPECIALTY = the specialty's code, e.g. 24 observation):
+-- IEN is the day's internal date; patients remaining at midnight, admitted, died, discharged and in and out the
+-- same day, adults and pediatric (under 18) apart.
+create view bmw.census_date_9009016_6c9009016_61 as
+    select public.fm_date(s.day) as ien,
+           s.day as census_date,
+           s.specialty as adt_censustreating_specialty,
+           count(*) filter (where not s.pediatric and not s.left_today)::numeric as adults_remaining,
+           count(*) filter (where s.pediatric and not s.left_today)::numeric as peds_remaining,
+           count(*) filter (where not s.pediatric and s.admitted)::numeric as adult_admissions,
+           count(*) filter (where s.pediatric and s.admitted)::numeric as peds_admissions,
+           count(*) filter (where not s.pediatric and s.left_today and s.died)::numeric as adult_deaths,
+           count(*) filter (where s.pediatric and s.left_today and s.died)::numeric as peds_deaths,
+           count(*) filter (where not s.pediatric and s.left_today and not s.died)::numeric as adult_discharges,
+           count(*) filter (where s.pediatric and s.left_today and not s.died)::numeric as peds_discharges,
+           count(*) filter (where not s.pediatric and s.admitted and s.left_today)::numeric as adult_one_day_patients,
+           count(*) filter (where s.pediatric and s.admitted and s.left_today)::numeric as peds_one_day_patients
+    from bmw.bdg_census_stay_day s
+    group by s.day, s.specialty;
+
+-- CENSUS DATE per ward (ADT CENSUS WARD = the ward's IEN): patients remaining at midnight and in and out the same day.
+create view bmw.census_date_9009016_2c9009016_21 as
+    select s.day as census_date,
+           s.ward as adt_censusward,
+           count(*) filter (where not s.left_today)::numeric as patients_remaining,
+           count(*) filter (where s.admitted and s.left_today)::numeric as one_day_patients
+    from bmw.bdg_census_stay_day s
+    group by s.day, s.ward;
+
+-- The reports compare the ward definition's flags (ICUSCU_WARD, PROGRESSIVE_CARE_UNIT, char '1'/'0') with the number
+-- 1, as Caché does; PostgreSQL has no char = integer operator.
+create function public.bpchar_eq_integer(bpchar, integer) returns boolean
+    language sql immutable as $$ select $1 = $2::text $$;
+create operator public.= (leftarg = bpchar, rightarg = integer, function = public.bpchar_eq_integer);

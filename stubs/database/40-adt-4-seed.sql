@@ -1,9 +1,12 @@
 -- Stand-in data of the ADT module (Caché can't be had; PostgreSQL 15 stands in): two wards of division 1
 -- (institution 500, 90-seed-common.sql) with their hospital locations, ward definitions and beds, an observation
--- specialty, a transfer facility, chart deficiencies and four patients; one patient has a finished stay and one is
--- in bed 103, both made through the admission and discharge routines. IENs stay between 100 and 999, apart from
+-- specialty, a transfer facility, chart deficiencies, a second division and four patients; one patient has a
+-- finished stay and one is in bed 103, both made through the admission and discharge routines. IENs stay between 100 and 999, apart from
 -- those of the 90-seed files and below the files' sequences.
 
+-- A second division (institution 510) whose ADT site parameters are not set yet.
+insert into bmw.institution (ien, name, short_name, station_number) values (510, 'BRINOTEC SATELLITE HOSPITAL', 'SATELLITE', '510');
+insert into bmw.medical_center_division (ien, name, institution_file_pointer) values (110, 'BRINOTEC SATELLITE HOSPITAL', 510);
 insert into bmw.specialty (ien, name, print_name, service) values (101, 'GENERAL MEDICINE', 'GEN MED', 'M');
 insert into bmw.hospital_location (ien, name, abbreviation, type, type_extension, division, institution, ward_location_file_pointer) values
     (101, '5 NORTH', '5N', 'W', 3, 1, 500, 101),
@@ -37,7 +40,9 @@ insert into bmw.va_patient (ien, name, date_of_birth, social_security_number, se
     (102, 'ADTPATIENT,BRAVO', date '1975-06-15', '666000202', 'F'),
     (103, 'ADTPATIENT,CHARLIE', date '1982-11-30', '666000203', 'M'),
     (104, 'ADTPATIENT,DELTA', date '1990-03-03', '666000204', 'F');
-insert into bmw.patient (ien, name) values (101, 101), (102, 102), (103, 103), (104, 104);
+insert into bmw.patient (ien, name, userlast_update, date_established, date_of_last_reg__update, date_of_last_update,
+                         current_residence_date)
+    select p, p, 1, date '2024-01-02', date '2024-01-02', date '2024-01-02', date '0001-01-01' from unnest(array[101, 102, 103, 104]) p;
 insert into bmw.health_record_no__9000001c9000001_41 (rowid, ien, patient, health_record_fac, health_record_no_) values
     ('101||1', '1', 101, 500, '000101'), ('102||1', '1', 102, 500, '000102'), ('103||1', '1', 103, 500, '000103'),
     ('104||1', '1', 104, 500, '000104');
@@ -49,7 +54,7 @@ select bmw_bsf_sp.bdg_setpatientadmissionq('1', '500', '104', '3240301.09', 'CHE
 select bmw_bsf_sp.bdg_setpatientmovementdischargeq('104', '3240305.1', 1, '16', 0, '1', '500',
                                                    (select ien::text from bmw.patient_movement where patient = 104 and transaction_02 = 1),
                                                    false);
-insert into bmw.provider_9009016_1c9009016_11 (rowid, incomplete_chart, provider, chart_deficiency, date_delinquent)
-    select c.ien || '||1', c.ien, 2, 101, date '2024-03-25' from bmw.incomplete_chart c where c.patient = 104;
+insert into bmw.provider_9009016_1c9009016_11 (rowid, incomplete_chart, provider, provider_name, chart_deficiency, date_delinquent)
+    select c.ien || '||1', c.ien, 2, 'SMITH,JOHN A', 101, date '2024-03-25' from bmw.incomplete_chart c where c.patient = 104;
 select bmw_bsf_sp.bdg_setpatientadmissionq('1', '500', '103', '3240301.1', 'PNEUMONIA', '101', '103', '1', '1', '1', '2', '2',
                                            '1', null, '0', null, null, 'PNEUMONIA');

@@ -32,6 +32,7 @@ namespace Brinotec.Modules.Adt.Mappings.Mappers
             Map(x => x.DeletedDate).Column("DELETE_DATE").CustomType<CacheDateType>();
             Map(x => x.DateChartTagged).Column("DATE_CHART_TAGGED").CustomType<CacheDateType>();
             Map(x => x.DateInsuranceIdentified).Column("DATE_INSURANCE_IDENTIFIED").CustomType<CacheDateType>();
+            Map(x => x.Comments).Column("COMMENTS");
             // A missing patient, service or coder row loads as null, not as an error.
             References(x => x.Patient).Column("PATIENT").NotFound.Ignore();
             References(x => x.Service).Column("SERVICE").NotFound.Ignore();

@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using Brinotec.Common.Messages;
+using Brinotec.Modules.Adt.Messages;
+using Brinotec.Modules.Adt.Shared.Signals;
+using Brinotec.Testing;
+using Xunit;
+
+namespace Brinotec.Modules.Adt.Tests
+{
+    /// <summary>Admitting a patient, editing the admission, and the rules that refuse an admission.</summary>
+    public class AdmissionTests : AdtTest
+    {
+        [Fact]
+        public void AdmitPatient_shows_in_current_admission_movements_room_beds_and_dashboard()
+        {
+            var ward = NewWard();
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day.AddHours( 9 ) );
+
+            var current = Get( "CurrentInpatientAdmission/" + admission );
+            Assert.Equal( ward.Id, (string) current["CurrentWardLocation"]["ID"] );
+            Assert.Equal( ward.Beds[0], (long) current["CurrentRoomBed"]["ID"] );
+            Assert.Equal( Provider, (string) current["CurrentAttendingPhysician"]["Id"] );
+            Assert.Equal( Specialty, (string) current["CurrentFacilityTreatingSpecialty"]["ID"] );
+            Assert.Equal( "FEVER OF UNKNOWN ORIGIN", (string) current["Diagnosis"] );
+            Assert.Equal( day.AddHours( 9 ), (DateTime) current["AdmissionDateTime"] );
+            Assert.Equal( admission, (string) Get( "PatientBanner/" + patient )["CurrentAdmissionId"] );
+
+            var stay = Get( "InpatientAdmissions/" + patient ).Single();
+            Assert.Equal( admission, (string) stay["ID"] );
+            Assert.Null( (long?) stay["DischargeCheckOutMovement"] );
+            Assert.Equal( admission, (string) Get( "RoomBedAdmissions/" + ward.Beds[0] ).Single()["ID"] );
+            Assert.Equal( admission, (string) Get( "WardAdmissions/" + ward.Id ).Single()["ID"] );
+            Assert.Equal( new[] { ward.Beds[1] }, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ) );
+
+            var dashboard = Get( "AdmissionDischargeDashboard/" + day.ToString( "yyyy-MM-dd" ) ).Single();
+            Assert.Equal( Specialty, (string) dashboard["Service"]["ID"] );
+            Assert.Equal( 1, (int) dashboard["AdmittedCount"] );
+
+            Assert.Contains( "Push InpatientAdmissionsHub.All.say({\"WardLocationId\":null,\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Admit, HostClient.ReadLog() );
+        }
+
+        [Fact]
+        public void ChangePatientAdmission_edits_the_admission_movement()
+        {
+            var ward = NewWard();
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day.AddHours( 9 ) );
+
+            SendOk( new ChangePatientAdmission
+            {
+                MessageId = "edit", AdmissionId = long.Parse( admission ), PatientId = patient, AdmissionDateTime = day.AddHours( 7 ), TransactionType = "1",
+                FacilityMovementTypeId = 2, FacilityTreatingSpecialtyId = Specialty, WardLocationId = long.Parse( ward.Id ), RoomBedId = ward.Beds[1],
+                ShortDiagnosis = "COUGH", Diagnosis = "PERSISTENT COUGH", AdmissionTypeUb04Id = "3", AdmissionSourceUb04Id = "1",
+                AttendingPhysicianId = OtherProvider, AdmittingProviderId = OtherProvider
+            } );
+
+            var current = Get( "CurrentInpatientAdmission/" + admission );
+            Assert.Equal( day.AddHours( 7 ), (DateTime) current["AdmissionDateTime"] );
+            Assert.Equal( ward.Beds[1], (long) current["CurrentRoomBed"]["ID"] );
+            Assert.Equal( "PERSISTENT COUGH", (string) current["Diagnosis"] );
+            Assert.Equal( "TRANSFER IN", (string) current["TypeOfMovement"]["Name"] );
+            Assert.Equal( "ELECTIVE", (string) current["AdmissionType"]["Name"] );
+            Assert.Equal( OtherProvider, (string) current["AdmittingProviderOnAdmission"]["Id"] );
+            Assert.Equal( OtherProvider, (string) current["CurrentAttendingPhysician"]["Id"] );
+            Assert.Equal( admission, (string) Get( "RoomBedAdmissions/" + ward.Beds[1] ).Single()["ID"] );
+            Assert.Contains( "\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Move, HostClient.ReadLog() );
+        }
+
+        [Fact]
+        public void An_occupied_bed_refuses_the_admission_and_rolls_the_batch_back()
+        {
+            var ward = NewWard();
+            Admit( NewPatient(), ward, 0, UniqueDay() );
+            var patient = NewPatient();
+
+            var bed = NewBedMessage( ward.Id );
+
+            var response = Send( bed, AdmitMessage( patient, ward, 0, UniqueDay() ) );
+
+            Assert.Equal( ResponseType.ContainsErrors, response.ResponseType );
+            Assert.Equal( "Room-bed is occupied.", response.ResponseCode );
+            Assert.Empty( Get( "RoomBed/Search/" + bed.Name ) );
+            Assert.Null( (string) Get( "PatientBanner/" + patient )["CurrentAdmissionId"] );
+            Assert.Empty( Get( "InpatientAdmissions/" + patient ) );
+        }
+
+        [Fact]
+        public void The_admission_rules_refuse_a_second_stay_a_bed_of_another_ward_and_a_time_before_the_last_discharge()
+        {
+            var ward = NewWard( 3 );
+            var other = NewWard( 1 );
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day );
+
+            Assert.Equal( "Patient is currently admitted.", Send( AdmitMessage( patient, ward, 1, day.AddDays( 1 ) ) ).ResponseCode );
+
+            SendOk( new DischargePatient { MessageId = "discharge", AdmissionId = long.Parse( admission ), PatientId = patient, WardLocationId = ward.Id, DischargeDateTime = day.AddDays( 3 ), FacilityMovementTypeId = RegularDischarge, DischargeStatusId = 1 } );
+            Assert.Equal( "The admission date/time is before the previous discharge.", Send( AdmitMessage( patient, ward, 1, day.AddDays( 2 ) ) ).ResponseCode );
+
+            var misplaced = AdmitMessage( patient, ward, 1, day.AddDays( 4 ) );
+            misplaced.RoomBedId = other.Beds[0];
+            Assert.Equal( "Room-bed is not assigned to this ward.", Send( misplaced ).ResponseCode );
+            Assert.Single( Get( "InpatientAdmissions/" + patient ) );
+        }
+    }
+}
