@@ -19,6 +19,9 @@ namespace Brinotec.Host
             FilterConfig.RegisterGlobalFilters( GlobalFilters.Filters );
             RouteConfig.RegisterRoutes( RouteTable.Routes );
             GlobalConfiguration.Configuration.Filters.Add( new RequestHttpContextAttribute() );
+            // Mono's machine key section reads its keys on first use, unguarded: the first sign-ins arriving at once
+            // could break it (NullReferenceException in HMAC), so one ticket is sealed here before any request.
+            System.Web.Security.FormsAuthentication.Encrypt( new System.Web.Security.FormsAuthenticationTicket( "start", false, 1 ) );
 
             GlobalConfiguration.Configuration.EnsureInitialized();
         }

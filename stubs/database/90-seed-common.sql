@@ -113,9 +113,12 @@ insert into bmw.insurer (ien, name, long_name, insurer_type, street, city, state
     (2, 'MEDICARE', 'MEDICARE PART A', 1, '7500 SECURITY BLVD', 'BALTIMORE', null, '21244', 'A', 'Y', 'N', 'N', 'N', 'N',
      'P', 'R', '520000002', 'MC002');
 
--- One patient, with an active record flag, for the patient flag and update checks.
+-- One patient, with an active record flag, for the patient flag and update checks; registered by user 1 as registration
+-- writes a patient (the record checks load it and save it back: 0001-01-01 stands for an unknown date).
 insert into bmw.va_patient (ien, name, date_of_birth, social_security_number) values
     (1, 'PATIENT,TEST', date '1970-01-01', '666000101');
-insert into bmw.patient (ien, name, datetime_of_last_update) values (1, 1, timestamp '2024-01-02 03:04:05');
+insert into bmw.patient (ien, name, datetime_of_last_update, userlast_update, date_established, date_of_last_reg__update,
+                         date_of_last_update, current_residence_date) values
+    (1, 1, timestamp '2024-01-02 03:04:05', 1, date '2024-01-02', date '2024-01-02', date '2024-01-02', date '0001-01-01');
 insert into bmw.prf_assignment (ien, patient_name, flag_name_local_flag_name, status, review_date) values
     (1, 1, 'BEHAVIORAL', '1', timestamp '2030-01-01 00:00:00');

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Brinotec.Testing;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Brinotec.Common.Tests
@@ -78,6 +79,38 @@ namespace Brinotec.Common.Tests
             finally
             {
                 Database.Scalar( "delete from bmw.insurer where ien = @p0", ien );
+            }
+        }
+
+        [Fact]
+        public void A_cached_lookup_of_an_unknown_id_answers_null()
+        {
+            using ( var host = SignOn() )
+            {
+                Assert.Equal( JTokenType.Null, host.Get( "AvailibilityConfigurationParameter/99999?div=500" ).Type );
+                Assert.Equal( JTokenType.Null, host.Get( "AvailibilityConfigurationParameter/99999?div=500" ).Type );
+            }
+        }
+
+        [Fact]
+        public void A_record_check_whose_save_fails_leaves_the_patient_unlocked()
+        {
+            // A patient without the fields registration writes: the record checks lock it, and saving it back fails.
+            var ien = Database.Scalar( "insert into bmw.va_patient (name) values ('UNLOCKED,TEST') returning ien" );
+            try
+            {
+                Database.Scalar( "insert into bmw.patient (ien, name) values (@p0, @p0)", ien );
+                using ( var host = SignOn() )
+                {
+                    var error = Assert.ThrowsAny<Exception>( () => host.Get( "PatientRecordNotification/" + ien + "/ALL?div=500" ) );
+                    Assert.Contains( "LastUpdatedBy", error.Message );
+                }
+
+                Assert.Equal( ien, Database.Scalar( "select ien from bmw.va_patient where ien = @p0 for update nowait", ien ) );
+            }
+            finally
+            {
+                Database.Scalar( "delete from bmw.patient where ien = @p0; delete from bmw.va_patient where ien = @p0", ien );
             }
         }
 

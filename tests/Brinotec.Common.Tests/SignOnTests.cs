@@ -131,7 +131,7 @@ namespace Brinotec.Common.Tests
         /// <summary>The module names of the catalog the shell loads after sign-on (Prism's catalog XAML).</summary>
         private static List<string> Modules( HostClient host )
         {
-            var catalog = XElement.Parse( host.GetText( "ModuleCatalog/xml?div=" + host.Division ) );
+            var catalog = XElement.Parse( host.GetText( "ModuleCatalog?div=" + host.Division, "text/xml" ) );
             return catalog.Elements().Select( x => (string) x.Attribute( "ModuleName" ) ).ToList();
         }
     }

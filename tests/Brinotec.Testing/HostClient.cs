@@ -101,6 +101,14 @@ namespace Brinotec.Testing
             return Read( client.GetAsync( path ).Result );
         }
 
+        /// <summary>GET asking for the media type instead of JSON, as the client asks for the module catalog (text/xml).</summary>
+        public string GetText( string path, string mediaType )
+        {
+            var request = new HttpRequestMessage( HttpMethod.Get, path );
+            request.Headers.Accept.Add( new MediaTypeWithQualityHeaderValue( mediaType ) );
+            return Read( client.SendAsync( request ).Result );
+        }
+
         /// <summary>POST of the body as JSON, the answer read as T.</summary>
         public T Post<T>( string path, object body )
         {

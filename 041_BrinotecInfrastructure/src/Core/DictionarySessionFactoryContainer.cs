@@ -32,18 +32,22 @@ namespace Brinotec.Infrastructure.Core
                 return null;
             }
 
-            // return one specificed by server
-            if (this.SessionFactories.ContainsKey(context.Server))
+            // one request at a time: the first requests after a start arrive together, and each server gets one factory
+            lock (this.SessionFactories)
             {
-                return this.SessionFactories[context.Server];
-            }
+                // return one specificed by server
+                if (this.SessionFactories.ContainsKey(context.Server))
+                {
+                    return this.SessionFactories[context.Server];
+                }
 
-            // create a session factory for this server
-            // add it to dictionary
-            var sessionFactory = this.Container.Get<FluentNHibernate.ISessionFactoryBuilder>().GetSesionFactory(context.Server);
-            this.SessionFactories[context.Server] = sessionFactory;
+                // create a session factory for this server
+                // add it to dictionary
+                var sessionFactory = this.Container.Get<FluentNHibernate.ISessionFactoryBuilder>().GetSesionFactory(context.Server);
+                this.SessionFactories[context.Server] = sessionFactory;
             
-            return sessionFactory;                                
+                return sessionFactory;
+            }
         }
     }
 }

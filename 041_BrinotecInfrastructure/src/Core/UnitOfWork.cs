@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Globalization;
 using NHibernate;
@@ -5,7 +6,10 @@ using Brinotec.Infrastructure.Service;
 
 namespace Brinotec.Infrastructure.Core
 {
-    public class UnitOfWork : IUnitOfWork
+    /// <summary>
+    /// The request's session and transaction; the request scope disposes it at the end of the request.
+    /// </summary>
+    public class UnitOfWork : IUnitOfWork, IDisposable
     {
         private readonly RequestContext context;
         private readonly ISessionVariablesService sessionVariables;
@@ -23,8 +27,16 @@ namespace Brinotec.Infrastructure.Core
 
         public void RollbackTransaction()
         {
-            transaction.Rollback();
-            Session.Close();
+            // a commit that failed in the database has already ended the transaction
+            if (transaction.IsActive)
+            {
+                transaction.Rollback();
+            }
+
+            if (Session.IsOpen)
+            {
+                Session.Close();
+            }
         }
 
         public FlushMode FlushMode
@@ -74,24 +86,39 @@ namespace Brinotec.Infrastructure.Core
 
         public void EndTransaction()
         {
-            // commit transaction
-            transaction.Commit();
+            // commit transaction; a commit that fails (its flush or the database) is rolled back, so no lock outlives it
+            try
+            {
+                transaction.Commit();
+            }
+            catch
+            {
+                RollbackTransaction();
+                throw;
+            }
+
             Session.Close();
         }
 
         public void Dispose()
         {
-            if (transaction != null && transaction.IsActive)
+            try
             {
-                if (!transaction.WasCommitted)
+                if (transaction != null && transaction.IsActive)
                 {
-                    transaction.Commit();
+                    if (!transaction.WasCommitted)
+                    {
+                        transaction.Commit();
+                    }
                 }
             }
-
-            if (Session.IsOpen)
+            finally
             {
-                Session.Close();
+                // closing the session also rolls back a transaction whose commit failed
+                if (Session.IsOpen)
+                {
+                    Session.Close();
+                }
             }
         }
     }

@@ -13,11 +13,13 @@ namespace Brinotec.Infrastructure.Service
 
         public void Add(string key, string division, object value)
         {
+            if (value == null) return;
             cache.Set(EntryKey(value.GetType(), key, division), value, ObjectCache.InfiniteAbsoluteExpiration);
         }
 
         public void AddWithSlidingExpiration(string key, string division, object value, TimeSpan slidingExpiration)
         {
+            if (value == null) return;
             cache.Set(EntryKey(value.GetType(), key, division), value, new CacheItemPolicy { SlidingExpiration = slidingExpiration });
         }
 

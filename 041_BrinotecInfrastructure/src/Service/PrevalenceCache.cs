@@ -12,6 +12,8 @@ namespace Brinotec.Infrastructure.Service
 
         public void Add(string key, string division, object value)
         {
+            // A null is not stored: Get keeps answering null and the next caller asks again.
+            if (value == null) return;
             entries[MemCache.EntryKey(value.GetType(), key, division)] = value;
         }
 
