@@ -31,7 +31,7 @@ namespace Brinotec.Modules.PatientProfile.Reports
         /// </summary>
         public static DataTable GetFaceSheet(long patientId, string facilityId)
         {
-            var service = ReportsContainerProvider.Instance.Container.Get<IPatientProfileDataService>();
+            var service = ReportsContainerProvider.Instance.Get<IPatientProfileDataService>(facilityId);
             var faceSheet = service.GetPatientFaceSheetData(patientId);
             var table = new DataTable();
             if (faceSheet == null)

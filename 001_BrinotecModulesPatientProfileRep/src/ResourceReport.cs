@@ -56,7 +56,7 @@ namespace Brinotec.Modules.PatientProfile.Reports
         /// </summary>
         public static IEnumerable GetResources(long patientId, string coverageTypes = null)
         {
-            var service = ReportsContainerProvider.Instance.Container.Get<IPatientProfileDataService>();
+            var service = ReportsContainerProvider.Instance.Get<IPatientProfileDataService>(null);
             var types = (coverageTypes ?? string.Empty).Replace(" ", string.Empty).ToUpperInvariant();
             return service.GetPatientInsuranceData(patientId)
                           .Where(r => coverageTypes == null || (r.Type != null && types.Contains(r.Type.Replace(" ", string.Empty).ToUpperInvariant())))

@@ -20,14 +20,11 @@ namespace Brinotec.Modules.Adt.Reports
         /// </summary>
         public List<AdsData> GetClientAdsInpAdmModels(DateTime id, string serverId, string facilityId)
         {
-            // long.Parse throws on a null, non-numeric or out-of-range facility id, before any
-            // context is created or bound.
+            // long.Parse throws on a null, non-numeric or out-of-range facility id, before the
+            // context is set.
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            // The constant binding stays on the container after this call returns, until the next
-            // source rebinds it.
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             // Code 1; keep each class paired with its own code, since the class name is the only
             // link to which rows come back.
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 1);
@@ -43,9 +40,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsInpDischModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 2);
         }
     }
@@ -59,9 +55,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsObsAdmModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 3);
         }
     }
@@ -75,9 +70,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsObsDischModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 4);
         }
     }
@@ -91,9 +85,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsNBAdmModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 5);
         }
     }
@@ -107,9 +100,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsNBDischModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 6);
         }
     }
@@ -123,9 +115,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsWardTransfersModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 7);
         }
     }
@@ -139,9 +130,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<AdsData> GetClientAdsServiceTransfersModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsDataService>().GetAdsStats(id, longFacilityId, 8);
         }
     }

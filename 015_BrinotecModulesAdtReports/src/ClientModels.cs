@@ -15,17 +15,14 @@ namespace Brinotec.Modules.Adt.Reports
     public class ClientModels : List<ClientModel>
     {
         /// <summary>
-        /// Parses the facility id, binds a fresh request context for the server and facility, then
+        /// Parses the facility id, sets the request's context to the server and facility, then
         /// resolves the ADS service and returns its rows for the given date.
         /// </summary>
         public List<ClientModel> GetClientModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            // Rebind replaces any earlier RequestContext binding on the shared container, so the
-            // service resolved next sees this server and facility.
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsService>().GetAdsStats(id, longFacilityId);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Brinotec.Infrastructure.Core;
 using Brinotec.Modules.Adt.Services;
 using Brinotec.Modules.Adt.Shared.Models;
 using Ninject;
@@ -16,15 +17,21 @@ namespace Brinotec.Modules.Adt.Reports
         public InpatientCodingStatus()
             : base("Inpatient Coding Status Report", typeof(InpatientCodingStatus), "GetCodingStatus", "ID", "Discharged", "Coded", "NotCoded", "Exported", "Errors")
         {
+            AddParameter("rpServerId", ReportParameterType.String, null);
             AddParameter("rpStartDate", ReportParameterType.DateTime, "= Now()", true);
             AddParameter("rpEndDate", ReportParameterType.DateTime, "= Now()", true);
+            Bind("serverId", typeof(string), "= Parameters.rpServerId.Value");
             Bind("facilityId", typeof(string), "= Parameters.rpFacilityId.Value");
             Bind("fromDate", typeof(DateTime), "= Parameters.rpStartDate.Value");
             Bind("toDate", typeof(DateTime), "= Parameters.rpEndDate.Value");
         }
 
-        public static List<IncompleteChartStatus> GetCodingStatus(string facilityId, DateTime fromDate, DateTime toDate)
+        /// <summary>
+        /// Gives the request's context the server and facility first, as the other data sources of these reports do.
+        /// </summary>
+        public static List<IncompleteChartStatus> GetCodingStatus(string serverId, string facilityId, DateTime fromDate, DateTime toDate)
         {
+            ReportsContainerProvider.Instance.Container.Get<RequestContext>().Initialize(serverId, facilityId);
             return ReportsContainerProvider.Instance.Container.Get<IIncompleteChartService>().IncompleteChartsStatisticsCounts(fromDate, toDate, facilityId);
         }
     }

@@ -21,11 +21,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<ReportAdsTotalsModel> GetClientAdsTotalModels(DateTime id, string serverId, string facilityId)
         {
             long longFacilityId = long.Parse(facilityId);
-            var requestContext = new RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            // Must run before Get, or the service is built with whatever context the previous
-            // report call left bound.
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(requestContext);
             return ReportsContainerProvider.Instance.Container.Get<IAdsTotalService>().GetAdsStats(id, longFacilityId);
         }
     }

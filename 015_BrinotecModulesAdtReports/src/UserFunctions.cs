@@ -8,6 +8,7 @@ using Brinotec.Infrastructure;
 using Brinotec.Infrastructure.Util;
 using Brinotec.Infrastructure.Core;
 using InterSystems.Data.CacheClient;
+using Ninject;
 
 namespace Brinotec.Modules.Adt.Reports
 {
@@ -271,8 +272,8 @@ namespace Brinotec.Modules.Adt.Reports
     }
 
     /// <summary>
-    /// Each picker first rebinds RequestContext in the shared kernel to the caller's server and
-    /// facility. A non-numeric facilityId makes Int64.Parse throw before the rebind.
+    /// Each picker first sets the request's RequestContext to the caller's server and facility. A
+    /// non-numeric facilityId makes Int64.Parse throw before that.
     /// </summary>
     [System.ComponentModel.DataObject]
     public class ClientDateModels : List<DateModel>
@@ -281,9 +282,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<DateModel> GetDateClientModels(string serverId, string facilityId)
         {
             Int64 callerFacilityId = Int64.Parse(facilityId);
-            var context = new RequestContext(); ;
+            var context = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             context.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(context);
             var items = new List<DateModel>();
 
             // Twelve entries, from the current month back eleven months, newest first, e.g. "March
@@ -302,9 +302,8 @@ namespace Brinotec.Modules.Adt.Reports
         public List<TypeModel> GetTypeClientModels(string serverId, string facilityId)
         {
             Int64 callerFacilityId = Int64.Parse(facilityId);
-            var context = new RequestContext();
+            var context = ReportsContainerProvider.Instance.Container.Get<RequestContext>();
             context.Initialize(serverId, facilityId);
-            ReportsContainerProvider.Instance.Container.Rebind<RequestContext>().ToConstant(context);
             // Value is the code the report receives: 1 for diagnosis, 2 for service.
             var items = new List<TypeModel>{
                     new TypeModel { Type = "Diagnosis", Value = 1 },

@@ -54,6 +54,24 @@ namespace Brinotec.Modules.PatientInsurance.Reports
             return new ReportUnitOfWork(userId, serverconfig);
         }
 
+        /// <summary>
+        /// The kernel's T for the report being rendered. The report service's request carries no
+        /// Server-ID header, so the request context first gets the server and user of the forms
+        /// ticket and the facility, as DivisionHandler does for ClaimForm requests.
+        /// </summary>
+        public T Get<T>(string facilityId)
+        {
+            var identity = HttpContext.Current.User.Identity as FormsIdentity;
+            if (identity != null)
+            {
+                var cookie = new UserDataCookie(identity.Ticket.UserData);
+                long userId;
+                Container.Get<RequestContext>().Initialize(cookie.ServerId, facilityId, long.TryParse(cookie.UserId, out userId) ? userId : (long?)null, cookie.Roles);
+            }
+
+            return Container.Get<T>();
+        }
+
         public IDataAdapter GetClinics(string userId, string facilityId)
         {
             // The unit of work is disposed when this method returns, so the returned adapter must

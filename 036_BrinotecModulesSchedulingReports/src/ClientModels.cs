@@ -15,14 +15,10 @@ namespace Brinotec.Modules.Scheduling.Reports
         public List<NextAvailableAppointment> GetClientModels(object clinics, string serverId, string facilityId)
         {
             long fac = Int64.Parse(facilityId);
-            var requestContext = new Brinotec.Infrastructure.Core.RequestContext();
+            var requestContext = ReportsContainerProvider.Instance.Container.Get<Brinotec.Infrastructure.Core.RequestContext>();
             requestContext.Initialize(serverId, facilityId);
-            // Rebinding to a constant replaces the shared container's RequestContext, so services
-            // resolved after this line see this report's server and facility.
-            ReportsContainerProvider.Instance.Container.Rebind<Brinotec.Infrastructure.Core.RequestContext>().ToConstant(requestContext);
-
-            // Resolved only after the rebind above, so the service receives the context for this
-            // request.
+            // Resolved after the request's context is set above, so the service sees this
+            // report's server and facility.
             var schedulingService = ReportsContainerProvider.Instance.Container.Get<ISchedulingService>();
             StringBuilder builder = new StringBuilder();
             List<NextAvailableAppointment> thirdNextAvaliableModel = new List<NextAvailableAppointment>();
