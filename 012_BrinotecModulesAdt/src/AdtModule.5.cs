@@ -9,11 +9,9 @@ using Microsoft.Practices.Prism.Regions;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Modules.Adt.Views;
 using Brinotec.Modules.Adt.Shared.Models;
-using Brinotec.Modules.Adt.Shared.Constants;
 using Brinotec.Modules.Adt.ViewModels;
 using AutoMapper;
 using Microsoft.Practices.Prism.MefExtensions;
-using Brinotec.Common.Library.Behavior;
 using Microsoft.AspNet.SignalR.Client.Infrastructure;
 using Microsoft.AspNet.SignalR.Client;
 using Brinotec.Common.Models;
@@ -24,43 +22,11 @@ namespace Brinotec.Modules.Adt
     {
         #region Variables
 
-        /// <summary>
-        /// Prism calls this once when the module loads. It only registers the AutoMapper maps, and
-        /// they go into the static Mapper, so they are shared by the whole client.
-        /// </summary>
-        public void Initialize()
-        {
-            this.SetupMapper();
-        }
-
         private void SetupMapper()
         {
             // A self-map, used to copy an admission onto another instance of the same type.
             AutoMapper.Mapper.CreateMap<InpatientAdmission, InpatientAdmission>()
                 .ForMember(m => m.FacilityDirectoryExclusion, m => m.MapFrom(s => s.FacilityDirectoryExclusion));
-
-            // Lookup fields turn into plain ids for the editing screen. A missing admission type
-            // or source gives a null id, and a missing movement type gives 0. Movements with
-            // transaction type "3" are kept out of the movement list. The first such movement is
-            // shown separately as the attending change, and ShowAttendingChange is true only when
-            // one exists.
-            AutoMapper.Mapper.CreateMap<InpatientAdmission, InpatientAdmissionViewModel>()
-                .ForMember(m => m.AdmissionTypeUserSelectId, m => m.MapFrom(s => s.AdmissionType == null ? null : s.AdmissionType.Id))
-                .ForMember(m => m.BedSelectionId, m => m.MapFrom(s => s.RoomBed))
-                .ForMember(m => m.MovementTypeUserSelectId, m => m.MapFrom(s => s.TypeOfMovement != null ? s.TypeOfMovement.ID : 0))
-                .ForMember(m => m.SourceOfAdmissionUserSelectId, m => m.MapFrom(s => s.AdmissionSource == null ? null : s.AdmissionSource.Id))
-                .ForMember(m => m.SelectedLocation, m => m.MapFrom(s => s.WardLocation))
-                .ForMember(m => m.HospService, m => m.MapFrom(s => s.FacilityTreatingSpecialtyOnAdmission))
-                .ForMember(m => m.AdmittingPhysician, m => m.MapFrom(s => s.AdmittingProviderOnAdmission))
-                .ForMember(m => m.AttendingPhysician, m => m.MapFrom(s => s.AttendingPhysicianOnAdmission))
-                .ForMember(m => m.Movements, m => m.MapFrom(s => s.InpatientMovements.Where(x => x.TypeOfMovement != null && x.TypeOfMovement.TransactionType.Id != "3").ToList()))
-                .ForMember(m => m.AttendingChange, m => m.MapFrom(s => s.InpatientMovements.FirstOrDefault(x => x.TypeOfMovement != null && x.TypeOfMovement.TransactionType.Id == "3")))
-                .ForMember(m => m.ShowAttendingChange, m => m.MapFrom(s => s.InpatientMovements.FirstOrDefault(x => x.TypeOfMovement != null && x.TypeOfMovement.TransactionType.Id == "3") != null))
-                .ForMember(m => m.DischargeTypeId, m => m.MapFrom(s => s.DischargeTypeId));
-
-            // Going back from the screen has no member rules, so only properties with matching
-            // names are copied onto the admission.
-            AutoMapper.Mapper.CreateMap<InpatientAdmissionViewModel, InpatientAdmission>();
 
             AutoMapper.Mapper.CreateMap<ChartDeficiency, ChartDeficiency>()
                 .ForMember(m => m.ID, m => m.MapFrom(s => s.ID))
@@ -73,10 +39,9 @@ namespace Brinotec.Modules.Adt
             #endregion
 
             #region Mapping: ChartDeficiencyMaintenanceItemEditViewModel => ChartDeficiency
-            // DeletedById is filled from Active here: true when the item is active, otherwise
-            // null.
+            // Active is true only when the item is active; false and null both become false.
             AutoMapper.Mapper.CreateMap<ChartDeficiencyMaintenanceItemEditViewModel, ChartDeficiency>()
-                .ForMember(m => m.DeletedById, m => m.MapFrom(s => s.Active == true ? true : default(bool?)));
+                .ForMember(m => m.Active, m => m.MapFrom(s => s.Active == true));
             #endregion
 
             #region Mapping: IncompleteChartProvider => IncompleteChartProvider
@@ -145,15 +110,15 @@ namespace Brinotec.Modules.Adt
             AutoMapper.Mapper.CreateMap<GarralinAdtParameters, AdtSiteParameterConfigurationViewModel>()
                 .ForMember(x => x.DivisionId, x => x.MapFrom(s => s.Division == null ? null : s.Division.ID))
                 .ForMember(x => x.AdmissionRequestClinicId, x => x.MapFrom(s => s.AdmissionRequestClinic == null ? null : s.AdmissionRequestClinic.ID))
-                .ForMember(x => x.ClinicalRecordBriefFormat, x => x.MapFrom(s => s.ClinicalRecordBriefFormat == null ? default(long) : s.ClinicalRecordBriefFormat.ID))
+                .ForMember(x => x.ClinicalRecordBriefFormatId, x => x.MapFrom(s => s.ClinicalRecordBriefFormat == null ? default(long) : s.ClinicalRecordBriefFormat.ID))
                 .ForMember(x => x.FinalASheetDefaultId, x => x.MapFrom(s => s.FinalASheetDefault == null ? null : s.FinalASheetDefault.Id))
                 .ForMember(x => x.DaySurgeryHospitalLocationId, x => x.MapFrom(s => s.DaySurgeryHospitalLocation == null ? null : s.DaySurgeryHospitalLocation.ID))
-                .ForMember(x => x.AdmissionRequestClinic, x => x.MapFrom(s => s.AdmissionRequestClinic))
-                .ForMember(x => x.DaySurgeryHospitalLocation, x => x.MapFrom(s => s.DaySurgeryHospitalLocation))
-                .ForMember(x => x.ID, x => x.MapFrom(s => s.ID));
+                .ForMember(x => x.SelectedClinic, x => x.MapFrom(s => s.AdmissionRequestClinic))
+                .ForMember(x => x.SelectedDaySurgeryClinic, x => x.MapFrom(s => s.DaySurgeryHospitalLocation))
+                .ForMember(x => x.GarralinAdtParametersId, x => x.MapFrom(s => s.ID));
 
             // Only DivisionId is mapped explicitly. The other members rely on matching names.
-            AutoMapper.Mapper.CreateMap<AdtSiteParameterConfigurationViewModel, GarralinAdtParameters>()
+            AutoMapper.Mapper.CreateMap<AdtSiteParameterConfigurationViewModel, Messages.CreateGarralinAdtParameters>()
                 .ForMember(x => x.DivisionId, x => x.MapFrom(s => s.DivisionId));
         }
         #endregion

@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using Brinotec.Client.Infrastructure;
 using Brinotec.Modules.Adt.Shared;
-using Brinotec.Modules.Adt.Shared.Constants;
 using Microsoft.Practices.Prism.Regions;
 
 

@@ -7,6 +7,16 @@ using AutoMapper.Configuration;
 namespace AutoMapper
 {
     /// <summary>
+    /// Older AutoMapper's options of one destination member, given on the source alone.
+    /// </summary>
+    public interface IMemberConfigurationExpression<TSource>
+    {
+        void MapFrom<TMember>(Func<TSource, TMember> sourceMember);
+
+        void Ignore();
+    }
+
+    /// <summary>
     /// The static map creation of AutoMapper before 5.0, on AutoMapper 8: Mapper.CreateMap&lt;S, D&gt;()
     /// adds the map to one shared configuration, and the static Mapper.Map calls use every map
     /// created so far, with the options (ForMember, Ignore, ...) set on it after CreateMap returned.
@@ -39,6 +49,45 @@ namespace AutoMapper
         public static void UseValue<TSource, TDestination, TMember>(this IMemberConfigurationExpression<TSource, TDestination, TMember> member, TMember value)
         {
             member.MapFrom(source => value);
+        }
+
+        /// <summary>
+        /// Older AutoMapper's ForMember taking member options on the source alone (passed as method groups): the
+        /// options are recorded, then handed on to AutoMapper's own ForMember.
+        /// </summary>
+        public static IMappingExpression<TSource, TDestination> ForMember<TSource, TDestination>(this IMappingExpression<TSource, TDestination> map,
+            Expression<Func<TDestination, object>> destinationMember, Action<IMemberConfigurationExpression<TSource>> memberOptions)
+        {
+            var options = new MemberOptions<TSource>();
+            memberOptions(options);
+            return map.ForMember(destinationMember, member =>
+            {
+                if (options.Ignored)
+                {
+                    member.Ignore();
+                }
+                else
+                {
+                    member.MapFrom((source, destination) => options.Value(source));
+                }
+            });
+        }
+
+        private class MemberOptions<TSource> : IMemberConfigurationExpression<TSource>
+        {
+            public bool Ignored { get; private set; }
+
+            public Func<TSource, object> Value { get; private set; }
+
+            public void MapFrom<TMember>(Func<TSource, TMember> sourceMember)
+            {
+                Value = source => sourceMember(source);
+            }
+
+            public void Ignore()
+            {
+                Ignored = true;
+            }
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using Brinotec.Client.Infrastructure.Extensions;
 
 namespace Brinotec.Modules.Adt.Converters
 {

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using Brinotec.Common.Models;
+using Condition = Brinotec.Common.Models.Condition;
 
 namespace Brinotec.Modules.Adt.Converters
 {

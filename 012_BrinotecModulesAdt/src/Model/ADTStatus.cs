@@ -10,6 +10,7 @@ namespace Brinotec.Modules.Adt.Model
         AvailableBeds,
         OutOfService,
         SeriouslyIll,
-        DoNotResuscitate
+        DoNotResuscitate,
+        All
     }
 }

@@ -18,7 +18,7 @@ namespace Brinotec.Modules.Adt.Validators
                 .When(x => !string.IsNullOrEmpty(x.Comments)).WithMessage(ValidationResources.StringRange).WithName("Comments");
             // This check runs on every validation, including when Comments is empty, and reports
             // under "OtherInfo" rather than "Comments".
-            Custom(vm => OtherInfoSpecialCharacters(vm.Comments));
+            this.Custom(vm => OtherInfoSpecialCharacters(vm.Comments));
         }
 
         private static ValidationFailure OtherInfoSpecialCharacters(string otherInfo)

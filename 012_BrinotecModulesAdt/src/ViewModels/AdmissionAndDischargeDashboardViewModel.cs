@@ -87,10 +87,10 @@ namespace Brinotec.Modules.Adt.ViewModels
 
         protected override void ExecuteReloadDataCommand(object mode)
         {
-            // A mode that is not an AdtViewMode throws on this cast. Only Write mode triggers a
+            // A mode that is not an AdtViewMode throws on this cast. Only ADS (the dashboard) mode triggers a
             // reload; any other mode leaves the data unchanged.
             var sMode = (AdtViewMode) mode;
-            if (sMode != AdtViewMode.Write) return;
+            if (sMode != AdtViewMode.ADS) return;
             this.IsBusy = true;
             this.GetWardStatistics();
             this.GetIncompleteChartStatus();
@@ -194,7 +194,7 @@ namespace Brinotec.Modules.Adt.ViewModels
         /// </summary>
         private void GetIncompleteChartStatus()
         {
-            this.DataQueryService.GetDataItems<IncompleteChartStatus>("IncompleteChartStatus", null).Buffered(500).Subscribe(
+            this.DataQueryService.GetDataItems<IncompleteChartStatus>("IncompleteChartStatus", (string)null).Buffered(500).Subscribe(
                x =>
                {
                    this.Statuses.Clear();

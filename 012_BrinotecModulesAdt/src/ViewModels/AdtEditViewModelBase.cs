@@ -9,13 +9,11 @@ using Brinotec.Common.Models;
 using Microsoft.Practices.Prism;
 using Brinotec.Client.Infrastructure.Commands;
 using Microsoft.Practices.Prism.Regions;
-using Brinotec.Modules.Adt.Interfaces;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using AutoMapper;
 using System.Reactive.Linq;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Client.Infrastructure.Attributes;
 using Brinotec.Common;
 using Brinotec.Modules.Adt.Model;
 

@@ -2,7 +2,6 @@ using AutoMapper;
 using FluentValidation;
 using Microsoft.Practices.Prism.Commands;
 using Brinotec.Client.Infrastructure.Commands;
-using Brinotec.Client.Infrastructure.EntityViewModels;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
@@ -123,7 +122,7 @@ namespace Brinotec.Modules.Adt.ViewModels
 
             // Only one message is ever sent, so the first response is the one that decides
             // success.
-            Subject<List<MessageResponse>> messageSubscriber = MessageService.Execute(messages.ToArray());
+            IObservable<List<MessageResponse>> messageSubscriber = MessageService.Execute(messages.ToArray());
             ObservableExtensions.Subscribe(
                 messageSubscriber,
                 (resp) =>

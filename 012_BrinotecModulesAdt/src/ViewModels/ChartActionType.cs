@@ -1,13 +1,8 @@
 using System.ComponentModel.Composition;
 using FluentValidation;
-using Brinotec.Client.Infrastructure.Adapters;
 using Brinotec.Client.Infrastructure.Extensions;
-using Brinotec.Client.Infrastructure.Helpers;
 using Brinotec.Client.Infrastructure.Services;
-using Brinotec.Client.Infrastructure.Validators;
-using Brinotec.Client.Infrastructure.ViewModels;
 using Brinotec.Common.Models;
-using Brinotec.Modules.Adt.Shared.IncompleteChart;
 using Brinotec.Modules.Adt.Shared.Models;
 using Microsoft.Practices.Prism.Logging;
 using Brinotec.Modules.Adt.Constants;

@@ -7,7 +7,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Extensions;
-using Brinotec.Client.Infrastructure.Extensions.Data;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;

@@ -18,10 +18,8 @@ using Brinotec.Common.Models;
 using Brinotec.Modules.Adt.Events;
 using Brinotec.Modules.Adt.Messages;
 using Brinotec.Modules.Adt.Shared.Models;
-using Brinotec.Modules.Adt.Shared.Views;
 using Brinotec.Modules.Adt.Validators;
 using AutoMapper;
-using Brinotec.Common.Utilities;
 
 namespace Brinotec.Modules.Adt.ViewModels
 {
@@ -109,7 +107,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             {
                 // The lookup is keyed on the selected movement type's ID, so a movement type must
                 // already be chosen here.
-                DataQueryService.GetDataItem<object>("IsReadmit", SelectedFacilityMovementType.ID.ToString(), fallBack: true)
+                DataQueryService.GetDataItem<object>("IsReadmit", SelectedFacilityMovementType.ID.ToString(), refresh: true)
                     .Subscribe(x =>
                     {
                         // The prompt appears only when the lookup returns "1". Any other value

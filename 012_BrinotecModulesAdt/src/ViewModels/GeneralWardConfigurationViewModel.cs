@@ -6,6 +6,7 @@ using System.Windows.Input;
 using AutoMapper;
 using FluentValidation;
 using Microsoft.Practices.Prism.Commands;
+using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Extensions;
 using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common;

@@ -33,17 +33,17 @@ namespace Brinotec.Modules.Adt.ViewModels
             // Each bed type code must match a case label in CheckNumberOfBeds exactly, including
             // case, and must match BedType.Code in AuthorizationDates. A code added here without a
             // matching case is never checked.
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "AM"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "AS"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "PM"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "PS"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "OB"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "NB"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "TB"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "AL"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "MH"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "IC"));
-            Custom(viewModel => CheckNumberOfBeds(viewModel, "PC"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "AM"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "AS"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "PM"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "PS"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "OB"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "NB"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "TB"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "AL"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "MH"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "IC"));
+            this.Custom(viewModel => CheckNumberOfBeds(viewModel, "PC"));
         }
 
         /// <summary>

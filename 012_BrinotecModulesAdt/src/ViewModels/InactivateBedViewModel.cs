@@ -9,7 +9,6 @@ using Brinotec.Client.Infrastructure;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Adt.Events;
-using Brinotec.Modules.Adt.Interfaces;
 using Brinotec.Modules.Adt.Messages;
 using Brinotec.Modules.Adt.Model;
 using Brinotec.Modules.Adt.Validators;

@@ -27,7 +27,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             // Discharge has to be compared against admission and the last provider/specialty
             // change together, which a single-property rule cannot see, so it is a model-level
             // custom rule.
-            Custom(viewModel => ValidateDischargeDate(viewModel.AdmissionDateTime, viewModel.DischargeDatetime,
+            this.Custom(viewModel => ValidateDischargeDate(viewModel.AdmissionDateTime, viewModel.DischargeDatetime,
                 viewModel.LastProviderSpecialtyChangeDateTime));
 
             RuleFor(viewModel => viewModel.AdmissionTypeUb04Id)

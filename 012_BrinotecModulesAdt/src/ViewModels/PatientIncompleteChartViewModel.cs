@@ -187,9 +187,9 @@ namespace Brinotec.Modules.Adt.ViewModels
                         this.AppContext.CurrentDivision.ID,
                         this.PatientId,
                         this.PageSize,
-                        expressions: null,
-                        defaultSortExpression: this.DefaultSortExpression,
-                        filterParameters: new object[] { this.PatientId });
+                        predicate: null,
+                        defaultSort: this.DefaultSortExpression,
+                        filters: new object[] { this.PatientId });
                     if (loadParams.OnCompleted != null)
                     {
                         loadParams.OnCompleted();
@@ -212,7 +212,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
-                this.DataSource.Refresh(pageIndex, filterParameters: new object[] { this.PatientId });
+                this.DataSource.Refresh(pageIndex, newFilters: new object[] { this.PatientId });
             });
         }
 

@@ -3,12 +3,9 @@ using System.Collections.ObjectModel;
 using FluentValidation;
 using Microsoft.Practices.Prism.Commands;
 using Brinotec.Client.Infrastructure.Commands;
-using Brinotec.Client.Infrastructure.EventAggregators;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Client.Infrastructure.Sockets;
 using Brinotec.Modules.Adt.Resources;
 using Brinotec.Modules.Adt.Shared.Models;
-using Brinotec.Modules.Adt.Shared.Views;
 using Brinotec.Common.Models;
 
 

@@ -8,6 +8,7 @@ using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
+using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Commands;
 using Brinotec.Client.Infrastructure.Events;
 using Brinotec.Client.Infrastructure.Services;

@@ -32,7 +32,7 @@ namespace Brinotec.Modules.Adt.ViewModels
            
             // Runs in addition to the length rules above, so a name such as "AB" can report both a
             // length failure and a format failure.
-            Custom(x => BedNameValidation(x.Name));
+            this.Custom(x => BedNameValidation(x.Name));
         }
 
       

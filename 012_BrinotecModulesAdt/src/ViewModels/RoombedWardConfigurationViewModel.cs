@@ -8,12 +8,11 @@ using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
+using Brinotec.Client.Infrastructure;
 using Brinotec.Client.Infrastructure.Commands;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Client.Infrastructure.ViewModel;
-using Brinotec.Client.Services.RestClient;
 using Brinotec.Common;
-using Brinotec.Common.Extensions;
 using Brinotec.Modules.Adt.Resources;
 using Brinotec.Modules.Adt.Shared.Models;
 namespace Brinotec.Modules.Adt.ViewModels
@@ -282,12 +281,12 @@ namespace Brinotec.Modules.Adt.ViewModels
             SetDefaultFocus = true;
         }
 
-        public IList GetNewRoomBeds()
+        public List<Model<long>> GetNewRoomBeds()
         {
             return CrudManager.AddedModels;
         }
 
-        public IList GetRemovedRoomBeds()
+        public List<Model<long>> GetRemovedRoomBeds()
         {
             return CrudManager.RemovedModels;
         }

@@ -15,12 +15,8 @@ namespace Brinotec.Modules.Adt.ViewModels
     using Brinotec.Client.Infrastructure.Controls.ListBoxEx;
     using Brinotec.Client.Infrastructure.Events;
     using Brinotec.Client.Infrastructure.Extensions;
-    using Brinotec.Client.Infrastructure.Framework;
-    using Brinotec.Client.Infrastructure.Message;
     using Brinotec.Client.Infrastructure.ViewModel;
     using Brinotec.Common.Constants;
-    using Brinotec.Common.Enums;
-    using Brinotec.Common.Message;
     using Brinotec.Infrastructure.Util;
     using Brinotec.Modules.Adt.Shared.Models;
 
@@ -53,7 +49,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             set
             {
                 this.selectedWard = value;
-                this.RaisePropertyChanged(wc => wc.SelectedWard);
+                this.RaisePropertyChanged(() => this.SelectedWard);
 
                 // Edit is enabled exactly when a ward is selected. Clearing the selection disables
                 // edit again.
@@ -74,7 +70,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             set
             {
                 this.dataSource = value;
-                this.RaisePropertyChanged(wc => wc.DataSource);
+                this.RaisePropertyChanged(() => this.DataSource);
             }
         }
 
@@ -94,7 +90,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             set
             {
                 this.canEditWard = value;
-                this.RaisePropertyChanged(wc => wc.CanEditWard);
+                this.RaisePropertyChanged(() => this.CanEditWard);
             }
         }
 
@@ -114,7 +110,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             set
             {
                 this.canAddWard = value;
-                this.RaisePropertyChanged(wc => wc.CanAddWard);
+                this.RaisePropertyChanged(() => this.CanAddWard);
             }
         }
 
@@ -127,7 +123,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             set
             {
                 this.pageSize = value;
-                this.RaisePropertyChanged(wc => wc.PageSize);
+                this.RaisePropertyChanged(() => this.PageSize);
             }
         }
 
@@ -140,7 +136,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             set
             {
                 this.searchText = value;
-                this.RaisePropertyChanged(wc => wc.SearchText);
+                this.RaisePropertyChanged(() => this.SearchText);
             }
         }
 

@@ -1,5 +1,3 @@
-using Brinotec.Client.Infrastructure.Behaviours;
-using Brinotec.Client.Infrastructure.Utils;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 

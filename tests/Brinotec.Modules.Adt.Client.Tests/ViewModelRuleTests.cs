@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AutoMapper;
+using Brinotec.Common.Models;
+using Brinotec.Modules.Adt.Messages;
+using Brinotec.Modules.Adt.Shared.Models;
+using Brinotec.Modules.Adt.ViewModels;
+using Xunit;
+
+namespace Brinotec.Modules.Adt.Client.Tests
+{
+    /// <summary>
+    /// The rules the module's view models apply to what they show and send. The module's AutoMapper
+    /// maps are not run here (AutoMapper reflects over every view model member, some of them WPF types
+    /// Mono does not have); the member maps of AdtModule.3 are called as AutoMapper calls them.
+    /// </summary>
+    public class ViewModelRuleTests
+    {
+        private static readonly DateTime Today = DateTime.Today;
+
+        private static AuthorizationDate Authorization(string bedType, int beds, int day)
+        {
+            return new AuthorizationDate { BedType = new AuthorizationDateBedType { Code = bedType }, NumberOfBeds = beds, DateOfAuthorization = new DateTime(2024, 1, day) };
+        }
+
+        /// <summary>
+        /// Hands one of the module's member maps (AdtModule.Lambdas) a recorder and returns what
+        /// it maps the source to.
+        /// </summary>
+        private static object WardMember(string lambda, WardLocationConfiguration ward)
+        {
+            var lambdas = typeof(AdtModule).GetNestedType("Lambdas", BindingFlags.NonPublic);
+            var instance = lambdas.GetField("Instance").GetValue(null);
+            var recorder = new Recorder<WardLocationConfiguration>();
+            lambdas.GetMethod(lambda, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(instance, new object[] { recorder });
+            return recorder.Map(ward);
+        }
+
+        private class Recorder<T> : IMemberConfigurationExpression<T>
+        {
+            public Func<T, object> Map { get; private set; }
+
+            public void MapFrom<TMember>(Func<T, TMember> sourceMember)
+            {
+                Map = s => sourceMember(s);
+            }
+
+            public void Ignore()
+            {
+                Map = s => null;
+            }
+        }
+
+        [Fact]
+        public void TheWardScreenShowsTheLatestAuthorizationOfEachBedType()
+        {
+            var ward = new WardLocationConfiguration { WardDefinition = new GarralinWardDefinition() };
+            ward.WardDefinition.AuthorizationDates = new List<AuthorizationDate>
+            {
+                Authorization("PM", 4, 2), Authorization("AM", 10, 1), Authorization("AM", 12, 5), Authorization("AM", 11, 3), Authorization("XX", 9, 9), Authorization("AM", 7, 5)
+            };
+
+            var shown = (List<AuthorizationDate>)WardMember("MapWardAuthorizationDates", ward);
+            Assert.Equal(new[] { "AM:12", "PM:4" }, shown.Select(a => a.BedType.Code + ":" + a.NumberOfBeds));
+            Assert.Equal(12, WardMember("MapWardAmBeds", ward));
+            Assert.Equal(0, WardMember("MapWardObBeds", ward));
+
+            Assert.Empty((List<AuthorizationDate>)WardMember("MapWardAuthorizationDates", new WardLocationConfiguration()));
+            Assert.Equal(0, WardMember("MapWardAmBeds", new WardLocationConfiguration()));
+            Assert.Equal(false, WardMember("MapWardInactive", new WardLocationConfiguration()));
+        }
+
+        [Fact]
+        public void TheAdmitScreenAsksForTheTransferFacilityOnlyForATransferIn()
+        {
+            var vm = new AdmitPatientViewModel();
+            vm.SelectedFacilityMovementType = new FacilityMovementType { ID = 2, MovementType = new MasMovementType { ID = MasMovementType.TransferIn } };
+            Assert.True(vm.ShowTransferTextBox);
+            vm.SelectedTransferFacility = new TransferFacility { ID = 101, Name = "COUNTY GENERAL HOSPITAL" };
+
+            vm.SelectedFacilityMovementType = new FacilityMovementType { ID = 1, MovementType = new MasMovementType { ID = 1 } };
+            Assert.False(vm.ShowTransferTextBox);
+            Assert.Null(vm.SelectedTransferFacility);
+        }
+
+        [Fact]
+        public void TheSpecialtyPopupForgetsAClearedSpecialtyAndItsSearchText()
+        {
+            var vm = new TransferSpecialtyViewModel { SelectedFacilityTreatingSpecialty = new FacilityTreatingSpecialty { ID = "101" } };
+            var cleared = 0;
+            vm.RequestClearLastSearch += (s, e) => cleared++;
+
+            vm.FtsSelectedItemCommand.Execute(new FacilityTreatingSpecialty { ID = "102" });
+            Assert.Equal("101", vm.SelectedFacilityTreatingSpecialty.ID);
+            Assert.Equal(0, cleared);
+
+            vm.FtsSelectedItemCommand.Execute(null);
+            Assert.Null(vm.SelectedFacilityTreatingSpecialty);
+            Assert.Equal(1, cleared);
+        }
+
+        private static InpatientMovement Movement(long id, string transaction, int hour, long type = 0)
+        {
+            return new InpatientMovement
+            {
+                ID = id,
+                Datetime = Today.AddDays(-3).AddHours(hour),
+                TransactionType = new MasMovementTransactionType { Id = transaction },
+                TypeOfMovement = new FacilityMovementType { ID = type }
+            };
+        }
+
+        [Fact]
+        public void TheAdmissionDetailShowsTheStayAndSendsTheDischargeOnlyWhenItWasEdited()
+        {
+            var stay = new InpatientAdmission
+            {
+                ID = 1005,
+                Datetime = Today.AddDays(-3),
+                Patient = new PatientBanner { ID = "101" },
+                TypeOfMovement = new FacilityMovementType { ID = 1 },
+                ShortDiagnosis = "FLU",
+                DischargeCheckOutMovement = 1010
+            };
+            stay.InpatientMovements = new List<InpatientMovement> { Movement(1005, "1", 0), Movement(1008, "6", 5), Movement(1006, "2", 2), Movement(1009, "6", 3), Movement(1010, "3", 9, 16) };
+            var vm = new PatientAdmissionDetailViewModel();
+            vm.DischargeMovementTypes = new List<FacilityMovementType>
+            {
+                new FacilityMovementType { ID = 16, MovementType = new MasMovementType { ID = 16 } },
+                new FacilityMovementType { ID = 18, MovementType = new MasMovementType { ID = MasMovementType.TransferOut } }
+            };
+            vm.Load(stay);
+
+            Assert.Equal(new long[] { 1006, 1009, 1008 }, vm.Transfers.Select(m => m.ID));
+            Assert.Equal(Today.AddDays(-3).AddHours(5), vm.LastProviderSpecialtyChangeDateTime);
+            Assert.True(vm.IsDischarged);
+            Assert.Equal(Today.AddDays(-3).AddHours(9), vm.DischargeDatetime);
+            Assert.Equal(16, vm.SelectedDischargeMovementType.ID);
+
+            var admission = (ChangePatientAdmission)vm.BuildMessages().Single();
+            Assert.Equal(1005, admission.AdmissionId);
+            Assert.Equal("1", admission.TransactionType);
+            Assert.Equal("FLU", admission.ShortDiagnosis);
+
+            vm.SelectedDischargeMovementType = vm.DischargeMovementTypes[1];
+            Assert.True(vm.ShowTransferTextBox);
+            vm.SelectedTransferFacility = new TransferFacility { ID = 101 };
+            var discharge = vm.BuildMessages().OfType<ChangeDischargeMovement>().Single();
+            Assert.Equal(1010, discharge.DischargeId);
+            Assert.Equal(18, discharge.FacilityMovementTypeId);
+            Assert.Equal(101, discharge.TransferFacilityId);
+        }
+
+        [Fact]
+        public void TheChartEditorListsTheActionsTakenAndOffersTheOthers()
+        {
+            var vm = new PatientIncompleteChartEditViewModel();
+            vm.Load(new IncompleteChart
+            {
+                ID = 1000,
+                DateChartCoded = Today.AddDays(-1),
+                ChartCodedBy = new Person { Id = "1", Name = "CODER" },
+                DateChartReceived = Today.AddDays(-2)
+            });
+
+            Assert.Equal("1000", vm.IncompleteChartId);
+            Assert.Equal(new[] { "Recieved", "Coded" }, vm.ChartActions.Select(a => a.ActionType.ToString()));
+            Assert.True(vm.ChartActions.Last().ShowActionBy);
+            Assert.DoesNotContain(ChartActionType.Coded, vm.AvailableActions);
+            Assert.Contains(ChartActionType.Billed, vm.AvailableActions);
+
+            vm.RemoveActionCommand.Execute(vm.ChartActions.Last());
+            Assert.Null(vm.DateChartCoded);
+            Assert.Null(vm.ChartCodedBy);
+            Assert.Contains(ChartActionType.Coded, vm.AvailableActions);
+
+            vm.SetActionDate(ChartActionType.Billed, Today, null);
+            Assert.Equal(Today, vm.DateBilled);
+            Assert.Equal(ChartActionType.Billed, vm.ChartActions.Last().ActionType);
+        }
+    }
+}
