@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Brinotec.Common.Reports;
 using Brinotec.Modules.PatientInsurance.Reports;
 using Brinotec.Modules.PatientProfile.Reports.Services;
 using Ninject;
@@ -19,7 +20,7 @@ namespace Brinotec.Modules.PatientProfile.Reports
               "EMERGENCY_CONTACT_NAME", "EMERGENCY_CONTACT_PHONE_NUMBER", "ChartNumber", "Facility", "InsuranceName", "PolicyNumber", "Subscriber" };
 
         public FaceSheetReportVista()
-            : base("Face Sheet Report", typeof(FaceSheetReportVista), "GetFaceSheet", Fields)
+            : base(typeof(ProfileUserFunctions), "Face Sheet Report", typeof(FaceSheetReportVista), "GetFaceSheet", Fields)
         {
             AddParameter("PatientId", ReportParameterType.String, null);
             Bind("patientId", typeof(long), "= Parameters.PatientId.Value");
@@ -45,7 +46,7 @@ namespace Brinotec.Modules.PatientProfile.Reports
             faceSheet.InsuranceName = insurance == null || insurance.Insurer == null ? null : insurance.Insurer.Name;
             faceSheet.PolicyNumber = insurance == null ? null : insurance.PolicyNumber;
 
-            var demographics = Select("select pdv.NAME, pdv.DATE_OF_BIRTH, pdv.SEX, pdv.SOCIAL_SECURITY_NUMBER, pdv.ADDRESS_STREET_LINE1, pdv.ADDRESS_CITY, " +
+            var demographics = Select(ReportsContainerProvider.Instance.GetUnitOfWork(), "select pdv.NAME, pdv.DATE_OF_BIRTH, pdv.SEX, pdv.SOCIAL_SECURITY_NUMBER, pdv.ADDRESS_STREET_LINE1, pdv.ADDRESS_CITY, " +
                                       "st.ABBREVIATION as STATE, pdv.ADDRESS_ZIP_CODE, pdv.ADDRESS_RESIDENCE_PHONE, pdv.EMERGENCY_CONTACT_NAME, pdv.EMERGENCY_CONTACT_PHONE_NUMBER " +
                                       "from BMW_BSF_VW.AG_PATIENT_DEMOGRAPHICS_VIEW pdv left outer join BMW.State st on pdv.ADDRESS_STATE_ID = st.IEN where pdv.ROWID = ?",
                                       new List<object> { patientId });

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
+using Brinotec.Modules.PatientInsurance.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.PatientProfile.Reports
@@ -10,7 +12,7 @@ namespace Brinotec.Modules.PatientProfile.Reports
     public class PatientWellnessHandout : ListReport
     {
         public PatientWellnessHandout()
-            : base("Patient Wellness Handout", typeof(PatientWellnessHandout), "GetWellnessHandout", "HandoutType", "Name", "DateOfBirth", "Sex")
+            : base(typeof(ProfileUserFunctions), "Patient Wellness Handout", typeof(PatientWellnessHandout), "GetWellnessHandout", "HandoutType", "Name", "DateOfBirth", "Sex")
         {
             AddParameter("PatientId", ReportParameterType.String, null);
             AddParameter("PatientName", ReportParameterType.String, null);
@@ -22,7 +24,7 @@ namespace Brinotec.Modules.PatientProfile.Reports
         public static IDataAdapter GetWellnessHandout(string patientId, string handoutType)
         {
             var values = new List<object> { handoutType, patientId };
-            return Select("select (select NAME from BMW.HEALTH_SUMMARY_PWH_TYPE where IEN = ?) as HandoutType, pdv.NAME as Name, pdv.DATE_OF_BIRTH as DateOfBirth, " +
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), "select (select NAME from BMW.HEALTH_SUMMARY_PWH_TYPE where IEN = ?) as HandoutType, pdv.NAME as Name, pdv.DATE_OF_BIRTH as DateOfBirth, " +
                           "pdv.SEX as Sex from BMW_BSF_VW.AG_PATIENT_DEMOGRAPHICS_VIEW pdv where pdv.ROWID = ?", values);
         }
     }

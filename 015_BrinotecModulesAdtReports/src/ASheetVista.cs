@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.Adt.Reports
@@ -11,7 +12,7 @@ namespace Brinotec.Modules.Adt.Reports
     public class ASheetVista : ListReport
     {
         public ASheetVista()
-            : base("Print A-Sheet", typeof(ASheetVista), "GetASheet", "PatientName", "Hrcn", "DateOfBirth", "AdmissionDate", "Ward", "RoomBed", "Specialty",
+            : base(typeof(UserFunctions), "Print A-Sheet", typeof(ASheetVista), "GetASheet", "PatientName", "Hrcn", "DateOfBirth", "AdmissionDate", "Ward", "RoomBed", "Specialty",
                    "AdmittingProvider", "AttendingPhysician", "Diagnosis", "DischargeDate")
         {
             AddParameter("rpAdmissionId", ReportParameterType.String, null);
@@ -27,7 +28,7 @@ namespace Brinotec.Modules.Adt.Reports
         public static IDataAdapter GetASheet(string admissionId, string patientId, string facilityId)
         {
             var values = new List<object> { facilityId, admissionId, patientId };
-            return Select("select P.NAME as PatientName, (select HEALTH_RECORD_NO_ from BMW.health_record_no__9000001c9000001_41 where PATIENT = A.PATIENT and HEALTH_RECORD_FAC = ?) as Hrcn, " +
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), "select P.NAME as PatientName, (select HEALTH_RECORD_NO_ from BMW.health_record_no__9000001c9000001_41 where PATIENT = A.PATIENT and HEALTH_RECORD_FAC = ?) as Hrcn, " +
                           "P.DATE_OF_BIRTH as DateOfBirth, A.DATETIME as AdmissionDate, WL.NAME as Ward, RB.NAME as RoomBed, " +
                           "(select NAME from BMW.FACILITY_TREATING_SPECIALTY where IEN = S.FACILITY_TREATING_SPECIALTY) as Specialty, " +
                           "(select NAME from BMW.NEW_PERSON where IEN = S.ADMITTING_PROVIDER) as AdmittingProvider, " +

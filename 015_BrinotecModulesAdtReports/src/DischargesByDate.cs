@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.Adt.Reports
@@ -11,7 +12,7 @@ namespace Brinotec.Modules.Adt.Reports
     public class DischargesByDate : ListReport
     {
         public DischargesByDate()
-            : base("Discharges by Date Report", typeof(DischargesByDate), "GetDischarges", "DischargeDate", "PatientName", "AdmissionDate", "Ward", "TypeOfDischarge")
+            : base(typeof(UserFunctions), "Discharges by Date Report", typeof(DischargesByDate), "GetDischarges", "DischargeDate", "PatientName", "AdmissionDate", "Ward", "TypeOfDischarge")
         {
             AddParameter("rpStartDate", ReportParameterType.DateTime, "= Now()", true);
             AddParameter("rpEndDate", ReportParameterType.DateTime, "= Now()", true);
@@ -26,7 +27,7 @@ namespace Brinotec.Modules.Adt.Reports
         public static IDataAdapter GetDischarges(string facilityId, DateTime fromDate, DateTime toDate)
         {
             var values = new List<object> { fromDate.Date, toDate.Date.AddDays(1), facilityId };
-            return Select("select D.DATETIME as DischargeDate, P.NAME as PatientName, A.DATETIME as AdmissionDate, WL.NAME as Ward, " +
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), "select D.DATETIME as DischargeDate, P.NAME as PatientName, A.DATETIME as AdmissionDate, WL.NAME as Ward, " +
                           "(select NAME from BMW.FACILITY_MOVEMENT_TYPE where IEN = D.TYPE_OF_MOVEMENT) as TypeOfDischarge " +
                           "from BMW.PATIENT_MOVEMENT D join BMW.PATIENT_MOVEMENT A on A.IEN = D.ADMISSIONCHECKIN_MOVEMENT join BMW.Va_Patient P on P.IEN = D.PATIENT " +
                           "join BMW.Ward_Location WL on WL.IEN = A.WARD_LOCATION join BMW.MEdical_Center_Division MCD on MCD.IEN = WL.DIVISION " +

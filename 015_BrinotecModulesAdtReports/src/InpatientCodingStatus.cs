@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Brinotec.Common.Reports;
 using Brinotec.Infrastructure.Core;
 using Brinotec.Modules.Adt.Services;
 using Brinotec.Modules.Adt.Shared.Models;
@@ -15,7 +16,7 @@ namespace Brinotec.Modules.Adt.Reports
     public class InpatientCodingStatus : ListReport
     {
         public InpatientCodingStatus()
-            : base("Inpatient Coding Status Report", typeof(InpatientCodingStatus), "GetCodingStatus", "ID", "Discharged", "Coded", "NotCoded", "Exported", "Errors")
+            : base(typeof(UserFunctions), "Inpatient Coding Status Report", typeof(InpatientCodingStatus), "GetCodingStatus", "ID", "Discharged", "Coded", "NotCoded", "Exported", "Errors")
         {
             AddParameter("rpServerId", ReportParameterType.String, null);
             AddParameter("rpStartDate", ReportParameterType.DateTime, "= Now()", true);

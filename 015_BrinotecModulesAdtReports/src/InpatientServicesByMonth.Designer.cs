@@ -1,4 +1,5 @@
 using System;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 using Telerik.Reporting.Drawing;
 

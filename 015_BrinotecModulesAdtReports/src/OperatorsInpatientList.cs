@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.Adt.Reports
@@ -15,7 +16,7 @@ namespace Brinotec.Modules.Adt.Reports
         }
 
         protected OperatorsInpatientList(string name)
-            : base(name, typeof(OperatorsInpatientList), "GetInpatients", "Ward", "RoomBed", "PatientName", "AdmissionDate", "Specialty", "Diagnosis")
+            : base(typeof(UserFunctions), name, typeof(OperatorsInpatientList), "GetInpatients", "Ward", "RoomBed", "PatientName", "AdmissionDate", "Specialty", "Diagnosis")
         {
             Bind("facilityId", typeof(string), "= Parameters.rpFacilityId.Value");
         }
@@ -36,7 +37,7 @@ namespace Brinotec.Modules.Adt.Reports
             {
                 query += " and WL.IEN in (" + Markers(values, wards) + ")";
             }
-            return Select(query + " order by WL.NAME, RB.NAME, P.NAME", values);
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), query + " order by WL.NAME, RB.NAME, P.NAME", values);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Brinotec.Infrastructure.Util;
 using Telerik.Reporting;
 
@@ -25,9 +26,26 @@ namespace Brinotec.Modules.Scheduling.Reports
         }
 
         protected AppointmentsReport(string name, Type dataType, string dataMember)
-            : base(name, dataType, dataMember, "ClinicName", "AppointmentDate", "PatientName", "Length", "Status")
+            : base(typeof(UtilityFunctions), name, dataType, dataMember, "ClinicName", "AppointmentDate", "PatientName", "Length", "Status")
         {
-            AddClinicsParameter();
+            ReportParameters.Add(ClinicsParameter());
+        }
+
+        /// <summary>
+        /// The multi-value rpClinics parameter of the scheduling reports, offering the clinics the user works in at the
+        /// facility; all of them by default.
+        /// </summary>
+        internal static ReportParameter ClinicsParameter()
+        {
+            var clinics = new ReportParameter { Name = "rpClinics", Text = "rpClinics", Type = ReportParameterType.String, Value = "= AllValues(Fields.ID)",
+                                                Visible = true, AllowNull = true, MultiValue = true };
+            var clinicsDataSource = new ObjectDataSource { Name = "ClinicsDS", DataSource = typeof(ReportsContainerProvider), DataMember = "GetClinics" };
+            clinicsDataSource.Parameters.Add(new ObjectDataSourceParameter("userId", typeof(string), "= Parameters.rpUserId.Value"));
+            clinicsDataSource.Parameters.Add(new ObjectDataSourceParameter("facilityId", typeof(string), "= Parameters.rpFacilityId.Value"));
+            clinics.AvailableValues.DataSource = clinicsDataSource;
+            clinics.AvailableValues.DisplayMember = "= Fields.Name";
+            clinics.AvailableValues.ValueMember = "= Fields.ID";
+            return clinics;
         }
 
         /// <summary>
@@ -48,7 +66,7 @@ namespace Brinotec.Modules.Scheduling.Reports
             {
                 query += " and STATUS in (" + Markers(values, statuses.Split(',')) + ")";
             }
-            return Select(query + groupBy + orderBy, values);
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), query + groupBy + orderBy, values);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.Scheduling.Reports
@@ -11,9 +12,9 @@ namespace Brinotec.Modules.Scheduling.Reports
     public class ClinicWorkLoadReport : ListReport
     {
         public ClinicWorkLoadReport()
-            : base("Clinic Workload Report", typeof(ClinicWorkLoadReport), "GetWorkLoad", "ClinicName", "Status", "Appointments")
+            : base(typeof(UtilityFunctions), "Clinic Workload Report", typeof(ClinicWorkLoadReport), "GetWorkLoad", "ClinicName", "Status", "Appointments")
         {
-            AddClinicsParameter();
+            ReportParameters.Add(AppointmentsReport.ClinicsParameter());
             AddParameter("rpStartDate", ReportParameterType.DateTime, "= Now()", true);
             AddParameter("rpEndDate", ReportParameterType.DateTime, "= Now()", true);
             Bind("clinics", typeof(object), "= Parameters.rpClinics.Value");

@@ -1,3 +1,4 @@
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.Scheduling.Reports
@@ -8,10 +9,10 @@ namespace Brinotec.Modules.Scheduling.Reports
     public class NextAvailableAppointmentReport : ListReport
     {
         public NextAvailableAppointmentReport()
-            : base("Third Next Available Appointment Report", typeof(ClientModels), "GetClientModels", "ClinicName", "Date", "NumberOfDays")
+            : base(typeof(UtilityFunctions), "Third Next Available Appointment Report", typeof(ClientModels), "GetClientModels", "ClinicName", "Date", "NumberOfDays")
         {
             AddParameter("rpServerId", ReportParameterType.String, null);
-            AddClinicsParameter();
+            ReportParameters.Add(AppointmentsReport.ClinicsParameter());
             Bind("clinics", typeof(object), "= Parameters.rpClinics.Value");
             Bind("serverId", typeof(string), "= Parameters.rpServerId.Value");
             Bind("facilityId", typeof(string), "= Parameters.rpFacilityId.Value");

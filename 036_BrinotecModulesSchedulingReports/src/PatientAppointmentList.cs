@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Brinotec.Infrastructure.Util;
 using Telerik.Reporting;
 
@@ -12,7 +13,7 @@ namespace Brinotec.Modules.Scheduling.Reports
     public class PatientAppointmentList : ListReport
     {
         public PatientAppointmentList()
-            : base("Future Appointment List", typeof(PatientAppointmentList), "GetFutureAppointments", "PatientName", "ClinicName", "AppointmentDate", "Length", "Status")
+            : base(typeof(UtilityFunctions), "Future Appointment List", typeof(PatientAppointmentList), "GetFutureAppointments", "PatientName", "ClinicName", "AppointmentDate", "Length", "Status")
         {
             AddParameter("PatientId", ReportParameterType.String, null);
             AddParameter("PatientName", ReportParameterType.String, null);
@@ -23,7 +24,7 @@ namespace Brinotec.Modules.Scheduling.Reports
         public static IDataAdapter GetFutureAppointments(string patientId)
         {
             var values = new List<object> { patientId, DateTime.Today.ToInternal() };
-            return Select("select " + AppointmentsReport.Columns + " from BMW_BSF_VW.BSDX_APPOINTMENT_VIEW where PATIENT = ? and APPOINTMENT_DATE_TIME >= ?" +
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), "select " + AppointmentsReport.Columns + " from BMW_BSF_VW.BSDX_APPOINTMENT_VIEW where PATIENT = ? and APPOINTMENT_DATE_TIME >= ?" +
                           " order by APPOINTMENT_DATE_TIME", values);
         }
     }

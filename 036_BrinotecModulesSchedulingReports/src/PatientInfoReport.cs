@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 using Telerik.Reporting.Drawing;
 
@@ -19,7 +20,7 @@ namespace Brinotec.Modules.Scheduling.Reports
         public static IDataAdapter GetPatientInfo(string patientId, string facilityId)
         {
             var values = new List<object> { facilityId, patientId };
-            return ListReport.Select("select pdv.NAME as Name, pdv.ADDRESS_STREET_LINE1 as Street, pdv.ADDRESS_CITY as City, st.ABBREVIATION as State, " +
+            return ListReport.Select(ReportsContainerProvider.Instance.GetUnitOfWork(), "select pdv.NAME as Name, pdv.ADDRESS_STREET_LINE1 as Street, pdv.ADDRESS_CITY as City, st.ABBREVIATION as State, " +
                                      "pdv.ADDRESS_ZIP_CODE as Zip, pdv.ADDRESS_RESIDENCE_PHONE as Phone, hrn.HEALTH_RECORD_NO_ as Hrn " +
                                      "from BMW_BSF_VW.AG_PATIENT_DEMOGRAPHICS_VIEW pdv left outer join BMW.State st on pdv.ADDRESS_STATE_ID = st.IEN " +
                                      "left outer join BMW.health_record_no__9000001c9000001_41 hrn on hrn.PATIENT = pdv.ROWID and hrn.HEALTH_RECORD_FAC = ? " +

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Brinotec.Common.Reports;
 using Telerik.Reporting;
 
 namespace Brinotec.Modules.Scheduling.Reports
@@ -13,9 +14,9 @@ namespace Brinotec.Modules.Scheduling.Reports
     public class WaitingListReport : ListReport
     {
         public WaitingListReport()
-            : base("Waiting List Report", typeof(WaitingListReport), "GetWaitingList", "ClinicName", "PatientName", "Priority", "DateAdded", "RecallDate", "DateRemoved", "Reason", "Comments")
+            : base(typeof(UtilityFunctions), "Waiting List Report", typeof(WaitingListReport), "GetWaitingList", "ClinicName", "PatientName", "Priority", "DateAdded", "RecallDate", "DateRemoved", "Reason", "Comments")
         {
-            AddClinicsParameter();
+            ReportParameters.Add(AppointmentsReport.ClinicsParameter());
             AddParameter("rpPriorities", ReportParameterType.String, null, true).MultiValue = true;
             AddParameter("rpStartDate", ReportParameterType.DateTime, null, true);
             AddParameter("rpEndDate", ReportParameterType.DateTime, null, true);
@@ -61,7 +62,7 @@ namespace Brinotec.Modules.Scheduling.Reports
                 query += " and PATIENT = ?";
                 values.Add(patientId);
             }
-            return Select(query + " order by CLINIC, PRIORITY, DATE_ADDED_TO_LIST", values);
+            return Select(ReportsContainerProvider.Instance.GetUnitOfWork(), query + " order by CLINIC, PRIORITY, DATE_ADDED_TO_LIST", values);
         }
     }
 }

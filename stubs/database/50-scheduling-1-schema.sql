@@ -342,7 +342,9 @@ begin
 end $$;
 
 -- BSDX_APPOINTMENT_VIEW (Appointment): one row a patient appointment ("patient||YYYMMDD.HHMM"), with the booking of
--- the patient in the clinic's slot at that time (check-in and check-out, length, other info, overbook).
+-- the patient in the clinic's slot at that time (check-in and check-out, length, other info, overbook). CURRENT_STATUS
+-- names the status the appointment stands in: its no-show/cancellation status, else checked out or in, else NON-COUNT
+-- in a non-count clinic, else FUTURE or, once its time has passed, NO ACTION TAKEN.
 create view bmw_bsf_vw.bsdx_appointment_view as
     select a.rowid,
            a.appointment_datetime as appointment_date_time,
@@ -362,9 +364,17 @@ create view bmw_bsf_vw.bsdx_appointment_view as
            coalesce(b.length_of_appt, h.length_of_appt) as length_of_appt,
            a.purpose_of_visit,
            b.other,
-           a.cancellation_reason
+           a.cancellation_reason,
+           case when a.status is not null then coalesce(st.meaning, a.status)
+                when b.checked_out is not null then 'CHECKED OUT'
+                when b.checkedin is not null then 'CHECKED IN'
+                when h.noncount_clinic_y_or_n = 'Y' then 'NON-COUNT'
+                when a.appointment_datetime >= to_char(localtimestamp, 'YYYYMMDD')::numeric - 17000000
+                                               + to_char(localtimestamp, 'HH24MI')::numeric / 10000 then 'FUTURE'
+                else 'NO ACTION TAKEN' end as current_status
     from bmw.appointment_2c2_98 a
     left join bmw.hospital_location h on h.ien = a.clinic
+    left join bmw.appointment_2c2_98_soc_status st on st.code = a.status
     left join lateral (
         select p.*
         from bmw.appointment_44c44_001 s

@@ -112,11 +112,14 @@ insert into bmw_bsf_vw.initial_section_of_letter_407_5c407_52 (rowid, letter, in
 insert into bmw_bsf_vw.final_section_of_letter_407_5c407_53 (rowid, letter, final_section_of_letter) values
     ('1||1', 1, 'Please call the clinic if you cannot keep it.');
 
--- Patients to schedule.
+-- Patients to schedule, registered by user 1 as registration writes a patient (0001-01-01: no residence date).
 insert into bmw.va_patient (ien, name, date_of_birth, social_security_number) values
     (20, 'DOE,JOHN', date '1980-05-17', '666000120'),
     (21, 'ROE,JANE', date '1992-11-03', '666000121');
-insert into bmw.patient (ien, name) values (20, 20), (21, 21);
+insert into bmw.patient (ien, name, userlast_update, date_established, date_of_last_reg__update, date_of_last_update,
+                         current_residence_date) values
+    (20, 20, 1, date '2024-01-02', date '2024-01-02', date '2024-01-02', date '0001-01-01'),
+    (21, 21, 1, date '2024-01-02', date '2024-01-02', date '2024-01-02', date '0001-01-01');
 
 -- The scheduling clerk.
 insert into bmw.new_person (ien, name, initial, provider_key, ssn, access_code, verify_code,

@@ -210,6 +210,14 @@ namespace Brinotec.Reports.Tests
                         "clinicname=PRIMARY CARE CLINIC", "patientname=JOHN,DOE", "This is a reminder of your appointment:", "Please call the clinic if you cannot keep it." );
         }
 
+        [Fact]
+        public void PrintApptLettersReport_prints_the_letter_of_each_chosen_appointment_of_the_patient()
+        {
+            var text = Render( Scheduling + "PrintApptLettersReport", "rpFacilityId=500", "rpUserId=1", "rpAppointments=30||3991231.06", "rpLetterType=P" );
+            AssertRows( text, "Data source AppointmentsDS: 1 row(s)", "name=REPORT,PATIENT", "This is a reminder of your appointment:",
+                        "clinicname=PRIMARY CARE CLINIC; letterid=1; clinicid=10; appointmentdate=3991231.060000; patientname=REPORT,PATIENT; patientid=30; status=FUTURE" );
+        }
+
         private static HostClient SignIn()
         {
             var host = new HostClient();

@@ -6,25 +6,26 @@ using InterSystems.Data.CacheClient;
 using Telerik.Reporting;
 using Telerik.Reporting.Drawing;
 
-namespace Brinotec.Modules.Adt.Reports
+namespace Brinotec.Common.Reports
 {
     /// <summary>
-    /// The plain layout of the ADT list reports: the facility and the report name at the top of the page, then
-    /// one detail row of text boxes per data row. The rows come from a data method that Bind hands the report
+    /// The plain layout of the modules' list reports: the facility and the report name at the top of the page, then
+    /// one detail row of text boxes per data row. The facility name comes from the static FacilityName(facilityId) of
+    /// the module's report functions (functions); the rows come from a data method that Bind hands the report
     /// parameters to.
     /// </summary>
     public abstract class ListReport : Report
     {
         private readonly ObjectDataSource dataSource;
 
-        protected ListReport(string name, Type dataType, string dataMember, params string[] fields)
+        protected ListReport(Type functions, string name, Type dataType, string dataMember, params string[] fields)
         {
             Name = name;
             dataSource = new ObjectDataSource { Name = dataMember + "DS", DataSource = dataType, DataMember = dataMember };
             DataSource = dataSource;
 
             var pageHeader = new PageHeaderSection { Name = "pageHeaderSection1", Height = Unit.Inch(0.5) };
-            pageHeader.Items.Add(NewTextBox("facilityTextBox", "= Brinotec.Modules.Adt.Reports.UserFunctions.FacilityName(Parameters.rpFacilityId.Value)", 0, 0, 7.5));
+            pageHeader.Items.Add(NewTextBox("facilityTextBox", "= " + functions.FullName + ".FacilityName(Parameters.rpFacilityId.Value)", 0, 0, 7.5));
             pageHeader.Items.Add(NewTextBox("reportNameTextBox", "= Parameters.rpReportName.Value", 0, 0.25, 7.5));
             var detail = new DetailSection { Name = "detail", Height = Unit.Inch(0.2) };
             var width = 7.5 / Math.Max(1, fields.Length);
@@ -62,7 +63,7 @@ namespace Brinotec.Modules.Adt.Reports
         /// The "?" markers for the items of a multi-value parameter, their values added to the list in the same order;
         /// "null" when there are none, so that "in (null)" matches no row.
         /// </summary>
-        protected internal static string Markers(IList<object> values, object items)
+        protected static string Markers(IList<object> values, object items)
         {
             var markers = new List<string>();
             foreach (var item in items as object[] ?? new[] { items })
@@ -77,11 +78,12 @@ namespace Brinotec.Modules.Adt.Reports
         }
 
         /// <summary>
-        /// The adapter the report fills with the rows of the query, its "?" markers bound to the values in order.
+        /// The adapter the report fills with the rows of the query, its "?" markers bound to the values in order; the
+        /// unit of work (the module's ReportsContainerProvider gives it) is closed once the adapter is made.
         /// </summary>
-        protected internal static IDataAdapter Select(string query, IList<object> values)
+        public static IDataAdapter Select(ReportUnitOfWork unitOfWork, string query, IList<object> values)
         {
-            using (ReportUnitOfWork unitOfWork = ReportsContainerProvider.Instance.GetUnitOfWork())
+            using (unitOfWork)
             {
                 var command = new CacheCommand(query, unitOfWork.StartSession());
                 for (var i = 0; i < values.Count; i++)
@@ -92,7 +94,7 @@ namespace Brinotec.Modules.Adt.Reports
             }
         }
 
-        protected internal static TextBox NewTextBox(string name, string value, double left, double top, double width)
+        public static TextBox NewTextBox(string name, string value, double left, double top, double width)
         {
             return new TextBox
             {
