@@ -10,27 +10,14 @@ namespace Brinotec.Modules.PatientInsurance
     {
         /// <summary>
         /// The maps whose members the same-name convention (and AutoMapper's flattening, e.g. StateId
-        /// from State.Id) does not cover; every other Mapper.Map of the module's view models, models
-        /// and messages maps by name.
+        /// from State.Id) does not cover, beside those of AutoMapperRegister; every other Mapper.Map
+        /// of the module's view models, models and messages maps by name.
         /// </summary>
         private static void CreateMaps()
         {
-            // The insurer's yes/no flags are shown as "YES", "NO" or "NOT ENTERED" (a null flag) and
-            // saved back as true, false or null; the Rx billing status is RxStatusId on the screens.
-            Mapper.CreateMap<Insurer, InsuranceMaintenanceItemEditViewModel>()
-                .ForMember(m => m.RxStatusId, m => m.MapFrom(source => source.RxBillingStatus == null ? null : source.RxBillingStatus.Id))
-                .ForMember(m => m.NetworkProvider, m => m.MapFrom(s => (s.NetworkProvider != null ? (bool)s.NetworkProvider == true ? "YES" : "NO" : "NOT ENTERED")))
-                .ForMember(m => m.MedicaidCoverageRequired, m => m.MapFrom(s => (s.MedicaidCoverageRequired != null ? (bool)s.MedicaidCoverageRequired == true ? "YES" : "NO" : "NOT ENTERED")))
-                .ForMember(m => m.MedicaidRateCodeRequired, m => m.MapFrom(s => (s.MedicaidRateCodeRequired != null ? (bool)s.MedicaidRateCodeRequired == true ? "YES" : "NO" : "NOT ENTERED")))
-                .ForMember(m => m.PlanNameRequired, m => m.MapFrom(s => (s.PlanNameRequired != null ? (bool)s.PlanNameRequired == true ? "YES" : "NO" : "NOT ENTERED")));
-
-            Mapper.CreateMap<Insurer, InsurancePopupEditViewModel>()
-                .ForMember(m => m.RxStatusId, m => m.MapFrom(source => source.RxBillingStatus == null ? null : source.RxBillingStatus.Id))
-                .ForMember(m => m.NetworkProvider, m => m.MapFrom(s => (s.NetworkProvider != null ? (bool)s.NetworkProvider == true ? "YES" : "NO" : "NOT ENTERED")))
-                .ForMember(m => m.MedicaidCoverageRequired, m => m.MapFrom(s => (s.MedicaidCoverageRequired != null ? (bool)s.MedicaidCoverageRequired == true ? "YES" : "NO" : "NOT ENTERED")))
-                .ForMember(m => m.MedicaidRateCodeRequired, m => m.MapFrom(s => (s.MedicaidRateCodeRequired != null ? (bool)s.MedicaidRateCodeRequired == true ? "YES" : "NO" : "NOT ENTERED")))
-                .ForMember(m => m.PlanNameRequired, m => m.MapFrom(s => (s.PlanNameRequired != null ? (bool)s.PlanNameRequired == true ? "YES" : "NO" : "NOT ENTERED")));
-
+            // The two insurer screens are saved as AddInsurance or ChangeInsurance with the rules of
+            // AutoMapperRegister's reverse insurer maps ("YES", "NO" or "NOT ENTERED" back to true,
+            // false or null; RxStatusId as RxBillingStatusId).
             Mapper.CreateMap<InsuranceMaintenanceItemEditViewModel, AddInsurance>()
                 .ForMember(m => m.RxBillingStatusId, m => m.MapFrom(source => source.RxStatusId))
                 .ForMember(m => m.NetworkProvider, m => m.MapFrom(s => (s.NetworkProvider != "NOT ENTERED" ? s.NetworkProvider == "YES" : (bool?)null)))
@@ -63,12 +50,6 @@ namespace Brinotec.Modules.PatientInsurance
             // made from it, GenderId = Gender.Id) as Gender.
             Mapper.CreateMap<MedicareEligibilityViewModel, MedicareEligibility>()
                 .ForMember(d => d.Gender, m => m.MapFrom(s => s.GenderId == null ? null : new Sex { Id = s.GenderId }));
-
-            // The visit type editor names the row's id and group number its own way; saving reads
-            // them back by hand.
-            Mapper.CreateMap<EmployerGroupInsuranceVisitType, EmployerGroupInsuranceVisitTypeViewModel>()
-                .ForMember(d => d.EmployerGroupInsuranceVisitTypeId, m => m.MapFrom(s => s.ID))
-                .ForMember(d => d.VisitTypeGroupNumber, m => m.MapFrom(s => s.GroupNumberVisitSpecific));
 
             // The short survey's "completed by" is the survey's WhoCompletedTheForm.
             Mapper.CreateMap<MspSurvey, MspShortSurveyViewModel>()

@@ -37,6 +37,7 @@ namespace Brinotec.Modules.PatientInsurance
         public void Initialize()
         {
             CreateMaps();
+            AutoMapperRegister();
         }
 
     }

@@ -11,12 +11,19 @@ using System.Windows.Data;
 
 namespace Brinotec.Modules.Scheduling.Views
 {
+    /// <summary>
+    /// This user control allows room scheduling
+    /// </summary>
     [Export("ResourceScheduleView")]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ResourceScheduleView
     {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
         public ResourceScheduleView()
         {
+            // Loads the XAML-defined room schedule layout.
             InitializeComponent();
             // Each slot length has its own schedule control, so each needs its own handler for
             // trimming the selection to one item.
