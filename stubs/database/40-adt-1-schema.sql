@@ -540,7 +540,8 @@ create trigger setien before insert on bmw.garralin_adt_parameters
     for each row execute function bmw_bsf_sp.bdg_setparametersienq();
 
 -- Code tables whose values the code names: movement transactions 1-6, MAS movement types 4 (interward transfer),
--- 20 (provider/specialty change) and 12 (death), the facility movement types the clerks pick (one per MAS type),
+-- 9 (transfer in), 10 (transfer out), 12 (death) and 20 (provider/specialty change) as 018 MasMovementType names them,
+-- the facility movement types the clerks pick (one per MAS type; a discharge type is sent by its GARRALIN CODE),
 -- conditions D/S/B, LOCATION TYPE 3 (ward), ROOM-BED DESCRIPTION 1 (none), final A-sheet default 1.
 insert into bmw.mas_movement_transaction_type (ien, name, inactive) values
     (1, 'ADMISSION', 'N'), (2, 'TRANSFER', 'N'), (3, 'DISCHARGE', 'N'), (4, 'CHECK-IN LODGER', 'N'),
@@ -550,22 +551,22 @@ insert into bmw.mas_movement_type_soc_module_generatedselectable (code, meaning,
 insert into bmw.mas_movement_type (ien, entry_number, name, transaction_type, ask_specialty_at_movement, ask_facility_on_movement,
                                    module_generatedselectable, absence_movement, can_movement_follow_admission, asih_movement) values
     (1, 1, 'DIRECT', 1, '1', '0', '0', '0', '0', '0'),
-    (2, 2, 'TRANSFER IN', 1, '1', '1', '0', '0', '0', '0'),
     (4, 4, 'INTERWARD TRANSFER', 2, '0', '0', '0', '0', '1', '0'),
+    (9, 9, 'TRANSFER IN', 1, '1', '1', '0', '0', '0', '0'),
+    (10, 10, 'TRANSFER OUT', 3, '0', '1', '0', '0', '1', '0'),
     (12, 12, 'DEATH', 3, '0', '0', '0', '0', '1', '0'),
     (16, 16, 'REGULAR', 3, '0', '0', '0', '0', '1', '0'),
     (17, 17, 'IRREGULAR', 3, '0', '0', '0', '0', '1', '0'),
-    (18, 18, 'TRANSFER OUT', 3, '0', '1', '0', '0', '1', '0'),
     (20, 20, 'CHANGE TREATING SPECIALTY', 6, '1', '0', '1', '0', '1', '0');
 insert into bmw.facility_movement_type (ien, number, name, transaction_type, movement_type, active, ask_specialty_at_movement,
                                         print_name, garralin_code, mfi_code) values
     (1, 1, 'DIRECT', 1, 1, '1', '1', 'DIRECT ADMISSION', '1', '1'),
-    (2, 2, 'TRANSFER IN', 1, 2, '1', '1', 'TRANSFER IN', '2', '2'),
+    (2, 2, 'TRANSFER IN', 1, 9, '1', '1', 'TRANSFER IN', '2', '2'),
     (4, 4, 'INTERWARD TRANSFER', 2, 4, '1', '0', 'INTERWARD TRANSFER', null, '4'),
     (12, 12, 'DEATH', 3, 12, '1', '0', 'DEATH', '4', '12'),
     (16, 16, 'REGULAR', 3, 16, '1', '0', 'REGULAR DISCHARGE', '1', '16'),
     (17, 17, 'AGAINST MEDICAL ADVICE', 3, 17, '1', '0', 'AMA', '2', '17'),
-    (18, 18, 'TRANSFER OUT', 3, 18, '1', '0', 'TRANSFER OUT', '3', '18'),
+    (18, 18, 'TRANSFER OUT', 3, 10, '1', '0', 'TRANSFER OUT', '3', '18'),
     (20, 20, 'PROVIDER/SPECIALTY CHANGE', 6, 20, '1', '1', 'PROVIDER/SPECIALTY CHANGE', null, '20');
 
 insert into bmw.va_patient_soc_condition (code, meaning) values

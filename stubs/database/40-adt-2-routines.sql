@@ -207,7 +207,8 @@ create function bmw_bsf_sp.bdg_movementtypeq(mastype bigint) returns bmw.facilit
 
 -- BDG_SetPatientAdmissionQ (AdmitMovement): admits the patient. Writes the admission movement (transaction 1,
 -- ADMISSIONCHECKIN_MOVEMENT its own IEN) and its provider/specialty movement (transaction 6, same time, related to
--- the admission), and makes it the patient's current admission, movement and room. Answers the admission IEN.
+-- the admission), and makes it the patient's current admission, movement and room. The transfer facility comes by
+-- its NAME (the admit screen sends the name). Answers the admission IEN.
 create function bmw_bsf_sp.bdg_setpatientadmissionq(
     p_user text default null, p_facility text default null, p_patient text default null, p_date text default null,
     p_shortdx text default null, p_ward text default null, p_room text default null, p_source text default null,
@@ -224,6 +225,7 @@ declare
     v_userien bigint := bmw_bsf_sp.bdg_pointerq(p_user);
     v_movementtype bmw.facility_movement_type;
     v_change bmw.facility_movement_type := bmw_bsf_sp.bdg_movementtypeq(20);
+    v_transferfacility bigint := (select f.ien from bmw.transfer_facility f where f.name = p_transferfacility order by f.ien limit 1);
     v_error text;
     v_admission bigint;
 begin
@@ -244,6 +246,8 @@ begin
         return '0^An admission movement type is required.';
     elsif bmw_bsf_sp.bdg_pointerq(p_specialty) is null then
         return '0^A facility treating specialty is required.';
+    elsif nullif(p_transferfacility, '') is not null and v_transferfacility is null then
+        return '0^Transfer facility ' || p_transferfacility || ' not found.';
     end if;
     v_error := bmw_bsf_sp.bdg_wardbederrorq(v_patient, v_ward, v_bed);
     if v_error is not null then
@@ -257,7 +261,7 @@ begin
                                       entered_on, last_edited_by, last_edited_on)
     values (v_admitted, 1, v_patient, v_movementtype.ien, v_movementtype.movement_type, v_ward, v_bed, nullif(p_shortdx, ''),
             nullif(p_diagnosis, ''), bmw_bsf_sp.bdg_pointerq(p_source), nullif(p_admissiontype, ''),
-            bmw_bsf_sp.bdg_pointerq(p_transferfacility), '0', case when p_excludedir = '1' then '1' else '0' end,
+            v_transferfacility, '0', case when p_excludedir = '1' then '1' else '0' end,
             localtimestamp(0), v_userien, 0, v_userien, localtimestamp(0), v_userien, localtimestamp(0))
     returning ien into v_admission;
     update bmw.patient_movement set admissioncheckin_movement = v_admission where ien = v_admission;
@@ -355,10 +359,11 @@ begin
 end $$;
 
 -- BDG_SetPatientMovementDischargeQ (DischargePatientMovement): discharges an admitted patient (transaction 3) with
--- the facility movement type given as type of discharge, on the current ward. The patient has no current admission,
--- movement or room afterwards; a death movement (MAS type 12) records the date of death. The stay gets its V
--- HOSPITALIZATION entry and, when the division's ADT parameters ask for it (the default), its incomplete chart.
--- isReAdmit is accepted; a readmission is the next admission. Answers the discharge movement's IEN.
+-- the type of discharge given by its GARRALIN CODE (a discharge facility movement type's, as the discharge popup sends
+-- it), on the current ward. The patient has no current admission, movement or room afterwards; a death movement (MAS
+-- type 12) records the date of death. The stay gets its V HOSPITALIZATION entry and, when the division's ADT parameters
+-- ask for it (the default), its incomplete chart. isReAdmit is accepted; a readmission is the next admission. Answers
+-- the discharge movement's IEN.
 create function bmw_bsf_sp.bdg_setpatientmovementdischargeq(
     p_patient text default null, p_date text default null, p_status bigint default null, p_type text default null,
     p_transferfacility bigint default null, p_user text default null, p_facility text default null,
@@ -374,10 +379,11 @@ declare
     v_specialty bigint;
     v_movement bigint;
 begin
-    select * into v_movementtype from bmw.facility_movement_type where ien = bmw_bsf_sp.bdg_pointerq(p_type);
+    select * into v_movementtype from bmw.facility_movement_type
+    where transaction_type = 3 and garralin_code = p_type order by ien limit 1;
     if v_admission.ien is null then
         return '0^No open admission ' || coalesce(p_admission, '') || ' for this patient.';
-    elsif v_movementtype.ien is null or v_movementtype.transaction_type <> 3 then
+    elsif v_movementtype.ien is null then
         return '0^A discharge movement type is required.';
     elsif v_discharged is null or exists (select from bmw.patient_movement where admissioncheckin_movement = v_admission.ien
                                         and datetime > v_discharged) then
@@ -541,7 +547,7 @@ end $$;
 create function bmw_bsf_sp.bdg_getisreadmitcheckq(p_facility text default null, p_type text default null) returns text
     language sql stable as $$
     select case when exists (select from bmw.facility_movement_type t where t.ien = bmw_bsf_sp.bdg_pointerq(p_type)
-                             and t.transaction_type = 3 and t.movement_type not in (12, 18)) then '1' else '0' end $$;
+                             and t.transaction_type = 3 and t.movement_type not in (12, 10)) then '1' else '0' end $$;
 
 -- AG_GetIncompleteChartStatisticsCountQ(from, to, facility), dates "Mon dd, yyyy": one row a month of the range,
 -- "yyyy-mm-01~DS:discharged~CD:coded~NC:not coded~EX:exported~ER:errors", over the facility's incomplete charts

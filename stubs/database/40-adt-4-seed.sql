@@ -1,10 +1,21 @@
 -- Stand-in data of the ADT module (Caché can't be had; PostgreSQL 15 stands in): two wards of division 1
--- (institution 500, 90-seed-common.sql) with their hospital locations, ward definitions and beds, an observation
--- specialty, a transfer facility, chart deficiencies, a second division and four patients; one patient has a
--- finished stay and one is in bed 103, both made through the admission and discharge routines. IENs stay between 100 and 999, apart from
--- those of the 90-seed files and below the files' sequences.
+-- (institution 500, 90-seed-common.sql) with their hospital locations, ward definitions and beds, the division's ADT site
+-- parameters, an observation specialty, a transfer facility, chart deficiencies, a second division and four patients;
+-- one patient has a finished stay and one is in bed 103, both made through the admission and discharge routines. IENs
+-- stay between 100 and 999, apart from those of the 90-seed files and below the files' sequences.
 
--- A second division (institution 510) whose ADT site parameters are not set yet.
+-- The ADT site parameters of division 1 (the values GarralinAdtParametersService gives as defaults), which the site
+-- parameter screen loads and changes, and a second division (institution 510) whose parameters are not set yet.
+insert into bmw.garralin_adt_parameters (ien, name, final_a_sheet_default, request_chart_at_admission, use_locator_cards,
+                                         create_ic_at_discharge, days_to_delinquency, bill_prep_tracked, census_lockout_days,
+                                         minimum_age_for_adult_patients, transfer_in_bulletin, admit_after_ds_bulletin,
+                                         readmission_bulletin, readmit_within_24hrs_bulletin, admission_24_hrs_bulletin,
+                                         admission_deleted_bulletin, icu_transfer_bulletin, return_to_icu_bulletin,
+                                         transfer_out_bulletin, ama_discharge_bulletin, inpatient_death_bulletin,
+                                         day_surgery_patients_in_ice, date_chart_received_in_ice, date_chart_tagged_used_in_ice,
+                                         date_insurance_identified, ready_to_code_date_in_ice, date_chart_coded_used_in_ice,
+                                         date_bill_prep_used_in_ice, date_billed_used_in_ice) values
+    (1, 1, '1', '0', '0', '1', 20, '0', 0, 18, '0', '0', '0', '0', '0', '0', '0', '0', '0', '0', '0', '1', '1', '1', '1', '1', '1', '0', '0');
 insert into bmw.institution (ien, name, short_name, station_number) values (510, 'BRINOTEC SATELLITE HOSPITAL', 'SATELLITE', '510');
 insert into bmw.medical_center_division (ien, name, institution_file_pointer) values (110, 'BRINOTEC SATELLITE HOSPITAL', 510);
 insert into bmw.specialty (ien, name, print_name, service) values (101, 'GENERAL MEDICINE', 'GEN MED', 'M');
@@ -51,7 +62,7 @@ insert into bmw.health_record_no__9000001c9000001_41 (rowid, ien, patient, healt
 -- bed 103 since 1 March 2024 under provider 2.
 select bmw_bsf_sp.bdg_setpatientadmissionq('1', '500', '104', '3240301.09', 'CHEST PAIN', '101', '101', '1', '1', '1', '2', '2',
                                            '3', null, '0', null, null, 'CHEST PAIN');
-select bmw_bsf_sp.bdg_setpatientmovementdischargeq('104', '3240305.1', 1, '16', 0, '1', '500',
+select bmw_bsf_sp.bdg_setpatientmovementdischargeq('104', '3240305.1', 1, '1', 0, '1', '500',
                                                    (select ien::text from bmw.patient_movement where patient = 104 and transaction_02 = 1),
                                                    false);
 insert into bmw.provider_9009016_1c9009016_11 (rowid, incomplete_chart, provider, provider_name, chart_deficiency, date_delinquent)

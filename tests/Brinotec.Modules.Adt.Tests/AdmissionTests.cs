@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Brinotec.Common.Messages;
 using Brinotec.Modules.Adt.Messages;
+using Brinotec.Modules.Adt.Shared.Models;
 using Brinotec.Modules.Adt.Shared.Signals;
 using Brinotec.Testing;
 using Xunit;
@@ -40,6 +41,23 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( 1, (int) dashboard["AdmittedCount"] );
 
             Assert.Contains( "Push InpatientAdmissionsHub.All.say({\"WardLocationId\":null,\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Admit, HostClient.ReadLog() );
+        }
+
+        [Fact]
+        public void A_transfer_in_admission_takes_the_transfer_facility_by_the_name_the_admit_screen_sends()
+        {
+            // The admit screen shows its transfer facility box for the admission type of MAS movement type TransferIn and
+            // sends the picked facility's name (AdtModule.3 MapAdmitTransferFacilityName); no GET reads it back.
+            var transferIn = Get( "FacilityMovementType/1" ).Single( x => (long) x["MovementType"]["ID"] == MasMovementType.TransferIn );
+            var facility = Get( "TransferFacility/Search/COUNTY?$filter=InactivationDate eq null&$top=10" ).Single();
+            var patient = NewPatient();
+            var message = AdmitMessage( patient, NewWard( 1 ), 0, UniqueDay() );
+            message.FacilityMovementTypeId = (long) transferIn["ID"];
+            message.TransferFacilityId = (string) facility["Name"];
+
+            var admission = SendOk( message );
+
+            Assert.Equal( "TRANSFER IN", (string) Get( "InpatientAdmission/" + admission )["TypeOfMovement"]["Name"] );
         }
 
         [Fact]

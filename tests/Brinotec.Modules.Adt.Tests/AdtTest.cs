@@ -20,10 +20,11 @@ namespace Brinotec.Modules.Adt.Tests
         /// <summary>The seeded medical center division (institution 500) the wards belong to.</summary>
         protected const string DivisionId = "1";
 
-        /// <summary>Seeded codes: facility movement types (1 direct admission, 4 interward transfer, 16 regular
-        /// discharge, 20 provider/specialty change), treating specialty 101, providers 2 and 3.</summary>
+        /// <summary>Seeded codes: facility movement types (1 direct admission, 4 interward transfer, 20 provider/specialty
+        /// change; the regular discharge by its GARRALIN CODE 1, as the discharge popup sends it), treating specialty 101,
+        /// providers 2 and 3.</summary>
         protected const long DirectAdmission = 1, InterwardTransfer = 4;
-        protected const string RegularDischarge = "16", Specialty = "101", Provider = "2", OtherProvider = "3";
+        protected const string RegularDischarge = "1", Specialty = "101", Provider = "2", OtherProvider = "3";
 
         protected readonly HostClient Host = new HostClient();
 

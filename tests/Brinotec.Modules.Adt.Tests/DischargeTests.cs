@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Brinotec.Common.Messages;
 using Brinotec.Modules.Adt.Messages;
+using Brinotec.Modules.Adt.Shared.Models;
 using Brinotec.Modules.Adt.Shared.Signals;
 using Brinotec.Testing;
 using Xunit;
@@ -26,11 +27,34 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( 2, (int) stay["LengthOfStay"] );
             Assert.Equal( (string) Get( "WardBeds/" + ward.Id )["Name"], (string) stay["WardAtDischarge"] );
             Assert.Null( (string) Get( "PatientBanner/" + patient )["CurrentAdmissionId"] );
-            Assert.Equal( ward.Beds, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ) );
+            Assert.Equal( ward.Beds, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ).OrderBy( x => x ) );
             Assert.Equal( 1, (int) Get( "AdmissionDischargeDashboard/" + day.AddDays( 2 ).ToString( "yyyy-MM-dd" ) ).Single()["DischargeCount"] );
             Assert.Equal( day.AddDays( 2 ), (DateTime) Get( "PatientHospitalizations/" + patient ).Single()["DateOfDischarge"] );
             Assert.Equal( day.AddDays( 2 ).AddHours( 10 ), (DateTime) Get( "PatientIncompleteCharts/" + patient ).Single()["DischargeDate"] );
             Assert.Contains( "\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Discharge, HostClient.ReadLog() );
+        }
+
+        [Fact]
+        public void A_transfer_out_discharge_sent_by_its_code_records_the_transfer_facility()
+        {
+            // The discharge popup lists the discharge types that have a GARRALIN CODE, shows its transfer facility box for MAS
+            // movement type TransferOut and sends the type's code with the facility's ID (AdtModule.3 MapDischargeMovementTypeCode).
+            var transferOut = Get( "FacilityMovementType/3?$filter=GarralinCode ne null" ).Single( x => (long) x["MovementType"]["ID"] == MasMovementType.TransferOut );
+            var facility = Get( "TransferFacility/Search/COUNTY?$filter=InactivationDate eq null&$top=10" ).Single();
+            var ward = NewWard( 1 );
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day );
+            var message = Discharge( patient, admission, ward, day.AddDays( 1 ) );
+            message.FacilityMovementTypeId = (string) transferOut["GarralinCode"];
+            message.TransferFacilityId = (long) facility["ID"];
+
+            SendOk( message );
+
+            var stay = Get( "InpatientAdmission/" + admission );
+            Assert.Equal( "TRANSFER OUT", (string) stay["DischargeType"] );
+            Assert.Equal( (string) facility["Name"], (string) stay["TransferFacility"] );
+            Assert.Equal( (string) facility["ID"], (string) Get( "PatientHospitalizations/" + patient ).Single()["TransferredTo"]["ID"] );
         }
 
         [Fact]

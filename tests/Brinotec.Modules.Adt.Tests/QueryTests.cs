@@ -38,7 +38,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Contains( "BRINOTEC SATELLITE HOSPITAL", Get( "AdtMedicalCenterDivisions/Search/~all" ).Select( x => (string) x["Name"] ) );
             Assert.Equal( "PRIVATE", (string) Get( "RoomBedDescription/2" )["Name"] );
             Assert.Equal( "SEMI-PRIVATE", (string) Get( "RoomBedDescription/Search/SEMI" ).Single()["Name"] );
-            Assert.Equal( "1", (string) Get( "IsReadmit/" + RegularDischarge ) );
+            Assert.Equal( "1", (string) Get( "IsReadmit/16" ) );
             Assert.Equal( "0", (string) Get( "IsReadmit/12" ) );
         }
 

@@ -47,7 +47,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( other.Beds[1], (long) moved["RoomBed"] );
             Assert.Equal( admission, (string) Get( "WardAdmissions/" + other.Id ).Single()["ID"] );
             Assert.Empty( Get( "WardAdmissions/" + ward.Id ) );
-            Assert.Equal( ward.Beds, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ) );
+            Assert.Equal( ward.Beds, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ).OrderBy( x => x ) );
             Assert.Contains( "\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Transfer, HostClient.ReadLog() );
         }
 
