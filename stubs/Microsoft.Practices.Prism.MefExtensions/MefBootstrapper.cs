@@ -146,7 +146,7 @@ namespace Microsoft.Practices.Prism.MefExtensions
         }
 
         /// <summary>
-        /// Maps ContentControl and TabControl to their adapters. A TabControlRegionAdapter exported by the
+        /// Maps ContentControl, ItemsControl and TabControl to their adapters. A TabControlRegionAdapter exported by the
         /// application is used in place of the plain one. Subclasses add mappings for other controls.
         /// </summary>
         protected virtual RegionAdapterMappings ConfigureRegionAdapterMappings()
@@ -154,6 +154,7 @@ namespace Microsoft.Practices.Prism.MefExtensions
             var mappings = this.Container.GetExportedValue<RegionAdapterMappings>();
             var behaviorFactory = this.Container.GetExportedValue<IRegionBehaviorFactory>();
             mappings.RegisterMapping(typeof(ContentControl), new ContentControlRegionAdapter(behaviorFactory));
+            mappings.RegisterMapping(typeof(ItemsControl), new ItemsControlRegionAdapter(behaviorFactory));
             mappings.RegisterMapping(typeof(TabControl), this.Container.GetExportedValueOrDefault<TabControlRegionAdapter>() ?? new TabControlRegionAdapter(behaviorFactory));
             return mappings;
         }

@@ -1,22 +1,31 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
+using System.Reactive.Linq;
+using System.Threading;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientWorkspace.ViewModels;
-using Brinotec.Testing;
-using HttpContrib.Http;
 using Xunit;
 
 namespace Brinotec.Client.Tests
 {
     /// <summary>
     /// Quick register's request: the popup sends QuickRegisterPatient (its fields as the module's map fills them from
-    /// the view model; the map itself needs WPF's types, which Mono lacks) to the host's command service; the search
-    /// header's query then finds the new patient, and the workspace opens it: banner, then the sensitivity check.
+    /// the view model; the map itself needs WPF's types, which Mono lacks) through the client's MessageService to the
+    /// host's command service; the search header's query then finds the new patient, and the workspace opens it:
+    /// banner, then the sensitivity check.
     /// </summary>
+    [Collection("Client services")]
     public class QuickRegisterJobTests
     {
+        private readonly SignedInClient client;
+
+        public QuickRegisterJobTests(SignedInClient client)
+        {
+            this.client = client;
+        }
+
         [Fact]
         public void QuickRegisteredPatientIsFoundAndOpens()
         {
@@ -27,26 +36,27 @@ namespace Brinotec.Client.Tests
                 DateOfBirth = new DateTime(1980, 5, 1), DivisionId = "500", AutoGenerateHrn = true,
             };
 
-            using (var host = new HostClient())
+            // The command is posted at once; its reply is handed on through Rx's ObserveOnDispatcher, which needs a WPF
+            // dispatcher thread (no test thread has one, and Mono's WindowsBase lacks the synchronization context it
+            // builds), so the test reads the command's effect instead.
+            Record.Exception(() => client.MessageService.Execute(message));
+
+            var watch = Stopwatch.StartNew();
+            PatientSearch found;
+            while ((found = SignedInClient.Wait(client.DataQueryService.GetDataItems<PatientSearch>("Patients", "Search", last).Take(10)).SingleOrDefault()) == null
+                && watch.Elapsed < TimeSpan.FromSeconds(30))
             {
-                host.Login("BRINO1234", "BRINOTEC#1");
-                var response = host.Send(message).Single();
-                Assert.Equal(ResponseType.Success, response.ResponseType);
-                Assert.False(string.IsNullOrEmpty(response.EntityId));
-
-                var found = host.Get("Patients/Search/" + last + "?$top=10&div=" + host.Division);
-                Assert.Equal(response.EntityId, (string)found.Single()["ID"]);
-
-                // Read as the client's queries read it (HttpContrib's ReadAsObject).
-                var banner = new HttpResponseMessage { Content = new StringContent(host.GetText("PatientBanner/" + response.EntityId + "?div=" + host.Division)) }
-                    .ReadAsObject<PatientBanner, PatientBanner>();
-                Assert.Equal(last + ",JOHN", banner.Name);
-                Assert.Contains(banner.HealthRecordNumbers, h => h.Facility.Id == "500");
-                var sensitivity = host.Get("CheckSensitivePatient/" + response.EntityId + "?div=" + host.Division).ToObject<SensitivePatientRecord>();
-                bool denied, trackingRequired;
-                string warning;
-                Assert.False(new PatientWorkspaceViewModel().IsPatientSensitive(sensitivity, out denied, out trackingRequired, out warning));
+                Thread.Sleep(200);
             }
+
+            Assert.NotNull(found);
+            var banner = SignedInClient.Wait(client.DataQueryService.GetDataItem<PatientBanner>("PatientBanner", found.ID)).Single();
+            Assert.Equal(last + ",JOHN", banner.Name);
+            Assert.Contains(banner.HealthRecordNumbers, h => h.Facility.Id == "500");
+            var sensitivity = SignedInClient.Wait(client.DataQueryService.GetDataItem<SensitivePatientRecord>("CheckSensitivePatient", found.ID)).Single();
+            bool denied, trackingRequired;
+            string warning;
+            Assert.False(new PatientWorkspaceViewModel().IsPatientSensitive(sensitivity, out denied, out trackingRequired, out warning));
         }
     }
 }

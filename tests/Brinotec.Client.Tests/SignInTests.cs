@@ -1,13 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Xml;
-using System.Xml.Linq;
 using Brinotec.Security.ViewModels;
-using Brinotec.Testing;
-using HttpContrib.Http;
 using Microsoft.Practices.Prism.Modularity;
 using Xunit;
 using ModuleExportAttribute = Microsoft.Practices.Prism.MefExtensions.Modularity.ModuleExportAttribute;
@@ -18,42 +13,46 @@ namespace Brinotec.Client.Tests
     /// After sign-in the login view model reads GET /ModuleCatalog with Prism's CreateFromXaml, shows one progress bar a
     /// module and loads each module by the type the catalog names.
     /// </summary>
+    [Collection("Client services")]
     public class SignInTests
     {
+        private readonly SignedInClient client;
+
+        public SignInTests(SignedInClient client)
+        {
+            this.client = client;
+        }
+
         [Fact]
         public void SignInGivesACatalogOfTheClientModules()
         {
-            using (var host = new HostClient())
+            // DataQueryService.GetModuleCatalog: GET ModuleCatalog as text/xml, read by HttpContrib's ReadAsObject.
+            var catalog = SignedInClient.Wait(client.DataQueryService.GetModuleCatalog()).Single();
+
+            ModuleCatalog modules;
+            using (var stream = new MemoryStream())
             {
-                Assert.True(long.Parse(host.Login("BRINO1234", "BRINOTEC#1").Id) > 0);
-                // Read as DataQueryService.GetModuleCatalog reads it (HttpContrib's ReadAsObject of a text/xml answer).
-                var answer = new StringContent(host.GetText("ModuleCatalog/xml?div=" + host.Division), Encoding.UTF8, "text/xml");
-                var catalog = new HttpResponseMessage { Content = answer }.ReadAsObject<XElement, XElement>();
-
-                ModuleCatalog modules;
-                using (var stream = new MemoryStream())
+                using (var writer = XmlWriter.Create(stream))
                 {
-                    using (var writer = XmlWriter.Create(stream))
-                    {
-                        catalog.WriteTo(writer);
-                    }
-
-                    stream.Seek(0, SeekOrigin.Begin);
-                    modules = ModuleCatalog.CreateFromXaml(stream);
+                    catalog.WriteTo(writer);
                 }
 
-                foreach (var name in new[] { "PatientWorkspaceModule", "ReportsModule", "ConfigurationWorkspaceModule" })
-                {
-                    var module = modules.Modules.Single(m => m.ModuleName == name);
-                    var type = Type.GetType(module.ModuleType, true);
-                    Assert.True(typeof(IModule).IsAssignableFrom(type));
-                    Assert.Equal(name, ((ModuleExportAttribute)type.GetCustomAttributes(typeof(ModuleExportAttribute), false).Single()).ModuleName);
-                    Assert.Equal(type.Assembly.GetName().Name + ".xap", module.Ref);
-                    Assert.Equal(InitializationMode.OnDemand, module.InitializationMode);
-                }
-
-                Assert.Equal(" Patient Workspace ", new ModuleDownloadProgress(modules.Modules.Single(m => m.ModuleName == "PatientWorkspaceModule")).DisplayName);
+                stream.Seek(0, SeekOrigin.Begin);
+                modules = ModuleCatalog.CreateFromXaml(stream);
             }
+
+            // The seeded user has every role: all seven client modules, each found beside the start.
+            Assert.Equal(7, modules.Modules.Count());
+            foreach (var module in modules.Modules)
+            {
+                var type = Type.GetType(module.ModuleType, true);
+                Assert.True(typeof(IModule).IsAssignableFrom(type));
+                Assert.Equal(module.ModuleName, ((ModuleExportAttribute)type.GetCustomAttributes(typeof(ModuleExportAttribute), false).Single()).ModuleName);
+                Assert.Equal(type.Assembly.GetName().Name + ".xap", module.Ref);
+                Assert.Equal(InitializationMode.OnDemand, module.InitializationMode);
+            }
+
+            Assert.Equal(" Patient Workspace ", new ModuleDownloadProgress(modules.Modules.Single(m => m.ModuleName == "PatientWorkspaceModule")).DisplayName);
         }
 
         [Fact]

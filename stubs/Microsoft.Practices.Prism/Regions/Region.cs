@@ -1,5 +1,5 @@
-// Stand-in for Prism 4's regions: IRegion with its Views and ActiveViews, Region, SingleActiveRegion and
-// ViewSortHintAttribute. Activation sets IActiveAware.IsActive; a deactivated view whose IRegionMemberLifetime.KeepAlive is
+// Stand-in for Prism 4's regions: IRegion with its Views and ActiveViews, Region, SingleActiveRegion, AllActiveRegion
+// and ViewSortHintAttribute. Activation sets IActiveAware.IsActive; a deactivated view whose IRegionMemberLifetime.KeepAlive is
 // false leaves the region.
 using System;
 using System.Collections;
@@ -307,6 +307,19 @@ namespace Microsoft.Practices.Prism.Regions
             }
 
             base.Activate(view);
+        }
+    }
+
+    /// <summary>
+    /// A region that shows all its views at once: each view is active from the moment it is added.
+    /// </summary>
+    public class AllActiveRegion : Region
+    {
+        public override IRegionManager Add(object view, string viewName, bool createRegionManagerScope)
+        {
+            var manager = base.Add(view, viewName, createRegionManagerScope);
+            this.Activate(view);
+            return manager;
         }
     }
 

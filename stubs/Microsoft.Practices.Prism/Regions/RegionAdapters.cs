@@ -1,5 +1,5 @@
 // Stand-in for Prism 4's region adapters: IRegionAdapter, RegionAdapterBase<T>, RegionAdapterMappings and the adapters for
-// ContentControl and TabControl.
+// ContentControl, ItemsControl and TabControl.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -163,6 +163,31 @@ namespace Microsoft.Practices.Prism.Regions
         protected override IRegion CreateRegion()
         {
             return new SingleActiveRegion();
+        }
+    }
+
+    /// <summary>
+    /// The control's items are all the region's views, in ViewSortHint order, every one of them active.
+    /// </summary>
+    public class ItemsControlRegionAdapter : RegionAdapterBase<ItemsControl>
+    {
+        public ItemsControlRegionAdapter(IRegionBehaviorFactory regionBehaviorFactory) : base(regionBehaviorFactory)
+        {
+        }
+
+        protected override void Adapt(IRegion region, ItemsControl regionTarget)
+        {
+            if (regionTarget.ItemsSource != null || regionTarget.Items.Count > 0)
+            {
+                throw new InvalidOperationException("An ItemsControl that hosts a region must have no items of its own.");
+            }
+
+            regionTarget.ItemsSource = region.Views;
+        }
+
+        protected override IRegion CreateRegion()
+        {
+            return new AllActiveRegion();
         }
     }
 
