@@ -1,3 +1,4 @@
+using System.Configuration;
 using FluentNHibernate.Cfg;
 using FluentNHibernate.Cfg.Db;
 using NHibernate.Caches.SysCache2;
@@ -5,7 +6,8 @@ using NHibernate.Caches.SysCache2;
 namespace Brinotec.Infrastructure.FluentNHibernate
 {
     /// <summary>
-    /// Fixed connection to a test namespace; no second-level cache is configured here.
+    /// Fixed connection to a test namespace on the server the TestDatabaseServer setting names; no
+    /// second-level cache is configured here.
     /// </summary>
     public class TestDatabaseConfigurer : IDatabaseConfigurer
     {
@@ -13,7 +15,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
         {
             return
                 CacheConfiguration.Standard.ConnectionString(
-                    c => c.Server("203.0.113.10").Database("TESTNS").Username("sa").Password("<password>").Port(1972))
+                    c => c.Server(ConfigurationManager.AppSettings["TestDatabaseServer"]).Database("TESTNS").Username("sa").Password("<password>").Port(1972))
                     .DefaultSchema("BMW")
                     .ShowSql();
         }
