@@ -47,8 +47,8 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
         [Fact]
         public void CheckInTimeMustBeOnTheAppointmentDayAndNotLaterThanNow()
         {
-            var appointment = new Appointment { AppointmentDateTime = DateTime.Today.AddHours(8) };
-            var vm = new CheckInAppointmentViewModel { Appointment = appointment, CheckinTime = DateTime.Today.AddHours(8) };
+            var appointment = new Appointment { AppointmentDateTime = DateTime.Today };
+            var vm = new CheckInAppointmentViewModel { Appointment = appointment, CheckinTime = DateTime.Today };
             Assert.Empty(Failed(new CheckInAppointmentViewModelValidator(), vm));
 
             vm.CheckinTime = DateTime.Today.AddDays(-1).AddHours(8);
