@@ -208,8 +208,8 @@ begin
         into lastline using recordid;
     foreach line in array regexp_split_to_array(replace(coalesce(lines, ''), E'\n', ''), E'\r') loop
         lastline := lastline + 1;
-        execute format('insert into %s (rowid, %I, %I) values (%L, %L, %L)',
-                       target, parentcolumn, textcolumn, recordid || '||' || lastline, recordid, line);
+        execute format('insert into %s (rowid, %I, %I) values ($1, $2::bigint, $3)', target, parentcolumn, textcolumn)
+            using recordid || '||' || lastline, recordid, line;
     end loop;
     return '1';
 end $$;

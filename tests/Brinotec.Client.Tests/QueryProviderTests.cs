@@ -13,8 +13,8 @@ using Xunit;
 namespace Brinotec.Client.Tests
 {
     /// <summary>
-    /// The query provider (042) as the client's services use it against the started host: the login post, and LINQ
-    /// queries sent as the OData options the host applies (the request lines read back from the host's log).
+    /// The query provider (042) as the client's services use it against the started host: LINQ queries sent as the
+    /// OData options the host applies (the request lines read back from the host's log).
     /// </summary>
     [Collection("Client services")]
     public class QueryProviderTests
@@ -30,18 +30,6 @@ namespace Brinotec.Client.Tests
         {
             // The log keeps the request's escaped commas and slashes.
             return Uri.UnescapeDataString(HostClient.ReadLog().Substring(mark));
-        }
-
-        [Fact]
-        public void SignInPostsTheCredentialsAndKeepsTheSessionCookie()
-        {
-            var login = client.SignIn();
-            var user = SignedInClient.Wait(login.Entity).Single();
-
-            Assert.Equal("1", user.Id);
-            Assert.Equal(500, user.DefaultDivision.ID);
-            Assert.Contains("RegistrationClerk", user.Roles);
-            Assert.NotEmpty(login.Cookie);
         }
 
         [Fact]

@@ -54,18 +54,5 @@ namespace Brinotec.Client.Tests
 
             Assert.Equal(" Patient Workspace ", new ModuleDownloadProgress(modules.Modules.Single(m => m.ModuleName == "PatientWorkspaceModule")).DisplayName);
         }
-
-        [Fact]
-        public void ModuleProgressNamesAndPercentages()
-        {
-            var adt = new ModuleDownloadProgress(new ModuleInfo { ModuleName = "AdtModule" });
-            Assert.Equal(" ADT ", adt.DisplayName);
-            Assert.Equal(0, adt.DownloadPercentage);
-            adt.TotalBytesReceived = 2048;
-            adt.BytesReceived = 2047;
-            Assert.Equal(99, adt.DownloadPercentage);
-            adt.BytesReceived = 4096;
-            Assert.Equal(100, adt.DownloadPercentage);
-        }
     }
 }

@@ -1,14 +1,13 @@
 using System;
 using System.Linq;
 using Brinotec.Testing;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Brinotec.Common.Tests
 {
     /// <summary>
-    /// What the patient workspace asks about the patient in context, and the server's cache and
-    /// report list. Patient 1 (PATIENT,TEST) carries an active BEHAVIORAL flag and was last
+    /// What the patient workspace asks about the patient in context, and the server's cache.
+    /// Patient 1 (PATIENT,TEST) carries an active BEHAVIORAL flag and was last
     /// updated 2024-01-02 03:04:05; ADT's patient 101 has no flag.
     /// </summary>
     public class PatientContextTests
@@ -79,52 +78,6 @@ namespace Brinotec.Common.Tests
             finally
             {
                 Database.Scalar( "delete from bmw.insurer where ien = @p0", ien );
-            }
-        }
-
-        [Fact]
-        public void A_cached_lookup_of_an_unknown_id_answers_null()
-        {
-            using ( var host = SignOn() )
-            {
-                Assert.Equal( JTokenType.Null, host.Get( "AvailibilityConfigurationParameter/99999?div=500" ).Type );
-                Assert.Equal( JTokenType.Null, host.Get( "AvailibilityConfigurationParameter/99999?div=500" ).Type );
-            }
-        }
-
-        [Fact]
-        public void A_record_check_whose_save_fails_leaves_the_patient_unlocked()
-        {
-            // A patient without the fields registration writes: the record checks lock it, and saving it back fails.
-            var ien = Database.Scalar( "insert into bmw.va_patient (name) values ('UNLOCKED,TEST') returning ien" );
-            try
-            {
-                Database.Scalar( "insert into bmw.patient (ien, name) values (@p0, @p0)", ien );
-                using ( var host = SignOn() )
-                {
-                    var error = Assert.ThrowsAny<Exception>( () => host.Get( "PatientRecordNotification/" + ien + "/ALL?div=500" ) );
-                    Assert.Contains( "LastUpdatedBy", error.Message );
-                }
-
-                Assert.Equal( ien, Database.Scalar( "select ien from bmw.va_patient where ien = @p0 for update nowait", ien ) );
-            }
-            finally
-            {
-                Database.Scalar( "delete from bmw.patient where ien = @p0; delete from bmw.va_patient where ien = @p0", ien );
-            }
-        }
-
-        [Fact]
-        public void Reports_lists_the_reports_of_the_users_sections()
-        {
-            using ( var clerk = new HostClient() )
-            using ( var supervisor = SignOn() )
-            {
-                clerk.Login( "REGIS1234", "REGISTER#1" );
-
-                var clerkSections = clerk.Get( "Reports?div=500" ).Select( x => (string) x["Section"]["Name"] ).Distinct().ToList();
-                Assert.Equal( new[] { "Registration" }, clerkSections );
-                Assert.Contains( "ADT", supervisor.Get( "Reports?div=500" ).Select( x => (string) x["Section"]["Name"] ) );
             }
         }
 

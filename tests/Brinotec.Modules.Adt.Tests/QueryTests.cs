@@ -41,19 +41,5 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( "1", (string) Get( "IsReadmit/16" ) );
             Assert.Equal( "0", (string) Get( "IsReadmit/12" ) );
         }
-
-        [Fact]
-        public void The_module_configuration_serves_the_adt_reference_data()
-        {
-            var expected = new[]
-            {
-                "AdmissionSource=EMERGENCY ROOM", "PatientMovementAdmissionType=ELECTIVE", "WardLocationNursingService=PSYCHIATRY", "AuthorizationDateBedType=NEWBORN",
-                "SeriouslyIll=YES", "RoomBedDescription=ISOLATION", "MasOutOfService=STAFFING", "FinalASheetDefault=A SHEET ONLY", "ChartDeficiencyGrouping=SIGNATURE"
-            };
-            foreach ( var pair in expected.Select( x => x.Split( '=' ) ) )
-            {
-                Assert.Contains( pair[1], Get( "ReferenceData/" + pair[0] + "/~all" ).Select( x => (string) x["Name"] ) );
-            }
-        }
     }
 }

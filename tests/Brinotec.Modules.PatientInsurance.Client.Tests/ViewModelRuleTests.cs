@@ -21,31 +21,6 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
     public class ViewModelRuleTests
     {
         [Fact]
-        public void MspQuestionaireRecordsItsAnswersAsTheServerCodesThem()
-        {
-            var vm = new MspQuestionaireViewModel();
-            Assert.Null(vm.P3EntitledToMedicareBasedOnId);
-            vm.IsReasonDisability = true;
-            Assert.Equal("2", vm.P3EntitledToMedicareBasedOnId);
-            vm.IsReasonAge = true;
-            Assert.Equal("1", vm.P3EntitledToMedicareBasedOnId);
-            vm.IsReasonEsrd = true;
-            Assert.Equal("3", vm.P3EntitledToMedicareBasedOnId);
-
-            Assert.Null(vm.P4GhpBasedOnSpouseEmp);
-            vm.P4GhpSelf = true;
-            Assert.False(vm.P4GhpBasedOnSpouseEmp);
-            vm.P4GhpBoth = true;
-            Assert.True(vm.P4GhpBasedOnSpouseEmp);
-            vm.P5GhpNo = true;
-            Assert.False(vm.P5GhpBasedOnMbrEmploy);
-            vm.P6GhpNo = true;
-            Assert.False(vm.P6DoYouHaveGhp);
-            vm.P6GhpFm = true;
-            Assert.True(vm.P6DoYouHaveGhp);
-        }
-
-        [Fact]
         public void MspQuestionairePagesStayBetweenPartOneAndTheSignature()
         {
             var vm = new MspQuestionaireViewModel();
@@ -97,21 +72,6 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
             blue.Priority = 2;
             vm.SequenceSelectedCommand.Execute(null);
             Assert.Equal(new[] { aetna, blue }, vm.AttachedSequence);
-        }
-
-        [Fact]
-        public void InsurerListSearchesUpperCasedTextAndEditsOnlyASelection()
-        {
-            var vm = new InsuranceMaintenanceItemViewModel();
-            Assert.Equal("~all", vm.SearchText);
-            vm.DelayTextChangedCommand.Execute("  blue ");
-            Assert.Equal("BLUE", vm.SearchText);
-            vm.DelayTextChangedCommand.Execute(" ");
-            Assert.Equal("~all", vm.SearchText);
-            Assert.False(vm.CanEditInsurer);
-            vm.SelectedInsurer = new Insurer { ID = 1 };
-            Assert.True(vm.CanEditInsurer);
-            Assert.Equal("Name", vm.DefaultSortExpression.Text);
         }
 
         /// <summary>

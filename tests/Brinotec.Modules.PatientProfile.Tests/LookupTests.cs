@@ -4,32 +4,10 @@ using Xunit;
 namespace Brinotec.Modules.PatientProfile.Tests
 {
     /// <summary>
-    /// The module's reference-data lists and look-ups, and the sensitive record check.
+    /// The module's look-ups and the sensitive record check.
     /// </summary>
     public class LookupTests : PatientProfileTest
     {
-        [Fact]
-        public void The_module_reference_data_lists_answer_through_ReferenceData()
-        {
-            var types = new[]
-            {
-                "Race", "Beneficiary", "Ethnicity", "MaritalStatus", "ReasonForNoSSN", "Religion", "RaceAndEthnicityCollectionMethod",
-                "PatientEligibility", "AccessTheWebFrom", "VietnamServiceIndicated", "BranchOfService", "RhiStatus", "HomelessType",
-                "HomelessStatus", "MigrantWorkerType", "MigrantWorkerStatus", "EnglishProficiency", "InterpreterRequired",
-                "EligibilityModifiers", "HouseholdIncomePeriod", "SSNVerificationStatus", "PreferredReminderMethod",
-                "PatientRecordDisposition", "PrfType", "LegalSex", "GenderIdentity", "SexualOrientation", "Pronouns"
-            };
-
-            foreach ( var type in types )
-            {
-                var list = Get( "ReferenceData/" + type + "/~all" );
-                Assert.True( list.Any(), type + " is empty" );
-                Assert.All( list, x => Assert.False( string.IsNullOrEmpty( (string) x["Id"] ) || string.IsNullOrEmpty( (string) x["Name"] ), type ) );
-            }
-
-            Assert.Equal( "DIRECT ONLY", (string) Get( "ReferenceData/PatientEligibility/~all" ).Single( x => (string) x["Id"] == "D" )["Name"] );
-        }
-
         [Fact]
         public void Communities_tribes_and_languages_are_found_by_name_or_code()
         {

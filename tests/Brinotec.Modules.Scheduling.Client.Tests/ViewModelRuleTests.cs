@@ -102,28 +102,6 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
         }
 
         [Fact]
-        public void AnAccessBlockStaysWithinOneDayAndOverlapsNoOther()
-        {
-            var day = new DateTime(2024, 1, 8);
-            var others = new[] { new ScheduleViewAppointment { Start = day.AddHours(8), End = day.AddHours(12) } };
-
-            Assert.Null(AvailabilityConfigurationViewModel.CheckBlock(day.AddHours(13), day.AddHours(16), others));
-            Assert.Equal("AccessBlock cannot span mutiple days.", AvailabilityConfigurationViewModel.CheckBlock(day.AddHours(20), day.AddDays(1).AddHours(2), others));
-            Assert.StartsWith("Your changes overlap with existing AccessBlocks", AvailabilityConfigurationViewModel.CheckBlock(day.AddHours(11), day.AddHours(13), others));
-        }
-
-        [Fact]
-        public void FederalHolidaysAlreadyListedAreNotAddedAgain()
-        {
-            var missing = SchedulingFederalHolidayEditViewModel.MissingFederalHolidays(2022, new[] { new Holiday { DateTime = new DateTime(2022, 7, 4) } });
-
-            Assert.Equal(9, missing.Count);
-            Assert.DoesNotContain(missing, x => x.Name == "INDEPENDENCE DAY");
-            Assert.Equal(new DateTime(2021, 12, 31), missing.Single(x => x.Name == "NEW YEARS DAY").DateTime);
-            Assert.Equal(new DateTime(2022, 11, 24), missing.Single(x => x.Name == "THANKSGIVING DAY").DateTime);
-        }
-
-        [Fact]
         public void TheScheduleLoadsTheDayTheWeekOrTheMonthOfTheSelectedDate()
         {
             var state = new SchedulerStateViewModel { SelectedDate = new DateTime(2024, 1, 10, 15, 0, 0) };

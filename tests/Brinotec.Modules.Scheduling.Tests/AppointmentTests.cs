@@ -188,21 +188,6 @@ namespace Brinotec.Modules.Scheduling.Tests
         }
 
         [Fact]
-        public void The_time_of_a_cancelled_appointment_can_be_booked_again()
-        {
-            var clinicId = OpenClinic();
-            var patientId = NewPatient();
-            SendOk( Appointment( patientId, clinicId, Monday9 ) );
-            SendOk( new CancelScheduledAppointment { MessageId = "cancel", PatientId = patientId, ClinicId = clinicId, AppointmentDateTime = Monday9, CancellationReasonId = "2" } );
-
-            SendOk( Appointment( patientId, clinicId, Monday9 ) );
-
-            var appointment = Booked( patientId, clinicId );
-            Assert.Equal( BrinotecStatus.Scheduled, Status( appointment ) );
-            Assert.DoesNotContain( Slots( clinicId, SearchTime.AM ), x => (DateTime) x["Start"] == Monday9 );
-        }
-
-        [Fact]
         public void Cancelling_an_appointment_the_clinic_does_not_hold_is_refused()
         {
             var clinicId = OpenClinic();

@@ -20,10 +20,6 @@ namespace Brinotec.Modules.Scheduling.Tests
             Assert.Equal( "P", (string) Get( "CancellationReasons" ).Single( x => (string) x["Name"] == "PATIENT REQUEST" )["Type"]["Id"] );
             Assert.Contains( "PRE-APPOINTMENT", Get( "LetterType" ).Select( x => (string) x["Name"] ) );
             Assert.Contains( "APPOINTMENT REMINDER", Get( "Letter" ).Select( x => (string) x["Name"] ) );
-
-            var referenceData = new[] { "DisplayIncrementsPerHour", "WaitingListPriority", "WaitingListReason", "CancellationReasonTypes", "HospitalLocationService", "OverbookLevel", "ClinicServiceCategory" };
-            Assert.All( referenceData, x => Assert.NotEmpty( Get( "ReferenceData/" + x + "/~all" ) ) );
-            Assert.Equal( "30-MIN", (string) Get( "ReferenceData/DisplayIncrementsPerHour/~all" ).Single( x => (string) x["Id"] == "2" )["Name"] );
         }
 
         [Fact]

@@ -34,6 +34,13 @@ namespace Brinotec.Reports.Tests
                 Assert.Contains( "Scheduling " + Scheduling + "NextAvailableAppointmentReport", reports );
                 Assert.Equal( 18, reports.Count );
             }
+
+            // A user sees only the sections of the roles he holds.
+            using ( var clerk = new HostClient() )
+            {
+                clerk.Login( "REGIS1234", "REGISTER#1" );
+                Assert.Equal( new[] { "Registration" }, clerk.Get( "Reports?div=500" ).Select( x => (string) x["Section"]["Name"] ).Distinct() );
+            }
         }
 
         [Fact]

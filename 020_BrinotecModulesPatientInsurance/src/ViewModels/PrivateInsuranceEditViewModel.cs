@@ -504,8 +504,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
         public void OnPolicyHolderSearch(AutoCompleteSearchCommandArgs args)
         {
-            // args is not null-checked here, unlike the employer searches.
-            var policyHolderName = args.SearchText;
             DataQueryService
                 .GetDataItems<PolicyHolder>("PolicyHolder", "Search", SearchResults.Text(args)).Where(x => x.InsuranceCompany.ID == Insurer.ID)
                 .Buffered(500)
@@ -530,10 +528,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
         public void OnEmployerGroupSearch(AutoCompleteSearchCommandArgs args)
         {
-            // A null argument or search term becomes an empty string, so the query always receives
-            // a string.
-            var groupsStartingWith = (args != null && args.SearchText != null) ? args.SearchText : string.Empty;
-
             DataQueryService
                 .GetDataItems<EmployerGroupInsurance>("EmployerGroupInsurance", "Search", SearchResults.Text(args))
                 .Buffered(500)
@@ -557,7 +551,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
         public void OnEmployerSearch(AutoCompleteSearchCommandArgs args)
         {
-            var query = (args != null && args.SearchText != null) ? args.SearchText : string.Empty;
             DataQueryService.GetDataItems<Employer>("Employer", "Search", SearchResults.Text(args))
                 .Buffered(500)
                 .Subscribe(temp =>
