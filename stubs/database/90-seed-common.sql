@@ -101,16 +101,16 @@ insert into bmw.icd_diagnosis (ien, code_number) values (1, 'I10'), (2, 'E11.9')
 insert into bmw.clinic_stop (ien, name, code, inactive) values (1, 'GENERAL INTERNAL MEDICINE', '301', 'N');
 insert into bmw.health_summary_pwh_type (ien, name) values (1, 'ADULT REGULAR'), (2, 'PEDIATRIC'), (3, 'WOMENS HEALTH');
 
--- Employers and insurers the searches find.
+-- Employers and insurers the searches find (insurer 1 is the railroad retirement board, 90-seed-insurance.sql).
 insert into bmw.employer (ien, employer, abbreviation, street_address, city, state, zip, phone) values
     (1, 'ACME CONSTRUCTION', 'ACME', '100 MAIN ST', 'PHOENIX', 4, '85001', '602-555-0100'),
     (2, 'DESERT FOODS', 'DF', '2 CACTUS RD', 'TUCSON', 4, '85701', '520-555-0101');
 insert into bmw.insurer (ien, name, long_name, insurer_type, street, city, state, zip, status, screen_display,
                          network_provider, medicaid_coverage_required, medicaid_rate_code_required, plan_name_required,
                          rx_billing_status, type_of_insurer, federal_tax_id_, control_number) values
-    (1, 'BLUE SHIELD', 'BLUE SHIELD OF ARIZONA', 1, '1 HEALTH WAY', 'PHOENIX', 4, '85002', 'A', 'Y', 'Y', 'N', 'N', 'Y',
+    (3, 'BLUE SHIELD', 'BLUE SHIELD OF ARIZONA', 1, '1 HEALTH WAY', 'PHOENIX', 4, '85002', 'A', 'Y', 'Y', 'N', 'N', 'Y',
      'E', 'P', '860000001', 'BS001'),
-    (2, 'MEDICARE', 'MEDICARE PART A', 1, '7500 SECURITY BLVD', 'BALTIMORE', null, '21244', 'A', 'Y', 'N', 'N', 'N', 'N',
+    (2, 'MEDICARE', 'MEDICARE PART A', 3, '7500 SECURITY BLVD', 'BALTIMORE', null, '21244', 'A', 'Y', 'N', 'N', 'N', 'N',
      'P', 'R', '520000002', 'MC002');
 
 -- One patient, with an active record flag, for the patient flag and update checks; registered by user 1 as registration

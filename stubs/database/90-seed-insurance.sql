@@ -5,8 +5,8 @@
 --       with an application, a prior authorization, and a medical sequence.
 --   302 UNINSURED,BOB: no coverage yet.
 --   303 RAILWAY,CAROL: active railroad retirement coverage.
--- Also the railroad retirement and Medicaid insurers, an employer group insurance plan and a coverage type. IENs
--- stay below 1000.
+-- Also the railroad retirement (insurer 1, where the insurer navigation looks for it) and Medicaid insurers, an
+-- employer group insurance plan and a coverage type. IENs stay below 1000.
 
 insert into bmw.va_patient (ien, name, date_of_birth, social_security_number, sex, street_address_line_1, city, state, zip4) values
     (301, 'INSURED,ALICE', date '1950-03-04', '666000301', 'F', '12 ELM ST', 'PHOENIX', 4, '85003'),
@@ -24,13 +24,13 @@ insert into bmw.health_record_no__9000001c9000001_41 (rowid, ien, patient, healt
 
 -- The railroad retirement board and a state Medicaid program, and the plans.
 insert into bmw.insurer (ien, name, long_name, insurer_type, street, city, state, zip, status, screen_display, type_of_insurer) values
-    (301, 'RAILROAD RETIREMENT', 'RAILROAD RETIREMENT BOARD', 3, '844 N RUSH ST', 'CHICAGO', null, '60611', 'A', 'Y', 'R'),
+    (1, 'RAILROAD RETIREMENT', 'RAILROAD RETIREMENT BOARD', 3, '844 N RUSH ST', 'CHICAGO', null, '60611', 'A', 'Y', 'R'),
     (302, 'AZ MEDICAID', 'ARIZONA HEALTH CARE COST CONTAINMENT SYSTEM', 4, '801 E JEFFERSON ST', 'PHOENIX', 4, '85034', 'A', 'Y', 'D');
 insert into bmw.employer_group_insurance (ien, group_name, group_number) values (301, 'ACME GROUP PLAN', 'G-12345');
 insert into bmw.visit_type_9999999_77c9999999_7711 (rowid, ien, employer_group_insurance, visit_type, group_number_visit_specific) values
     ('301||2', '2', 301, 2, 'G-12345-OP');
 insert into bmw.coverage_type (ien, name, insurer, supplemental_to_medicare_yn, plan_type) values
-    (301, 'GOLD PLAN', 1, '0', 'P');
+    (301, 'GOLD PLAN', 3, '0', 'P');
 
 -- Alice's Medicare and private insurance.
 insert into bmw.medicare_eligible (ien, patient_name, insurer_pointer, medicare_number, suffix, qmbslmb, medicare_card_copy_on_file,
@@ -45,12 +45,12 @@ insert into bmw.policy_holder (ien, name_of_policy_holder, patient_pointer, insu
                                policy_holders_sex, holders_address__street, holders_address__city, holders_address__state,
                                holders_address__zip, holders_telephone_number, holders_employment_status, employer,
                                effective_date, date_of_birth, card_name) values
-    (301, 'INSURED,ALICE', 301, 1, 'BS123456', 301, 'F', '12 ELM ST', 'PHOENIX', 4, '85003', '602-555-0301', '5', 1,
+    (301, 'INSURED,ALICE', 301, 3, 'BS123456', 301, 'F', '12 ELM ST', 'PHOENIX', 4, '85003', '602-555-0301', '5', 1,
      date '2020-01-01', date '1950-03-04', 'ALICE INSURED');
 insert into bmw.private_insurance_eligible (ien, patient_name) values (301, 301);
 insert into bmw.insurer_9000006c9000006_11 (rowid, private_insurance_eligible, insurer, coverage, relationship, elig__date,
                                             name_of_insured, policy_holder, policy_number, pi_card_copy_on_file, member_number) values
-    ('301||1', 301, 1, 301, 1, date '2020-01-01', 'INSURED,ALICE', 301, 'BS123456', 'Y', 'M-01');
+    ('301||1', 301, 3, 301, 1, date '2020-01-01', 'INSURED,ALICE', 301, 'BS123456', 'Y', 'M-01');
 
 -- Alice's benefits, survey and guarantor.
 insert into bmw.assign_benefits_obtained_date_9000001c9000001_71 (rowid, patient, assign_benefits_obtained_date) values
@@ -70,11 +70,11 @@ insert into bmw.effective_date_9000043_0101c9000043_0111 (rowid, guarantor_90000
 insert into bmw.third_party_liability (ien, patient_name) values (301, 301);
 insert into bmw.date_of_injury_9000041c9000041_0101 (rowid, third_party_liability, date_of_injury, insurer, policy_number,
                                                      effective_date, responsible_party_name, cause_of_injury) values
-    ('301||1', 301, date '2023-05-06', 1, 'TPL-77', date '2023-05-06', 'DRIVER,OTHER', 'CAR ACCIDENT');
+    ('301||1', 301, date '2023-05-06', 3, 'TPL-77', date '2023-05-06', 'DRIVER,OTHER', 'CAR ACCIDENT');
 insert into bmw.workmans_compensation (ien, name) values (301, 301);
 insert into bmw.date_of_wc_injury_9000042c9000042_11 (rowid, workmans_compensation, date_of_wc_injury, entity, effective_date,
                                                       patients_employer, claim_filed, claim_number, claim_status) values
-    ('301||1', 301, date '2022-02-03', 1, date '2022-02-03', 1, 'Y', 'WC-55', 'O');
+    ('301||1', 301, date '2022-02-03', 3, date '2022-02-03', 1, 'Y', 'WC-55', 'O');
 
 -- Alice's benefit coordinator case, application and prior authorization.
 insert into bmw.benefit_coordinator_cases (ien, patient_name) values (301, 301);
@@ -95,7 +95,7 @@ insert into bmw.status_date_9000045_1101c9000045_110101 (rowid, date_application
 insert into bmw.prior_authorizations (ien, patient_name) values (301, 301);
 insert into bmw.encounter_date_9000046c9000046_11 (rowid, prior_authorizations, encounter_date, authorization_type, insurance_company,
                                                    preauth_date, preauth_number, authorized_days, authorization_status) values
-    ('301||1', 301, date '2024-02-01', 'IP', 1, date '2024-01-25', 'PA-1', '3', 'P');
+    ('301||1', 301, date '2024-02-01', 'IP', 3, date '2024-01-25', 'PA-1', '3', 'P');
 insert into bmw.authorization_contacts_9000046_11c9000046_1101 (rowid, encounter_date_9000046c9000046_11, contact_date, contact_person,
                                                                 contact_phone) values
     ('301||1||1', '301||1', date '2024-01-25', 'REVIEWER,ANN', '800-555-0101');
@@ -107,11 +107,11 @@ insert into bmw.additional_days_authorized_9000046_11c9000046_1201 (rowid, encou
 insert into bmw.category_prioritizing (ien, patient, insurer, category, effective_date_of_priority, elig_begin_date, user_14, priority,
                                        coverage_type, policy_number, record_ptr, datetime_of_entry) values
     (301, 301, '2', 'M', date '2024-01-01', date '2015-03-01', 1, 1, 'A', '1EG4TE5MK73', '301||1', timestamp '2024-01-01 09:00:00'),
-    (302, 301, '1', 'M', date '2024-01-01', date '2020-01-01', 1, 2, 'GOLD PLAN', 'BS123456', '301||1', timestamp '2024-01-01 09:00:00');
+    (302, 301, '3', 'M', date '2024-01-01', date '2020-01-01', 1, 2, 'GOLD PLAN', 'BS123456', '301||1', timestamp '2024-01-01 09:00:00');
 
 -- Carol's railroad retirement.
 insert into bmw.railroad_eligible (ien, patient_name, insurer_pointer, railroad_number, prefix, qmbslmb, rr_card_copy_on_file,
                                    railroad_name, railroad_date_of_birth, date_of_last_update) values
-    (303, 303, 301, '700123456', 2, 'N', 'N', 'RAILWAY,CAROL', date '1948-09-10', date '2024-01-02');
+    (303, 303, 1, '700123456', 2, 'N', 'N', 'RAILWAY,CAROL', date '1948-09-10', date '2024-01-02');
 insert into bmw.eligibility_9000005c9000005_11 (rowid, railroad_eligible, elig__date, elig__end_date, coverage_type, gender) values
     ('303||1', 303, date '2013-09-01', null, 'A', 'F');

@@ -80,7 +80,7 @@ namespace Brinotec.Common.Tests
         [Fact]
         public void Insurer_is_read_by_id_and_searched()
         {
-            Assert.Equal( "BLUE SHIELD", (string) Read( "Insurer/1" )["Name"] );
+            Assert.Equal( "BLUE SHIELD", (string) Read( "Insurer/3" )["Name"] );
             var insurer = Read( "Insurer/Search/~all?" + Options( "Name eq 'MEDICARE'", null, null, null ) ).Single();
             Assert.Equal( "MC002", (string) insurer["ControlNumber"] );
         }

@@ -18,11 +18,11 @@ namespace Brinotec.Modules.PatientInsurance.Tests
         /// <summary>INSURED,ALICE of the seed: Medicare, private insurance, AOB/ROI, MSP, guarantor, TPL, WC, case, authorization, sequence.</summary>
         protected const string Alice = "301";
 
-        /// <summary>RAILWAY,CAROL of the seed: active railroad retirement (insurer 301).</summary>
+        /// <summary>RAILWAY,CAROL of the seed: active railroad retirement (insurer 1).</summary>
         protected const string Carol = "303";
 
         /// <summary>Insurers of the seeds: BLUE SHIELD (private, full address), MEDICARE, RAILROAD RETIREMENT, AZ MEDICAID.</summary>
-        protected const long BlueShield = 1, Medicare = 2, Railroad = 301, Medicaid = 302;
+        protected const long BlueShield = 3, Medicare = 2, Railroad = 1, Medicaid = 302;
 
         protected readonly HostClient Host = new HostClient();
 

@@ -88,16 +88,17 @@ namespace Brinotec.Modules.PatientInsurance.Tests
         [Fact]
         public void Navigation_to_medicare_or_railroad_opens_the_patients_record_or_names_the_other_as_conflict()
         {
-            var result = Navigate( Alice, Medicare, "R" );
+            // the insurer's type code, as the insurer selector sends it
+            var medicare = (string) Get( "Insurer/" + Medicare )["InsurerType"]["Code"];
+            var result = Navigate( Alice, Medicare, medicare );
             Assert.Equal( new[] { "MedicareEditView", "InsuranceId", Alice, null }, new[] { result.NavigationUri, result.Key, result.Value, result.ConflictNavigationUri } );
 
-            result = Navigate( Carol, Medicare, "R" );
+            result = Navigate( Carol, Medicare, medicare );
             Assert.Equal( new[] { "MedicareEditView", "InsurerId", "2", "RailRoadEditView", Carol }, new[] { result.NavigationUri, result.Key, result.Value, result.ConflictNavigationUri, result.ConflictValue } );
 
-            // insurer "1" is the railroad board's place in the insurer file
-            result = Navigate( Carol, 1, "MD" );
+            result = Navigate( Carol, Railroad, "MD" );
             Assert.Equal( new[] { "RailRoadEditView", "InsuranceId", Carol }, new[] { result.NavigationUri, result.Key, result.Value } );
-            result = Navigate( Alice, 1, "R" );
+            result = Navigate( Alice, Railroad, (string) Get( "Insurer/" + Railroad )["InsurerType"]["Code"] );
             Assert.Equal( new[] { "RailRoadEditView", "InsurerId", "MedicareEditView", Alice }, new[] { result.NavigationUri, result.Key, result.ConflictNavigationUri, result.ConflictValue } );
         }
     }
