@@ -33,8 +33,9 @@ namespace Brinotec.Modules.PatientInsurance.Resources
         [ApiParameterDoc("search", "Two of more character string")]
         public IQueryable<GuarantorInsurer> Search(string search)
         {
-                // Unlike the employer group search, this text is neither decoded nor trimmed; it
-                // is only upper-cased before the prefix match.
+                // Unlike the employer group search, this text is not trimmed; it is decoded and
+                // upper-cased before the prefix match.
+                search = Brinotec.Infrastructure.Util.DataEncoder.DecodeParameter(search);
                 if (search != "~all")
             {
                 return repository.Query<GuarantorInsurer>()

@@ -64,7 +64,8 @@ namespace Brinotec.Modules.PatientInsurance.Resources {
         public IQueryable<PolicyHolder> Search(string search) {
             // "~all" is a sentinel that skips filtering and returns every policy holder. Any other
             // value is a case-insensitive prefix match, so an empty string also matches every row,
-            // and a null search throws when ToUpper is called on it.
+            // and a null search throws when the text is decoded.
+            search = Brinotec.Infrastructure.Util.DataEncoder.DecodeParameter(search);
             return (search == "~all") ? repository.Query<PolicyHolder>() : repository.Query<PolicyHolder>().Where(a => a.PolicyHolderName.ToUpper().StartsWith(search.ToUpper()));
         }
     }

@@ -78,13 +78,13 @@ namespace Brinotec.Modules.PatientInsurance.Tests
         public void A_policy_holder_is_added_changed_and_gains_members()
         {
             var member = RegisterPatient();
-            var holderName = Unique( "HOLDER," );
+            var holderName = Unique( "HOLDER,A&B. " );
             var holderId = SendOk( new AddPolicyHolder
             {
                 MessageId = "holder", InsurerId = BlueShield, PolicyHolderName = holderName, PolicyNumber = "BS" + Digits( 6 ), CoverageTypeId = 301, GroupId = "301",
                 SexId = "M", Street = "2 MAIN ST", City = "PHOENIX", StateId = "4", Zip = "85004", EmploymentStatusId = "1", EffectiveDate = new DateTime( 2024, 1, 1 )
             } );
-            Assert.Equal( holderName, (string) Get( "PolicyHolder/Search/" + holderName.Substring( 0, 12 ).ToLower() ).Single()["PolicyHolderName"] );
+            Assert.Equal( holderName, (string) Get( "PolicyHolder/Search/" + Encoded( holderName.ToLower() ) ).Single()["PolicyHolderName"] );
 
             SendOk(
                 new ChangePolicyHolder { MessageId = "c", PolicyHolderId = holderId, InsurerId = BlueShield, PolicyHolderName = holderName, PolicyNumber = "BS777777", CoverageTypeId = 301, SexId = "M", Street = "3 MAIN ST", City = "MESA", StateId = "4", Zip = "85201" },
@@ -108,7 +108,7 @@ namespace Brinotec.Modules.PatientInsurance.Tests
         public void A_guarantor_is_added_with_eligibilities_changed_and_its_eligibilities_kept()
         {
             var id = RegisterPatient();
-            var guarantorName = Unique( "GUARANTOR " );
+            var guarantorName = Unique( "GUARANTOR A&B. " );
             SendOk( new AddPatientGuarantor
             {
                 MessageId = "g", PatientId = id, Name = guarantorName, Street = "5 CASH ST", City = "TEMPE", StateId = "4", Zip = "85281", RelationId = "2",
@@ -118,7 +118,7 @@ namespace Brinotec.Modules.PatientInsurance.Tests
             var guarantorId = Coverage( id, "GUARANTOR" );
             var guarantor = Get( "Guarantor/" + guarantorId );
             Assert.Equal( guarantorName, (string) guarantor["Insurer"]["Name"] );
-            Assert.Equal( guarantorName, (string) Get( "GuarantorInsurer/Search/" + guarantorName ).Single()["Name"] );
+            Assert.Equal( guarantorName, (string) Get( "GuarantorInsurer/Search/" + Encoded( guarantorName ) ).Single()["Name"] );
             var first = (string) guarantor["Eligibilities"].Single()["ID"];
 
             SendOk(

@@ -82,6 +82,12 @@ namespace Brinotec.Modules.PatientInsurance.Tests
             return prefix + new string( Guid.NewGuid().ToByteArray().Take( 8 ).Select( x => (char) ( 'A' + x % 26 ) ).ToArray() );
         }
 
+        /// <summary>Search text as the client's DataEncoder sends it: "&amp;" and "." as their "`~" tokens.</summary>
+        protected static string Encoded( string text )
+        {
+            return text.Replace( "&", "`~4F" ).Replace( ".", "`~5F" );
+        }
+
         /// <summary>A number of the given digits, different each call.</summary>
         protected static string Digits( int count )
         {
