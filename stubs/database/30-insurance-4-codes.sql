@@ -34,7 +34,7 @@ insert into bmw.date_application_obtained_9000045c9000045_11_soc_overall_status_
 insert into bmw.date_application_submitted_9000045_11c9000045_1101_soc_application_submitted_via (code, meaning, inactive) values
     ('M', 'MAIL', 'N'), ('F', 'FAX', 'N'), ('E', 'ELECTRONIC', 'N'), ('H', 'HAND DELIVERED', 'N');
 insert into bmw.status_date_9000045_1101c9000045_110101_soc_status (code, meaning, inactive) values
-    ('A', 'APPROVED', 'N'), ('D', 'DENIED', 'N'), ('P', 'PENDING', 'N');
+    ('A', 'APPROVED', 'N'), ('D', 'DENIED', 'N'), ('P', 'PENDING', 'N'), ('R', 'RESUBMITTED', 'N');
 insert into bmw.encounter_date_9000046c9000046_11_soc_authorization_type (code, meaning, inactive) values
     ('IP', 'INPATIENT', 'N'), ('OP', 'OUTPATIENT', 'N');
 insert into bmw.encounter_date_9000046c9000046_11_soc_authorization_status (code, meaning, inactive) values

@@ -66,6 +66,8 @@ namespace Brinotec.Modules.PatientInsurance.Tests
             application = Applications( id ).Single();
             Assert.Equal( "RESUBMITTED", (string) application["OverallStatusOfApplication"]["Name"] );
             Assert.Equal( new[] { "AGAIN", "SENT" }, application["DateApplicationSubmitted"].Select( x => (string) x["ReasonForSubmission"] ).OrderBy( x => x ) );
+            var sent = application["DateApplicationSubmitted"].Single( x => (string) x["ReasonForSubmission"] == "SENT" );
+            Assert.Equal( new[] { "DENIED", "RESUBMITTED" }, sent["StatusDate"].Select( x => (string) x["Status"]["Name"] ).OrderBy( x => x ) );
         }
 
         private JToken Applications( string patientId )
