@@ -92,6 +92,9 @@ namespace Brinotec.Modules.PatientInsurance.Tests
 
             var holder = Get( "PolicyHolder/" + holderId );
             Assert.Equal( "3 MAIN ST", (string) holder["Street"] );
+            // no expiration date: none is stored, and the holder stays active
+            Assert.Equal( JTokenType.Null, holder["ExpirationDate"].Type );
+            Assert.True( (bool) holder["Active"] );
             Assert.Equal( "BS777777", (string) holder["PolicyNumber"] );
             var membership = Get( "PolicyMember/" + holderId ).Single();
             Assert.Equal( member, (string) membership["Patient"]["ID"] );

@@ -40,7 +40,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Domain
 
         public virtual DateTime EffectiveDate { get; set; }
 
-        public virtual DateTime ExpirationDate { get; set; }
+        public virtual DateTime? ExpirationDate { get; set; }
 
         public virtual DateTime DateOfBirth { get; set; }
 
@@ -88,9 +88,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Domain
                 {
                     EffectiveDate = effectiveDate.Value;
                 }
-                // A null expiration date is stored as DateTime.MinValue (0001-01-01), not kept.
-                // Callers must read MinValue as "no expiration".
-                ExpirationDate = expirationDate.HasValue ? expirationDate.Value : new DateTime();
+                ExpirationDate = expirationDate;
                 if (dateOfBirth.HasValue)
                 {
                     DateOfBirth = dateOfBirth.Value;

@@ -54,10 +54,10 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
             }
 
             // For relationship id "25" the policy holder's expiration follows the eligibility end
-            // date; a missing end date becomes default(DateTime), not null.
+            // date, a missing end date included.
             if (policyHolder != null && message.RelationshipToInsuredId == "25")
             {
-                policyHolder.ExpirationDate = message.EligibilityEndDate == null ? new DateTime() : (DateTime)message.EligibilityEndDate;
+                policyHolder.ExpirationDate = message.EligibilityEndDate;
                 this.repository.SaveChanges(policyHolder);
             }
             
