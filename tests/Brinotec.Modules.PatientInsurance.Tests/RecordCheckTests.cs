@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Brinotec.Common.Models;
 using Brinotec.Modules.PatientInsurance.Messages;
 using Xunit;
 
@@ -71,8 +72,10 @@ namespace Brinotec.Modules.PatientInsurance.Tests
             var holderId = SendOk( new AddPolicyHolder { MessageId = "h", InsurerId = BlueShield, PolicyHolderName = "DOE JOHN", DateOfBirth = new DateTime( 1948, 1, 1 ), Street = "1 MAIN ST" } );
             SendOk( new AddPolicyMemberToPrivateInsurance { MessageId = "p", PatientId = id, PolicyHolderId = holderId, InsurerId = BlueShield, RelationshipToInsuredId = "2", EligibilityStartDate = new DateTime( 2024, 1, 1 ), PolicyNumber = "BS" + Digits( 6 ) } );
 
-            // no consents (001, 013); the holder's employment status, group, name, sex, policy number and plan
-            Assert.Equal( new[] { "001", "013", "017", "019", "020", "024", "025", "322" }, RecordChecks( id, "PVT" ) );
+            // no consents (001, 013); the holder's address, employment status, group, name, sex, policy number and plan
+            Assert.Equal( new[] { "001", "010", "013", "017", "019", "020", "024", "025", "322" }, RecordChecks( id, "PVT" ) );
+            // the site does not require the release of information
+            Assert.Equal( (int) RecordNotificationStatus.Warning, (int) Get( "PatientRecordNotification/" + id + "/PVT" ).Single( x => (string) x["NotificationId"] == "013" )["Status"] );
 
             SendOk( new AddAobRoi { MessageId = "old", PatientId = id, AobDate = DateTime.Today.AddYears( -1 ).AddDays( -1 ), RoiDate = DateTime.Today.AddYears( -1 ).AddDays( -1 ) } );
             Assert.Equal( new[] { "003", "014" }, RecordChecks( id, "PVT" ).Where( x => x == "001" || x == "003" || x == "013" || x == "014" ) );

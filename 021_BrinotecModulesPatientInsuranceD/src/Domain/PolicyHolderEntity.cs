@@ -97,15 +97,14 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Domain
             }
 
         /// <summary>
-        /// True when any one address part is present, not all of them; for example, a zip code
-        /// alone returns true.
+        /// True when every address part is present: street, city, zip and state.
         /// </summary>
         public virtual bool IsAddressComplete()
         {
             return (!string.IsNullOrWhiteSpace(HoldersAddressStreet)
-                    || !string.IsNullOrWhiteSpace(HoldersAddressCity)
-                    || !string.IsNullOrWhiteSpace(HoldersAddressZip)
-                    || HoldersAddressState != null);
+                    && !string.IsNullOrWhiteSpace(HoldersAddressCity)
+                    && !string.IsNullOrWhiteSpace(HoldersAddressZip)
+                    && HoldersAddressState != null);
         }
 
     }

@@ -69,8 +69,8 @@ namespace Brinotec.Modules.PatientInsurance.Domain.PatientRecordChecks
             // The indexer is applied without checking that the key exists in the returned
             // parameters.
             var mandatory = mandatoryFieldsSite != null && mandatoryFieldsSite["RELEASE OF INFORMATION"].Required;
-            // When the site marks the field required the status is Warning, otherwise Error.
-            var error = new ErrorWarningNotification("013", Region, mandatory?RecordNotificationStatus.Warning:RecordNotificationStatus.Error);
+            // When the site marks the field required the status is Error, otherwise Warning.
+            var error = new ErrorWarningNotification("013", Region, mandatory?RecordNotificationStatus.Error:RecordNotificationStatus.Warning);
                 
             // A missing release is reported only for dependants whose record changed within the
             // last year; older or non-dependant records raise nothing.
@@ -85,7 +85,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.PatientRecordChecks
             var mandatoryFieldsSite = siteParameters.GetSiteParameters("PATIENT");
             var mandatoryError = mandatoryFieldsSite != null && mandatoryFieldsSite["RELEASE OF INFORMATION"].Required;
             
-            var error = new ErrorWarningNotification("014", Region, mandatoryError?RecordNotificationStatus.Warning:RecordNotificationStatus.Error);
+            var error = new ErrorWarningNotification("014", Region, mandatoryError?RecordNotificationStatus.Error:RecordNotificationStatus.Warning);
 
             // Example: a release dated 13 months ago raises 014; one dated 11 months ago does not.
             if (roi.ReleaseOfInformationDate.IsBefore(1.Years().Ago()))
