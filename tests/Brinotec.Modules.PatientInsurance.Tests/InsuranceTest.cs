@@ -18,11 +18,11 @@ namespace Brinotec.Modules.PatientInsurance.Tests
         /// <summary>INSURED,ALICE of the seed: Medicare, private insurance, AOB/ROI, MSP, guarantor, TPL, WC, case, authorization, sequence.</summary>
         protected const string Alice = "301";
 
-        /// <summary>RAILWAY,CAROL of the seed: active railroad retirement (insurer 301).</summary>
+        /// <summary>RAILWAY,CAROL of the seed: active railroad retirement (insurer 1).</summary>
         protected const string Carol = "303";
 
         /// <summary>Insurers of the seeds: BLUE SHIELD (private, full address), MEDICARE, RAILROAD RETIREMENT, AZ MEDICAID.</summary>
-        protected const long BlueShield = 1, Medicare = 2, Railroad = 301, Medicaid = 302;
+        protected const long BlueShield = 3, Medicare = 2, Railroad = 1, Medicaid = 302;
 
         protected readonly HostClient Host = new HostClient();
 
@@ -80,6 +80,12 @@ namespace Brinotec.Modules.PatientInsurance.Tests
         protected static string Unique( string prefix )
         {
             return prefix + new string( Guid.NewGuid().ToByteArray().Take( 8 ).Select( x => (char) ( 'A' + x % 26 ) ).ToArray() );
+        }
+
+        /// <summary>Search text as the client's DataEncoder sends it: "&amp;" and "." as their "`~" tokens.</summary>
+        protected static string Encoded( string text )
+        {
+            return text.Replace( "&", "`~4F" ).Replace( ".", "`~5F" );
         }
 
         /// <summary>A number of the given digits, different each call.</summary>
