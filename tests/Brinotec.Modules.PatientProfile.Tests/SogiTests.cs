@@ -72,6 +72,24 @@ namespace Brinotec.Modules.PatientProfile.Tests
         }
 
         [Fact]
+        public void A_refused_legal_sex_or_sogi_part_fails_and_rolls_the_batch_back()
+        {
+            var id = RegisterPatient();
+
+            var response = Send(
+                new ChangePronouns { MessageId = "p", PatientId = id, PronounsText = "2" },
+                new ChangeLegalSex { MessageId = "ls", PatientId = id, LegalSexText = "Q", DateEntered = Entered } );
+            Assert.Equal( ResponseType.ContainsErrors, response.ResponseType );
+            Assert.Contains( "Q", response.ResponseCode );
+
+            response = Send( new SetSogi { MessageId = "sogi", PatientId = id, PronounsId = "3", GenderIdentityId = "99", DateEnteredGI = Entered } );
+            Assert.Equal( ResponseType.ContainsErrors, response.ResponseType );
+            Assert.Contains( "99", response.ResponseCode );
+
+            Assert.Null( (string) Get( "PatientProfile/" + id )["DisplayPronouns"] );
+        }
+
+        [Fact]
         public void Remove_messages_without_a_value_clear_each_part()
         {
             var id = RegisterPatient();

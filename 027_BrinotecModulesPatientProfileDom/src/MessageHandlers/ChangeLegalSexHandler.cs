@@ -60,13 +60,11 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
             // Raised before the reply, whatever the outcome.
             DomainEvents.Raise(new PatientUpdatedEvent { PatientId = message.PatientId });
 
-            // Unlike the other handlers, this does not check for code "0". Any two-part result is
-            // sent, and it is sent through the normal, non-failed response.
             if (errorMessage != null && errorSplit.Length == 2)
             {
                 try
                 {
-                    this.bus.Reply(new MessageResponse(message.MessageId, errorMessage.ToString(CultureInfo.InvariantCulture)));
+                    this.bus.Reply(new MessageResponse(null, null, ResponseType.Failed, errorMessage.ToString(CultureInfo.InvariantCulture)));
                 }
                 catch (Exception ex)
                 {

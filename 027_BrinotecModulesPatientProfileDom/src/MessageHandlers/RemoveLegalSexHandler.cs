@@ -43,7 +43,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
 			
 			// The service call does the write itself, so this handler never calls SaveChanges.
 			var legalSexResult = patientProfileService.SetLegalSex(message.PatientId, message.LegalSexText, message.Source, message.EffectiveDate, message.DateEntered);
-			// Example: "1^M" splits into ["1","M"], and the second field becomes the reply value.
+			// Example: "0^text" splits into ["0","text"], and the second field becomes the failure code.
 			String[] legalSexResultArr = legalSexResult.Split('^');
 			if (legalSexResultArr.Length >= 2)
 			{
@@ -61,7 +61,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
 				// they surface while replying.
 				try
 				{
-					bus.Reply(new Common.Messages.MessageResponse(message.MessageId, legalSexResult.ToString(CultureInfo.InvariantCulture), Common.Messages.ResponseType.Success));
+					bus.Reply(new Common.Messages.MessageResponse(null, null, Common.Messages.ResponseType.Failed, legalSexResult.ToString(CultureInfo.InvariantCulture)));
 				}
 				catch (Exception ex)
 				{

@@ -139,7 +139,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
             {
                 try
                 {
-                    this.bus.Reply(new MessageResponse(message.MessageId, errorMessage.ToString(CultureInfo.InvariantCulture)));
+                    this.bus.Reply(new MessageResponse(null, null, ResponseType.Failed, errorMessage.ToString(CultureInfo.InvariantCulture)));
                 }
                 catch (Exception ex)
                 {
