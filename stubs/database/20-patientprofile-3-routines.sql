@@ -4,7 +4,7 @@
 
 -- BMW_AG_SP_AssignTempHrnQ(patient, division) (named query GenerateHrn): gives the patient at the division the next
 -- free temporary health record number, "T" and five digits. "1" when given, "0" when the patient is unknown.
-create function bmw.bmw_ag_sp_assigntemphrnq(patientid text, divisionid text) returns text
+create function bmw.bmw_ag_sp_assigntemphrnq(patientid text default null, divisionid text default null) returns text
     language plpgsql as $$
 declare
     next bigint;
@@ -47,7 +47,7 @@ begin
 end $$;
 
 -- Gender identity and sexual orientation entries: the "^"-separated ids given replace the entries of that date
--- entered; OTHER keeps the text of the OTH entry. No ids removes the entries of that date.
+-- entered; OTHER keeps the text of the OTH entry. No ids, or "@" (cleared), removes the entries of that date.
 create function bmw_bsf_sp.ag_setsogientriesq(tablename text, codetable text, patientid text, ids text, other text, dateentered text) returns text
     language plpgsql as $$
 declare
@@ -59,6 +59,7 @@ begin
     if not exists (select from bmw.va_patient where ien = patientid::bigint) then
         return '0^Patient ' || coalesce(patientid, '') || ' not found';
     end if;
+    ids := nullif(ids, '@');
     foreach id in array string_to_array(coalesce(ids, ''), '^') loop
         if id <> '' then
             execute format('select code from bmw.%I where ien = $1', codetable) into code using id::bigint;
@@ -94,7 +95,7 @@ end $$;
 
 -- AG_SetPatientGenderQ(patient) (UpdatePatientGender): after the sex of the patient changed, a legal sex entry of
 -- that sex dated today, unless the newest entry holds it already.
-create function bmw_bsf_sp.ag_setpatientgenderq(patientid text) returns text
+create function bmw_bsf_sp.ag_setpatientgenderq(patientid text default null) returns text
     language plpgsql as $$
 declare
     sex text := (select v.sex from bmw.va_patient v where v.ien = patientid::bigint);
@@ -127,8 +128,10 @@ end $$;
 -- skip, inpatient filter) (SearchPatient): the patients matching every filter given, a page of them in name order.
 -- A name "LAST,FIRST" matches from the start of the name; a number matches the facility's health record number or
 -- the IEN; the inpatient filter 1/2 keeps patients with/without a current admission (none here: ADT keeps them).
-create function bmw.bmw_ag_sp_searchpatientq(p_name text, p_ssn text, p_dob text, p_sex text, p_eligibility text, p_hrn text,
-                                             p_phone text, p_facility text, p_take text, p_skip text, p_inpatient text)
+create function bmw.bmw_ag_sp_searchpatientq(p_name text default null, p_ssn text default null, p_dob text default null,
+                                             p_sex text default null, p_eligibility text default null, p_hrn text default null,
+                                             p_phone text default null, p_facility text default null, p_take text default null,
+                                             p_skip text default null, p_inpatient text default null)
     returns table (rowid bigint, name varchar, actual_name varchar, preferred_name varchar, date_of_birth date,
                    date_of_death date, social_security_number varchar, sex varchar, sex_id varchar,
                    eligibility_status varchar, printable_ssn varchar, is_veteran char(1), health_record_number varchar,
@@ -141,11 +144,12 @@ begin
     return query
     select b.rowid, b.name, b.actual_name, b.preferred_name, b.date_of_birth, b.date_of_death, b.social_security_number,
            x.meaning, b.sex, e.meaning, b.printable_ssn, b.is_veteran, h.health_record_no_, h.record_status,
-           b.date_of_last_reg__update, b.ssn_verification_status, b.last_updated_by, null::varchar, b.residence_phone,
+           b.date_of_last_reg__update, b.ssn_verification_status, b.last_updated_by, pc.name, b.residence_phone,
            b.current_admission, b.ward_location
     from bmw_bsf_vw.ag_patient_search_view b
     left join bmw.va_patient_soc_sex x on x.code = b.sex
     left join bmw.patient_soc_eligibility_status e on e.code = b.eligibility_status
+    left join bmw.new_person pc on pc.ien = b.primary_care_provider
     left join bmw.health_record_no__9000001c9000001_41 h on h.patient = b.rowid and h.health_record_fac = nullif(p_facility, '')::bigint
     where (coalesce(p_name, '') = '' or upper(b.name) like upper(p_name) || '%')
       and (coalesce(p_ssn, '') = '' or b.social_security_number = p_ssn)
