@@ -33,6 +33,7 @@ namespace Brinotec.Modules.PatientProfile.Tests
             registration.LocationOfHome = "NEAR THE RIVER\rBY THE MILL";
             registration.RaceInformation = new Dictionary<string, string> { { "1", "1" } };
             registration.EthnicityInformation = new Dictionary<string, string> { { "2", "1" } };
+            registration.IsVeteran = true;
             var id = Send( registration ).EntityId;
 
             var demographics = Get( "PatientDemographics/" + id );
@@ -51,6 +52,7 @@ namespace Brinotec.Modules.PatientProfile.Tests
             Assert.Equal( registration.HealthRecordNumber, (string) banner["HealthRecordNumbers"].Single()["RecordNumber"] );
             Assert.Equal( registration.SocialSecurityNumber.Insert( 5, "-" ).Insert( 3, "-" ), (string) banner["PrintableSsn"] );
             Assert.Equal( "CLERK,BRINOTEC", (string) banner["LastUpdatedBy"] );
+            Assert.True( (bool) banner["IsVeteran"] );
             Assert.Equal( "CHEROKEE NATION", (string) Get( "PatientProfile/" + id )["TribeOfMembership"]["Name"] );
 
             var found = Get( "Patients/Search/" + registration.LastName );

@@ -124,6 +124,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
             // The primary language is passed twice, and the current local time is used as the
             // language date.
             patient.ChangePatientLanguages(createdByPerson, System.DateTime.Now, primaryLanguage, primaryLanguage, null, null);
+            patient.ChangeVeteranServiceInfo(createdByPerson, message.IsVeteran);
 
             repository.SaveChanges(patient);
 
