@@ -92,6 +92,7 @@ namespace Brinotec.Modules.PatientProfile.Tests
             Assert.Equal( "Yes", (string) demographics["GenericReminders"] );
             Assert.Equal( new DateTime( 2024, 1, 5 ), (DateTime) demographics["PhrAccessHistory"].Single()["PhrAccessDate"] );
             Assert.Equal( new DateTime( 2024, 1, 6 ), (DateTime) demographics["PhrHandoutHistory"].Single()["PhrHandoutDate"] );
+            Assert.True( (bool) demographics["PhrHandoutHistory"].Single()["Handout"] );
 
             SendOk( new RemovePhrAccessAndHandout { MessageId = "r", PatientId = id, PhrAccessDate = new DateTime( 2024, 1, 5 ), PhrHandoutDate = new DateTime( 2024, 1, 6 ) } );
             demographics = Get( "PatientDemographics/" + id );
