@@ -49,6 +49,7 @@ alter table bmw.va_patient
     add column if not exists service_branch_last bigint,
     -- kept by ADT (40-adt-*.sql), read by the banner
     add column if not exists current_admission bigint,
+    add column if not exists provider bigint,
     add column if not exists condition varchar(255),
     add column if not exists ward_location varchar(255);
 

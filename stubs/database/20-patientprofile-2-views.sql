@@ -46,7 +46,7 @@ create view bmw_bsf_vw.ag_patient_search_view as
            s.description as ssn_verification_status,
            p.date_of_last_reg__update,
            u.name as last_updated_by,
-           null::bigint as primary_care_provider,
+           v.provider as primary_care_provider,
            v.phone_number_residence as residence_phone,
            v.condition,
            v.current_admission,
