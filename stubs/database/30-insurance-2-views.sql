@@ -188,13 +188,15 @@ create view bmw_bsf_vw.ag_prior_authorizations_view as
     from bmw.encounter_date_9000046c9000046_11 e
     join bmw.prior_authorizations a on a.ien = e.prior_authorizations;
 
--- AG_BENEFIT_COORDINATOR_CASES_VIEW (BenefitCoordinatorCase): the cases of the patients, "patient||n".
+-- AG_BENEFIT_COORDINATOR_CASES_VIEW (BenefitCoordinatorCase): the cases of the patients, "patient||n". This view and
+-- the next are mapped in BMW_QUASALOR_VW; the setup check looks for every view class under BMW.BSF.VW.
 create view bmw_quasalor_vw.ag_benefit_coordinator_cases_view as
     select a.rowid, a.rowid as case_id, c.patient_name as patient, a.date_assigned, a.assigned_to, a.user_initial,
            a.assigned_by, a.case_number, a.case_type, a.status, a.case_worker, a.completed_by, a.date_completed,
            a.case_reason, null::varchar(255) as notes
     from bmw.assigned_to_benefit_coord_9000044c9000044_11 a
     join bmw.benefit_coordinator_cases c on c.ien = a.benefit_coordinator_cases;
+create view bmw_bsf_vw.ag_benefit_coordinator_cases_view as select * from bmw_quasalor_vw.ag_benefit_coordinator_cases_view;
 
 -- AG_PATIENT_APPLICATIONS_VIEW (CaseApplication, PatientApplication): the applications obtained, "patient||n", with
 -- the case they were obtained for ("patient||case") and their newest submission.
@@ -208,3 +210,4 @@ create view bmw_quasalor_vw.ag_patient_applications_view as
     left join lateral (select d.* from bmw.date_application_submitted_9000045_11c9000045_1101 d
                        where d.date_application_obtained_9000045c9000045_11 = o.rowid
                        order by d.date_application_submitted desc, d.ien desc limit 1) s on true;
+create view bmw_bsf_vw.ag_patient_applications_view as select * from bmw_quasalor_vw.ag_patient_applications_view;

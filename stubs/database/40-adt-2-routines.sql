@@ -586,3 +586,16 @@ begin
                          and c.census_date >= m and c.census_date < m + interval '1 month') c on true
     order by m;
 end $$;
+
+-- BDG_GetAdsReportQ(date, facility) ('Mar 01, 2024'): the movements of the day at the facility's wards, a row each:
+-- the transaction (1 admission, 2 transfer, 3 discharge), the patient, the ward and the time.
+create function bmw_bsf_sp.bdg_getadsreportq(p_date text default null, p_facility text default null)
+    returns table (transaction bigint, patient varchar, ward varchar, datetime timestamp)
+    language sql stable as $$
+    select m.transaction_02, p.name, w.name, m.datetime
+    from bmw.patient_movement m
+    join bmw.va_patient p on p.ien = m.patient
+    join bmw.ward_location w on w.ien = m.ward_location
+    join bmw.medical_center_division d on d.ien = w.division
+    where m.datetime::date = to_date(p_date, 'Mon DD, YYYY') and d.institution_file_pointer::text = p_facility
+    order by m.datetime, m.ien $$;
