@@ -58,19 +58,19 @@ create or replace function bmw_bsf_sp.core_codehash(code text) returns text
     language sql immutable as $$ select encode(sha256(convert_to(upper(code), 'UTF8')), 'hex') $$;
 
 -- ValidateUser(access, verify, division): "ien^name" when the codes are valid; "0" for an unknown access code,
--- "0^ien" for a wrong verify code, "-1^ien" for a verify code not changed within 90 days, "-2^ien" when the
--- user has no DIVISION entry for the division.
+-- "0^ien" for a wrong verify code or a user whose inactive date has come, "-1^ien" for a verify code not changed
+-- within 90 days, "-2^ien" when the user has no DIVISION entry for the division.
 create or replace function bmw_bsf_sp.core_validateuserq(accesscode text, verifycode text, facilityid text) returns text
     language plpgsql as $$
 declare
     person record;
 begin
-    select p.ien, p.name, p.verify_code, p.date_verify_code_last_changed into person
+    select p.ien, p.name, p.verify_code, p.date_verify_code_last_changed, p.inactive_date into person
         from bmw.new_person p where p.access_code = bmw_bsf_sp.core_codehash(accesscode);
     if not found then
         return '0';
     end if;
-    if person.verify_code is distinct from bmw_bsf_sp.core_codehash(verifycode) then
+    if person.verify_code is distinct from bmw_bsf_sp.core_codehash(verifycode) or person.inactive_date <= current_date then
         return '0^' || person.ien;
     end if;
     if person.date_verify_code_last_changed is null or person.date_verify_code_last_changed < current_date - 90 then
