@@ -2,6 +2,8 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
+using System.Linq;
 using Npgsql;
 using NpgsqlTypes;
 
@@ -88,6 +90,14 @@ namespace InterSystems.Data.CacheClient
             return reader;
         }
 
+        private static readonly NpgsqlDbType[] Numbers =
+            { NpgsqlDbType.Smallint, NpgsqlDbType.Integer, NpgsqlDbType.Bigint, NpgsqlDbType.Numeric, NpgsqlDbType.Real, NpgsqlDbType.Double };
+
+        private static bool IsNumber(string value)
+        {
+            return decimal.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+        }
+
         private NpgsqlCommand CreateNpgsqlCommand()
         {
             if (Connection == null) throw new InvalidOperationException("The command has no connection.");
@@ -104,6 +114,20 @@ namespace InterSystems.Data.CacheClient
                 var parameter = new NpgsqlParameter("p" + i, value);
                 if (value is string) parameter.NpgsqlDbType = NpgsqlDbType.Unknown;
                 command.Parameters.Add(parameter);
+            }
+
+            // Caché matches no row where an empty or non-numeric text is compared with a number; PostgreSQL refuses
+            // such a text (22P02). It goes as null to each parameter the statement reads as a number.
+            if (parameters.Cast<DbParameter>().Any(x => x.Value is string && !IsNumber((string)x.Value)))
+            {
+                var described = new NpgsqlCommand(command.CommandText, Connection.Inner);
+                NpgsqlCommandBuilder.DeriveParameters(described);
+                for (var i = 0; i < described.Parameters.Count && i < command.Parameters.Count; i++)
+                {
+                    var value = command.Parameters[i].Value as string;
+                    if (value != null && !IsNumber(value) && Numbers.Contains(described.Parameters[i].NpgsqlDbType))
+                        command.Parameters[i].Value = DBNull.Value;
+                }
             }
 
             return command;
