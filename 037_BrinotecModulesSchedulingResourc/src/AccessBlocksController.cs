@@ -72,14 +72,13 @@ namespace Brinotec.Modules.Scheduling.Resources
                 return retList;
             }
 
-            // A caller holding another version gets the cached entry with a fresh load added to
-            // its list. The entry in the cache keeps its version, so repeated calls with a stale
-            // version go on adding to it.
+            // A caller holding another version gets the cached entry with a fresh load in place of
+            // its blocks. The entry in the cache keeps its version.
             if (ret.Version != version)
             {
                 var accessBlocks = schedulingService.GetAccessBlocks(id, startDate, endDate);
 
-                ret.AccessBlocks.AddRange(accessBlocks);
+                ret.AccessBlocks = accessBlocks;
 
                 retList.Add(ret);
 

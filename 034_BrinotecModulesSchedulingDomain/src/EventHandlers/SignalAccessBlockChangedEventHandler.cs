@@ -9,8 +9,8 @@ using Brinotec.Infrastructure.Signal;
 namespace Brinotec.Modules.Scheduling.Domain.EventHandlers
 {
     /// <summary>
-    /// Clears the cached access blocks for one resource and week, then tells connected clients that
-    /// week changed.
+    /// Clears the cached access blocks of the resource from the changed week on, then tells connected
+    /// clients that week changed.
     /// </summary>
     public class SignalAccessBlockChangedEventHandler : IEventHandler<SignalAccessBlockChanged>
     {
@@ -28,12 +28,11 @@ namespace Brinotec.Modules.Scheduling.Domain.EventHandlers
         public void Handle(SignalAccessBlockChanged args)
         {
             //clear cache
-            var key = args.ResourceId + "||" +
-                     args.WeekStartDateTime.ToString("yyyy-MM-dd") + "||" +
-                     args.WeekEndDateTime.ToString("yyyy-MM-dd");
-            // The cache is cleared before clients are notified so that a client reloading on the
-            // signal does not read the old entry.
-            cache.Remove<AccessBlockCache>(key, context.Facility);
+            // Later weeks repeat the blocks of the last week that has its own, so every cached range
+            // of the resource that ends on or after the changed week is cleared. The cache is cleared
+            // before clients are notified so that a client reloading on the signal does not read the
+            // old entry.
+            cache.RemoveAll<AccessBlockCache>(context.Facility, x => x.ResourceId == args.ResourceId && x.End >= args.WeekStartDateTime.Date);
 
             var accessBlockSignal = new AccessBlockSignal
                                         {

@@ -14,5 +14,9 @@ namespace Brinotec.Infrastructure.Service
         /// </summary>
         T Get<T>(string key, string division) where T : class;
         void Remove<T>(string key, string division);
+        /// <summary>
+        /// Removes every entry of type T in the division that match accepts.
+        /// </summary>
+        void RemoveAll<T>(string division, Func<T, bool> match) where T : class;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Caching;
 
 namespace Brinotec.Infrastructure.Service
@@ -31,6 +32,15 @@ namespace Brinotec.Infrastructure.Service
         public void Remove<T>(string key, string division)
         {
             cache.Remove(EntryKey(typeof(T), key, division));
+        }
+
+        public void RemoveAll<T>(string division, Func<T, bool> match) where T : class
+        {
+            var prefix = EntryKey(typeof(T), string.Empty, division);
+            foreach (var entry in cache.Where(x => x.Key.StartsWith(prefix) && x.Value is T && match((T) x.Value)).ToList())
+            {
+                cache.Remove(entry.Key);
+            }
         }
 
         internal static string EntryKey(Type type, string key, string division)
