@@ -38,7 +38,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             // then fails.
             DomainEvents.Raise<ClinicConfigurationChanged>(new ClinicConfigurationChanged
             {
-                ClinicId = message.ClinicId
+                ClinicId = message.ClinicId,
+                ResourceId = clinic.Resource.Id.ToString()
             });
             _repository.SaveChanges(clinic);
             _bus.Reply(new MessageResponse(message.MessageId, clinic.Id.ToString(), ResponseType.Success, null));

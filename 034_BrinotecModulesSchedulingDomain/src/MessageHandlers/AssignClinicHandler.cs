@@ -34,7 +34,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
             // The event is raised before SaveChanges, so handlers of it run before the change is
             // saved.
-            DomainEvents.Raise(new ClinicConfigurationChanged { ClinicId = message.ClinicId });
+            DomainEvents.Raise(new ClinicConfigurationChanged { ClinicId = message.ClinicId, ResourceId = clinic.Resource.Id.ToString() });
 
             repository.SaveChanges(clinic);
             bus.Reply(new Common.Messages.MessageResponse(message.MessageId));

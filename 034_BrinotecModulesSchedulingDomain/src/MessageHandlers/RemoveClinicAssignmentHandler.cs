@@ -26,7 +26,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
             clinic.Resource.RemoveResourceUser(message.UserId);
 
-            DomainEvents.Raise(new ClinicConfigurationChanged() { ClinicId = message.ResourceId });
+            DomainEvents.Raise(new ClinicConfigurationChanged() { ClinicId = message.ResourceId, ResourceId = clinic.Resource.Id.ToString() });
             _repository.SaveChanges(clinic);
             _bus.Reply(new MessageResponse(message.MessageId, null));
         }

@@ -29,7 +29,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                 clinic.Resource.RemoveResourceUser(user.ClinicUserId);
             }
 
-            DomainEvents.Raise(new ClinicConfigurationChanged() { ClinicId = message.ClinicId });
+            DomainEvents.Raise(new ClinicConfigurationChanged() { ClinicId = message.ClinicId, ResourceId = clinic.Resource.Id.ToString() });
             _repository.SaveChanges(clinic);
             _bus.Reply(new MessageResponse(message.MessageId, clinic.Id.ToString()));
         }
