@@ -55,8 +55,9 @@ create function bmw_bsf_sp.bsd_appointmentkey(value text) returns text
 -- (named query MakeAppointment): books the patient into the clinic's time slot and records the appointment on the
 -- patient (a cancelled one at that time is taken over). Answers the patient appointment's id "patient||time"; "-1"
 -- when the patient or clinic is unknown; "-2" when no access block of the clinic holds that time, or it is a holiday
--- the clinic does not schedule on (overbooks may go outside both); "0^text" when the patient already has an
--- appointment at that time.
+-- the clinic does not schedule on (overbooks may go outside both); "0^text" when the time's places (the block's
+-- slots) are all taken by standing appointments, unless it is an overbook, or the patient already has an appointment
+-- at that time. A booking is marked an overbook only when it finds the places all taken.
 create function bmw_bsf_sp.bsd_makeappointmentq(patientid text default null, clinicid text default null,
                                                 appointmenttime text default null, appointmentlength int default null,
                                                 otherinfo text default null, purposeofvisit text default null,
@@ -70,6 +71,8 @@ declare
     at timestamp;
     slot text;
     line int;
+    places int;
+    booked int;
 begin
     if key is null or not exists (select from bmw.va_patient where ien::text = patientid)
        or not exists (select from bmw.hospital_location where ien::text = clinicid) then
@@ -77,14 +80,21 @@ begin
     end if;
     internal := key::numeric;
     at := fm_timestamp(internal);
+    select max(b.slots) into places
+    from bmw.bsdx_resource r
+    cross join lateral bmw_bsf_sp.bsd_weekaccessblocks(array[r.ien], at, at) b
+    where r.hospital_location::text = clinicid and extract(dow from b.starttime) = extract(dow from at)
+      and b.starttime::time <= at::time and b.endtime::time > at::time;
+    select count(*) into booked from bmw.appointment_2c2_98
+    where clinic::text = clinicid and appointment_datetime = internal and status is null;
     if not coalesce(overbook, false) and (
-        not exists (select from bmw.bsdx_resource r
-                    cross join lateral bmw_bsf_sp.bsd_weekaccessblocks(array[r.ien], at, at) b
-                    where r.hospital_location::text = clinicid and extract(dow from b.starttime) = extract(dow from at)
-                      and b.starttime::time <= at::time and b.endtime::time > at::time)
+        places is null
         or exists (select from bmw.holiday h join bmw.hospital_location c on c.ien::text = clinicid
                    where h.date_01 = at::date and coalesce(c.schedule_on_holidays, 'N') <> 'Y')) then
         return '-2';
+    end if;
+    if not coalesce(overbook, false) and booked >= places then
+        return '0^The time slot at ' || to_char(at, 'MM/DD/YYYY HH24:MI') || ' is full';
     end if;
     if exists (select from bmw.appointment_2c2_98
                where va_patient::text = patientid and appointment_datetime = internal and status is null) then
@@ -106,7 +116,7 @@ begin
     insert into bmw.patient_44_001c44_003 (rowid, appointment_44c44_001, patient, length_of_appt, other,
                                            data_entry_clerk, date_appointment_made, overbook)
         values (slot || '||' || line, slot, patientid::bigint, appointmentlength, nullif(otherinfo, ''),
-                nullif(userid, '')::bigint, localtimestamp(0), case when overbook then 'O' end);
+                nullif(userid, '')::bigint, localtimestamp(0), case when booked >= coalesce(places, 0) then 'O' end);
     return patientid || '||' || key;
 end $$;
 
