@@ -624,15 +624,10 @@ namespace Brinotec.Modules.Scheduling.Domain.Domain
 
             foreach (ResourceUser user in this.Resource.ResourceUsers)
             {
-                // A user with MasterOverbook set to false but Overbook true falls into neither
-                // branch and gets no overbook level.
-                if (user.MasterOverbook != null && user.Overbook)
+                if (user.MasterOverbook != null && user.Overbook && user.MasterOverbook.Value)
                 {
-                    if (user.MasterOverbook.Value)
-                    {
-                        // synchronize overbook
-                        this.ClinicParameter.AddOverbookUser(user.User, masterOverbookLevel);
-                    }
+                    // synchronize overbook
+                    this.ClinicParameter.AddOverbookUser(user.User, masterOverbookLevel);
                 }
                 else if (user.Overbook)
                 {
