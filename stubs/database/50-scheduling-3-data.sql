@@ -45,7 +45,7 @@ insert into bmw.garralin_scheduling_parameters_soc_default_for_routing_slip_prin
 insert into bmw.terminal_type_soc_selectable_at_signon (code, meaning) values ('0', 'NO'), ('1', 'YES');
 
 insert into bmw.appointment_status (rowid, name, abbreviation, noshow_allowed) values
-    ('1', 'CHECKED IN', 'CI', '0'), ('2', 'CHECKED OUT', 'CO', '0'), ('3', 'NO ACTION TAKEN', 'NT', '1');
+    ('1', 'CHECKED IN', 'CI', 'N'), ('2', 'CHECKED OUT', 'CO', 'N'), ('3', 'NO ACTION TAKEN', 'NT', 'Y');
 insert into bmw.cancellation_reasons (ien, name, type, inactive) values
     (1, 'WEATHER', 'B', null), (2, 'PATIENT REQUEST', 'P', null), (3, 'PROVIDER UNAVAILABLE', 'C', null),
     (4, 'PATIENT ILL', 'P', null), (5, 'TRANSPORTATION', 'P', null), (6, 'CLINIC CLOSED', 'C', null),
