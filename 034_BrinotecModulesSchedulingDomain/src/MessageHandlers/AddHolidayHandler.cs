@@ -24,11 +24,19 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
         public void Handle(Message.AddHoliday message)
         {
-            // The holiday service does the work; its returned string is passed back as the reply
+            // The holiday service does the work; the added holiday's id is passed back as the reply
             // payload.
             string retvalue = this.schedulingHolidayService.AddHoliday(message.HolidayDate, message.HolidayName);
 
-            // A null return from the service would throw here before the reply is sent.
+            // A null return from the service would throw here before the reply is sent. "0^" carries
+            // the reason the holiday was not added (the date already is one); the text after the
+            // prefix is sent back as the failure reason.
+            if (retvalue.StartsWith("0^"))
+            {
+                this.bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.Failure, retvalue.Replace("0^", "")));
+                return;
+            }
+
             this.bus.Reply(new MessageResponse(message.MessageId, retvalue.ToString()));
         }
     }
