@@ -82,6 +82,22 @@ namespace Brinotec.Modules.Scheduling.Tests
         }
 
         [Fact]
+        public void A_full_time_slot_takes_no_ordinary_booking_and_a_fixed_appointment_in_its_place_is_no_overbook()
+        {
+            var clinicId = OpenClinic();
+            var patientId = NewPatient();
+            SendOk( Appointment( patientId, clinicId, Monday9 ) );
+
+            // The places are the block's, whatever the screen passes.
+            var second = Send( Appointment( NewPatient(), clinicId, Monday9, slots: 2 ) );
+            Assert.Equal( ResponseType.Warning, second.ResponseType );
+            Assert.Single( ClinicAppointments( clinicId ) );
+
+            SendOk( new FixAppointment { MessageId = "fix", ScheduledBy = "1", AppointmentDateTime = Monday9, ClinicId = clinicId, PatientId = patientId, LengthOfAppointment = 30, PurposeOfVisitId = "3" } );
+            Assert.False( (bool) Booked( patientId, clinicId )["OverBook"] );
+        }
+
+        [Fact]
         public void A_time_outside_the_blocks_or_on_a_holiday_is_not_valid()
         {
             var clinicId = OpenClinic();

@@ -115,6 +115,23 @@ namespace Brinotec.Modules.Scheduling.Tests
         }
 
         [Fact]
+        public void A_change_of_the_blocks_reaches_a_later_week_already_loaded()
+        {
+            var clinicId = OpenClinic();
+            var resourceId = (string) Get( "ClinicResource/" + clinicId )["ID"];
+            var later = Week.AddDays( 7 );
+            var held = (string) Get( BlocksPath( resourceId, later, "first" ) ).Single()["Version"];
+            var monday = Blocks( resourceId, Week ).Single( x => (int) x["DayOfWeek"] == 1 );
+
+            SendOk( OnWeek( new RemoveAccessBlocks { MessageId = "remove", ClinicId = clinicId, AccessBlocks = new List<RemoveAccessBlock> { new RemoveAccessBlock { AccessBlockId = (string) monday["ID"] } } } ) );
+
+            // The later week repeats the changed one: a client holding its version is not told its copy is current.
+            var reloaded = Get( BlocksPath( resourceId, later, held ) ).Single();
+            Assert.NotEqual( held, (string) reloaded["Version"] );
+            Assert.Equal( 4, reloaded["AccessBlocks"].Count() );
+        }
+
+        [Fact]
         public void A_temporary_block_closes_part_of_a_day()
         {
             var clinicId = OpenClinic();
@@ -157,7 +174,9 @@ namespace Brinotec.Modules.Scheduling.Tests
             Assert.Equal( date, (DateTime) Holiday( date.Year, name )["DateTime"] );
             Assert.Equal( name, (string) Get( "FederalHolidays/" + id )["Name"] );
             Assert.Contains( name, Get( "FederalHolidays/Search/" + date.Year ).Select( x => (string) x["Name"] ) );
-            Assert.StartsWith( "0^", SendOk( new AddHoliday { MessageId = "again", HolidayName = "SAME DAY", HolidayDate = date } ).Single().EntityId );
+            var again = Send( new AddHoliday { MessageId = "again", HolidayName = "SAME DAY", HolidayDate = date } );
+            Assert.Equal( ResponseType.ContainsErrors, again.ResponseType );
+            Assert.Null( again.EntityId );
 
             SendOk( new EditHoliday { MessageId = "edit", HolidayId = id, HolidayName = name + " MOVED", HolidayDate = date.AddDays( 1 ) } );
             Assert.Equal( date.AddDays( 1 ), (DateTime) Holiday( date.Year, name + " MOVED" )["DateTime"] );
@@ -204,6 +223,35 @@ namespace Brinotec.Modules.Scheduling.Tests
 
             SendOk( new RemoveClinicUsers { MessageId = "remove", ClinicId = clinicId, ClinicUsers = new List<RemoveClinicUser> { new RemoveClinicUser { ClinicUserId = "10" } } } );
             Assert.Equal( new[] { "1" }, ClinicUsers( clinicId ).Select( x => (string) x["User"]["Id"] ) );
+        }
+
+        [Fact]
+        public void The_availability_screen_lists_the_clinic_users_as_they_change()
+        {
+            var clinicId = SendOk( NewClinic() ).Single().EntityId;
+            var path = "AvailibilityConfigurationParameter/" + Get( "ClinicResource/" + clinicId )["ID"];
+            Assert.Single( Get( path )["ResourceUsers"] );
+
+            SendOk( new AddClinicUsers { MessageId = "add", ClinicId = clinicId, ClinicUsers = new List<AddClinicUser> { new AddClinicUser { UserId = "10", CanOverbook = true } } } );
+
+            Assert.Contains( "10", Get( path )["ResourceUsers"].Select( x => (string) x["User"]["Id"] ) );
+        }
+
+        [Fact]
+        public void Synchronizing_gives_a_user_who_may_overbook_the_regular_overbook_level()
+        {
+            var clinicId = SendOk( NewClinic() ).Single().EntityId;
+            SendOk( new AddClinicUsers { MessageId = "add", ClinicId = clinicId, ClinicUsers = new List<AddClinicUser> { new AddClinicUser { UserId = "10", CanOverbook = true } } } );
+
+            // The overbook users the first synchronization records bring the removed user back on the second.
+            SendOk(
+                new SynchronizeBsdxResource { MessageId = "bsdx", HospitalLocationId = clinicId },
+                new RemoveClinicUsers { MessageId = "remove", ClinicId = clinicId, ClinicUsers = new List<RemoveClinicUser> { new RemoveClinicUser { ClinicUserId = "10" } } },
+                new SynchronizeRpmsClinic { MessageId = "rpms", HospitalLocationId = clinicId } );
+
+            var user = ClinicUsers( clinicId ).Single( x => (string) x["User"]["Id"] == "10" );
+            Assert.True( (bool) user["CanOverbook"] );
+            Assert.False( (bool) user["MasterOverbook"] );
         }
 
         [Fact]
@@ -287,8 +335,13 @@ namespace Brinotec.Modules.Scheduling.Tests
         /// <summary>The access blocks of the resource's week as the availability screen loads them.</summary>
         private List<JToken> Blocks( string resourceId, DateTime weekStart )
         {
-            return Get( "AccessBlocks/GetAccessBlock/" + resourceId + "/" + weekStart.ToString( "yyyy-MM-dd" ) + "/" + weekStart.AddDays( 6 ).ToString( "yyyy-MM-dd" ) + "/" + Guid.NewGuid() )
-                .Single()["AccessBlocks"].ToList();
+            return Get( BlocksPath( resourceId, weekStart, Guid.NewGuid().ToString() ) ).Single()["AccessBlocks"].ToList();
+        }
+
+        /// <summary>The request of the week's blocks by a client holding the version.</summary>
+        private static string BlocksPath( string resourceId, DateTime weekStart, string version )
+        {
+            return "AccessBlocks/GetAccessBlock/" + resourceId + "/" + weekStart.ToString( "yyyy-MM-dd" ) + "/" + weekStart.AddDays( 6 ).ToString( "yyyy-MM-dd" ) + "/" + version;
         }
 
         /// <summary>The message, set on the week that starts at weekStart (default: Week).</summary>
