@@ -317,8 +317,9 @@ begin
 end $$;
 
 -- BDG_SetPatientSpecialtyTransferQ (SpecialtyTransferMovement): changes the treating specialty and/or attending
--- physician of an admitted patient (transaction 6, MAS type 20), related to the physical movement it follows; an
--- empty specialty or physician keeps the current one. Answers the new movement's IEN.
+-- physician of an admitted patient (transaction 6, MAS type 20), related to the physical movement it is made with (the
+-- ward transfer of the same time; none for a change of its own); an empty specialty or physician keeps the current one.
+-- Answers the new movement's IEN.
 create function bmw_bsf_sp.bdg_setpatientspecialtytransferq(
     p_user text default null, p_facility text default null, p_patient text default null, p_date text default null,
     p_specialty text default null, p_attending text default null, p_diagnosis text default null,
@@ -348,8 +349,8 @@ begin
                                       attending_physician, primary_physician, diagnosis, asih_sequence, entered_by,
                                       entered_on, last_edited_by, last_edited_on)
     values (v_moved, 6, v_patient, v_change.ien, v_change.movement_type, v_admission.ien,
-            (select m.ien from bmw.patient_movement m where m.admissioncheckin_movement = v_admission.ien and m.transaction_02 in (1, 2)
-             and m.datetime <= v_moved order by m.datetime desc, m.ien desc limit 1),
+            (select m.ien from bmw.patient_movement m where m.admissioncheckin_movement = v_admission.ien and m.transaction_02 = 2
+             and m.datetime = v_moved order by m.ien desc limit 1),
             coalesce(bmw_bsf_sp.bdg_pointerq(p_specialty), v_current.facility_treating_specialty),
             coalesce(bmw_bsf_sp.bdg_pointerq(p_attending), v_current.attending_physician),
             coalesce(bmw_bsf_sp.bdg_pointerq(p_attending), v_current.attending_physician),

@@ -124,6 +124,32 @@ namespace Brinotec.Modules.Adt.Tests
         }
 
         [Fact]
+        public void Edits_of_a_stay_with_several_transfers_reach_its_latest_transfer_and_only_that_transfer_s_own_change()
+        {
+            var ward = NewWard( 4 );
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day );
+            SendOk( TransferMessage( patient, admission, ward, 1, day.AddHours( 5 ) ) );
+            SendOk( TransferMessage( patient, admission, ward, 2, day.AddHours( 3 ) ) );
+
+            // The bed switch goes onto the latest transfer by time, the one the inpatient view shows, whatever the order
+            // the transfers were entered in.
+            var switched = SendOk( new TransferBed { MessageId = "bed", AdmissionId = admission, RoomBedId = ward.Beds[3].ToString(), TransferDateTime = day.AddHours( 6 ) } );
+            var latest = Movements( admission, InterwardTransfer ).Single( x => (DateTime) x["Datetime"] == day.AddHours( 5 ) );
+            Assert.Equal( (string) latest["ID"], switched );
+            Assert.Equal( ward.Beds[3], (long) latest["RoomBed"] );
+            Assert.Equal( ward.Beds[3], (long) Get( "CurrentInpatientAdmission/" + admission )["CurrentRoomBed"]["ID"] );
+
+            // A later specialty change of its own is no companion of the transfer, so editing the transfer leaves it be.
+            SendOk( new TransferSpecialty { MessageId = "specialty", PatientId = patient, AdmissionId = admission, TransferDateTime = day.AddHours( 7 ), FacilityTreatingSpecialtyId = "1", AttendingPhysicianId = OtherProvider } );
+            SendOk( new UpdateWardTransfer { MessageId = "ward", AdmissionId = long.Parse( admission ), TransferId = (long) latest["ID"], WardId = long.Parse( ward.Id ), FacilityTreatingSpecialtyId = Specialty, AttendingPhysicianId = Provider } );
+            var current = Get( "CurrentInpatientAdmission/" + admission );
+            Assert.Equal( "1", (string) current["CurrentFacilityTreatingSpecialty"]["ID"] );
+            Assert.Equal( OtherProvider, (string) current["CurrentAttendingPhysician"]["Id"] );
+        }
+
+        [Fact]
         public void An_occupied_bed_refuses_a_ward_transfer_or_bed_switch_and_rolls_the_batch_back()
         {
             var ward = NewWard();

@@ -17,7 +17,8 @@ using NHibernate.Cache.Extensions.Exceptions;
 namespace Brinotec.Modules.Adt.Domain.MessageHandlers
 {
     /// <summary>
-    /// Moves an admitted patient to another room bed and replies with the id of the new transfer.
+    /// Moves an admitted patient to another room bed and replies with the id of the movement
+    /// that now holds the bed.
     /// </summary>
     public class TransferBedHandler : IMessageHandler<Messages.TransferBed>
     {
@@ -53,9 +54,9 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                 {
                     this.repository.SaveChanges(admissionEntity);
 
-                    // This reads the last transfer after the save, so it relies on SwitchBed
-                    // having appended the new transfer and on the save having assigned its Id.
-                    var transferId = admissionEntity.PatientTransfers.Last().Id;
+                    // The reply names the movement SwitchBed gave the bed: the latest physical
+                    // transfer, or the admission itself when the stay has none.
+                    var transferId = admissionEntity.PatientTransfers.Where(x => x.Transaction.Id == "2").Select(x => x.Id).DefaultIfEmpty(admissionEntity.Id).Last();
 
                     // The events are raised only after a successful save, so they never describe a
                     // bed move that was rolled back.

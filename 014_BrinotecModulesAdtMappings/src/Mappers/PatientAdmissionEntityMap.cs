@@ -47,8 +47,9 @@ namespace Brinotec.Modules.Adt.Mappings.Mappers
 			// Transfers share the table and point back through ADMISSIONCHECKIN_MOVEMENT; the
 			// Where filter drops the admission row itself, whose column refers to its own IEN.
 			// Inverse means PatientTransferEntity.Admission, not this bag, writes the key, and
-			// orphan deletes remove transfer rows dropped from the bag.
-			HasMany<PatientTransferEntity>(x => x.PatientTransfers).KeyColumn("ADMISSIONCHECKIN_MOVEMENT").Where("IEN != ADMISSIONCHECKIN_MOVEMENT").Inverse().Cascade.AllDeleteOrphan().LazyLoad().AsBag();
+			// orphan deletes remove transfer rows dropped from the bag. The bag is ordered by time, then IEN, as the
+			// views order a stay's movements, so its last transfer is the latest one.
+			HasMany<PatientTransferEntity>(x => x.PatientTransfers).KeyColumn("ADMISSIONCHECKIN_MOVEMENT").Where("IEN != ADMISSIONCHECKIN_MOVEMENT").OrderBy("DATETIME, IEN").Inverse().Cascade.AllDeleteOrphan().LazyLoad().AsBag();
 		}
     }
 }
