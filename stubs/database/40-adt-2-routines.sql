@@ -69,12 +69,19 @@ begin
     where v.ien = p_patient;
 end $$;
 
--- Keeps the derived fields after every change of a movement, whoever writes it (routines or mappings).
+-- Keeps the derived fields after every change of a movement, whoever writes it (routines or mappings). A discharge
+-- edited to or from a death (MAS type 12) sets or clears the patient's date of death, as the discharge and its
+-- cancellation do.
 create function bmw_bsf_sp.bdg_movementchangedq() returns trigger
     language plpgsql as $$
 begin
     if pg_trigger_depth() > 1 then
         return null;
+    end if;
+    if tg_op = 'UPDATE' and new.transaction_02 = 3 and 12 in (old.mas_movement_type, new.mas_movement_type) then
+        update bmw.va_patient v
+        set date_of_death = case when new.mas_movement_type = 12 then new.datetime end
+        where v.ien = new.patient;
     end if;
     if tg_op <> 'INSERT' and old.admissioncheckin_movement is not null then
         perform bmw_bsf_sp.bdg_setadmissionq(old.admissioncheckin_movement, old.patient);

@@ -77,6 +77,24 @@ namespace Brinotec.Modules.Adt.Tests
         }
 
         [Fact]
+        public void A_discharge_changed_to_a_death_counts_as_a_death_and_records_the_date_of_death()
+        {
+            var ward = NewWard( 1 );
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day );
+            SendOk( Discharge( patient, admission, ward, day.AddDays( 1 ) ) );
+            var discharge = (long) Get( "InpatientAdmission/" + admission )["DischargeCheckOutMovement"];
+
+            SendOk( new ChangeDischargeMovement { MessageId = "death", AdmissionId = long.Parse( admission ), DischargeId = discharge, DischargeDateTime = day.AddDays( 1 ), FacilityMovementTypeId = 12 } );
+
+            var counts = Get( "AdmissionDischargeDashboard/" + day.AddDays( 1 ).ToString( "yyyy-MM-dd" ) ).Single( x => (string) x["Service"]["ID"] == Specialty );
+            Assert.Equal( 1, (int) counts["DeathCount"] );
+            Assert.Equal( 0, (int) counts["DischargeCount"] );
+            Assert.Equal( day.AddDays( 1 ), (DateTime) Get( "PatientBanner/" + patient )["DateOfDeath"] );
+        }
+
+        [Fact]
         public void CancelMovement_undoes_a_discharge_and_deletes_an_admission()
         {
             var ward = NewWard( 1 );

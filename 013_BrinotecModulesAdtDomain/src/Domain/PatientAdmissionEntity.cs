@@ -606,11 +606,13 @@ namespace Brinotec.Modules.Adt.Domain.Domain
                 anyChanges = true;
             }
 
-            // Both checks compare references, and they carry no null guard. A null movementType or
-            // facility therefore overwrites the stored value instead of being ignored.
+            // Both checks compare references, and they carry no null guard. A null facility
+            // therefore overwrites the stored value instead of being ignored. The MAS movement type
+            // follows the movement type, as it does when the discharge is made.
             if (patientTransfer.TypeOfMovement != movementType)
             {
                 patientTransfer.TypeOfMovement = movementType;
+                patientTransfer.MasMovementType = movementType.MovementType;
 
                 anyChanges = true;
             }
