@@ -28,14 +28,30 @@ namespace Brinotec.Modules.Adt.Services
             // 23:59:59, so a movement stamped exactly at midnight falls in neither day.
             DateTime startDate = date.AddSeconds(1);
             DateTime endDate = date.AddDays(1).AddSeconds(-1);            
+            DateTime previousEnd = endDate.AddDays(-1);
 
-            var admissions = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "1" && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
-            var transferOuts = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "3" && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            // Only the movements on wards of the institution count.
+            var admissions = repository.Query<AdsMovement>().Where(x => x.WardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "1" && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            var transferOuts = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "3" && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
             // Movements tied to the admission's own check-in are left out, so an admission is not
-            // also counted as a transfer in.
-            var transferIns = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "6" && x.FacilityTreatingSpecialty != null && (x.RelatedPhysicalMovement == null || (x.RelatedPhysicalMovement != null && x.RelatedPhysicalMovement != x.AdmissionCheckInMovement)) && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            // also counted as a transfer in, and so are those that keep the previous specialty
+            // (provider changes).
+            var transferIns = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.FacilityTreatingSpecialty != null && x.FacilityTreatingSpecialty != x.PreviousFacilityTreatingSpecialty && (x.RelatedPhysicalMovement == null || (x.RelatedPhysicalMovement != null && x.RelatedPhysicalMovement != x.AdmissionCheckInMovement)) && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            // Patients carried over from the prior day, each under the specialty of its stay's
+            // latest provider/specialty movement by then.
+            var previous = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.Datetime <= previousEnd && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= startDate))).ToList()
+                .GroupBy(x => x.AdmissionCheckInMovement).Select(x => x.OrderBy(y => y.Datetime).ThenBy(y => y.IEN).Last());
             
             Dictionary<FacilityTreatingSpecialty, ClientModel> dict = new Dictionary<FacilityTreatingSpecialty, ClientModel>();
+
+            foreach (var previousGroup in previous.GroupBy(x => x.FacilityTreatingSpecialty))
+            {
+                FacilityTreatingSpecialty service = previousGroup.Key;
+                if (service != null)
+                {
+                    dict[service] = new ClientModel() { Service = service, PreviousDayCount = previousGroup.Count() };
+                }
+            }
 
             // Each specialty forms one group, so the counts below are assigned rather than added;
             // null specialties are skipped throughout.
@@ -114,6 +130,18 @@ namespace Brinotec.Modules.Adt.Services
                         dict[service] = new ClientModel() { Service = service, DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == 12), DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != 12) };
                     }
                 }
+            }
+
+            // A count with nothing to count is 0, so every row gets its remaining count.
+            foreach (var model in dict.Values)
+            {
+                model.PreviousDayCount = model.PreviousDayCount ?? 0;
+                model.AdmittedCount = model.AdmittedCount ?? 0;
+                model.TransferOutCount = model.TransferOutCount ?? 0;
+                model.TransferInCount = model.TransferInCount ?? 0;
+                model.DeathCount = model.DeathCount ?? 0;
+                model.DischargeCount = model.DischargeCount ?? 0;
+                model.CalculateRemainingCount();
             }
 
             // Sorted by specialty name; every key here is non-null.

@@ -36,11 +36,36 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( admission, (string) Get( "WardAdmissions/" + ward.Id ).Single()["ID"] );
             Assert.Equal( new[] { ward.Beds[1] }, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ) );
 
-            var dashboard = Get( "AdmissionDischargeDashboard/" + day.ToString( "yyyy-MM-dd" ) ).Single();
-            Assert.Equal( Specialty, (string) dashboard["Service"]["ID"] );
+            var dashboard = Get( "AdmissionDischargeDashboard/" + day.ToString( "yyyy-MM-dd" ) ).Single( x => (string) x["Service"]["ID"] == Specialty );
             Assert.Equal( 1, (int) dashboard["AdmittedCount"] );
 
             Assert.Contains( "Push InpatientAdmissionsHub.All.say({\"WardLocationId\":null,\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Admit, HostClient.ReadLog() );
+        }
+
+        [Fact]
+        public void The_dashboard_carries_the_day_before_over_and_counts_the_specialty_changes_on_wards_of_the_institution()
+        {
+            // Obstetrics (2) is the specialty of no other test's stay, so its row counts this test's patients alone.
+            Func<DateTime, Newtonsoft.Json.Linq.JToken> obstetrics = x => Get( "AdmissionDischargeDashboard/" + x.ToString( "yyyy-MM-dd" ) ).Single( y => (string) y["Service"]["ID"] == "2" );
+            var day = UniqueDay();
+            var patient = NewPatient();
+            var message = AdmitMessage( patient, NewWard( 1 ), 0, day.AddHours( 9 ) );
+            message.FacilityTreatingSpecialtyId = "2";
+            var admission = SendOk( message );
+            SendOk( new TransferProvider { MessageId = "provider", PatientId = patient, AdmissionId = admission, TransferDateTime = day.AddHours( 12 ), AttendingPhysicianId = OtherProvider, TreatingSpecialtyId = "2" } );
+            var otherInstitution = NewWardMessage();
+            otherInstitution.DivisionId = "110";
+            var ward = new Ward { Id = SendOk( otherInstitution ) };
+            ward.Beds.Add( long.Parse( SendOk( NewBedMessage( ward.Id ) ) ) );
+            message = AdmitMessage( NewPatient(), ward, 0, day.AddHours( 10 ) );
+            message.FacilityTreatingSpecialtyId = "2";
+            SendOk( message );
+
+            var counts = obstetrics( day );
+            Assert.Equal( 1, (int) counts["AdmittedCount"] );
+            Assert.Equal( 0, (int) counts["TransferInCount"] );
+            Assert.Equal( (int) counts["PreviousDayCount"] + 1, (int) counts["RemainingCount"] );
+            Assert.Equal( (int) counts["RemainingCount"], (int) obstetrics( day.AddDays( 1 ) )["PreviousDayCount"] );
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( (string) Get( "WardBeds/" + ward.Id )["Name"], (string) stay["WardAtDischarge"] );
             Assert.Null( (string) Get( "PatientBanner/" + patient )["CurrentAdmissionId"] );
             Assert.Equal( ward.Beds, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ).OrderBy( x => x ) );
-            Assert.Equal( 1, (int) Get( "AdmissionDischargeDashboard/" + day.AddDays( 2 ).ToString( "yyyy-MM-dd" ) ).Single()["DischargeCount"] );
+            Assert.Equal( 1, (int) Get( "AdmissionDischargeDashboard/" + day.AddDays( 2 ).ToString( "yyyy-MM-dd" ) ).Single( x => (string) x["Service"]["ID"] == Specialty )["DischargeCount"] );
             Assert.Equal( day.AddDays( 2 ), (DateTime) Get( "PatientHospitalizations/" + patient ).Single()["DateOfDischarge"] );
             Assert.Equal( day.AddDays( 2 ).AddHours( 10 ), (DateTime) Get( "PatientIncompleteCharts/" + patient ).Single()["DischargeDate"] );
             Assert.Contains( "\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Discharge, HostClient.ReadLog() );
