@@ -375,7 +375,8 @@ create table bmw.inpatient_ward_parameters (
     label_for_pharmacy varchar(255),
     label_for_ward_staff varchar(255));
 
--- CHART DEFICIENCY, INCOMPLETE CHART (9009016.1, one per discharge) and its PROVIDER multiple (the deficiencies).
+-- CHART DEFICIENCY, INCOMPLETE CHART (9009016.1, one per discharge) and its PROVIDER multiple (the deficiencies); a
+-- deficiency's RESOLUTION STATUS follows its dates: Deleted, Resolved, else Pending.
 create table bmw.chart_deficiency (
     ien bigint primary key,
     rowid bigint not null,
@@ -422,7 +423,9 @@ create table bmw.provider_9009016_1c9009016_11 (
     date_resolved date,
     date_delinquent date,
     completion_time varchar(255),
-    resolution_status varchar(255),
+    resolution_status varchar(255) generated always as (case when date_deleted is not null then 'Deleted'
+                                                             when date_resolved is not null then 'Resolved'
+                                                             else 'Pending' end) stored,
     date_deleted date,
     delete_reason varchar(255),
     comments varchar(255));

@@ -559,13 +559,15 @@ create function bmw_bsf_sp.bdg_getisreadmitcheckq(p_facility text default null, 
 
 -- AG_GetIncompleteChartStatisticsCountQ(from, to, facility), dates "Mon dd, yyyy": one row a month of the range,
 -- "yyyy-mm-01~DS:discharged~CD:coded~NC:not coded~EX:exported~ER:errors", over the facility's incomplete charts
--- (not deleted) by discharge date; a chart is coded once DATE_CHART_CODED is set and exported once DATE_BILLED is.
+-- (not deleted) by discharge date; a chart is coded once DATE_CHART_CODED is set, exported once DATE_BILLED is, and in
+-- error when it was exported without being coded.
 create function bmw_bsf_sp.ag_getincompletechartstatisticscountq(p_from text default null, p_to text default null,
                                                                   p_facility text default null)
     returns table (result text)
     language sql stable as $$
     select to_char(m, 'YYYY-MM-DD') || '~DS:' || count(c.ien) || '~CD:' || count(c.date_chart_coded)
-           || '~NC:' || (count(c.ien) - count(c.date_chart_coded)) || '~EX:' || count(c.date_billed) || '~ER:0'
+           || '~NC:' || (count(c.ien) - count(c.date_chart_coded)) || '~EX:' || count(c.date_billed)
+           || '~ER:' || count(c.date_billed) filter (where c.date_chart_coded is null)
     from generate_series(date_trunc('month', to_date(p_from, 'Mon DD, YYYY')), to_date(p_to, 'Mon DD, YYYY'), interval '1 month') m
     left join bmw.incomplete_chart c on date_trunc('month', c.discharge_date) = m and c.delete_date is null
          and (nullif(p_facility, '') is null or c.location = p_facility::bigint)

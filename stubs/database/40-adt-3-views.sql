@@ -144,14 +144,14 @@ create view bmw_bsf_vw.bdg_incomplete_chart_view as
     from bmw.incomplete_chart c;
 
 -- BDG_INCOMPLETE_CHART_STATISTICS_VIEW (IncompleteChartStatus): per month of discharge and facility, the charts
--- discharged, coded, exported (billed) and in error (none are kept).
+-- discharged, coded, exported (billed) and in error (exported without being coded).
 create view bmw_bsf_vw.bdg_incomplete_chart_statistics_view as
     select date_trunc('month', c.discharge_date) as month_year,
            c.location,
            count(*)::integer as discharged,
            count(c.date_chart_coded)::integer as coded,
            count(c.date_billed)::integer as exported,
-           0 as errors
+           (count(c.date_billed) filter (where c.date_chart_coded is null))::integer as errors
     from bmw.incomplete_chart c
     where c.delete_date is null and c.discharge_date is not null
     group by date_trunc('month', c.discharge_date), c.location;

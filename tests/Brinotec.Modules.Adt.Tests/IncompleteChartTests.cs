@@ -34,6 +34,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( "PHYSICIAN SIGNATURE", (string) provider["ChartDeficiency"]["Name"] );
             Assert.Equal( "UNSIGNED ORDERS", (string) provider["Comments"] );
             Assert.True( (bool) Get( "IncompleteChart/" + chart )["IsChartIncomplete"] );
+            Assert.Equal( 1, (int) Get( "IncompleteChart/" + chart )["ActiveDeficiencies"] );
             Assert.Contains( chart, Get( incomplete ).Select( x => (long) x["ID"] ) );
 
             SendOk( new ChangeIncompleteChartDeficiency { MessageId = "resolve", IncompleteChartId = chart, IncompleteChartDeficiencyId = deficiency, DateResolved = day.AddDays( 5 ), Comments = "SIGNED" } );
@@ -41,6 +42,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( day.AddDays( 5 ), (DateTime) provider["DateResolved"] );
             Assert.Equal( "SIGNED", (string) provider["Comments"] );
             Assert.False( (bool) Get( "IncompleteChart/" + chart )["IsChartIncomplete"] );
+            Assert.Equal( 1, (int) Get( "IncompleteChart/" + chart )["Progress"] );
             Assert.DoesNotContain( chart, Get( incomplete ).Select( x => (long) x["ID"] ) );
             Assert.Contains( chart, Get( complete ).Select( x => (long) x["ID"] ) );
         }
@@ -70,6 +72,17 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( (int) before["Discharged"] + 1, (int) month["Discharged"] );
             Assert.Equal( (int) before["Coded"] + 1, (int) month["Coded"] );
             Assert.Equal( (int) before["Exported"] + 1, (int) month["Exported"] );
+        }
+
+        [Fact]
+        public void A_chart_billed_before_it_is_coded_counts_as_an_error()
+        {
+            var before = Get( "IncompleteChartStatus" ).Last();
+            var chart = DischargedChart( DateTime.Today.AddDays( -1 ), DateTime.Today );
+
+            SendOk( new ChangePatientIncompleteChart { MessageId = "billed", IncompleteChartId = (string) chart["ID"], DateBilled = DateTime.Today } );
+
+            Assert.Equal( (int) before["Errors"] + 1, (int) Get( "IncompleteChartStatus" ).Last()["Errors"] );
         }
 
         [Fact]
