@@ -38,12 +38,14 @@ namespace Brinotec.Modules.Adt.Tests
         public void Site_parameters_are_created_once_changed_and_decide_whether_a_discharge_opens_an_incomplete_chart()
         {
             // Nothing in the program removes a division's parameters: the first run over a database creates division 110's,
-            // a later run finds them and goes on with the refused second set.
-            if ( (long) Get( "GarralinAdtParameters/510" )["ID"] == 0 )
+            // a later run finds them and goes on with the refused second set. The screen creates them for the division of
+            // the defaults it loads.
+            var defaults = Get( "GarralinAdtParameters/510" );
+            if ( (long) defaults["ID"] == 0 )
             {
                 var created = SendOk( new CreateGarralinAdtParameters
                 {
-                    MessageId = "create", DivisionId = 110, CreateIncompleteChartAtDischarge = true, DaysToDelinquency = 30, FinalASheetDefaultId = "2",
+                    MessageId = "create", DivisionId = long.Parse( (string) defaults["Division"]["ID"] ), CreateIncompleteChartAtDischarge = true, DaysToDelinquency = 30, FinalASheetDefaultId = "2",
                     ClinicalRecordBriefFormatId = 1, MinimumAgeForAdultPatients = 18, TransferInBulletin = true, TimeLengthOfReadmission = 72
                 } );
                 var parameters = Get( "GarralinAdtParameters/510" );
