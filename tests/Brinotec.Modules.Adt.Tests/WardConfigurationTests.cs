@@ -71,13 +71,13 @@ namespace Brinotec.Modules.Adt.Tests
             var dateId = SendOk( new AddAuthorizationDateToWard { MessageId = "authorize", WardLocationId = ward.Id, DateOfAuthorization = new DateTime( 2020, 1, 1 ), BedTypeId = "A", NumberOfBeds = 6 } );
             Assert.Equal( 6, (int) Get( "WardBeds/" + ward.Id )["AuthorizedBeds"] );
 
-            SendOk( new ChangeAuthorizationDateOnWard { MessageId = "change", AuthorizationDateId = dateId, WardLocationId = ward.Id, DateOfAuthorization = new DateTime( 2020, 1, 1 ), BedTypeId = "P", NumberOfBeds = 8 } );
+            SendOk( new ChangeAuthorizationDateOnWard { MessageId = "change", AuthorizationDateId = dateId, WardLocationId = ward.Id, DateOfAuthorization = new DateTime( 2020, 2, 1 ), BedTypeId = "P", NumberOfBeds = 8 } );
             var changed = Get( "WardBeds/" + ward.Id );
             Assert.Equal( 8, (int) changed["AuthorizedBeds"] );
             var date = changed["WardDefinition"]["AuthorizationDates"].Single();
             Assert.Equal( "PEDIATRIC", (string) date["BedType"]["Name"] );
             Assert.Equal( 8, (int) date["NumberOfBeds"] );
-            Assert.Equal( new DateTime( 2020, 1, 1 ), (DateTime) date["DateOfAuthorization"] );
+            Assert.Equal( new DateTime( 2020, 2, 1 ), (DateTime) date["DateOfAuthorization"] );
         }
 
         [Fact]

@@ -46,7 +46,8 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
       // If no entry on this ward has the given id, author is null and the next line throws.
       var author = wardDef.WardDefinition.AuthorizationDates.FirstOrDefault(x => x.Id == message.AuthorizationDateId);
       
-      // A blank BedTypeId clears the bed type. The date itself is never changed here.
+      // A blank BedTypeId clears the bed type.
+      author.DateOfAuthorization = message.DateOfAuthorization;
       author.BedType = bedType;
       author.NumberOfBeds = message.NumberOfBeds;
       
