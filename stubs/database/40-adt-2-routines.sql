@@ -69,12 +69,19 @@ begin
     where v.ien = p_patient;
 end $$;
 
--- Keeps the derived fields after every change of a movement, whoever writes it (routines or mappings).
+-- Keeps the derived fields after every change of a movement, whoever writes it (routines or mappings). A discharge
+-- edited to or from a death (MAS type 12) sets or clears the patient's date of death, as the discharge and its
+-- cancellation do.
 create function bmw_bsf_sp.bdg_movementchangedq() returns trigger
     language plpgsql as $$
 begin
     if pg_trigger_depth() > 1 then
         return null;
+    end if;
+    if tg_op = 'UPDATE' and new.transaction_02 = 3 and 12 in (old.mas_movement_type, new.mas_movement_type) then
+        update bmw.va_patient v
+        set date_of_death = case when new.mas_movement_type = 12 then new.datetime end
+        where v.ien = new.patient;
     end if;
     if tg_op <> 'INSERT' and old.admissioncheckin_movement is not null then
         perform bmw_bsf_sp.bdg_setadmissionq(old.admissioncheckin_movement, old.patient);
@@ -317,8 +324,9 @@ begin
 end $$;
 
 -- BDG_SetPatientSpecialtyTransferQ (SpecialtyTransferMovement): changes the treating specialty and/or attending
--- physician of an admitted patient (transaction 6, MAS type 20), related to the physical movement it follows; an
--- empty specialty or physician keeps the current one. Answers the new movement's IEN.
+-- physician of an admitted patient (transaction 6, MAS type 20), related to the physical movement it is made with (the
+-- ward transfer of the same time; none for a change of its own); an empty specialty or physician keeps the current one.
+-- Answers the new movement's IEN.
 create function bmw_bsf_sp.bdg_setpatientspecialtytransferq(
     p_user text default null, p_facility text default null, p_patient text default null, p_date text default null,
     p_specialty text default null, p_attending text default null, p_diagnosis text default null,
@@ -348,8 +356,8 @@ begin
                                       attending_physician, primary_physician, diagnosis, asih_sequence, entered_by,
                                       entered_on, last_edited_by, last_edited_on)
     values (v_moved, 6, v_patient, v_change.ien, v_change.movement_type, v_admission.ien,
-            (select m.ien from bmw.patient_movement m where m.admissioncheckin_movement = v_admission.ien and m.transaction_02 in (1, 2)
-             and m.datetime <= v_moved order by m.datetime desc, m.ien desc limit 1),
+            (select m.ien from bmw.patient_movement m where m.admissioncheckin_movement = v_admission.ien and m.transaction_02 = 2
+             and m.datetime = v_moved order by m.ien desc limit 1),
             coalesce(bmw_bsf_sp.bdg_pointerq(p_specialty), v_current.facility_treating_specialty),
             coalesce(bmw_bsf_sp.bdg_pointerq(p_attending), v_current.attending_physician),
             coalesce(bmw_bsf_sp.bdg_pointerq(p_attending), v_current.attending_physician),
@@ -551,13 +559,15 @@ create function bmw_bsf_sp.bdg_getisreadmitcheckq(p_facility text default null, 
 
 -- AG_GetIncompleteChartStatisticsCountQ(from, to, facility), dates "Mon dd, yyyy": one row a month of the range,
 -- "yyyy-mm-01~DS:discharged~CD:coded~NC:not coded~EX:exported~ER:errors", over the facility's incomplete charts
--- (not deleted) by discharge date; a chart is coded once DATE_CHART_CODED is set and exported once DATE_BILLED is.
+-- (not deleted) by discharge date; a chart is coded once DATE_CHART_CODED is set, exported once DATE_BILLED is, and in
+-- error when it was exported without being coded.
 create function bmw_bsf_sp.ag_getincompletechartstatisticscountq(p_from text default null, p_to text default null,
                                                                   p_facility text default null)
     returns table (result text)
     language sql stable as $$
     select to_char(m, 'YYYY-MM-DD') || '~DS:' || count(c.ien) || '~CD:' || count(c.date_chart_coded)
-           || '~NC:' || (count(c.ien) - count(c.date_chart_coded)) || '~EX:' || count(c.date_billed) || '~ER:0'
+           || '~NC:' || (count(c.ien) - count(c.date_chart_coded)) || '~EX:' || count(c.date_billed)
+           || '~ER:' || count(c.date_billed) filter (where c.date_chart_coded is null)
     from generate_series(date_trunc('month', to_date(p_from, 'Mon DD, YYYY')), to_date(p_to, 'Mon DD, YYYY'), interval '1 month') m
     left join bmw.incomplete_chart c on date_trunc('month', c.discharge_date) = m and c.delete_date is null
          and (nullif(p_facility, '') is null or c.location = p_facility::bigint)

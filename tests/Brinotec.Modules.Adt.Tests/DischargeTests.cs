@@ -28,7 +28,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( (string) Get( "WardBeds/" + ward.Id )["Name"], (string) stay["WardAtDischarge"] );
             Assert.Null( (string) Get( "PatientBanner/" + patient )["CurrentAdmissionId"] );
             Assert.Equal( ward.Beds, Get( "AvailableBeds/" + ward.Id ).Select( x => (long) x["ID"] ).OrderBy( x => x ) );
-            Assert.Equal( 1, (int) Get( "AdmissionDischargeDashboard/" + day.AddDays( 2 ).ToString( "yyyy-MM-dd" ) ).Single()["DischargeCount"] );
+            Assert.Equal( 1, (int) Get( "AdmissionDischargeDashboard/" + day.AddDays( 2 ).ToString( "yyyy-MM-dd" ) ).Single( x => (string) x["Service"]["ID"] == Specialty )["DischargeCount"] );
             Assert.Equal( day.AddDays( 2 ), (DateTime) Get( "PatientHospitalizations/" + patient ).Single()["DateOfDischarge"] );
             Assert.Equal( day.AddDays( 2 ).AddHours( 10 ), (DateTime) Get( "PatientIncompleteCharts/" + patient ).Single()["DischargeDate"] );
             Assert.Contains( "\"InatientAdmissionId\":\"" + admission + "\",\"Action\":" + (int) InpatientAdmissionAction.Discharge, HostClient.ReadLog() );
@@ -74,6 +74,24 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( 3, (int) stay["LengthOfStay"] );
             Assert.Equal( "COUNTY GENERAL HOSPITAL", (string) stay["TransferFacility"] );
             Assert.Equal( "TRANSFER OUT", (string) stay["DischargeType"] );
+        }
+
+        [Fact]
+        public void A_discharge_changed_to_a_death_counts_as_a_death_and_records_the_date_of_death()
+        {
+            var ward = NewWard( 1 );
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day );
+            SendOk( Discharge( patient, admission, ward, day.AddDays( 1 ) ) );
+            var discharge = (long) Get( "InpatientAdmission/" + admission )["DischargeCheckOutMovement"];
+
+            SendOk( new ChangeDischargeMovement { MessageId = "death", AdmissionId = long.Parse( admission ), DischargeId = discharge, DischargeDateTime = day.AddDays( 1 ), FacilityMovementTypeId = 12 } );
+
+            var counts = Get( "AdmissionDischargeDashboard/" + day.AddDays( 1 ).ToString( "yyyy-MM-dd" ) ).Single( x => (string) x["Service"]["ID"] == Specialty );
+            Assert.Equal( 1, (int) counts["DeathCount"] );
+            Assert.Equal( 0, (int) counts["DischargeCount"] );
+            Assert.Equal( day.AddDays( 1 ), (DateTime) Get( "PatientBanner/" + patient )["DateOfDeath"] );
         }
 
         [Fact]
