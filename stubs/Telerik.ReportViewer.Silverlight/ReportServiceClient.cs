@@ -99,27 +99,31 @@ namespace Telerik.Reporting.Service.SilverlightClient
                 (result, error) => RenderCompleted?.Invoke(this, new RenderEventArgs(result, error)));
         }
 
-        /// <summary>Reads the report's parameters and renders it as text pages, kept for GetPageAsync.</summary>
+        /// <summary>Reads the report's parameters and renders it as text pages, kept for GetPageAsync; a refused render keeps the parameters.</summary>
         public void RenderAndCacheAsync(string report, IDictionary<string, object> parameterValues)
         {
             var describe = Request("parameters", report, parameterValues);
             var render = Request("render", report, parameterValues);
             render.Add(new KeyValuePair<string, string>("format", "TEXT"));
             string[] pages = null;
+            var result = new RenderingResult();
             Run(() =>
                 {
-                    var result = new RenderingResult();
                     string mimeType;
                     result.Parameters.AddRange(ReadParameters(Post(describe, out mimeType)));
                     pages = Encoding.UTF8.GetString(Post(render, out mimeType)).Split('\f');
                     result.PageCount = pages.Length;
                     return result;
                 },
-                message => new RenderingResult { Error = message },
-                (result, error) =>
+                message =>
+                {
+                    result.Error = message;
+                    return result;
+                },
+                (rendered, error) =>
                 {
                     cachedPages = pages ?? new string[0];
-                    RenderAndCacheCompleted?.Invoke(this, new RenderAndCacheEventArgs(result, error));
+                    RenderAndCacheCompleted?.Invoke(this, new RenderAndCacheEventArgs(rendered, error));
                 });
         }
 

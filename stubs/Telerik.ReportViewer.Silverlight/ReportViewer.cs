@@ -207,13 +207,16 @@ namespace Telerik.ReportViewer.Silverlight
 
         private void OnRenderAndCacheCompleted(object sender, RenderAndCacheEventArgs e)
         {
+            if (e.RenderingResult != null)
+            {
+                ShowParameters(e.RenderingResult.Parameters);
+            }
             if (e.Error != null || e.RenderingResult.HasError)
             {
                 status.Text = "The report could not be rendered.";
                 document.Text = e.Error != null ? e.Error.Message : e.RenderingResult.Error;
                 return;
             }
-            ShowParameters(e.RenderingResult.Parameters);
             pages = new string[e.RenderingResult.PageCount];
             for (var i = 0; i < pages.Length; i++)
             {

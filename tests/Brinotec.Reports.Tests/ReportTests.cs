@@ -206,14 +206,14 @@ namespace Brinotec.Reports.Tests
         [Fact]
         public void PrintApptLettersReport_prints_the_sample_letter_of_the_clinic()
         {
-            AssertRows( Render( Scheduling + "PrintApptLettersReport", "rpFacilityId=500", "rpUserId=1", "rpAppointments=0", "rpLetterType=P", "rpClinicId=10" ),
+            AssertRows( Render( Scheduling + "PrintApptLettersReport", "rpFacilityId=500", "rpUserId=1", "rpAppointments=0", "rpLetterType=P", "rpClinicId=10", "rpPatientHrn=" ),
                         "clinicname=PRIMARY CARE CLINIC", "patientname=JOHN,DOE", "This is a reminder of your appointment:", "Please call the clinic if you cannot keep it." );
         }
 
         [Fact]
         public void PrintApptLettersReport_prints_the_letter_of_each_chosen_appointment_of_the_patient()
         {
-            var text = Render( Scheduling + "PrintApptLettersReport", "rpFacilityId=500", "rpUserId=1", "rpAppointments=30||3991231.06", "rpLetterType=P" );
+            var text = Render( Scheduling + "PrintApptLettersReport", "rpFacilityId=500", "rpUserId=1", "rpAppointments=30||3991231.06", "rpLetterType=P", "rpPatientHrn=000030" );
             AssertRows( text, "Data source AppointmentsDS: 1 row(s)", "name=REPORT,PATIENT", "This is a reminder of your appointment:",
                         "clinicname=PRIMARY CARE CLINIC; letterid=1; clinicid=10; appointmentdate=3991231.060000; patientname=REPORT,PATIENT; patientid=30; status=FUTURE" );
         }

@@ -61,10 +61,19 @@ namespace Telerik.Reporting.Processing
             return result;
         }
 
-        /// <summary>Renders a report and, at a deeper indent, its subreports.</summary>
+        /// <summary>Renders a report and, at a deeper indent, its subreports; refuses one whose parameter is null or blank where it may not be.</summary>
         public void Render(Telerik.Reporting.Report definition, IEnumerable<Parameter> given, int depth)
         {
             var parameters = ResolveParameters(definition, given, false);
+            var missing = parameters.Values.Where(p => ValueConverter.Items(p.Value).Count == 0
+                                                           ? !p.Definition.AllowNull
+                                                           : !p.Definition.AllowBlank && ValueConverter.ToText(p.Value).Length == 0)
+                                    .Select(p => p.Name)
+                                    .ToList();
+            if (missing.Count > 0)
+            {
+                throw new ArgumentException("Missing value for parameter(s): " + string.Join(", ", missing) + ".");
+            }
             var processing = new Report(definition, parameters);
             var scope = new ExpressionScope(processing, parameters.ToDictionary(p => p.Key, p => p.Value.Value, StringComparer.OrdinalIgnoreCase), depth);
             var title = definition.Name ?? definition.GetType().Name;
