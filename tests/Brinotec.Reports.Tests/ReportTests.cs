@@ -218,6 +218,26 @@ namespace Brinotec.Reports.Tests
                         "clinicname=PRIMARY CARE CLINIC; letterid=1; clinicid=10; appointmentdate=3991231.060000; patientname=REPORT,PATIENT; patientid=30; status=FUTURE" );
         }
 
+        [Fact]
+        public void PrintLettersReport_asks_for_the_letter_type_and_the_appointments_of_the_users_clinics_and_prints_their_letters()
+        {
+            var report = Scheduling + "PrintLettersReport";
+            var refused = Record.Exception( () => Render( report, "rpFacilityId=500", "rpUserId=1" ) );
+            Assert.Contains( "rpAppointments, rpLetterType", refused.Message );
+            using ( var host = SignIn() )
+            {
+                var offered = host.GetText( "ReportService1.svc?op=parameters&p:rpFacilityId=500&p:rpUserId=1&report=" +
+                                            Uri.EscapeDataString( report + ", Brinotec.Modules.Scheduling.Reports" ) );
+                AssertRows( Squeeze( offered ), "<available value=\"P\" label=\"PRE-APPOINTMENT\" />",
+                            "<available value=\"30||3240116.09\" label=\"PRIMARY CARE CLINIC 2024-01-16 09:00:00 PATIENT REPORT\" />",
+                            "<available value=\"30||3991231.06\"" );
+            }
+
+            AssertRows( Render( report, "rpFacilityId=500", "rpUserId=1", "rpLetterType=P", "rpAppointments=30||3240116.09", "rpAppointments=30||3991231.06" ),
+                        "Data source AppointmentsDS: 2 row(s)", "rowid=30||3240116.09; clinicname=PRIMARY CARE CLINIC; letterid=1",
+                        "rowid=30||3991231.06; clinicname=PRIMARY CARE CLINIC; letterid=1", "This is a reminder of your appointment:" );
+        }
+
         private static HostClient SignIn()
         {
             var host = new HostClient();
