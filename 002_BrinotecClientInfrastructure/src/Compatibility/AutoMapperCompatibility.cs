@@ -20,12 +20,13 @@ namespace AutoMapper
     /// The static map creation of AutoMapper before 5.0, on AutoMapper 8: Mapper.CreateMap&lt;S, D&gt;()
     /// adds the map to one shared configuration, and the static Mapper.Map calls use every map
     /// created so far, with the options (ForMember, Ignore, ...) set on it after CreateMap returned.
-    /// The configuration is built again on the first Map after a CreateMap.
+    /// The configuration is built again on the first Map after a CreateMap. A map not created is made on the
+    /// first Map as before 5.0: by name, leaving unmatched destination members as they are.
     /// </summary>
     public static class StaticMapperCompatibility
     {
         private static readonly object sync = new object();
-        private static readonly MapperConfigurationExpression configuration = new MapperConfigurationExpression();
+        private static readonly MapperConfigurationExpression configuration = new MapperConfigurationExpression { ValidateInlineMaps = false };
         private static readonly DeferredMapper mapper = new DeferredMapper();
 
         extension(Mapper)

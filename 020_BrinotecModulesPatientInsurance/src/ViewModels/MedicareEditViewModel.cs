@@ -24,6 +24,7 @@ using Brinotec.Modules.PatientInsurance.Models;
 using Brinotec.Modules.PatientInsurance.Resources;
 using Brinotec.Modules.PatientInsurance.Validators;
 using Brinotec.Modules.PatientProfile.Models;
+using Microsoft.Practices.Prism.Regions;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels
 {
@@ -280,6 +281,20 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             SetSecondaryFocus = false;
             IsAddingNewMspSurvey = false;
             CanEditEligibility = false;
+        }
+
+        public override void Initialize(NavigationContext navigationContext)
+        {
+            base.Initialize(navigationContext);
+            IsBusy = true;
+            if (InsuranceId != null)
+            {
+                GetExistingInsurance();
+            }
+            else
+            {
+                GetNewInsuracneInformation();
+            }
         }
 
         private void GetExistingInsurance()

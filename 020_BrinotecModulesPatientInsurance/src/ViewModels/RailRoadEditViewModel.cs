@@ -21,6 +21,7 @@ using Brinotec.Client.Infrastructure.Events;
 using System.Windows.Input;
 using System.Reactive.Linq;
 using Brinotec.Common.Messages;
+using Microsoft.Practices.Prism.Regions;
 
 namespace Brinotec.Modules.PatientInsurance.ViewModels
 {
@@ -891,6 +892,20 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             MspShortSurveyViewModel = new MspShortSurveyViewModel();
             Mapper.Map(survey, MspShortSurveyViewModel);
             IsTakingMspShortSurvey = true;
+        }
+
+        public override void Initialize(NavigationContext navigationContext)
+        {
+            base.Initialize(navigationContext);
+            IsBusy = true;
+            if (InsuranceId != null)
+            {
+                GetExistingInsurance();
+            }
+            else
+            {
+                GetNewInsuranceInformation();
+            }
         }
 
         private void GetExistingInsurance()
