@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,15 +13,17 @@ namespace Telerik.Windows.Controls
     /// <summary>
     /// The schedule control: holds the appointments, resource types, groupings and special slots it is
     /// given, the current date, the selected slot and the selected appointments. Selecting an appointment
-    /// raises AppointmentSelectionChanged. It draws nothing and opens no dialogs of its own.
+    /// raises AppointmentSelectionChanged. Its template (Themes/Generic.xaml) lists the appointments of the
+    /// days the active view shows from the current date, and the time slots of those days for each resource
+    /// of its resource types (MinorTickLength long), to select one of each. It opens no dialogs of its own.
     /// </summary>
     public class RadScheduleView : Control
     {
         public static readonly DependencyProperty AppointmentsSourceProperty = DependencyProperty.Register(
-            "AppointmentsSource", typeof(IEnumerable), typeof(RadScheduleView), new PropertyMetadata(null));
+            "AppointmentsSource", typeof(IEnumerable), typeof(RadScheduleView), new PropertyMetadata(null, OnAppointmentsSourceChanged));
 
         public static readonly DependencyProperty ResourceTypesSourceProperty = DependencyProperty.Register(
-            "ResourceTypesSource", typeof(IEnumerable), typeof(RadScheduleView), new PropertyMetadata(null));
+            "ResourceTypesSource", typeof(IEnumerable), typeof(RadScheduleView), new PropertyMetadata(null, OnResourceTypesSourceChanged));
 
         public static readonly DependencyProperty GroupDescriptionsSourceProperty = DependencyProperty.Register(
             "GroupDescriptionsSource", typeof(GroupDescriptionCollection), typeof(RadScheduleView), new PropertyMetadata(null));
@@ -29,7 +32,7 @@ namespace Telerik.Windows.Controls
             "SpecialSlotsSource", typeof(IEnumerable), typeof(RadScheduleView), new PropertyMetadata(null));
 
         public static readonly DependencyProperty CurrentDateProperty = DependencyProperty.Register(
-            "CurrentDate", typeof(DateTime), typeof(RadScheduleView), new PropertyMetadata(DateTime.Today));
+            "CurrentDate", typeof(DateTime), typeof(RadScheduleView), new PropertyMetadata(DateTime.Today, OnShownDaysChanged));
 
         public static readonly DependencyProperty SelectedSlotProperty = DependencyProperty.Register(
             "SelectedSlot", typeof(Slot), typeof(RadScheduleView),
@@ -40,13 +43,20 @@ namespace Telerik.Windows.Controls
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedAppointmentChanged));
 
         public static readonly DependencyProperty ActiveViewDefinitionProperty = DependencyProperty.Register(
-            "ActiveViewDefinition", typeof(ViewDefinitionBase), typeof(RadScheduleView), new PropertyMetadata(null));
+            "ActiveViewDefinition", typeof(ViewDefinitionBase), typeof(RadScheduleView), new PropertyMetadata(null, OnShownDaysChanged));
 
         public static readonly RoutedEvent AppointmentSelectionChangedEvent = EventManager.RegisterRoutedEvent(
             "AppointmentSelectionChanged", RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(RadScheduleView));
 
         private readonly ObservableCollection<IAppointment> selectedAppointments = new ObservableCollection<IAppointment>();
         private readonly ObservableCollection<ViewDefinitionBase> viewDefinitions = new ObservableCollection<ViewDefinitionBase>();
+        private readonly ObservableCollection<IAppointment> shownAppointments = new ObservableCollection<IAppointment>();
+        private readonly ObservableCollection<Slot> shownSlots = new ObservableCollection<Slot>();
+
+        static RadScheduleView()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadScheduleView), new FrameworkPropertyMetadata(typeof(RadScheduleView)));
+        }
 
         public RadScheduleView()
         {
@@ -138,6 +148,116 @@ namespace Telerik.Windows.Controls
             get { return this.viewDefinitions; }
         }
 
+        /// <summary>
+        /// The appointments of the shown days, by start.
+        /// </summary>
+        public ObservableCollection<IAppointment> ShownAppointments
+        {
+            get { return this.shownAppointments; }
+        }
+
+        /// <summary>
+        /// The time slots of the shown days, by resource and start.
+        /// </summary>
+        public ObservableCollection<Slot> ShownSlots
+        {
+            get { return this.shownSlots; }
+        }
+
+        private DateTime FirstDay
+        {
+            get { return this.CurrentDate.Date; }
+        }
+
+        private DateTime EndDay
+        {
+            get { return this.FirstDay.AddDays(this.ActiveViewDefinition == null ? 1 : this.ActiveViewDefinition.VisibleDays); }
+        }
+
+        private static void OnAppointmentsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (RadScheduleView)d;
+            Listen(e.OldValue, e.NewValue, view.OnAppointmentsChanged);
+            view.ShowAppointments();
+        }
+
+        private static void OnResourceTypesSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (RadScheduleView)d;
+            Listen(e.OldValue, e.NewValue, view.OnResourcesChanged);
+            view.ShowSlots();
+        }
+
+        private static void OnShownDaysChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var view = (RadScheduleView)d;
+            view.ShowAppointments();
+            view.ShowSlots();
+        }
+
+        private static void Listen(object oldSource, object newSource, NotifyCollectionChangedEventHandler handler)
+        {
+            if (oldSource is INotifyCollectionChanged)
+            {
+                ((INotifyCollectionChanged)oldSource).CollectionChanged -= handler;
+            }
+
+            if (newSource is INotifyCollectionChanged)
+            {
+                ((INotifyCollectionChanged)newSource).CollectionChanged += handler;
+            }
+        }
+
+        private void OnAppointmentsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.ShowAppointments();
+        }
+
+        private void OnResourcesChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.ShowSlots();
+        }
+
+        private void ShowAppointments()
+        {
+            this.shownAppointments.Clear();
+            var appointments = this.AppointmentsSource == null ? new IAppointment[0] : this.AppointmentsSource.OfType<IAppointment>();
+            foreach (var appointment in appointments.Where(a => a.Start < this.EndDay && a.End > this.FirstDay).OrderBy(a => a.Start).ToList())
+            {
+                this.shownAppointments.Add(appointment);
+            }
+        }
+
+        /// <summary>
+        /// Slots of MinorTickLength through each shown day, for each resource of the resource types (their
+        /// resource lists are watched too), or without a resource when there is none.
+        /// </summary>
+        private void ShowSlots()
+        {
+            this.shownSlots.Clear();
+            var types = this.ResourceTypesSource == null ? new IResourceType[0] : this.ResourceTypesSource.OfType<IResourceType>().ToArray();
+            foreach (var type in types)
+            {
+                type.Resources.CollectionChanged -= this.OnResourcesChanged;
+                type.Resources.CollectionChanged += this.OnResourcesChanged;
+            }
+
+            var resources = types.SelectMany(t => t.Resources).Select(r => new[] { r }).ToList();
+            if (resources.Count == 0)
+            {
+                resources.Add(new IResource[0]);
+            }
+
+            var tick = this.ActiveViewDefinition == null ? TimeSpan.FromHours(1) : this.ActiveViewDefinition.MinorTickLength;
+            foreach (var resource in resources)
+            {
+                for (var start = this.FirstDay; start < this.EndDay; start += tick)
+                {
+                    this.shownSlots.Add(new Slot(start, start + tick, resource));
+                }
+            }
+        }
+
         private static void OnSelectedAppointmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var view = (RadScheduleView)d;
@@ -155,17 +275,21 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// A view of the schedule: how many days it shows and how far one large step moves.
+    /// A view of the schedule: how many days it shows, how long its time slots are and how far one large
+    /// step moves.
     /// </summary>
     public abstract class ViewDefinitionBase : DependencyObject
     {
         protected ViewDefinitionBase()
         {
             this.VisibleDays = 1;
+            this.MinorTickLength = TimeSpan.FromHours(1);
             this.LargeChangeInterval = new DateTimeInterval(1, 0);
         }
 
         public int VisibleDays { get; set; }
+
+        public TimeSpan MinorTickLength { get; set; }
 
         public DateTimeInterval LargeChangeInterval { get; set; }
     }
