@@ -1,13 +1,16 @@
 // Stand-in for Telerik RadControls for Silverlight (Telerik.Windows.Controls.Navigation.dll): popup window.
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 
 namespace Telerik.Windows.Controls
 {
     /// <summary>
-    /// A window with the Silverlight popup behaviour: ShowDialog returns at once, Close only hides the
-    /// window and raises Closed, so the same window can be shown again.
+    /// A window with the Silverlight popup behaviour: ShowDialog returns at once and keeps the window it was
+    /// opened over disabled until Close, Close only hides the window and raises Closed, so the same window
+    /// can be shown again.
     /// </summary>
     public class RadWindow : Window
     {
@@ -31,27 +34,39 @@ namespace Telerik.Windows.Controls
         public new event EventHandler<WindowClosedEventArgs> Closed;
 
         /// <summary>
-        /// Shows the window over the application's main window and returns at once.
+        /// Shows the window over the active window (else the application's main window), which takes no
+        /// input until Close, and returns at once.
         /// </summary>
         public new void ShowDialog()
         {
-            var mainWindow = Application.Current != null ? Application.Current.MainWindow : null;
-            if (mainWindow != null && mainWindow != this && mainWindow.IsVisible && this.Owner == null)
+            var windows = Application.Current != null ? Application.Current.Windows.OfType<Window>() : Enumerable.Empty<Window>();
+            var shownOver = windows.FirstOrDefault(w => w.IsActive && w != this) ?? (Application.Current != null ? Application.Current.MainWindow : null);
+            if (shownOver != null && shownOver != this && shownOver.IsVisible && this.Owner == null)
             {
-                this.Owner = mainWindow;
+                this.Owner = shownOver;
+            }
+
+            if (this.Owner != null)
+            {
+                this.Owner.IsEnabled = false;
             }
 
             this.Show();
         }
 
         /// <summary>
-        /// Hides the window and raises Closed.
+        /// Hides the window, gives input back to the window it was shown over and raises Closed.
         /// </summary>
         public new void Close()
         {
             if (!this.IsVisible)
             {
                 return;
+            }
+
+            if (this.Owner != null)
+            {
+                this.Owner.IsEnabled = true;
             }
 
             this.Hide();
@@ -63,7 +78,9 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
-        /// Closing the window from its frame goes through Close, so the window stays reusable.
+        /// Closing the window from its frame runs the CancelCommand of its popup view model, which ends the
+        /// popup through the popup service (that closes the window, through Close); a popup that has no cancel
+        /// (the lock screen) stays. The window itself stays reusable.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
@@ -71,7 +88,12 @@ namespace Telerik.Windows.Controls
             if (!e.Cancel)
             {
                 e.Cancel = true;
-                this.Close();
+                var cancel = this.DataContext == null ? null : this.DataContext.GetType().GetProperty("CancelCommand");
+                var command = cancel == null ? null : cancel.GetValue(this.DataContext, null) as ICommand;
+                if (command != null && command.CanExecute(null))
+                {
+                    command.Execute(null);
+                }
             }
         }
 
