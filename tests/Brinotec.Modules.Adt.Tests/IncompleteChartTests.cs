@@ -27,12 +27,13 @@ namespace Brinotec.Modules.Adt.Tests
             var incomplete = "IncompleteChart/Search/JONES?$filter=IsChartIncomplete eq true";
             var complete = "IncompleteChart/Search/JONES?$filter=IsChartIncomplete eq false";
 
-            var deficiency = SendOk( new AddDeficiencyToIncompleteChart { MessageId = "add", IncompleteChartId = chart, ProviderId = OtherProvider, ChartDeficiencyId = "102", Comments = "UNSIGNED ORDERS" } );
+            var deficiency = SendOk( new AddDeficiencyToIncompleteChart { MessageId = "add", IncompleteChartId = chart, ProviderId = OtherProvider, ChartDeficiencyId = "102", Comments = "UNSIGNED ORDERS", DateDelinquent = DateTime.Today.AddDays( 30 ) } );
             var provider = Get( "IncompleteChart/" + chart )["Providers"].Single();
             Assert.Equal( deficiency, (string) provider["ID"] );
             Assert.Equal( "JONES,MARY", (string) provider["ProviderName"] );
             Assert.Equal( "PHYSICIAN SIGNATURE", (string) provider["ChartDeficiency"]["Name"] );
             Assert.Equal( "UNSIGNED ORDERS", (string) provider["Comments"] );
+            Assert.Equal( DateTime.Today.AddDays( 30 ), (DateTime) provider["DateDelinquent"] );
             Assert.True( (bool) Get( "IncompleteChart/" + chart )["IsChartIncomplete"] );
             Assert.Equal( 1, (int) Get( "IncompleteChart/" + chart )["ActiveDeficiencies"] );
             Assert.Contains( chart, Get( incomplete ).Select( x => (long) x["ID"] ) );

@@ -14,9 +14,8 @@ using Xunit;
 namespace Brinotec.Modules.PatientInsurance.Client.Tests
 {
     /// <summary>
-    /// The rules the module's view models apply to what they show and send. The AutoMapper maps of
-    /// the module are not run here: AutoMapper reflects over every view model member, some of which
-    /// are WPF types Mono does not have.
+    /// The rules the module's view models apply to what they show and send (the module's maps are run in
+    /// EditMapTests).
     /// </summary>
     public class ViewModelRuleTests
     {

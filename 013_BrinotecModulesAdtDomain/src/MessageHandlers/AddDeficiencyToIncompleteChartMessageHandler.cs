@@ -36,6 +36,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
             if (incompleteChart != null)
             {
                 var response = incompleteChart.AddChartDeficiency(provider, chartDeficiency,  message.Comments);
+                response.DateDelinquent = message.DateDelinquent;
 
                 repository.SaveChanges(incompleteChart);
 
