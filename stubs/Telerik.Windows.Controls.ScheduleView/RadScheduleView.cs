@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -289,9 +291,35 @@ namespace Telerik.Windows.Controls
 
         public int VisibleDays { get; set; }
 
+        [TypeConverter(typeof(TickLengthConverter))]
         public TimeSpan MinorTickLength { get; set; }
 
         public DateTimeInterval LargeChangeInterval { get; set; }
+    }
+
+    /// <summary>
+    /// Reads a tick length as the schedule's XAML writes it: a number and a unit, "10min", "1h" or "1day".
+    /// </summary>
+    public class TickLengthConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            var text = ((string)value).Trim().ToLowerInvariant();
+            var digits = new string(text.TakeWhile(char.IsDigit).ToArray());
+            var count = int.Parse(digits, CultureInfo.InvariantCulture);
+            switch (text.Substring(digits.Length))
+            {
+                case "min": return TimeSpan.FromMinutes(count);
+                case "h": return TimeSpan.FromHours(count);
+                case "day": return TimeSpan.FromDays(count);
+                default: throw new FormatException("Unknown tick length " + value);
+            }
+        }
     }
 
     public class DayViewDefinition : ViewDefinitionBase
