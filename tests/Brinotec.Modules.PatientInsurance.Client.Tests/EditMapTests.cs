@@ -21,6 +21,10 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Xunit;
 
+// EditMapTests answers the WPF assemblies while its static constructor builds the module's maps; a test of another
+// class loading one of them at that time would wait on that constructor while holding the loader. One test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Brinotec.Modules.PatientInsurance.Client.Tests
 {
     /// <summary>
