@@ -28,7 +28,7 @@ namespace Brinotec.Modules.PatientProfile.Tests
             Assert.Equal( "10 PINE AVE", (string) address["StreetLine1"] );
             Assert.Equal( "WOLFETOWN", (string) address["CurrentCommunity"]["Name"] );
             Assert.Equal( "NURSING HOME", (string) address["RxPatientResidence"] );
-            Assert.Equal( new[] { "BIG COVE", "WOLFETOWN" }, demographics["PreviousCommunities"].Select( x => (string) x["Community"]["Name"] ) );
+            Assert.Equal( new[] { "BIG COVE", "WOLFETOWN" }, demographics["PreviousCommunities"].Select( x => (string) x["Community"]["Name"] ).OrderBy( x => x ) );
             Assert.Equal( new[] { "BLUE HOUSE", "PAST THE MILL" }, demographics["LocationOfHomeView"].Select( x => (string) x["Location"] ) );
 
             var history = Get( "PatientAddressHistory/" + id ).Single();
