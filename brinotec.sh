@@ -69,7 +69,10 @@ run_tests() {
     start
     rm -rf "$run/TestResults"
     set +e
-    dotnet test "$repo/Brinotec.sln" --no-build -nologo --logger trx --results-directory "$run/TestResults"
+    # xunit runs each test assembly in the test host's own application domain: Mono now and then fails to load
+    # assemblies into, or crashes unloading, the extra domain xunit would make.
+    dotnet test "$repo/Brinotec.sln" --no-build -nologo --logger trx --results-directory "$run/TestResults" \
+        -- xUnit.AppDomain=denied
     status=$?
     set -e
     stop

@@ -52,7 +52,7 @@ namespace Brinotec.Testing
         {
             get
             {
-                var folder = new DirectoryInfo( AppDomain.CurrentDomain.BaseDirectory );
+                var folder = new FileInfo( new Uri( typeof( HostClient ).Assembly.CodeBase ).LocalPath ).Directory;
                 while ( !File.Exists( Path.Combine( folder.FullName, "Brinotec.sln" ) ) )
                 {
                     folder = folder.Parent;
