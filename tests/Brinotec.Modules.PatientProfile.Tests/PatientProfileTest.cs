@@ -6,10 +6,6 @@ using Brinotec.Testing;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Mono 6.8 now and then crashes (SIGSEGV) or answers "Method has zero rva" when this project's test classes make their
-// first calls on many threads at once: its tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Brinotec.Modules.PatientProfile.Tests
 {
     /// <summary>
