@@ -43,7 +43,7 @@ create function public.datediff(datepart text, startdate timestamptz, enddate ti
         else enddate::date - startdate::date  -- dd, d, dy, y: days
     end::numeric $$;
 
--- The stored internal date, YYYMMDD.HHMMSS with YYY = year - 1700 (e.g. 3240115.143000), and back.
+-- The stored internal date, YYYMMDD.HHMMSS with YYY = year - 1700 (e.g. 3240115.143, no trailing zeros), and back.
 create function public.fm_date(value timestamp) returns numeric
     language sql immutable as $$
     select trim_scale(((date_part('year', value) - 1700) * 10000 + date_part('month', value) * 100 + date_part('day', value))::numeric

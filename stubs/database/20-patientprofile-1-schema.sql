@@ -165,7 +165,7 @@ create table bmw.other_tribe_9000001c9000001_43 (
 
 create table bmw.previous_community_9000001c9000001_51 (
     rowid varchar(255) primary key,
-    ien numeric(14, 6),
+    ien numeric,
     patient bigint,
     community_of_residence bigint,
     date_moved date,
@@ -231,14 +231,14 @@ create table bmw.other_language_spoken_9000001_86c9000001_8605 (
 
 create table bmw.phr_access_date_9000001c9000001_8801 (
     rowid varchar(255) primary key,
-    ien numeric(14, 6),
+    ien numeric,
     patient bigint,
     phr_access_date date,
     access char(1));
 
 create table bmw.phr_handout_date_9000001c9000001_8901 (
     rowid varchar(255) primary key,
-    ien numeric(14, 6),
+    ien numeric,
     patient bigint,
     phr_handout_date date,
     handout char(1));

@@ -4,7 +4,8 @@
 -- 10-common-schema.sql: a top-level file has IEN and ROWID, the same number, drawn from the file's sequence
 -- (bmw_bsf_sp.core_setien); a sub-file row's ROWID is "parent||child" and its IEN the child number (generated from
 -- the ROWID where CompositeIncrementGenerator reads max(IEN)); pointers to a file are bigint IENs; set-of-codes
--- tables (<FILE>_SOC_<FIELD>) are keyed by CODE. Dates kept as internal numbers (YYYMMDD.HHMM) are numeric(14,6).
+-- tables (<FILE>_SOC_<FIELD>) are keyed by CODE. Dates kept as internal numbers (YYYMMDD.HHMM) are numeric, which
+-- keeps each as it was written, in Caché's canonical form without trailing zeros (3240115.143 for 14:30).
 
 -- HOSPITAL LOCATION (44): a clinic's definition and scheduling rules (Clinic, ClinicConfiguration,
 -- ClinicConfigurationParameters, ClinicParameters, SchedulingClinic). Letters point to LETTER.
@@ -142,7 +143,7 @@ create table bmw.preferred_clinic_9002019_1c9002019_11 (
 create table bmw.appointment_44c44_001 (
     rowid varchar(255) primary key,
     hospital_location bigint,
-    ien numeric(14, 6),
+    ien numeric,
     appointment_datetime timestamp);
 
 create table bmw.patient_44_001c44_003 (
@@ -169,8 +170,8 @@ alter table bmw.va_patient add column if not exists date_of_death timestamp;
 create table bmw.appointment_2c2_98 (
     rowid varchar(255) primary key,
     va_patient bigint,
-    ien numeric(14, 6),
-    appointment_datetime numeric(14, 6),
+    ien numeric,
+    appointment_datetime numeric,
     clinic bigint,
     status varchar(255),
     real_appointment int,

@@ -160,22 +160,22 @@ namespace Brinotec.Reports.Tests
         public void ClinicScheduleReport_lists_the_appointments_of_the_day()
         {
             var text = Render( Scheduling + "ClinicScheduleReport", "rpFacilityId=500", "rpUserId=1", "rpClinics=10", "rpDate=2024-01-15" );
-            AssertRows( text, "appointmentdate=3240115.090000; patientname=REPORT,PATIENT" );
-            Assert.DoesNotContain( Squeeze( "3240116.09" ), text );
+            AssertRows( text, "appointmentdate=3240115.09; patientname=REPORT,PATIENT" );
+            Assert.DoesNotContain( Squeeze( "3240116.093" ), text );
         }
 
         [Fact]
         public void AppointmentsReport_lists_the_appointments_of_the_dates()
         {
             AssertRows( Render( Scheduling + "AppointmentsReport", "rpFacilityId=500", "rpUserId=1", "rpClinics=10", "rpStartDate=2024-01-15", "rpEndDate=2024-01-16" ),
-                        "appointmentdate=3240115.090000; patientname=REPORT,PATIENT", "appointmentdate=3240116.090000; patientname=REPORT,PATIENT" );
+                        "appointmentdate=3240115.09; patientname=REPORT,PATIENT", "appointmentdate=3240116.093; patientname=REPORT,PATIENT" );
         }
 
         [Fact]
         public void NoShowCancelReport_lists_only_the_no_shows_and_cancellations()
         {
             var text = Render( Scheduling + "NoShowCancelReport", "rpFacilityId=500", "rpUserId=1", "rpClinics=10", "rpStartDate=2024-01-15", "rpEndDate=2024-01-16" );
-            AssertRows( text, "appointmentdate=3240116.090000; patientname=REPORT,PATIENT; length=30; status=N" );
+            AssertRows( text, "appointmentdate=3240116.093; patientname=REPORT,PATIENT; length=30; status=N" );
             Assert.DoesNotContain( Squeeze( "3240115.09" ), text );
         }
 
@@ -206,7 +206,7 @@ namespace Brinotec.Reports.Tests
         public void PatientAppointmentList_lists_only_the_future_appointments()
         {
             var text = Render( Scheduling + "PatientAppointmentList", "rpFacilityId=500", "PatientId=30" );
-            AssertRows( text, "appointmentdate=3991231.060000; patientname=REPORT,PATIENT" );
+            AssertRows( text, "appointmentdate=3991231.06; patientname=REPORT,PATIENT" );
             Assert.DoesNotContain( Squeeze( "3240115.09" ), text );
         }
 
@@ -222,7 +222,7 @@ namespace Brinotec.Reports.Tests
         {
             var text = Render( Scheduling + "PrintApptLettersReport", "rpFacilityId=500", "rpUserId=1", "rpAppointments=30||3991231.06", "rpLetterType=P", "rpPatientHrn=000030" );
             AssertRows( text, "Data source AppointmentsDS: 1 row(s)", "name=REPORT,PATIENT", "This is a reminder of your appointment:",
-                        "clinicname=PRIMARY CARE CLINIC; letterid=1; clinicid=10; appointmentdate=3991231.060000; patientname=REPORT,PATIENT; patientid=30; status=FUTURE" );
+                        "clinicname=PRIMARY CARE CLINIC; letterid=1; clinicid=10; appointmentdate=3991231.06; patientname=REPORT,PATIENT; patientid=30; status=FUTURE" );
         }
 
         [Fact]
@@ -236,12 +236,12 @@ namespace Brinotec.Reports.Tests
                 var offered = host.GetText( "ReportService1.svc?op=parameters&p:rpFacilityId=500&p:rpUserId=1&report=" +
                                             Uri.EscapeDataString( report + ", Brinotec.Modules.Scheduling.Reports" ) );
                 AssertRows( Squeeze( offered ), "<available value=\"P\" label=\"PRE-APPOINTMENT\" />",
-                            "<available value=\"30||3240116.09\" label=\"PRIMARY CARE CLINIC 2024-01-16 09:00:00 PATIENT REPORT\" />",
+                            "<available value=\"30||3240116.093\" label=\"PRIMARY CARE CLINIC 2024-01-16 09:30:00 PATIENT REPORT\" />",
                             "<available value=\"30||3991231.06\"" );
             }
 
-            AssertRows( Render( report, "rpFacilityId=500", "rpUserId=1", "rpLetterType=P", "rpAppointments=30||3240116.09", "rpAppointments=30||3991231.06" ),
-                        "Data source AppointmentsDS: 2 row(s)", "rowid=30||3240116.09; clinicname=PRIMARY CARE CLINIC; letterid=1",
+            AssertRows( Render( report, "rpFacilityId=500", "rpUserId=1", "rpLetterType=P", "rpAppointments=30||3240116.093", "rpAppointments=30||3991231.06" ),
+                        "Data source AppointmentsDS: 2 row(s)", "rowid=30||3240116.093; clinicname=PRIMARY CARE CLINIC; letterid=1",
                         "rowid=30||3991231.06; clinicname=PRIMARY CARE CLINIC; letterid=1", "This is a reminder of your appointment:" );
         }
 
