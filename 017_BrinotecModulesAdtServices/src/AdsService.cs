@@ -37,14 +37,17 @@ namespace Brinotec.Modules.Adt.Services
             // also counted as a transfer in, and so are those that keep the previous specialty
             // (provider changes).
             var transferIns = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.FacilityTreatingSpecialty != null && x.FacilityTreatingSpecialty != x.PreviousFacilityTreatingSpecialty && (x.RelatedPhysicalMovement == null || (x.RelatedPhysicalMovement != null && x.RelatedPhysicalMovement != x.AdmissionCheckInMovement)) && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
-            // Patients carried over from the prior day, each under the specialty of its stay's
-            // latest provider/specialty movement by then.
-            var previous = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.Datetime <= previousEnd && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= startDate))).ToList()
-                .GroupBy(x => x.AdmissionCheckInMovement).Select(x => x.OrderBy(y => y.Datetime).ThenBy(y => y.IEN).Last());
+            // Patients carried over from the prior day, each by the ward and treating specialty its
+            // stay has at the end of that day: those of its latest movement by then, ordered by the
+            // movement's own time, as the view's dates are days.
+            var previous = repository.Query<AdsMovement>().Where(x => x.Datetime <= previousEnd && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= startDate)))
+                .Join(repository.Query<InpatientMovement>(), x => x.IEN, y => y.ID, (x, y) => new { Movement = x, y.Datetime }).ToList()
+                .GroupBy(x => x.Movement.AdmissionCheckInMovement).Select(x => x.OrderBy(y => y.Datetime).ThenBy(y => y.Movement.IEN).Last().Movement)
+                .Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId);
             
             Dictionary<FacilityTreatingSpecialty, ClientModel> dict = new Dictionary<FacilityTreatingSpecialty, ClientModel>();
 
-            foreach (var previousGroup in previous.GroupBy(x => x.FacilityTreatingSpecialty))
+            foreach (var previousGroup in previous.GroupBy(x => x.CurrentFacilityTreatingSpecialty))
             {
                 FacilityTreatingSpecialty service = previousGroup.Key;
                 if (service != null)

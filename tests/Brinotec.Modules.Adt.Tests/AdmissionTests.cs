@@ -69,6 +69,35 @@ namespace Brinotec.Modules.Adt.Tests
         }
 
         [Fact]
+        public void The_dashboard_carries_a_stay_over_by_the_ward_it_lies_on_at_the_end_of_the_day()
+        {
+            // An obstetrics stay admitted on a ward of another institution, moved (ward only) to a ward of the
+            // institution the same day and discharged from it two days later; a day without an obstetrics row counts 0.
+            var otherInstitution = NewWardMessage();
+            otherInstitution.DivisionId = "110";
+            var other = new Ward { Id = SendOk( otherInstitution ) };
+            other.Beds.Add( long.Parse( SendOk( NewBedMessage( other.Id ) ) ) );
+            var ward = NewWard( 1 );
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var message = AdmitMessage( patient, other, 0, day.AddHours( 9 ) );
+            message.FacilityTreatingSpecialtyId = "2";
+            var admission = SendOk( message );
+            SendOk( new TransferWard { MessageId = "transfer", PatientId = patient, AdmissionId = admission, TransferDateTime = day.AddHours( 11 ), WardLocationId = long.Parse( ward.Id ), RoomBedId = ward.Beds[0] } );
+            SendOk( new DischargePatient { MessageId = "discharge", AdmissionId = long.Parse( admission ), PatientId = patient, WardLocationId = ward.Id, DischargeDateTime = day.AddDays( 2 ).AddHours( 10 ), FacilityMovementTypeId = RegularDischarge, DischargeStatusId = 1 } );
+
+            var counts = Enumerable.Range( 0, 4 ).Select( x => Get( "AdmissionDischargeDashboard/" + day.AddDays( x ).ToString( "yyyy-MM-dd" ) ).SingleOrDefault( y => (string) y["Service"]["ID"] == "2" )
+                                                              ?? Newtonsoft.Json.Linq.JObject.Parse( "{PreviousDayCount:0,RemainingCount:0}" ) ).ToArray();
+            Assert.Equal( (int) counts[0]["RemainingCount"] + 1, (int) counts[1]["PreviousDayCount"] );
+            Assert.Equal( 1, (int) counts[2]["DischargeCount"] );
+            for ( var x = 1; x < 3; x++ )
+            {
+                Assert.Equal( (int) counts[x]["RemainingCount"], (int) counts[x + 1]["PreviousDayCount"] );
+                Assert.True( (int) counts[x]["RemainingCount"] >= 0 );
+            }
+        }
+
+        [Fact]
         public void A_transfer_in_admission_takes_the_transfer_facility_by_the_name_the_admit_screen_sends()
         {
             // The admit screen shows its transfer facility box for the admission type of MAS movement type TransferIn and

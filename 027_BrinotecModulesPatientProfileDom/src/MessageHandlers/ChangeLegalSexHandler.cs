@@ -35,7 +35,8 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
 
         /// <summary>
         /// Passes the legal sex, source and dates to the profile service. A result with exactly one
-        /// '^' is replied as the message text. Otherwise the reply is the patient id.
+        /// '^' is answered as a failure, with the text after the '^' as its code, whatever the
+        /// text before it. Otherwise the reply is the patient id.
         /// </summary>
         public void Handle(ChangeLegalSex message)
         {
