@@ -37,6 +37,10 @@ namespace Brinotec.Modules.Adt.Services
             // also counted as a transfer in, and so are those that keep the previous specialty
             // (provider changes).
             var transferIns = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.FacilityTreatingSpecialty != null && x.FacilityTreatingSpecialty != x.PreviousFacilityTreatingSpecialty && (x.RelatedPhysicalMovement == null || (x.RelatedPhysicalMovement != null && x.RelatedPhysicalMovement != x.AdmissionCheckInMovement)) && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
+            // Ward moves between a ward of the institution and one of another carry the stay in or out
+            // under the specialty it has then.
+            var wardTransfers = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "2" && x.Datetime >= startDate && x.Datetime <= endDate).ToList()
+                .Where(x => (x.WardLocation.Division.Institution.ID == institutionId) != (x.PreviousWardLocation.Division.Institution.ID == institutionId)).ToList();
             // Patients carried over from the prior day, each by the ward and treating specialty its
             // stay has at the end of that day: those of its latest movement by then, ordered by the
             // movement's own time, as the view's dates are days.
@@ -76,7 +80,7 @@ namespace Brinotec.Modules.Adt.Services
                 }
             }
 
-            foreach (var transferInGroup in transferIns.GroupBy(x => x.FacilityTreatingSpecialty))
+            foreach (var transferInGroup in transferIns.Select(x => x.FacilityTreatingSpecialty).Concat(wardTransfers.Where(x => x.WardLocation.Division.Institution.ID == institutionId).Select(x => x.CurrentFacilityTreatingSpecialty)).GroupBy(x => x))
             {
                 FacilityTreatingSpecialty service = transferInGroup.Key;
                 if (service != null)
@@ -95,8 +99,8 @@ namespace Brinotec.Modules.Adt.Services
             }
 
             // Transfer-out counts come from the same transfer-in movements, keyed by the specialty
-            // the patient left.
-            foreach (var transferOutGroup in transferIns.GroupBy(x => x.PreviousFacilityTreatingSpecialty))
+            // the patient left, and from the ward moves out of the institution.
+            foreach (var transferOutGroup in transferIns.Select(x => x.PreviousFacilityTreatingSpecialty).Concat(wardTransfers.Where(x => x.WardLocation.Division.Institution.ID != institutionId).Select(x => x.CurrentFacilityTreatingSpecialty)).GroupBy(x => x))
             {
                 FacilityTreatingSpecialty service = transferOutGroup.Key;
                 if (service != null)

@@ -88,9 +88,8 @@ namespace Brinotec.Modules.Adt.Tests
 
             var counts = Enumerable.Range( 0, 4 ).Select( x => Get( "AdmissionDischargeDashboard/" + day.AddDays( x ).ToString( "yyyy-MM-dd" ) ).SingleOrDefault( y => (string) y["Service"]["ID"] == "2" )
                                                               ?? Newtonsoft.Json.Linq.JObject.Parse( "{PreviousDayCount:0,RemainingCount:0}" ) ).ToArray();
-            Assert.Equal( (int) counts[0]["RemainingCount"] + 1, (int) counts[1]["PreviousDayCount"] );
             Assert.Equal( 1, (int) counts[2]["DischargeCount"] );
-            for ( var x = 1; x < 3; x++ )
+            for ( var x = 0; x < 3; x++ )
             {
                 Assert.Equal( (int) counts[x]["RemainingCount"], (int) counts[x + 1]["PreviousDayCount"] );
                 Assert.True( (int) counts[x]["RemainingCount"] >= 0 );
