@@ -37,14 +37,21 @@ namespace Brinotec.Modules.Adt.Services
             // also counted as a transfer in, and so are those that keep the previous specialty
             // (provider changes).
             var transferIns = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.FacilityTreatingSpecialty != null && x.FacilityTreatingSpecialty != x.PreviousFacilityTreatingSpecialty && (x.RelatedPhysicalMovement == null || (x.RelatedPhysicalMovement != null && x.RelatedPhysicalMovement != x.AdmissionCheckInMovement)) && x.Datetime >= startDate && x.Datetime <= endDate).ToList();
-            // Patients carried over from the prior day, each under the specialty of its stay's
-            // latest provider/specialty movement by then.
-            var previous = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "6" && x.Datetime <= previousEnd && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= startDate))).ToList()
-                .GroupBy(x => x.AdmissionCheckInMovement).Select(x => x.OrderBy(y => y.Datetime).ThenBy(y => y.IEN).Last());
+            // Ward moves between a ward of the institution and one of another carry the stay in or out
+            // under the specialty it has then.
+            var wardTransfers = repository.Query<AdsMovement>().Where(x => x.Transaction.Id == "2" && x.Datetime >= startDate && x.Datetime <= endDate).ToList()
+                .Where(x => (x.WardLocation.Division.Institution.ID == institutionId) != (x.PreviousWardLocation.Division.Institution.ID == institutionId)).ToList();
+            // Patients carried over from the prior day, each by the ward and treating specialty its
+            // stay has at the end of that day: those of its latest movement by then, ordered by the
+            // movement's own time, as the view's dates are days.
+            var previous = repository.Query<AdsMovement>().Where(x => x.Datetime <= previousEnd && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= startDate)))
+                .Join(repository.Query<InpatientMovement>(), x => x.IEN, y => y.ID, (x, y) => new { Movement = x, y.Datetime }).ToList()
+                .GroupBy(x => x.Movement.AdmissionCheckInMovement).Select(x => x.OrderBy(y => y.Datetime).ThenBy(y => y.Movement.IEN).Last().Movement)
+                .Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId);
             
             Dictionary<FacilityTreatingSpecialty, ClientModel> dict = new Dictionary<FacilityTreatingSpecialty, ClientModel>();
 
-            foreach (var previousGroup in previous.GroupBy(x => x.FacilityTreatingSpecialty))
+            foreach (var previousGroup in previous.GroupBy(x => x.CurrentFacilityTreatingSpecialty))
             {
                 FacilityTreatingSpecialty service = previousGroup.Key;
                 if (service != null)
@@ -73,7 +80,7 @@ namespace Brinotec.Modules.Adt.Services
                 }
             }
 
-            foreach (var transferInGroup in transferIns.GroupBy(x => x.FacilityTreatingSpecialty))
+            foreach (var transferInGroup in transferIns.Select(x => x.FacilityTreatingSpecialty).Concat(wardTransfers.Where(x => x.WardLocation.Division.Institution.ID == institutionId).Select(x => x.CurrentFacilityTreatingSpecialty)).GroupBy(x => x))
             {
                 FacilityTreatingSpecialty service = transferInGroup.Key;
                 if (service != null)
@@ -92,8 +99,8 @@ namespace Brinotec.Modules.Adt.Services
             }
 
             // Transfer-out counts come from the same transfer-in movements, keyed by the specialty
-            // the patient left.
-            foreach (var transferOutGroup in transferIns.GroupBy(x => x.PreviousFacilityTreatingSpecialty))
+            // the patient left, and from the ward moves out of the institution.
+            foreach (var transferOutGroup in transferIns.Select(x => x.PreviousFacilityTreatingSpecialty).Concat(wardTransfers.Where(x => x.WardLocation.Division.Institution.ID != institutionId).Select(x => x.CurrentFacilityTreatingSpecialty)).GroupBy(x => x))
             {
                 FacilityTreatingSpecialty service = transferOutGroup.Key;
                 if (service != null)
