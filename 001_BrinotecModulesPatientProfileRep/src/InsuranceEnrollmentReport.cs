@@ -90,10 +90,10 @@ namespace Brinotec.Modules.PatientProfile.Reports {
                 commandText.Append(" and ( pdv.ROWID not in (select patient from BMW_BSF_VW.AG_ALTERNATE_RESOURCE_VIEW)  )");
                 if (reportType == "Patients 18 and Under")
                 {
-                    // Born after the date 18 years ago means under 18 today. For example, on
-                    // 2024-06-01 the cutoff is 2006-06-01, and a patient born on that date is
-                    // excluded because the comparison is strict.
-                    commandText.Append("  and pdv.DATE_OF_BIRTH > '" + DateTime.Now.AddYears(-18).ToString("yyyy-MM-dd") + "'");
+                    // Born after the date 19 years ago means 18 or under today. For example, on
+                    // 2024-06-01 the cutoff is 2005-06-01, and a patient born on that date turns
+                    // 19 that day and is excluded because the comparison is strict.
+                    commandText.Append("  and pdv.DATE_OF_BIRTH > '" + DateTime.Now.AddYears(-19).ToString("yyyy-MM-dd") + "'");
                 }
                 if (reportType == "Patients 65 and Older")
                 {
@@ -205,7 +205,7 @@ namespace Brinotec.Modules.PatientProfile.Reports {
                 commandText.Append(" ) ");
                 if (reportType == "Patients 18 and Under")
                 {
-                    commandText.Append("  and pdv.DATE_OF_BIRTH > '" + DateTime.Now.AddYears(-18).ToString("yyyy-MM-dd") + "'");
+                    commandText.Append("  and pdv.DATE_OF_BIRTH > '" + DateTime.Now.AddYears(-19).ToString("yyyy-MM-dd") + "'");
                 }
                 if (reportType == "Patients 65 and Older")
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Brinotec.Testing;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Brinotec.Reports.Tests
@@ -146,6 +147,28 @@ namespace Brinotec.Reports.Tests
 
             AssertRows( Render( Profile + "InsuranceEnrollmentReport", "rpFacilityId=500", "ReportType=All Patients", "PatientStatus=All", "InsuranceType=Patients With Insurance" ),
                         "name=INSURED,ALICE; printable_ssn=666-00-0301", "subscriber=INSURED,ALICE; type=MEDICARE; insurer_name=MEDICARE" );
+        }
+
+        [Fact]
+        public void InsuranceEnrollmentReport_counts_a_patient_of_eighteen_among_the_patients_18_and_under()
+        {
+            var name = "EIGHTEEN" + new string( Guid.NewGuid().ToByteArray().Take( 6 ).Select( x => (char) ( 'A' + x % 26 ) ).ToArray() );
+            var number = BitConverter.ToUInt32( Guid.NewGuid().ToByteArray(), 0 );
+            using ( var host = SignIn() )
+            {
+                // Registered as the registration screen sends it: eighteen years and a hundred days old.
+                var registration = new JObject
+                {
+                    { "$type", "Brinotec.Modules.PatientProfile.Messages.RegisterPatient, Brinotec.Modules.PatientProfile.Shared" },
+                    { "MessageId", "register" }, { "LastName", name }, { "FirstName", "ALPHA" }, { "GenderId", "F" },
+                    { "SocialSecurityNumber", ( 700000000 + number % 100000000 ).ToString() }, { "HealthRecordNumber", ( 100000 + number % 900000 ).ToString() },
+                    { "DateOfBirth", DateTime.Today.AddYears( -18 ).AddDays( -100 ) }, { "EligibilityStatusId", "D" }, { "BeneficiaryId", "1" }, { "DivisionId", "500" }
+                };
+                Assert.Equal( 0, (int) host.Post<JArray>( "CommandService?div=" + host.Division, new JArray( registration ) )[0]["ResponseType"] );
+            }
+
+            AssertRows( Render( Profile + "InsuranceEnrollmentReport", "rpFacilityId=500", "ReportType=Patients 18 and Under", "PatientStatus=All", "InsuranceType=Patients Without Insurance" ),
+                        "name=" + name + ",ALPHA" );
         }
 
         [Fact]
