@@ -196,7 +196,8 @@ namespace Brinotec.Modules.PatientProfile.Reports {
             Telerik.Reporting.Processing.Report report = sender as Telerik.Reporting.Processing.Report;
             if (report != null) {
                 string reportType = report.Parameters["rpReportType"].Value as string;
-                string resourceType = report.Parameters["rvellaToType"].Value as string;
+                object[] resourceTypes = report.Parameters["rvellaToType"].Value as object[];
+                string resourceType = resourceTypes != null ? ArrayToString(resourceTypes) : report.Parameters["rvellaToType"].Value as string;
                 if (reportType == "Patients above 65 years" || reportType == "Patients under 18 years" || resourceType == "Private") {
                     this.subReport1.Visible = true;
                     this.tbInsurance.Visible = true;

@@ -172,6 +172,13 @@ namespace Brinotec.Reports.Tests
         }
 
         [Fact]
+        public void YNGReport_shows_the_alternate_resources_when_only_private_coverage_is_chosen()
+        {
+            AssertRows( Render( Profile + "YNGReport", "rpFacilityId=500", "rpReportType=All Patients", "rpPatients=All", "rvellaToType=Private" ),
+                        "name=INSURED,ALICE", "Subreport AlternateResourceReport" );
+        }
+
+        [Fact]
         public void YNGReport_lists_the_covered_patients_with_their_insurance_of_those_types()
         {
             var text = Render( Profile + "YNGReport", "rpFacilityId=500", "rpReportType=All Patients", "rpPatients=All", "rvellaToType=Medicare" );
