@@ -94,8 +94,9 @@ namespace Brinotec.Client.Infrastructure.Behaviors
             {
                 hoverTimer.Stop();
                 hoverTimer = null;
-                if (peer != null)
-                    (peer.GetPattern(PatternInterface.Invoke) as System.Windows.Automation.Provider.IInvokeProvider).Invoke();
+                var invoker = peer != null ? peer.GetPattern(PatternInterface.Invoke) as System.Windows.Automation.Provider.IInvokeProvider : null;
+                if (invoker != null)
+                    invoker.Invoke();
             }
         }
     }
