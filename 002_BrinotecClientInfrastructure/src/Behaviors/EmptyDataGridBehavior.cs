@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -30,7 +31,22 @@ namespace Brinotec.Client.Infrastructure.Behaviors
             // Binds the grid's ItemsSource into the behavior, so every new source passes through
             // OnSourceChanged.
             BindingOperations.SetBinding(this, SourceProperty, new Binding("ItemsSource") { Source = AssociatedObject });
+            ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged += OnItemsChanged;
             base.OnAttached();
+        }
+
+        protected override void OnDetaching()
+        {
+            ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged -= OnItemsChanged;
+            base.OnDetaching();
+        }
+
+        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (AssociatedObject.Items.Count > 0)
+            {
+                AssociatedObject.Visibility = Visibility.Visible;
+            }
         }
 
         public static object GetSource(DependencyObject dependencyObj)
@@ -52,8 +68,8 @@ namespace Brinotec.Client.Infrastructure.Behaviors
         }
 
         /// <summary>
-        /// Hides the grid only when the new source is an empty ICollection. Nothing here makes it
-        /// visible again, and a later non-empty source or an added item leaves it collapsed.
+        /// Hides the grid only when the new source is an empty ICollection. Any other source, or
+        /// an added item, makes it visible again.
         /// </summary>
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -66,6 +82,10 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                 if (collection != null && collection.Count == 0)
                 {
                     datagrid.Visibility = Visibility.Collapsed;
+                }
+                else
+                {
+                    datagrid.Visibility = Visibility.Visible;
                 }
             }
         }
