@@ -18,11 +18,11 @@ namespace Brinotec.Client.Infrastructure.Behaviors
         /// The same pattern as EmptyDataGridBehavior, applied to a HeaderedItemsControl.
         /// </summary>
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.RegisterAttached("Source", typeof(object), typeof(object),
+            DependencyProperty.RegisterAttached("Source", typeof(object), typeof(EmptyHeaderedItemsControlBehavoir),
             new PropertyMetadata(null, OnSourceChanged));
 
         public static readonly DependencyProperty InvisibleContentProperty =
-            DependencyProperty.RegisterAttached("InvisibleContent", typeof(DataTemplate), typeof(object),
+            DependencyProperty.RegisterAttached("InvisibleContent", typeof(DataTemplate), typeof(EmptyHeaderedItemsControlBehavoir),
             new PropertyMetadata(null));
 
         protected override void OnAttached()
