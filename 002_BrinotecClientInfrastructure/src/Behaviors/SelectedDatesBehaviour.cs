@@ -120,7 +120,7 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                 _boundList.Add((DateTime)e.AddedItems[0]);
 				UpdateCalendarDateSelection();
             }
-            if (_calendar.SelectionMode == CalendarSelectionMode.SingleWeek)
+            if (_calendar.SelectionMode == CalendarSelectionMode.MultipleRange)
             {
 				if (_calendar.SelectedDate.HasValue)
 				{
