@@ -51,10 +51,16 @@ namespace Brinotec.Client.Infrastructure.Behaviors
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                OnLoaded(_listBox, null);
+                return;
+            }
+
             _listBox.SelectionChanged -= OnSelectionChanged;
 
-            // Only one branch runs. A Replace adds its new items without removing the old ones,
-            // and a Reset carries neither list, so it changes nothing.
+            // A Replace adds its new items and removes the old ones that are not among them.
+            // A Reset carries neither list, so the selection is rebuilt from the bound list.
             if (e.NewItems != null)
             {
                 foreach (var newItem in e.NewItems)
@@ -65,11 +71,11 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                     }
                 }
             }
-            else if (e.OldItems != null)
+            if (e.OldItems != null)
             {
                 foreach (var oldItem in e.OldItems)
                 {
-                    if (_listBox.SelectedItems.Contains(oldItem))
+                    if (_listBox.SelectedItems.Contains(oldItem) && (e.NewItems == null || !e.NewItems.Contains(oldItem)))
                     {
                         _listBox.SelectedItems.Remove(oldItem);
                     }
@@ -86,8 +92,8 @@ namespace Brinotec.Client.Infrastructure.Behaviors
             if (incc != null)
                 incc.CollectionChanged -= OnCollectionChanged;
 
-            // Likewise, when a change both adds and removes, only the added items are copied to
-            // the bound list.
+            // When a change both adds and removes, the added items are copied to the bound list
+            // and the removed items are taken out of it.
             if (e.AddedItems != null && e.AddedItems.Count > 0)
             {
                 foreach (var item in e.AddedItems)
@@ -98,7 +104,7 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                     }
                 }
             }
-            else if (e.RemovedItems != null && e.RemovedItems.Count > 0)
+            if (e.RemovedItems != null && e.RemovedItems.Count > 0)
             {
                 foreach (var item in e.RemovedItems)
                 {
