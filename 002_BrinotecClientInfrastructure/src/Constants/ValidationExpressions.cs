@@ -11,7 +11,7 @@ namespace Brinotec.Client.Infrastructure.Constants
         /// Accepts "Last,First", "Last,First Middle" or "Last,First Middle Extra". The last name
         /// may contain spaces but the first name may not. An example that passes is "DOE,JOHN A".
         /// </summary>
-        public const string NameExpression = @"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$";
+        public const string NameExpression = @"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$";
         /// <summary>
         /// Accepts a fraction such as "1/4" or "3/16", with no leading zero on either side, or one
         /// of the listed words or abbreviations in uppercase.
@@ -32,13 +32,13 @@ namespace Brinotec.Client.Infrastructure.Constants
         /// </summary>
         public const string SsnExpression = @"^(?!666)([0-8]\d{2})([ -]?)\d\d([ -]?)\d{4}$|^([0-9]\d{2})([ -]?)\d\d([ -]?)\d{4}P$|^P$";
         public const string MathematicalValueExpression = @"^\d+\/?\d*$|^\d*\.\d*$";
-        public const string PseudoSsnExpression = @"^[0-9]{9}|\d{8}P$";
+        public const string PseudoSsnExpression = @"^(?:[0-9]{9}|\d{8}P)$";
         /// <summary>
         /// Accepts T followed by exactly five digits (for example "T12345"), or one to six plain
         /// digits.
         /// </summary>
         public const string HrnExpression = @"^(T\d{5}|\d{1,6})$";
-        public const string AddressExpression = @"^[1-9a-zA-Z-,';:?_&$@.*]$";
+        public const string AddressExpression = @"^[0-9a-zA-Z-,';:?_&$@.* ]+$";
         public const string EmailExpression = @"^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])$";
         /// <summary>
         /// Accepts a five-digit ZIP or a nine-digit ZIP+4 with no dash, for example "123456789".
