@@ -292,8 +292,8 @@ namespace Brinotec.Client.Infrastructure.Controls
                 return;
             }
 
-            // Only a stored text of exactly "??" maps to SearchTextAll here.
-            string searchText = this.lastSearchText == "??" ? SearchTextAll : this.lastSearchText;
+            // Any stored text containing "??" maps to SearchTextAll here; other text is encoded as for the first page.
+            string searchText = !this.lastSearchText.Contains("??") ? DataEncoder.EncodeParameter(this.lastSearchText) : SearchTextAll;
 
             var commandArgs = new AutoCompleteSearchCommandArgs()
             {
@@ -470,7 +470,10 @@ namespace Brinotec.Client.Infrastructure.Controls
                     // A new view per search puts the pager back at index -1 over the same
                     // ItemsSource list.
                     var endlessCollectionView = new EndlessPagedCollectionView(this.ItemsSource as System.Collections.IList);
-                    this.ResultPager.Source = endlessCollectionView;
+                    if (this.ResultPager != null)
+                    {
+                        this.ResultPager.Source = endlessCollectionView;
+                    }
                     this.IsDropDownOpen = true;
                     this.Popup.IsOpen = true;
                     this.HasResults = true;
@@ -620,10 +623,13 @@ namespace Brinotec.Client.Infrastructure.Controls
                         {
                             // Exactly 10 items means a full page, so Next is offered; fewer means
                             // there is no further page.
-                            this.ResultPager.DisplayMode =
-                                ((System.Collections.ICollection) this.ItemsSource).Count == 10
-                                    ? PagerDisplayModes.Previous | PagerDisplayModes.Next | PagerDisplayModes.Text
-                                    : PagerDisplayModes.Previous;
+                            if (this.ResultPager != null)
+                            {
+                                this.ResultPager.DisplayMode =
+                                    ((System.Collections.ICollection) this.ItemsSource).Count == 10
+                                        ? PagerDisplayModes.Previous | PagerDisplayModes.Next | PagerDisplayModes.Text
+                                        : PagerDisplayModes.Previous;
+                            }
                             var list = this.ItemsSource as System.Collections.IList;
                             if (list != null && list.Count == 0)
                             {
