@@ -187,7 +187,7 @@ namespace Brinotec.Client.Infrastructure.Controls.GridViewEx
             // When InnerListSelectionChanged writes SelectedItem, newValue equals the grid's own
             // selection. The inequality test then stops the value from being assigned back to the
             // grid.
-            if (this.InnerList.SelectedItem != null && newValue != this.InnerList.SelectedItem)
+            if (newValue != this.InnerList.SelectedItem)
                 this.InnerList.SelectedItem = newValue;
         }
 
