@@ -72,10 +72,15 @@ namespace Brinotec.Client.Infrastructure.Controls.ListBoxEx {
 
         /// <summary>
         /// A paged source goes to the pager and the inner list is filled only when a page changes.
-        /// Any other source is bound to the inner list directly. The handler is not removed from an
-        /// earlier source, so replacing a paged source leaves the old one still subscribed.
+        /// Any other source is bound to the inner list directly. The handler is removed from an
+        /// earlier paged source, so only the current source updates the inner list.
         /// </summary>
         protected virtual void OnItemsSourceChanged(object oldValue, object newValue) {
+            var oldSource = oldValue as IPagedCollectionView;
+            if (oldSource != null) {
+                oldSource.PageChanged -= OnSourcePageChanged;
+            }
+
             if (newValue is IPagedCollectionView) {
                 var source = newValue as IPagedCollectionView;
 
@@ -282,6 +287,10 @@ namespace Brinotec.Client.Infrastructure.Controls.ListBoxEx {
             ComboBoxGroup.Visibility = Visibility.Visible;
 
             TextBlockGroup.Visibility = Visibility.Visible;
+
+            if (DefaultGroup != null) {
+                ComboBoxGroup.SelectedItem = DefaultGroup;
+            }
         }
 
         public static readonly DependencyProperty GroupHeaderConfigurationProperty = DependencyProperty.Register(
