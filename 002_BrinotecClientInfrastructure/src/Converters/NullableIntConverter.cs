@@ -31,9 +31,9 @@ namespace Brinotec.Client.Infrastructure.Converters
                     return value;
                 default:
                     int result;
-                    // A parsed value comes back as a double, not an int. For example, "7" gives
-                    // 7.0.
-                    return int.TryParse(value.ToString(), out result) ? (double?) result : default(double?);
+                    // A parsed value comes back as an int. For example, "7" gives
+                    // 7.
+                    return int.TryParse(value.ToString(), out result) ? (int?) result : default(int?);
             }
         }
     }
