@@ -49,6 +49,7 @@ namespace Brinotec.Client.Infrastructure
         private long division;
         private string patientId;
         private bool isBusy;
+        private IDisposable pendingQuery;
 
         #endregion
 
@@ -384,6 +385,13 @@ namespace Brinotec.Client.Infrastructure
         /// </summary>
         public void Clear(int page = 0)
         {
+            if (pendingQuery != null)
+            {
+                pendingQuery.Dispose();
+                pendingQuery = null;
+                IsBusy = false;
+                IsPageChanging = false;
+            }
             internalCollection.Clear();
             totalItemCount = -1;
             MoveToPage(page);
@@ -881,15 +889,15 @@ namespace Brinotec.Client.Infrastructure
             var query = BuildQueryInternal(queryPageSize, page*queryPageSize);
             if (query != null)
             {
-                query.Subscribe(item =>
+                pendingQuery = query.Subscribe(item =>
                 {
                     temp.Add(item);
                     RaiseItemLoaded(item);
                 },
                error =>
                {
-                   // Errors are only logged; temp is not merged and the completion handler does
-                   // not run for this query.
+                   // Errors are logged; temp is not merged and the completion handler does
+                   // not run for this query. PageChanged is raised so later page moves are accepted.
                    var stackTrace = "at DataGridCollectionView.ExecuteQueryInternal(int page, int pageSize, bool raiseCollectionChanged = false)";
                    if (!string.IsNullOrEmpty(error.Message))
                    {
@@ -901,6 +909,7 @@ namespace Brinotec.Client.Infrastructure
                    }
                    
                    log.LogException(LogLevel.Error, stackTrace, error);
+                   RaisePageChanged();
                },
                () =>
                {
@@ -1145,6 +1154,12 @@ namespace Brinotec.Client.Infrastructure
         {
             PageChanging -= OnPageChanging;
             PageChanged -= OnPageChanged;
+
+            if (pendingQuery != null)
+            {
+                pendingQuery.Dispose();
+                pendingQuery = null;
+            }
 
             if (internalCollection != null)
             {
