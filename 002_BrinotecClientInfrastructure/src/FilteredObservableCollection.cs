@@ -163,6 +163,9 @@ namespace Brinotec.Client.Infrastructure
                         }
 
                         log.LogException(LogLevel.Error, msg, error);
+
+                        IsBusy = false;
+                        DoFilterData();
                     },
                     () =>
                     {
