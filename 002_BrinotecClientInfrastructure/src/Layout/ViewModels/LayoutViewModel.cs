@@ -194,7 +194,7 @@ namespace Brinotec.Client.Infrastructure.Layout.ViewModels
 
         /// <summary>
         /// Both timers are static, so they are shared by every instance of this type and outlive
-        /// any one of them. Each OnNavigatedTo creates a new logout timer over the old reference.
+        /// any one of them. Each OnNavigatedTo disposes the old logout timer and creates a new one.
         /// </summary>
         static Timer logoutTimer;
         static Timer lockTimer;
@@ -477,6 +477,8 @@ namespace Brinotec.Client.Infrastructure.Layout.ViewModels
 
             // The period matches the due time, so Logout is called again at every interval that
             // passes without ResetLogoutTimer.
+            if (logoutTimer != null)
+                logoutTimer.Dispose();
             logoutTimer = new Timer(this.OnLogoutTimer, null, LogoutTime, LogoutTime);
 
             ResetLockTimer();
@@ -589,6 +591,8 @@ namespace Brinotec.Client.Infrastructure.Layout.ViewModels
                     // Add pending task back if it was not successful (user cancelled out of dialog)
                     if (result.Result != true)
                         AddPendingTask(item);
+
+                    navigationCallback(result);
                 });
             }
         }
