@@ -72,7 +72,16 @@ namespace Brinotec.Client.Infrastructure.Messages
 											  return;
 										  }
 
-										  var result = t.Result.ReadAsObject<MessageResponse, List<MessageResponse>>();
+										  List<MessageResponse> result;
+										  try
+										  {
+											  result = t.Result.ReadAsObject<MessageResponse, List<MessageResponse>>();
+										  }
+										  catch (Exception ex)
+										  {
+											  observer.OnError(ex);
+											  return;
+										  }
 
 										  observer.OnNext(result);
 										  observer.OnCompleted();
