@@ -53,7 +53,16 @@ namespace Brinotec.Client.Infrastructure
                     this.UnsubscribeIfPossible();
                     asyncResult.SetAsCompleted(e, completedSynchronously: false);
                 },
-                () => { });
+                () =>
+                {
+                    if (!asyncResult.IsCompleted)
+                    {
+                        this.UnsubscribeIfPossible();
+                        asyncResult.SetAsCompleted(
+                            new InvalidOperationException("The operation completed without producing a result."),
+                            completedSynchronously: false);
+                    }
+                });
 
             // If the observable produced a value synchronously inside Subscribe,
             // UnsubscribeIfPossible ran before this.disposable was assigned. That subscription is
