@@ -217,6 +217,8 @@ namespace Brinotec.Client.Infrastructure.Services
                     {
                         // Opened read-only; OpenOrCreate cannot create a file here because
                         // FileExists was just checked.
+                        try
+                        {
                         using (IsolatedStorageFileStream fileStream = new IsolatedStorageFileStream(GetZipName(), FileMode.OpenOrCreate, FileAccess.Read, userStorage))
                         {
                             using (ZipFile file = ZipFile.Read(fileStream, new ReadOptions { Encoding = Encoding.UTF8 }))
@@ -250,6 +252,11 @@ namespace Brinotec.Client.Infrastructure.Services
                                     }
                                 }
                             }
+                        }
+                        }
+                        catch (Exception ex)
+                        {
+                            this.logger.Log(LogLevel.Fatal, ex);
                         }
                     }
 
