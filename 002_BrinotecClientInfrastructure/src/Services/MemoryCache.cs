@@ -20,6 +20,7 @@ namespace Brinotec.Client.Infrastructure.Services
         private readonly TimeSpan stopTimeSpan = TimeSpan.FromMilliseconds(-1);
         private TimerState state = TimerState.Stopped;
         private readonly IDictionary<string, CacheItem> cacheItems = new Dictionary<string, CacheItem>();
+        private readonly object syncRoot = new object();
         private readonly Logger log;
 
         public MemoryCache()
@@ -40,21 +41,27 @@ namespace Brinotec.Client.Infrastructure.Services
         {
             get
             {
-                // Expired items read as absent even before the timer sweeps them.
-                return this.CacheItems.ContainsKey(key) && this.CacheItems[key].IsValid() ? this.CacheItems[key] : null;
+                lock (this.syncRoot)
+                {
+                    // Expired items read as absent even before the timer sweeps them.
+                    return this.CacheItems.ContainsKey(key) && this.CacheItems[key].IsValid() ? this.CacheItems[key] : null;
+                }
             }
         }
 
         private void Add(string key, CacheItem item)
         {
-            if (this.cacheItems.ContainsKey(key))
+            lock (this.syncRoot)
             {
-                this.cacheItems.Remove(key);
-            }
-            this.cacheItems.Add(key, item);
+                if (this.cacheItems.ContainsKey(key))
+                {
+                    this.cacheItems.Remove(key);
+                }
+                this.cacheItems.Add(key, item);
 
-            // Each Add restarts the timer if stopped; the timer is only started from here.
-            this.StartTimer();
+                // Each Add restarts the timer if stopped; the timer is only started from here.
+                this.StartTimer();
+            }
         }
 
         public void Add(string key, object value, TimeSpan? validDuration = default(TimeSpan?))
@@ -73,7 +80,10 @@ namespace Brinotec.Client.Infrastructure.Services
         public bool Contains(string key)
         {
             // This checks presence only, so an expired item not yet swept still returns true.
-            return this.cacheItems.ContainsKey(key);
+            lock (this.syncRoot)
+            {
+                return this.cacheItems.ContainsKey(key);
+            }
         }
 
         public T Get<T>(string key) where T : class
@@ -90,12 +100,15 @@ namespace Brinotec.Client.Infrastructure.Services
 
         public bool Remove(string key)
         {
-            var result = this.cacheItems.Remove(key);
-            if (this.cacheItems.Count == 0)
+            lock (this.syncRoot)
             {
-                this.StopTimer();
+                var result = this.cacheItems.Remove(key);
+                if (this.cacheItems.Count == 0)
+                {
+                    this.StopTimer();
+                }
+                return result;
             }
-            return result;
         }
 
         private void StartTimer()
@@ -124,22 +137,25 @@ namespace Brinotec.Client.Infrastructure.Services
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread while other methods use the same dictionary with no lock.
+        /// Runs on a thread-pool thread and takes the same lock as the other methods.
         /// </summary>
         private static void CleanUpItems(object state)
         {
             var theCache = state as MemoryCache;
             if (theCache != null)
             {
-                // ToList copies the expired entries first so removal does not change the
-                // dictionary during enumeration.
-                foreach (var item in theCache.CacheItems.Where(i => !i.Value.IsValid()).ToList())
+                lock (theCache.syncRoot)
                 {
-                    theCache.CacheItems.Remove(item.Key);
-                }
-                if (theCache.CacheItems.Count == 0)
-                {
-                    theCache.StopTimer();
+                    // ToList copies the expired entries first so removal does not change the
+                    // dictionary during enumeration.
+                    foreach (var item in theCache.CacheItems.Where(i => !i.Value.IsValid()).ToList())
+                    {
+                        theCache.CacheItems.Remove(item.Key);
+                    }
+                    if (theCache.CacheItems.Count == 0)
+                    {
+                        theCache.StopTimer();
+                    }
                 }
             }
         }
