@@ -23,6 +23,8 @@ namespace Brinotec.Client.Infrastructure.Services
         /// </summary>
         private readonly Dictionary<PopupViewModel, RadWindow> popups = new Dictionary<PopupViewModel, RadWindow>();
 
+        private readonly HashSet<RadWindow> exitedPopups = new HashSet<RadWindow>();
+
         public PopupUseCaseService()
         {
             // Handlers are stored in fields so RemoveHandler receives the same delegate instances
@@ -63,7 +65,13 @@ namespace Brinotec.Client.Infrastructure.Services
                 
                 (view as RadWindow).ShowDialog();
 
-                (view as RadWindow).Closed += (sender, e) => { };
+                (view as RadWindow).Closed += (sender, e) =>
+                {
+                    if (!exitedPopups.Remove((RadWindow)sender))
+                    {
+                        popups.Remove(viewModel);
+                    }
+                };
 
                 // Initialize runs only after ShowDialog returns; ShowDialog does not block here.
                 viewModel.Initialize(args);
@@ -164,6 +172,7 @@ namespace Brinotec.Client.Infrastructure.Services
                 window.RemoveHandler(UIElement.KeyDownEvent, OnKeyDownHandler);
 
                 // Exit keeps the registration so EnterChildUseCase can show the same window again.
+                exitedPopups.Add(window);
                 window.Close();
 
                 return true;
