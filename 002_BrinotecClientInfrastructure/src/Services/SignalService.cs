@@ -70,6 +70,12 @@ namespace Brinotec.Client.Infrastructure.Services
 		{
 			// Proxies must be created on this connection before Start, since hubs cannot be added
 			// to a started hub connection.
+			if (this.timer != null)
+			{
+				this.timer.Dispose();
+			}
+
+			this.Dispose();
 			this.connection = new HubConnection(this.AppContext.BaseUri.ToString());
 			this.connection.CookieContainer = AppContext.Cookie;
 
