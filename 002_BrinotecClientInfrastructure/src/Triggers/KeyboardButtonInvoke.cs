@@ -27,7 +27,7 @@ namespace Brinotec.Client.Infrastructure.Triggers
 		/// Key XAML property
 		/// </summary>
 		public static readonly DependencyProperty KeyProperty =
-			DependencyProperty.Register("Key", typeof(Key), typeof(KeyboardButtonInvoke), new PropertyMetadata(null));
+			DependencyProperty.Register("Key", typeof(Key), typeof(KeyboardButtonInvoke), new PropertyMetadata(Key.None));
 
 		/// <summary>
 		/// Get/set the modifier key that has to be pressed before the key is triggered.
@@ -42,7 +42,7 @@ namespace Brinotec.Client.Infrastructure.Triggers
 		/// ModifierKey XAML property
 		/// </summary>
 		public static readonly DependencyProperty ModifierKeyProperty =
-			DependencyProperty.Register("ModifierKey", typeof(ModifierKeys), typeof(KeyboardButtonInvoke), new PropertyMetadata(null));
+			DependencyProperty.Register("ModifierKey", typeof(ModifierKeys), typeof(KeyboardButtonInvoke), new PropertyMetadata(ModifierKeys.None));
 
 		#endregion
 
