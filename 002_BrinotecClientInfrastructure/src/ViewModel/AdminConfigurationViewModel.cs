@@ -59,8 +59,8 @@ namespace Brinotec.Client.Infrastructure.ViewModel
         }
 
         /// <summary>
-        /// Sets the busy flag for the life of the request. It is cleared only in the completion
-        /// handler, so if the request ends with an error the flag stays set.
+        /// Sets the busy flag for the life of the request. It is cleared in the completion
+        /// handler and in the error handler.
         /// </summary>
         private void OnClearServerCacheCommand()
         {
@@ -72,6 +72,9 @@ namespace Brinotec.Client.Infrastructure.ViewModel
                 .Subscribe(res =>
                 {
                     Return = res;
+                }, ex =>
+                {
+                    IsBusy = false;
                 }, () =>
                 {
                     IsBusy = false;
