@@ -287,7 +287,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
                  // If there is no match, PatientHrn is null.
                  if(string.IsNullOrEmpty(pSearch.HealthRecordNumber))
                  {
-                     var hrn = pSearch.HealthRecordNumbers.FirstOrDefault(x => x.Facility.Id == AppContext.CurrentDivision.ID.ToString());
+                     var hrn = (AppContext.CurrentDivision == null) ? null : pSearch.HealthRecordNumbers.FirstOrDefault(x => x.Facility.Id == AppContext.CurrentDivision.ID.ToString());
                      this.PatientHrn = (hrn != null) ? hrn.RecordNumber : null;
                  }
                  else
