@@ -29,6 +29,8 @@ namespace Brinotec.Client.Infrastructure.ViewModel
 
         public int PageSize { get; set; }
 
+        private bool _eventsSubscribed;
+
         public TableMaintenanceItemViewModel()
         {
             PageSize = 20;
@@ -59,10 +61,14 @@ namespace Brinotec.Client.Infrastructure.ViewModel
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
-            // Subscribed on each navigation. The item-changed handler runs on the UI thread
+            // Subscribed on the first navigation only. The item-changed handler runs on the UI thread
             // because it executes the load command.
-            EventAggregator.Subscribe<TableMaintenanceItemChangedEvent>(OnTableMaintenanceItemChanged, ThreadOption.UIThread);
-            EventAggregator.Subscribe<DivisionChangedEvent>(OnDivisionChanged);
+            if (!_eventsSubscribed)
+            {
+                _eventsSubscribed = true;
+                EventAggregator.Subscribe<TableMaintenanceItemChangedEvent>(OnTableMaintenanceItemChanged, ThreadOption.UIThread);
+                EventAggregator.Subscribe<DivisionChangedEvent>(OnDivisionChanged);
+            }
             base.OnNavigatedTo(navigationContext);
         }
 
