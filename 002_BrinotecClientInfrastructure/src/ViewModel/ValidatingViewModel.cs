@@ -356,7 +356,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
             });
         }
 
-        private bool IsValid;
+        private bool IsValid = true;
 
         protected virtual void ExecuteDefaultCommand(object obj) { }
 
