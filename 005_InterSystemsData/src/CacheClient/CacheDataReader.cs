@@ -58,12 +58,13 @@ namespace InterSystems.Data.CacheClient
 		}
 
 		/// <summary>
-		/// Returns the per-result state to its starting values. NextResult calls this too, which
-		/// sets RecordsAffected back to -1 and drops the result set object name.
+		/// Returns the per-result state to its starting values. NextResult calls this too, keeps
+		/// RecordsAffected as it was and drops the result set object name.
 		/// </summary>
 		private void init()
 		{
 			recordAffected = -1;
+			schemaTable = null;
 			currentRow = 0;
 			closed = false;
 			isAfterLast_Renamed_Field = false;
@@ -217,7 +218,7 @@ namespace InterSystems.Data.CacheClient
 				}
 
 				// currentColumn equals the column count right after construction or a FieldCount
-				// call, because both store the count there. A value read in that state is rejected
+				// call made before the first row, because both store the count there. A value read in that state is rejected
 				// until Read() resets it to 0.
 				if (currentColumn >= command.columns.Count)
 				{
@@ -505,7 +506,7 @@ namespace InterSystems.Data.CacheClient
 						Connection);
 				}
 
-				return (char[])getStream(i, CacheCommon.CLOB, SQLTypeGlobals.LONGVARCHAR);
+				return (internalGetString(i) as string)?.ToCharArray();
 			}
 		}
 
@@ -577,7 +578,7 @@ namespace InterSystems.Data.CacheClient
 						Connection);
 				}
 
-				return (byte[])getStream(i, CacheCommon.BLOB, SQLTypeGlobals.LONGVARBINARY);
+				return (byte[])internalGetBytes(i);
 			}
 		}
 
@@ -620,21 +621,23 @@ namespace InterSystems.Data.CacheClient
 				return;
 			}
 
-			// A reader built on a result set object closes that object on the server and returns
-			// early. The local state below is left unchanged and the reader is not marked closed.
+			// A reader built on a result set object closes that object on the server instead of
+			// a cursor. The local state below is then reset as for any other reader.
 			if (cacheResultSetOref != null)
 			{
-				command.outMessage.wire.writeHeader(command.serverCursorNumber,
-					CacheADOConnection.GET_CACHE_RESULT_SET_OBJECT);
-				command.outMessage.wire.set_Renamed(cacheResultSetOref);
-				command.outMessage.wire.set_Renamed(GET_RESULT_SET_OBJECT_CLOSE);
-				command.outMessage.send(command.Connection.messageCount.Count);
-				return;
+				lock (command.Connection.messageCount)
+				{
+					command.outMessage.wire.writeHeader(command.serverCursorNumber,
+						CacheADOConnection.GET_CACHE_RESULT_SET_OBJECT);
+					command.outMessage.wire.set_Renamed(cacheResultSetOref);
+					command.outMessage.wire.set_Renamed(GET_RESULT_SET_OBJECT_CLOSE);
+					command.outMessage.send(command.Connection.messageCount.Count);
+				}
 			}
 
 			// Only the command that currently owns the server cursor on this connection may close
 			// it and release it.
-			if (command.Connection.isOwner(command.serverCursorNumber, command))
+			else if (command.Connection.isOwner(command.serverCursorNumber, command))
 			{
 				// The cursor only needs an explicit CLOSE_CURSOR when rows may still be pending on
 				// the server. A forward-only cursor that has fetched everything is already
@@ -870,18 +873,33 @@ namespace InterSystems.Data.CacheClient
 				return num;
 			}
 			
-			// The sequential access path only checks that reads move forward. It copies no data
-			// and returns the length that was asked for.
+			// The sequential access path only allows reads that move forward. It copies the
+			// requested part of the value and returns the number of bytes copied.
 			if (dataIndex < sequentialBytesRead)
 			{
 				throw ADP.NonSeqByteAccess(dataIndex, sequentialBytesRead, "GetBytes");
 			}
 
-			dataIndex -= sequentialBytesRead;
+			byteArray = (byte[])internalGetBytes(i);
+			if (null == byteArray)
+			{
+				return 0;
+			}
+			if (null == buffer)
+			{
+				return byteArray.Length;
+			}
 
-			int num2 = Math.Min(length + (int)dataIndex, buffer.Length);
+			int num2 = Math.Min(byteArray.Length - (int)dataIndex, length);
+			if (num2 <= 0)
+			{
+				return 0;
+			}
 
-			return length;
+			Array.Copy(byteArray, (int)dataIndex, buffer, bufferIndex, num2);
+			sequentialBytesRead = dataIndex + num2;
+
+			return num2;
 		}
 
 		/// <summary>
@@ -1027,11 +1045,26 @@ namespace InterSystems.Data.CacheClient
 				throw ADP.NonSeqByteAccess(dataIndex, sequentialBytesRead, "GetChars");
 			}
 
-			dataIndex -= sequentialBytesRead/2;
+			str = internalGetString(i) as string;
+			if (null == str)
+			{
+				return 0;
+			}
+			if (null == buffer)
+			{
+				return str.Length;
+			}
 
-			int num2 = Math.Min(length + (int)dataIndex, buffer.Length);
+			int num2 = Math.Min(str.Length - (int)dataIndex, length);
+			if (num2 <= 0)
+			{
+				return 0;
+			}
 
-			return length;
+			str.CopyTo((int)dataIndex, buffer, bufferIndex, num2);
+			sequentialBytesRead = (dataIndex + num2) * 2;
+
+			return num2;
 		}
 
 		new public CacheDataReader GetData(int i)
@@ -1398,7 +1431,7 @@ namespace InterSystems.Data.CacheClient
 				return null;
 			}
 
-			// The schema table is built once per reader and cached. Each row holds one column's
+			// The schema table is built once per result and cached. Each row holds one column's
 			// metadata, in ordinal order.
 			if (schemaTable != null)
 			{
@@ -1736,7 +1769,9 @@ namespace InterSystems.Data.CacheClient
 		/// </summary>
 		override public bool NextResult()
 		{
+			int affected = recordAffected;
 			this.init();
+			recordAffected = affected;
 			bool returnval = command.getMoreResults(ResultSetTypes.CloseCurrentResult);
 			int f = this.getFieldCount();
 			return returnval;
@@ -1854,7 +1889,7 @@ namespace InterSystems.Data.CacheClient
 
 		#region internal properties
 		/// <summary>
-		/// Checks the row with the column count as the target, then rewinds and returns the whole
+		/// Checks the row with the last column as the target, then rewinds and returns the whole
 		/// row as one sublist.
 		/// </summary>
 		internal Object Wire
@@ -1862,7 +1897,7 @@ namespace InterSystems.Data.CacheClient
 			get
 			{
 				int count = command.columns.Count;
-				checkAndPosition(count);
+				checkAndPosition(count - 1);
 				command.inMessage.wire.resetRow();
 				Object o = command.inMessage.wire.getSubList(count);
 				return o;
@@ -1948,8 +1983,8 @@ namespace InterSystems.Data.CacheClient
 		}
 
 		/// <summary>
-		/// This has a side effect: it sets currentColumn to the column count, so a value read
-		/// before the next Read() is rejected.
+		/// This has a side effect before the first row: it sets currentColumn to the column count,
+		/// so a value read before the next Read() is rejected.
 		/// </summary>
 		internal int getFieldCount()
 		{
@@ -1960,7 +1995,11 @@ namespace InterSystems.Data.CacheClient
 			}
 			if ((command != null) && (!command.Canceling) && (command.columns != null))
 			{
-				currentColumn = fieldCount = command.columns.Count;
+				fieldCount = command.columns.Count;
+				if (currentRow == 0)
+				{
+					currentColumn = fieldCount;
+				}
 			}
 
 			return fieldCount;
