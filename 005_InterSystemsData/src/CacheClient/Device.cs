@@ -162,7 +162,7 @@ namespace InterSystems.Data.CacheClient {
           
 			    Console.WriteLine("Authentication failed - closing the connection.");
 				  socket.Close();
-          return;
+          throw;
 			  }
 
 		    // Authentication returned, nothing else requred of the stream object, it is astransparent
