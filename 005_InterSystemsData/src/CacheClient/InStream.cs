@@ -46,7 +46,7 @@ namespace InterSystems.Data.CacheClient {
       {
         try 
         {
-          if (connection.device.inputStream.Read(header, 0, 14) == 0) 
+          if (readHeaderBytes() < 14) 
           {
             connection.Close(false);
             throw new CacheException(new CacheError("Server closed communication device"), connection); 
@@ -185,6 +185,8 @@ namespace InterSystems.Data.CacheClient {
         try {
           while (bufRead > 0) {
             int len = connection.device.inputStream.Read(stream, start, bufRead);
+            if (len == 0)
+              throw new IOException("Server closed communication device");
 
             start += len;
             bufRead -= len;
@@ -224,6 +226,11 @@ namespace InterSystems.Data.CacheClient {
         while (len > 0) 
         {
           prevLen = connection.device.inputStream.Read(ucs2, bufRead, len);
+          if (prevLen == 0)
+          {
+            connection.Close(false);
+            throw new CacheException(new CacheError("Server closed communication device"), connection);
+          }
 
           bufRead += prevLen;
           len -= prevLen;
@@ -249,7 +256,7 @@ namespace InterSystems.Data.CacheClient {
         wire.resetRead();
         while (highBit != 0) 
         {
-          if (connection.device.inputStream.Read(header, 0, 14) == 0) 
+          if (readHeaderBytes() < 14) 
           {
             throw new Exception("Server closed communication device");
           }
@@ -266,6 +273,14 @@ namespace InterSystems.Data.CacheClient {
         returnval = header[13] - 48;
       }
       return returnval;
+    }
+
+    private int readHeaderBytes()
+    {
+      int got = 0, n = 0;
+      while (got < 14 && (n = connection.device.inputStream.Read(header, got, 14 - got)) > 0)
+        got += n;
+      return got;
     }
 
     private void invalidMessageReceived()
