@@ -57,9 +57,14 @@ namespace InterSystems.Data.CacheClient.ObjBind.IO
     {
       if (buf.Length < size)
         throw new MsgIOException("the buffer is too small");
-      int read = Input.Read(buf, offset, size);
-      if (read < size) 
-        throw new UnexpectedEOFException();
+      int read = 0;
+      while (read < size)
+      {
+        int n = Input.Read(buf, offset + read, size - read);
+        if (n <= 0)
+          throw new UnexpectedEOFException();
+        read += n;
+      }
     }
 
     protected void Read(byte[] buf, int size)
