@@ -129,7 +129,7 @@ namespace InterSystems.Data.CacheClient
 				{
 					// A zero first byte means a long prefix, so the type byte is further in than
 					// with the 1 byte form.
-					off += 3;
+					off += ((m_aData[off + 1] == ITEM_PLACEHOLDER) && (m_aData[off + 2] == ITEM_PLACEHOLDER)) ? 7 : 3;
 				}
 				else
 				{
@@ -449,7 +449,7 @@ namespace InterSystems.Data.CacheClient
 					m_iLastIndex++;
 					m_len = 0;
 					isNull = true;
-					return false;
+					return true;
 				}
                     // 1 byte length format
 				else
@@ -1839,7 +1839,7 @@ namespace InterSystems.Data.CacheClient
 					// Unicode string, server or client may be Unicode or not
 					case ITEM_UNICODE: 
 	
-							if ((!parm._userSpecifiedSize) && (parm.Size > m_len))
+							if ((!parm._userSpecifiedSize) || (parm.Size >= m_len))
 							{
 								ret = grabUnicode();
 							}
@@ -3317,7 +3317,9 @@ namespace InterSystems.Data.CacheClient
 				{
 					SysList lst;
 					lst = new SysList(m_aData, m_iLastOffset - begin, begin, cnInfo);
+					lst.m_iLastOffset = lst.m_iLength;
 					lst.stuffAscii("");
+					lst.reset();
 					ret = lst;
 				}
 			}
@@ -3739,6 +3741,10 @@ namespace InterSystems.Data.CacheClient
 					else
 					{
 						j = in_Renamed.Read(m_aData, i, len);
+					}
+					if (j <= 0)
+					{
+						throw new System.IO.EndOfStreamException();
 					}
 					i = i + j;
 					len = len - j;
