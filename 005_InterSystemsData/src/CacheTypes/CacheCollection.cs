@@ -304,6 +304,12 @@ namespace InterSystems.Data.CacheTypes {
 		/// </summary>
 		public void Sync() { srvColn.Sync(); }
 
+		private void SyncIfConnected() {
+			if (srvColn.IsConnected) {
+				srvColn.Sync();
+			}
+		}
+
 		/// <summary>
 		/// Clears the client cache of the collection. Further calls to any accessor will trigger a sync with the server
 		/// </summary>
@@ -395,6 +401,7 @@ namespace InterSystems.Data.CacheTypes {
 		//---------------------------------------------------------------------
 
 		public int IndexOf(T item) {
+			SyncIfConnected();
 			return clientColn.IndexOf(item);
 		}
 
@@ -441,6 +448,7 @@ namespace InterSystems.Data.CacheTypes {
 
 		public T this[int index] {
 			get {
+				SyncIfConnected();
 				return clientColn[index];
 			}
 			set {
@@ -504,15 +512,17 @@ namespace InterSystems.Data.CacheTypes {
 		}
 
 		public bool Contains(T item) {
+			SyncIfConnected();
 			return clientColn.Contains(item);
 		}
 
 		public void CopyTo(T[] array, int arrayIndex) {
+			SyncIfConnected();
 			clientColn.CopyTo(array, arrayIndex);
 		}
 
 		public int Count {
-			get { return clientColn.Count; }
+			get { SyncIfConnected(); return clientColn.Count; }
 		}
 
 		public bool IsReadOnly {
@@ -538,6 +548,7 @@ namespace InterSystems.Data.CacheTypes {
 		//---------------------------------------------------------------------
 
 		public IEnumerator<T> GetEnumerator() {
+			SyncIfConnected();
 			return clientColn.GetEnumerator();
 		}
 
@@ -546,6 +557,7 @@ namespace InterSystems.Data.CacheTypes {
 		//---------------------------------------------------------------------
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
+			SyncIfConnected();
 			return clientColn.GetEnumerator();
 		}
 
