@@ -15,7 +15,7 @@ namespace Brinotec.Common.Mappings.Overrides
             mapping.Table("HOSPITAL_LOCATION_SOC_SERVICE");
 
             mapping.Id(x => x.Id).Column("CODE");
-            mapping.Map(x => x.Code).Column("CODE");
+            mapping.Map(x => x.Code).Column("CODE").Not.Insert().Not.Update();
             // The display name comes from MEANING, as in the other code/meaning tables.
             mapping.Map(x => x.Name).Column("MEANING");
         }
