@@ -14,7 +14,7 @@ namespace Brinotec.Common.Mappings.Overrides
             mapping.Table("INSURER");
 
             mapping.Id(x => x.Id).Column("IEN");
-            mapping.Map(x => x.Code).Column("IEN");
+            mapping.Map(x => x.Code).Column("IEN").Not.Insert().Not.Update();
             mapping.Map(x => x.Name).Column("NAME");
             // Inactive is not stored.
             mapping.IgnoreProperty(x => x.Inactive);
