@@ -63,7 +63,7 @@ namespace Brinotec.Modules.Adt.Controls.ADTBedGrid
 
         protected virtual void OnHeaderChanged(object oldValue, object newValue)
         {
-            this.Ward.Header = (newValue as ICollection);
+            this.Ward.Header = newValue;
         }
 
         /// <summary>
