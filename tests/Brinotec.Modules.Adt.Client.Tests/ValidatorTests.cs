@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Adt.Shared.Models;
 using Brinotec.Modules.Adt.Validators;
@@ -153,6 +155,32 @@ namespace Brinotec.Modules.Adt.Client.Tests
             Assert.Empty(Failed(new RoombedConfigurationBulkBedsViewModelValidator(), bulk));
             bulk.SuffixString = "AB";
             Assert.Equal(new[] { "Suffix Values should be in the format of a comma seperated list (A,B)." }, Messages(new RoombedConfigurationBulkBedsViewModelValidator(), bulk));
+        }
+
+        [Fact]
+        public void TheEarliestDatesHoldUnderADayFirstCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                var early = new DateTime(1870, 12, 31);
+                var discharge = new DischargePatientViewModel { Patient = new PatientBanner { ID = "101" }, FacilityMovementTypeId = "3", DischargeStatusId = 1, Datetime = early };
+                Assert.Equal(new[] { "Datetime.Date" }, Failed(new DischargePatientViewModelValidator(), discharge));
+                var ward = new TransferWardViewModel { Patient = new PatientBanner { ID = "101" }, WardLocationId = 102, Datetime = early };
+                Assert.Equal(new[] { "Datetime.Date" }, Failed(new TransferWardViewModelValidator(), ward));
+                var provider = new TransferProviderViewModel { Patient = new PatientBanner { ID = "101" }, AttendingPhysician = new Person { Id = "1" }, Datetime = early };
+                Assert.Equal(new[] { "Datetime.Date" }, Failed(new TransferProviderViewModelValidator(), provider));
+                var specialty = new TransferSpecialtyViewModel { Patient = new PatientBanner { ID = "101" }, AttendingPhysician = new Person { Id = "1" }, SelectedFacilityTreatingSpecialty = new FacilityTreatingSpecialty { ID = "101" }, Datetime = early };
+                Assert.Equal(new[] { "Datetime.Date" }, Failed(new TransferSpecialtyViewModelValidator(), specialty));
+                Assert.Contains("AdmissionDateTime", Failed(new PatientAdmissionDetailViewModelValidator(), new PatientAdmissionDetailViewModel { AdmissionDateTime = early.AddDays(-1) }));
+                var authorization = new WardLocationAuthorizationDateViewModel { AuthorizationDate = early, BedTypeId = "AM", NumberOfBedsAuthorized = 10 };
+                Assert.Equal(new[] { "AuthorizationDate" }, Failed(new WardLocationAuthorizationDateViewModelValidator(), authorization));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
