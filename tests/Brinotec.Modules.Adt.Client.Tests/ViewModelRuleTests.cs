@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using AutoMapper;
+using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Adt.Messages;
 using Brinotec.Modules.Adt.Shared.Models;
@@ -179,6 +181,62 @@ namespace Brinotec.Modules.Adt.Client.Tests
             vm.SetActionDate(ChartActionType.Billed, Today, null);
             Assert.Equal(Today, vm.DateBilled);
             Assert.Equal(ChartActionType.Billed, vm.ChartActions.Last().ActionType);
+        }
+
+        [Fact]
+        public void TheDashboardPieCountsNewbornsOnlyAsNewborns()
+        {
+            var vm = new AdmissionAndDischargeDashboardViewModel();
+            vm.DataQueryService = new Answers(new List<ClientModel>
+            {
+                new ClientModel { Service = new FacilityTreatingSpecialty { ID = "1", Name = "MEDICINE", Specialty = 1 }, RemainingCount = 12 },
+                new ClientModel { Service = new FacilityTreatingSpecialty { ID = "18", Name = "OBSERVATION", Specialty = 18 }, RemainingCount = 4 },
+                new ClientModel { Service = new FacilityTreatingSpecialty { ID = "7", Name = "NEWBORN", Specialty = 7 }, RemainingCount = 4 }
+            });
+
+            vm.OnDivisionChanged(null);
+
+            Assert.Equal(new double[] { 4, 12, 4 }, ((List<PieChartData>)vm.AdsPieChartData).Select(x => x.Value));
+            Assert.False(vm.IsBusy);
+        }
+
+        /// <summary>
+        /// The data service as the dashboard asks it: the one record given for a single item, no
+        /// rows for a list.
+        /// </summary>
+        private class Answers : IDataQueryService
+        {
+            private readonly object record;
+
+            public Answers(object record)
+            {
+                this.record = record;
+            }
+
+            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class
+            {
+                return Observable.Return((T)record);
+            }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, params string[] filters) where T : class
+            {
+                return Observable.Empty<T>().AsQbservable();
+            }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, string searchText = null) where T : class
+            {
+                return Observable.Empty<T>().AsQbservable();
+            }
+
+            public IObservable<XElement> GetModuleCatalog() { throw new NotSupportedException(); }
+
+            public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = "~all") { throw new NotSupportedException(); }
+
+            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+
+            public void RemoveCachedReferenceData(string resourceName) { throw new NotSupportedException(); }
+
+            public IObservable<TResult> GetData<T, TResult>(string resourceName, T searchParams) where T : class where TResult : class { throw new NotSupportedException(); }
         }
     }
 }

@@ -111,12 +111,11 @@ namespace Brinotec.Modules.Adt.ViewModels
         /// </summary>
         private void GetWardStatistics()
         {
+            this.Statistics.Clear();
             this.DataQueryService.GetDataItems<WardStatistics>("WardLocationsConfiguration", "GetWardStatistics").Buffered(500).Subscribe(
                x =>
                {
-                   // Each emitted batch clears the collection before adding, so Statistics holds
-                   // only the most recently delivered batch.
-                   this.Statistics.Clear();
+                   // Each emitted batch is appended, so Statistics holds every delivered batch.
                    this.Statistics.AddRange(x);
                }, e => { }, () =>
                {
@@ -177,11 +176,15 @@ namespace Brinotec.Modules.Adt.ViewModels
                            ServiceName = "No data found"
                        });
                    }
-               }, e => { }, () =>
+               }, e =>
+               {
+                   DoShit();
+                   this.IsBusy = false;
+               }, () =>
                {
                    // The pie is built only after the admission/discharge query completes, so it
-                   // reads the final ClientModels. IsBusy is cleared only here, so the busy state
-                   // ends when this query completes, regardless of the ward and chart-status
+                   // reads the final ClientModels. IsBusy is cleared here or on error, so the busy state
+                   // ends when this query finishes, regardless of the ward and chart-status
                    // queries.
                    DoShit();
                    this.IsBusy = false;
@@ -200,7 +203,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                    this.Statuses.Clear();
                    // Statuses are shown in ID order whatever order the service returns them in.
                    this.Statuses.AddRange(x.OrderBy(y => y.ID));
-               });
+               }, e => { });
 
         }
 
@@ -216,7 +219,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             // fractions. A null RemainingCount counts as zero.
             var obs = ClientModels.Where(x => x.Service != null && x.Service.IsObservation).Aggregate(0.00, (current, clientModel) => current + (clientModel.RemainingCount.HasValue ? clientModel.RemainingCount.Value : 0));
             var newborn = ClientModels.Where(x => x.Service != null && x.Service.Name == "NEWBORN").Aggregate(0.00, (current, clientModel) => current + (clientModel.RemainingCount.HasValue ? clientModel.RemainingCount.Value : 0));
-            var admitted = ClientModels.Where(x => x.Service != null && !x.Service.IsObservation).Aggregate(0.00, (current, clientModel) => current + (clientModel.RemainingCount.HasValue ? clientModel.RemainingCount.Value : 0));
+            var admitted = ClientModels.Where(x => x.Service != null && !x.Service.IsObservation && x.Service.Name != "NEWBORN").Aggregate(0.00, (current, clientModel) => current + (clientModel.RemainingCount.HasValue ? clientModel.RemainingCount.Value : 0));
 
             // Each slice is added only when its count is above zero, so a zero total never reaches
             // a division and yields an empty pie. Example: obs 4, admitted 12, newborn 4 give a
