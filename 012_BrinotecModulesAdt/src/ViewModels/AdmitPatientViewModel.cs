@@ -518,22 +518,21 @@ namespace Brinotec.Modules.Adt.ViewModels
 
             var ptq = DataQueryService.GetDataItems<TransferFacility>("TransferFacility", "Search", search);
 
-            // Inactivated facilities are dropped before paging. Take(10) runs before
-            // Skip(page*10), so for page 1 this takes the first 10 active results and then skips
-            // 10 of them, which yields nothing.
-            var q = ptq.Where(x => x.InactivationDate == null).Take(10);
+            // Inactivated facilities are dropped before paging. Skip(page*10) runs before
+            // Take(10), so each page yields the next 10 active results.
+            var q = ptq.Where(x => x.InactivationDate == null);
             // A page of -1 skips nothing and also takes the reset branch above, so it behaves like
             // page 0.
             if (page != -1)
                 q = q.Skip(page*10);
 
-            q.Subscribe(
+            q.Take(10).Subscribe(
                 (p) => TransferFacilities.Add(p),
                 () =>
                 {
-                    // This removes index 0, which is the placeholder only when the list was reset
-                    // on this call. On a later page it removes the first real result instead.
-                    if (TransferFacilities.Count() > 0)
+                    // Index 0 is removed only when the list was reset on this call, when it holds
+                    // the placeholder.
+                    if (page <= 0 && TransferFacilities.Count() > 0)
                         TransferFacilities.RemoveAt(0);
                 });
         }
