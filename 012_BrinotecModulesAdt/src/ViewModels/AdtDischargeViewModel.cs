@@ -194,7 +194,8 @@ namespace Brinotec.Modules.Adt.ViewModels
                 RaisePropertyChanged(() => FilterExpressions);
                 // Detach from the old view before replacing it, so late items from that view no
                 // longer run the HRN mapping.
-                DataSource.ItemLoaded -= DataSourceItemLoaded;
+                if (DataSource != null)
+                    DataSource.ItemLoaded -= DataSourceItemLoaded;
 
                 DataSource = new DataGridCollectionView<InpatientAdmission>("InpatientAdmissions/GetDischargedMovements",
                     AppContext.CurrentDivision.ID, null, PageSize, null, DefaultSortExpression, new object[] { "search" });
@@ -381,6 +382,9 @@ namespace Brinotec.Modules.Adt.ViewModels
                     // cancel.
                     ExecuteLoadCommand(new DataLoadParameters { RefreshCache = true });
                 }
+            }, ex =>
+            {
+                DataSource.IsBusy = false;
             }, () =>
             {
                 // The busy flag is cleared when the response stream completes.
