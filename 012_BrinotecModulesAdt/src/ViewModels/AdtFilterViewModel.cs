@@ -92,15 +92,20 @@ namespace Brinotec.Modules.Adt.ViewModels
 
         private void LoadWards()
         {
-            // Results arrive in batches of up to 500. Each batch replaces the ward list, so after
-            // several batches the list holds only the last one. WardsLoadedCommand runs once,
+            // Results arrive in batches of up to 500. The first batch replaces the ward list and
+            // later batches are appended to it. WardsLoadedCommand runs once,
             // after the stream completes.
+            var isFirstBatch = true;
             DataQueryService.GetDataItems<Ward>("Wards", "Search", "~all")
                 .Buffered(500)
                 .Subscribe(
                     wList =>
                     {
-                        State.Wards.Clear();
+                        if (isFirstBatch)
+                        {
+                            State.Wards.Clear();
+                            isFirstBatch = false;
+                        }
                         State.Wards.AddRange(wList.OrderBy(x => x.Name));
                     },
                     () =>
