@@ -200,6 +200,19 @@ namespace Brinotec.Modules.Adt.Client.Tests
             Assert.False(vm.IsBusy);
         }
 
+        [Fact]
+        public void PickingAnIncompleteChartLetsItsDetailOpen()
+        {
+            var vm = new AdtIncompleteChartViewModel();
+            var asked = 0;
+            vm.ViewIncompleteChartDetailCommand.CanExecuteChanged += (s, e) => asked++;
+            Assert.False(vm.ViewIncompleteChartDetailCommand.CanExecute(null));
+
+            vm.SelectedIncompleteChart = new IncompleteChart { ID = 1000, Patient = new Patient { ID = "101" } };
+            Assert.Equal(1, asked);
+            Assert.True(vm.ViewIncompleteChartDetailCommand.CanExecute(null));
+        }
+
         /// <summary>
         /// The data service as the dashboard asks it: the one record given for a single item, no
         /// rows for a list.

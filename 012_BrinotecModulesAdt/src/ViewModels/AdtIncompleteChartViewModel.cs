@@ -68,6 +68,7 @@ namespace Brinotec.Modules.Adt.ViewModels
 			{
 				selectedIncompleteChart = value;
 				RaisePropertyChanged(() => SelectedIncompleteChart);
+				((DelegateCommand)ViewIncompleteChartDetailCommand).RaiseCanExecuteChanged();
 			}
 		}
 
