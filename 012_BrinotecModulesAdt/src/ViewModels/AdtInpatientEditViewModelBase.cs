@@ -92,9 +92,12 @@ namespace Brinotec.Modules.Adt.ViewModels
                     // InpatientAdmission has been set.
                     InpatientAdmissionChangedCommand.Execute(InpatientAdmission);
 
+                }, ex =>
+                {
+                    IsBusy = false;
                 }, () =>
                 {
-                    // IsBusy is cleared only on completion; if the query errors it stays true.
+                    // IsBusy is cleared on completion or on error.
                     IsBusy = false;
                 });
         }
