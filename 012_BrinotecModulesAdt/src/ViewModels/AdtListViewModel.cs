@@ -157,7 +157,8 @@ namespace Brinotec.Modules.Adt.ViewModels
                 RaisePropertyChanged(() => FilterExpressions);
                 // Removing a new delegate instance works because delegate equality compares target
                 // and method, not the instance.
-                DataSource.ItemLoaded -= new ItemLoadedEventHandler(DataSourceItemLoaded);
+                if (DataSource != null)
+                    DataSource.ItemLoaded -= new ItemLoadedEventHandler(DataSourceItemLoaded);
                 DataSource = new DataGridCollectionView<CurrentInpatientAdmission>("CurrentInpatientAdmission", AppContext.CurrentDivision.ID, null, this.PageSize, null, this.DefaultSortExpression);
                 DataSource.ItemLoaded += new ItemLoadedEventHandler(DataSourceItemLoaded);
 
