@@ -586,6 +586,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             {
                 selectedDaySurgeryClinic = value;
                 RaisePropertyChanged(() => SelectedDaySurgeryClinic);
+                DaySurgeryHospitalLocationId = value == null ? null : value.ID;
             }
         }
 
