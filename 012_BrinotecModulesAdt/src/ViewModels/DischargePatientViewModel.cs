@@ -314,14 +314,14 @@ namespace Brinotec.Modules.Adt.ViewModels
             // once instead of once per item.
             var temp = new List<TransferFacility>();
             var q = DataQueryService.GetDataItems<TransferFacility>("TransferFacility", "Search", searchText)
-                .Where(x => x.InactivationDate == null)
-                .Take(10);
+                .Where(x => x.InactivationDate == null);
 
             // A page number of -1 means no paging. For example, page 2 skips 2 × 10 = 20 items.
             if (pageNumber != -1)
             {
                 q = q.Skip(pageNumber * 10);
             }
+            q = q.Take(10);
 
             q.Subscribe(p => temp.Add(p), () =>
             {
