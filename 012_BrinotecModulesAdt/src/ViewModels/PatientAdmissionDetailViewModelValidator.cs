@@ -18,7 +18,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                 .WithMessage(ValidationResources.RequiredField)
                 .NotEmpty()
                 .WithMessage(ValidationResources.RequiredField)
-                .GreaterThanOrEqualTo(DateTime.Parse("12/31/1870"))
+                .GreaterThanOrEqualTo(new DateTime(1870, 12, 31))
                 .WithMessage(ValidationResources.DateRangeLessToday, "Admission Date", "12/31/1870")
                 .LessThan(DateTime.Today.AddDays(1))
                 .WithMessage(ValidationResources.DateRangeLessToday, "Admission Date", "12/31/1870")
