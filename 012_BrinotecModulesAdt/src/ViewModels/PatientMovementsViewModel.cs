@@ -241,7 +241,7 @@ namespace Brinotec.Modules.Adt.ViewModels
         }
 
         /// <summary>
-        /// This path checks the selection but not WardLocation, unlike the detail command.
+        /// This path checks the selection, and WardId falls back to "-1" as in the detail command.
         /// </summary>
         private void OnDoubleClick()
         {
@@ -253,7 +253,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                 new UriQuery
                     {
                         {"InpatientAdmissionId", SelectedAdmission.ID.ToString()},
-                        {"WardId", SelectedAdmission.WardLocation.ID.ToString()}
+                        {"WardId", SelectedAdmission.WardLocation != null? SelectedAdmission.WardLocation.ID.ToString(): "-1"}
                     };
 
             this.PatientWorkspaceService.OpenPatientUseCase(patientId, "PatientAdmissionDetailView", queryParameters);
