@@ -58,8 +58,10 @@ namespace Brinotec.Modules.Adt.ViewModels
             if (this.InactivationRecord == null)
             {
                 // Only a return date of exactly today is matched; if none exists this is null and
-                // the next line throws.
+                // no warning is shown here.
                 var futureReactivation = bed.OutOfServiceDates.FirstOrDefault(x => x.ReturnToServiceDate.HasValue && x.ReturnToServiceDate.Value.Date == DateTime.Today);
+                if (futureReactivation == null)
+                    return;
                 bedSetToReturnOn = futureReactivation.ReturnToServiceDate.Value;
                 // The warning shows as soon as the dialog opens, before any user action.
                 ConfirmationRequest.Raise(new Confirmation{Title = "Reactivate Bed", Content = "This bed is set to be reactivated after " + bedSetToReturnOn.Date.ToShortDateString()});
