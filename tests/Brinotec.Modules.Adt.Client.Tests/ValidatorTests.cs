@@ -158,6 +158,13 @@ namespace Brinotec.Modules.Adt.Client.Tests
         }
 
         [Fact]
+        public void BulkBedsTakeASingleSuffix()
+        {
+            var bulk = new RoombedConfigurationBulkBedsViewModel { RoomNumberStart = 1, RoomNumberEnd = 2, DescriptionId = "1", SuffixString = "A" };
+            Assert.Empty(Failed(new RoombedConfigurationBulkBedsViewModelValidator(), bulk));
+        }
+
+        [Fact]
         public void TheEarliestDatesHoldUnderADayFirstCulture()
         {
             var culture = Thread.CurrentThread.CurrentCulture;

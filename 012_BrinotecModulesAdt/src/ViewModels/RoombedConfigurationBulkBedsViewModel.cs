@@ -17,7 +17,7 @@ namespace Brinotec.Modules.Adt.ViewModels
         /// The bulk validator only applies this pattern when SuffixString has non-whitespace
         /// content, so an empty suffix list never reaches it.
         /// </summary>
-        public const string CharacterSequenceRegex = @"^([0-9a-zA-Z][,][\s]?)[^\-]$*";
+        public const string CharacterSequenceRegex = @"^[0-9a-zA-Z]([,][\s]?[0-9a-zA-Z])*$";
 
         private List<ReferenceData> descriptionList;
         private List<RoomBed> roomBedList;
