@@ -237,6 +237,8 @@ namespace Brinotec.Modules.Adt.ViewModels
             {
                 this.currentlyOutOfService = value;
                 this.RaisePropertyChanged(() => this.CurrentlyOutOfService);
+                this.InactivateBedCommand.RaiseCanExecuteChanged();
+                this.ReactivateBedCommand.RaiseCanExecuteChanged();
             }
         }
         private bool currentlyOutOfService;
@@ -741,6 +743,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                 if (IsNewRoomBed)
                 {
                     var req = new CreateRoomBed();
+                    this.WardsWhichCanAssign.Clear();
 
                     // The ID lists must be filled before Mapper.Map, because the mapping reads
                     // this view model's public properties, including WardsWhichCanAssign, into the
@@ -757,6 +760,8 @@ namespace Brinotec.Modules.Adt.ViewModels
                 else
                 {
                     var req = new ChangeRoomBed();
+                    WardsWhichCanAssign.Clear();
+                    RemovedWardsWhichCanAssign.Clear();
 
                     foreach (WardsWhichCanAssign ward in CrudManager.AddedModels)
                     {
