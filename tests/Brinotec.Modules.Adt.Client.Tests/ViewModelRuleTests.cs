@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -9,6 +10,7 @@ using Brinotec.Common.Models;
 using Brinotec.Modules.Adt.Messages;
 using Brinotec.Modules.Adt.Shared.Models;
 using Brinotec.Modules.Adt.ViewModels;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Xunit;
 
 namespace Brinotec.Modules.Adt.Client.Tests
@@ -211,6 +213,31 @@ namespace Brinotec.Modules.Adt.Client.Tests
             vm.SelectedIncompleteChart = new IncompleteChart { ID = 1000, Patient = new Patient { ID = "101" } };
             Assert.Equal(1, asked);
             Assert.True(vm.ViewIncompleteChartDetailCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void ABedRemovedFromAWardAndAddedBackStaysOnIt()
+        {
+            var parent = new WardConfigurationEditViewModel();
+            parent.ConfirmationRequest.Raised += (s, e) =>
+            {
+                ((Confirmation)e.Context).Confirmed = true;
+                e.Callback();
+            };
+            var beds = parent.RoombedConfiguration;
+            beds.Parent = parent;
+            var bed = new RoomBed { ID = 104, Name = "D101-A" };
+            beds.RoomBedsList = new ObservableCollection<RoomBed> { bed };
+
+            beds.SelectedRoomBed = bed;
+            beds.RemoveBedFromWardCommand.Execute(null);
+            Assert.Equal(new long[] { 104 }, beds.GetRemovedRoomBeds().Select(x => x.ID));
+
+            beds.AddBedToWardCommand.Execute(null);
+            beds.SelectedAddBed = new RoomBed { ID = 104, Name = "D101-A" };
+            beds.SaveBedToWardCommand.Execute(null);
+            Assert.Empty(beds.GetRemovedRoomBeds());
+            Assert.Equal(new long[] { 104 }, beds.RoomBedsList.Select(x => x.ID));
         }
 
         /// <summary>

@@ -153,6 +153,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                 selectedAddBed = value;
                 RaisePropertyChanged(() => SelectedAddBed);
                 Validate();
+                ((DelegateCommand)SaveBedToWardCommand).RaiseCanExecuteChanged();
             }
         }
 
@@ -230,6 +231,12 @@ namespace Brinotec.Modules.Adt.ViewModels
 
             // Duplicates are judged by ID, so a bed already pending or listed with the same ID is
             // not added again. Validation reruns only when the list grows.
+            var pendingRemoval = CrudManager.RemovedModels.FirstOrDefault(x => x.ID == SelectedAddBed.ID);
+            if (pendingRemoval != null)
+            {
+                CrudManager.RemovedModels.Remove(pendingRemoval);
+            }
+
             if (!CrudManager.AddedModels.Any(x => x.ID == SelectedAddBed.ID))
             {
                 CrudManager.AddedModels.Add(SelectedAddBed);
