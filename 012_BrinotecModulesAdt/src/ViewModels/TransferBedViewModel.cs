@@ -57,9 +57,10 @@ namespace Brinotec.Modules.Adt.ViewModels
             // receives.
             this.DataQueryService.GetDataItems<RoomBed>("AvailableBeds", wardLocationId).Buffered(500).Subscribe(xList =>
             {
-                // Both this and the admission callback change RoomBeds. The filter can run before
-                // all beds arrive, so beds added later are not checked against the ward.
-                this.RoomBeds.AddRange(xList);
+                // Both this and the admission callback change RoomBeds. Beds that arrive after the
+                // admission is known are checked against its ward here.
+                var admission = this.InpatientAdmission;
+                this.RoomBeds.AddRange(admission == null ? xList : xList.Where(x => x.Wards.Any(y => y.ID == admission.CurrentWardLocation.ID)).ToList());
                 
             }, () =>
             {
