@@ -177,13 +177,12 @@ namespace Brinotec.Modules.Adt.ViewModels
                 // Only the first response in the batch decides success or failure.
                 if (resp[0].ResponseType == Common.Messages.ResponseType.Success)
                 {
-                    // The event carries the admission's location as held at the time of the
-                    // response; a missing current bed is sent as 0.
+                    // The event carries the ward and bed chosen in this dialog.
                     var payload = new Events.InpatientStatusChanged()
                     {
                         PatientId = this.Patient.ID,
-                        WardLocationId = this.InpatientAdmission.CurrentWardLocation.ID,
-                        RoomBedId = this.InpatientAdmission.CurrentRoomBed != null ? this.InpatientAdmission.CurrentRoomBed.ID : 0,
+                        WardLocationId = this.WardLocationId,
+                        RoomBedId = this.RoomBedId,
                         AdmissionId = this.InpatientAdmission.ID,
                         IsInpatient = true
                     };
