@@ -270,9 +270,9 @@ namespace Brinotec.Modules.Adt.ViewModels
         /// </summary>
         private void OnDelayedTextChangeCommand(string text)
         {
-            // Empty or whitespace-only input becomes "all"; any other input is trimmed and
+            // Empty or whitespace-only input becomes "~all"; any other input is trimmed and
             // upper-cased, so "  ward a " becomes "WARD A".
-            this.SearchText = string.IsNullOrWhiteSpace(text) ? "all" : text.Trim().ToUpper();
+            this.SearchText = string.IsNullOrWhiteSpace(text) ? "~all" : text.Trim().ToUpper();
             // The normalised text is stored in encoded form, and OnWardConfigurationChanged passes
             // this same stored value back to Refresh, so both refresh paths send the encoded text.
             this.SearchText = DataEncoder.EncodeParameter(this.SearchText);
