@@ -141,7 +141,7 @@ namespace Brinotec.Modules.Adt.ViewModels
             // Dates up to and including today are accepted, because the upper bound is midnight
             // tomorrow. With today 10 March, 10 March 23:59 passes and 11 March 00:00 fails.
             // NotEmpty also rejects the default DateTime.
-            RuleFor(x => x.AuthorizationDate).NotEmpty().WithMessage(ValidationResources.RequiredField).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(DateTime.Parse("12/31/1870")).WithMessage(ValidationResources.ValueLaterThan).LessThan(DateTime.Today.AddDays(1)).WithMessage(ValidationResources.ValueEarlierThan).WithName("Authorization Date");
+            RuleFor(x => x.AuthorizationDate).NotEmpty().WithMessage(ValidationResources.RequiredField).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(new DateTime(1870, 12, 31)).WithMessage(ValidationResources.ValueLaterThan).LessThan(DateTime.Today.AddDays(1)).WithMessage(ValidationResources.ValueEarlierThan).WithName("Authorization Date");
             // Accepts 0 to 99 inclusive; 100 fails.
             RuleFor(x => x.NumberOfBedsAuthorized).GreaterThanOrEqualTo(0).WithMessage(ValidationResources.ValueGreaterThanOrEqualTo).LessThan(100).WithMessage(ValidationResources.ValueLessThan).WithName("Number of Beds");
             // NotEmpty rejects null, empty and whitespace ids.
