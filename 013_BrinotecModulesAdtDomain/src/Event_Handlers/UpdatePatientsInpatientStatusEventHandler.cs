@@ -73,7 +73,7 @@ namespace Brinotec.Modules.Adt.Domain.Event_Handlers
             // matching field.
             if (args.IsAdmission)
             {
-                var patientTransfer = args.PatientTransferId != 0 ? repository.LoadById<PatientTransferEntity>(args.PatientAdmissionId) : null;
+                var patientTransfer = args.PatientTransferId != 0 ? repository.LoadById<PatientTransferEntity>(args.PatientTransferId) : null;
                 patient.UpdateCurrentMovement(patientTransfer);
                 patient.UpdateCurrentRoom(roomBed);
                 patient.UpdateCondition(condition);
