@@ -81,6 +81,20 @@ namespace Brinotec.Modules.Adt.Tests
         }
 
         [Fact]
+        public void A_second_authorization_date_of_the_same_day_replies_with_its_own_id()
+        {
+            var ward = NewWard( 1 );
+            var day = new DateTime( 2020, 1, 1 );
+            var first = SendOk( new AddAuthorizationDateToWard { MessageId = "first", WardLocationId = ward.Id, DateOfAuthorization = day, BedTypeId = "A", NumberOfBeds = 6 } );
+
+            var second = SendOk( new AddAuthorizationDateToWard { MessageId = "second", WardLocationId = ward.Id, DateOfAuthorization = day, BedTypeId = "P", NumberOfBeds = 8 } );
+
+            Assert.NotEqual( first, second );
+            var dates = Get( "WardBeds/" + ward.Id )["WardDefinition"]["AuthorizationDates"];
+            Assert.Equal( 8, (int) dates.Single( x => (string) x["ID"] == second )["NumberOfBeds"] );
+        }
+
+        [Fact]
         public void Inpatient_ward_parameters_are_created_and_changed_for_a_ward()
         {
             var ward = NewWard( 0 );

@@ -46,18 +46,18 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
                       ? null
                       : repository.GetById<AuthorizationDateBedType>(message.BedTypeId);
 
-      wardDef.WardDefinition.AuthorizationDates.Add(new AuthorizationDateEntity()
+      var newEntry = new AuthorizationDateEntity()
                                                     {
                                                       BedType = bedType,
                                                       DateOfAuthorization = message.DateOfAuthorization,
                                                       NumberOfBeds = message.NumberOfBeds,
                                                       GarralinWardDefinition = ihsward
-                                                    });
+                                                    };
+      wardDef.WardDefinition.AuthorizationDates.Add(newEntry);
       repository.SaveChanges(wardDef);
 
-      // The new entry is found again by date after saving, so its id is filled in. If an earlier
-      // entry has the same date, that entry's id may be returned instead.
-      var createdEntity = wardDef.WardDefinition.AuthorizationDates.FirstOrDefault(x => x.DateOfAuthorization == message.DateOfAuthorization);
+      // Saving the ward definition fills in the new entry's id.
+      var createdEntity = newEntry;
 
 
       bus.Reply(new MessageResponse(message.MessageId, createdEntity.Id, ResponseType.Success ));
