@@ -142,6 +142,28 @@ namespace Brinotec.Modules.Adt.Tests
         }
 
         [Fact]
+        public void ChangePatientAdmission_with_no_provider_or_specialty_chosen_keeps_those_of_the_admission()
+        {
+            var ward = NewWard();
+            var patient = NewPatient();
+            var day = UniqueDay();
+            var admission = Admit( patient, ward, 0, day.AddHours( 9 ) );
+
+            SendOk( new ChangePatientAdmission
+            {
+                MessageId = "edit", AdmissionId = long.Parse( admission ), PatientId = patient, AdmissionDateTime = day.AddHours( 9 ), TransactionType = "1",
+                FacilityMovementTypeId = DirectAdmission, WardLocationId = long.Parse( ward.Id ), RoomBedId = ward.Beds[0], ShortDiagnosis = "FEVER", Diagnosis = "FEVER RESOLVED",
+                AdmissionTypeUb04Id = "1", AdmissionSourceUb04Id = "7"
+            } );
+
+            var current = Get( "CurrentInpatientAdmission/" + admission );
+            Assert.Equal( "FEVER RESOLVED", (string) current["Diagnosis"] );
+            Assert.Equal( Provider, (string) current["AdmittingProviderOnAdmission"]["Id"] );
+            Assert.Equal( Provider, (string) current["CurrentAttendingPhysician"]["Id"] );
+            Assert.Equal( Specialty, (string) current["CurrentFacilityTreatingSpecialty"]["ID"] );
+        }
+
+        [Fact]
         public void An_occupied_bed_refuses_the_admission_and_rolls_the_batch_back()
         {
             var ward = NewWard();

@@ -48,8 +48,8 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
       patientContextService.SetPatientContext(unitOfWork, message.PatientId);
       // The stored movement supplies the admission ID passed to the service.
       var admission = repository.GetById<PatientMovement>(message.AdmissionId.ToString());
-      // When FacilityTreatingSpecialtyId is empty, specialty stays null, and specialty.ID below
-      // then throws. In effect the specialty is required, and the same holds for the admitting
+      // When FacilityTreatingSpecialtyId is empty, specialty stays null, and no specialty ID is
+      // passed below. The same holds for the admitting
       // provider and the attending physician.
       var specialty = string.IsNullOrEmpty(message.FacilityTreatingSpecialtyId) ? null : repository.GetById<FacilityTreatingSpecialty>(message.FacilityTreatingSpecialtyId);
       FacilityMovementType encounterType=null ;
@@ -71,7 +71,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
       string excludeFromDirectory = message.ExcludeFromDirectory ? "1" : "0";
       var admissionId = adtVisitService.UpdateMovement(message.PatientId, admission.ID, message.Diagnosis, message.AdmissionDateTime, message.AdmissionSourceUb04Id, message.AdmissionTypeUb04Id,
                                                      message.WardLocationId.ToString(),
-                                                     message.RoomBedId.ToString(), specialty.ID, referringPhysicianId.Id, message.ReferringProvider, attendingPhysician.Id,
+                                                     message.RoomBedId.ToString(), specialty != null ? specialty.ID : null, referringPhysicianId != null ? referringPhysicianId.Id : null, message.ReferringProvider, attendingPhysician != null ? attendingPhysician.Id : null,
                                                      excludeFromDirectory, message.ShortDiagnosis, 
                                                      message.FacilityMovementTypeId.ToString(), userId, context.Facility);
 
