@@ -34,11 +34,11 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
 
             Person person = context.User.HasValue ? this.repository.GetById<Person>(context.User.Value.ToString(CultureInfo.InvariantCulture)) : null;
             Facility facility = context.Facility != null ? this.repository.GetById<Facility>(context.Facility.ToString(CultureInfo.InvariantCulture)) : null;
-            // With no current user nothing is done and no reply is sent. facility.Id is read below
-            // even when no facility was loaded.
+            // With no current user nothing is done and no reply is sent. When no facility was
+            // loaded, no facility id is passed.
             if (person != null)
             {
-                var response = this.visitService.DischargeMovement(message.PatientId, message.DischargeDateTime, message.DischargeStatusId, message.FacilityMovementTypeId,message.TransferFacilityId, person.Id, facility.Id, message.AdmissionId.ToString(), message.IsReAdmit);
+                var response = this.visitService.DischargeMovement(message.PatientId, message.DischargeDateTime, message.DischargeStatusId, message.FacilityMovementTypeId,message.TransferFacilityId, person.Id, facility != null ? facility.Id : null, message.AdmissionId.ToString(), message.IsReAdmit);
                 // The service returns either a plain result or a '^'-separated string. When there
                 // are two or more parts, the second part is taken as the failure text.
                 var responseMessage = response.Split('^');
