@@ -7,6 +7,7 @@ using Brinotec.Modules.Adt.Services;
 using Brinotec.Modules.Adt.Shared.Models;
 using Brinotec.Common.Models;
 using Brinotec.Infrastructure.Service;
+using IUnitOfWork = Brinotec.Infrastructure.Core.IUnitOfWork;
 
 namespace Brinotec.Modules.Adt.Domain.MessageHandlers
 {
