@@ -111,10 +111,6 @@ namespace Brinotec.Modules.Adt.Mappings.Overrides
             .Column("ADMISSION_TYPEUB04")
             .NotFound.Ignore();
 
-            mapper.References(x => x.EnteredBy)
-            .Column("ENTERED_BY")
-            .NotFound.Ignore();
-
             // These properties have no column on this row, so they are excluded to keep
             // automapping from expecting one.
             mapper.IgnoreProperty(x => x.CurrentAttendingPhysician);
