@@ -87,8 +87,6 @@ namespace Brinotec.Modules.Adt.Mappings.Overrides
             mapper.References(x => x.PtfPurgeStatus).Column("PTF_PURGE_STATUS").NotFound.Ignore();
             mapper.References(x => x.Disposition).Column("DISPOSITION").NotFound.Ignore();
             mapper.References(x => x.AdmissionType).Column("ADMISSION_TYPEUB04").NotFound.Ignore();
-
-            mapper.References(x => x.EnteredBy).Column("ENTERED_BY").NotFound.Ignore();
         }
     }
 }
