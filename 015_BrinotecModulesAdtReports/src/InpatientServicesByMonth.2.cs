@@ -36,12 +36,12 @@ namespace Brinotec.Modules.Adt.Reports
                   // spliced into the SQL text.
                   var con = unit.StartSessionWithSessionVariables(facilityId);
                   StringBuilder sb = new StringBuilder();
-                  // TOC is the occupancy percent: SDays divided by the DateDiff day span, divided
-                  // by SBeds, times 100. For example, SDays 600, span 29 and SBeds 25 give 600 /
+                  // TOC is the occupancy percent: SDays divided by the DateDiff day span plus one,
+                  // divided by SBeds, times 100. For example, SDays 600, 29 days and SBeds 25 give 600 /
                   // 29 = 20.69, then / 25 * 100 = 82.76. A bed total of 0 is replaced by 1 so the
                   // query does not fail on division by zero.
-                  sb.Append("select round(nvl((SDays/DateDiff('d', '"+fromDate.ToString("yyyy-MM-dd")+"','"+
-                        toDate.ToString("yyyy-MM-dd")+"') / case SBeds when 0 then 1 when null then 1 else SBeds end) * 100,0),2) TOC, SDays, AADays ADays,");
+                  sb.Append("select round(nvl((SDays/(DateDiff('d', '"+fromDate.ToString("yyyy-MM-dd")+"','"+
+                        toDate.ToString("yyyy-MM-dd")+"') + 1) / case SBeds when 0 then 1 when null then 1 else SBeds end) * 100,0),2) TOC, SDays, AADays ADays,");
                   sb.Append("PPDays PDays,NNDays NDays,ICU,PCU,Discharged, Total_los, "); 
 
                   // The average length of stay divides bed days by deaths plus discharges for the
@@ -53,13 +53,13 @@ namespace Brinotec.Modules.Adt.Reports
                       "round(NDays/case NDeathDsch when 0 then 1 when null then 1 else NDeathDsch end ,2) NLOSA, ");
                   
                   // Average daily patient load is bed days divided by the DateDiff span between
-                  // the first and last day. For a 30-day month that span is 29, not 30.
-                  sb.Append("round((ODays + ADays)/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" +
-                        toDate.ToString("yyyy-MM-dd") + "') ,2) AADPL, ");
-                  sb.Append("round(PDays/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" +
-                        toDate.ToString("yyyy-MM-dd") + "') ,2) PADPL, ");
-                  sb.Append("round((ODays + NDays)/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" +
-                        toDate.ToString("yyyy-MM-dd") + "') ,2) NADPL");
+                  // the first and last day plus one, which is the number of days in the month.
+                  sb.Append("round((ODays + ADays)/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" +
+                        toDate.ToString("yyyy-MM-dd") + "') + 1) ,2) AADPL, ");
+                  sb.Append("round(PDays/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" +
+                        toDate.ToString("yyyy-MM-dd") + "') + 1) ,2) PADPL, ");
+                  sb.Append("round((ODays + NDays)/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" +
+                        toDate.ToString("yyyy-MM-dd") + "') + 1) ,2) NADPL");
 
                   // Every item below is a scalar subquery, so this derived table has exactly one
                   // row, and the outer select reads its columns by alias.
