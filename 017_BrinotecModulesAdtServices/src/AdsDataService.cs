@@ -39,7 +39,7 @@ namespace Brinotec.Modules.Adt.Services
                         // containing "observation" or "newborn" in any case is excluded. A row
                         // counts as observation here if either its current or its previous
                         // specialty matches.
-                        if (!a.CurrentFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION") && !a.CurrentFacilityTreatingSpecialty.Name.ToUpper().Contains("NEWBORN") && !a.PreviousFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION"))
+                        if (!a.CurrentFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION") && !a.CurrentFacilityTreatingSpecialty.Name.ToUpper().Contains("NEWBORN") && (a.PreviousFacilityTreatingSpecialty == null || !a.PreviousFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION")))
                         {
                             ms10.Add(new AdsData
                             {
@@ -76,7 +76,7 @@ namespace Brinotec.Modules.Adt.Services
                         // This is the complement of the observation part of case 1's filter on the
                         // same query. A row with an observation current or previous specialty
                         // lands here and not in case 1.
-                        if (a.CurrentFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION") || a.PreviousFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION"))
+                        if (a.CurrentFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION") || (a.PreviousFacilityTreatingSpecialty != null && a.PreviousFacilityTreatingSpecialty.Name.ToUpper().Contains("OBSERVATION")))
                         {
                             ms10.Add(new AdsData
                             {
