@@ -26,16 +26,16 @@ namespace Brinotec.Modules.Adt.Services
         /// </summary>
         public List<ReportAdsTotalsModel> GetAdsStats(DateTime id, long institutionId)
         {
-            //for reporting purposes, shift start time by 1 second
-            var start = id.AddSeconds(1);
-            // With id at midnight, start is 00:00:01 and end is 23:59:59 of the same day, so
+            //for reporting purposes, the day starts exactly at id
+            var start = id;
+            // With id at midnight, start is 00:00:00 and end is 23:59:59 of the same day, so
             // previousEnd is 23:59:59 of the day before.
             var end = id.AddDays(1).AddSeconds(-1);
             var previousEnd = end.AddDays(-1);
 
-            // Patients carried over from the prior day: the movement is dated no later than
-            // previousEnd and is either still open or has a discharge time on or after start.
-            var previous = repository.Query<AdsMovement>().Where(x => x.WardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "1" && x.Datetime <= previousEnd && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= start))).ToList();
+            // Patients carried over from the prior day: the movement is dated before start
+            // and is either still open or has a discharge time on or after start.
+            var previous = repository.Query<AdsMovement>().Where(x => x.WardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "1" && x.Datetime < start && (x.DischargeCheckOutMovement == null || (x.DischargeDateTime.HasValue && x.DischargeDateTime >= start))).ToList();
             var admission = repository.Query<AdsMovement>().Where(x => x.WardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "1" && x.Datetime >= start && x.Datetime <= end).ToList();
             var discharge = repository.Query<AdsMovement>().Where(x => x.CurrentWardLocation.Division.Institution.ID == institutionId && x.Transaction.Id == "3" && x.Datetime >= start && x.Datetime <= end).ToList();
             // A transfer is kept only when it has a current treating specialty and its check-in
