@@ -118,7 +118,7 @@ namespace Brinotec.Modules.Adt.Shared.Models
                 {
                     return null;
                 }
-                return inpatientMovement.PrimaryPhysician;
+                return inpatientMovement.AttendingPhysician;
             }
             set
             {
