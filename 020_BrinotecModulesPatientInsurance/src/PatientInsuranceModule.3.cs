@@ -105,7 +105,7 @@ namespace Brinotec.Modules.PatientInsurance
 
             AutoMapper.Mapper.CreateMap<MspShortSurveyViewModel, MspSurvey>()
                 .ForMember(d => d.ID, opt => opt.MapFrom(src => src.PatientInsuranceId))
-                .ForMember(d => d.GuarantorPerson, opt => opt.MapFrom(src => src.IsSameSubscriberIndicator ? src.Subscriber : src.Guarantor))
+                .ForMember(d => d.GuarantorPerson, opt => opt.MapFrom(src => src.IsSameSubscriberIndicator == true ? src.Subscriber : src.Guarantor))
                 .ForMember(d => d.CurrentEmployerAddress1, opt => opt.MapFrom(src => src.NumberOfMembersInfoCurrentEmployer != null ? src.NumberOfMembersInfoCurrentEmployer.Address1 : null))
                 .ForMember(d => d.CurrentEmployerAddress2, opt => opt.MapFrom(src => src.NumberOfMembersInfoCurrentEmployer != null ? src.NumberOfMembersInfoCurrentEmployer.Address2 : null))
                 .ForMember(d => d.CurrentEmployerCity, opt => opt.MapFrom(src => src.NumberOfMembersInfoCurrentEmployer != null ? src.NumberOfMembersInfoCurrentEmployer.City : null))
@@ -296,7 +296,7 @@ namespace Brinotec.Modules.PatientInsurance
             // A zero ID is cleared to null when an eligibility is copied onto itself, which keeps
             // a new record keyless until it is stored.
             AutoMapper.Mapper.CreateMap<MedicaidEligible, MedicaidEligible>()
-                .ForMember(d => d.ID, opt => opt.MapFrom(src => src.ID == 0 ? null : src.ID));
+                .ForMember(d => d.ID, opt => opt.MapFrom(src => src.ID == 0 ? (long?)null : src.ID));
 
             // This is the non-nullable counterpart of the map above. Null and 0 both give 0.
             AutoMapper.Mapper.CreateMap<MedicaidEligible, long>().ConvertUsing(items => items == null
@@ -306,8 +306,8 @@ namespace Brinotec.Modules.PatientInsurance
                 .ForMember(d => d.MedicaidEligibility, opt => opt.Ignore());
 
             AutoMapper.Mapper.CreateMap<MedicaidEditViewModel, MedicaidEligible>()
-                 .ForMember(d => d.ID, opt => opt.MapFrom(src => src.MedicaidEligibility == null ? null : src.MedicaidEligibility.ID))
-                 .ForMember(d => d.ID, opt => opt.MapFrom(src => src.MedicaidEligibility == null ? null : src.MedicaidEligibility.ID));
+                 .ForMember(d => d.ID, opt => opt.MapFrom(src => src.MedicaidEligibility == null ? (long?)null : src.MedicaidEligibility.ID))
+                 .ForMember(d => d.ID, opt => opt.MapFrom(src => src.MedicaidEligibility == null ? (long?)null : src.MedicaidEligibility.ID));
 
             AutoMapper.Mapper.CreateMap<MedicaidEditViewModel, MedicaidEditViewModel>()
                 .ForMember(d => d.PatientInsuranceId, opt => opt.MapFrom(src => src.PatientInsuranceId))
@@ -379,7 +379,7 @@ namespace Brinotec.Modules.PatientInsurance
                 .ConvertUsing(items => items == null ? null : items.PrivateInsurer == null ? null : items.PrivateInsurer.Label);
 
             AutoMapper.Mapper.CreateMap<PatientPrivateInsurer, string>()
-                .ConvertUsing(items => items == null ? null : items.PrivateInsurer == null ? null : items.PrivateInsurer.Code);
+                .ConvertUsing(items => items == null ? null : items.PrivateInsurer == null ? null : items.PrivateInsurer.Label);
 
             AutoMapper.Mapper.CreateMap<PatientPrivateInsurer, long?>()
                 .ConvertUsing(items => items == null ? null : items.PrivateInsurerId);
@@ -425,7 +425,7 @@ namespace Brinotec.Modules.PatientInsurance
             .ConvertUsing(items => items == null ? null : items.IsOnlinePaymentEnabled == null ? null : new Brinotec.Common.Models.Insurer { IsOnlinePaymentEnabled = (bool)items.IsOnlinePaymentEnabled });
 
             AutoMapper.Mapper.CreateMap<InsuranceMaintenanceItemEditViewModel, Insurer>()
-                .ConvertUsing(items => items == null ? null : items.IsPasEnabled == null ? null : new Brinotec.Common.Models.Insurer { IsPasEnabled = (bool)items.IsPasEnabled });
+                .ConvertUsing(items => items == null ? null : items.Code == null ? null : new Brinotec.Common.Models.Insurer { Code = items.Code, IsEhrEnabled = items.IsEhrEnabled == true, IsOnlineEligibilityEnabled = items.IsOnlineEligibilityEnabled == true, IsOnlinePaymentEnabled = items.IsOnlinePaymentEnabled == true, IsPasEnabled = items.IsPasEnabled == true });
 
             AutoMapper.Mapper.CreateMap<InsurancePopupEditViewModel, Insurer>()
                 .ConvertUsing(items => items == null ? null : items.Code == null ? null : new Brinotec.Common.Models.Insurer { Code = items.Code });
@@ -473,7 +473,7 @@ namespace Brinotec.Modules.PatientInsurance
             .ConvertUsing(items => items == null ? null : items.IsOnlinePaymentEnabled == null ? null : new Brinotec.Common.Models.Insurer { IsOnlinePaymentEnabled = (bool)items.IsOnlinePaymentEnabled });
 
             AutoMapper.Mapper.CreateMap<InsurancePopupEditViewModel, Insurer>()
-                .ConvertUsing(items => items == null ? null : items.IsPasEnabled == null ? null : new Brinotec.Common.Models.Insurer { IsPasEnabled = (bool)items.IsPasEnabled });
+                .ConvertUsing(items => items == null ? null : items.Code == null ? null : new Brinotec.Common.Models.Insurer { Code = items.Code, IsEhrEnabled = items.IsEhrEnabled == true, IsOnlineEligibilityEnabled = items.IsOnlineEligibilityEnabled == true, IsOnlinePaymentEnabled = items.IsOnlinePaymentEnabled == true, IsPasEnabled = items.IsPasEnabled == true });
 
             #region EmployerGroupInsuranceViewModel
             AutoMapper.Mapper.CreateMap<EmployerGroupInsurance, string>()
@@ -495,14 +495,14 @@ namespace Brinotec.Modules.PatientInsurance
                 .ConvertUsing(items => items == null ? null : new long?(items.EmployerGroupInsuranceId));
 
             AutoMapper.Mapper.CreateMap<EmployerGroupInsuranceVisitType, string>()
-                .ConvertUsing(items => items == null ? null : items.VisitTypeCode == null ? null : items.VisitTypeCode);
+                .ConvertUsing(items => items == null ? null : items.VisitType == null ? null : items.VisitType.Label);
 
             AutoMapper.Mapper.CreateMap<EmployerGroupInsuranceVisitType, EmployerGroupInsuranceVisitType>()
                 .ForMember(d => d.PatientPolicies, opt => opt.MapFrom(src => src.PatientPolicies))
                 .ForMember(d => d.EmployerGroupInsurance, opt => opt.MapFrom(src => src.EmployerGroupInsurance));
 
             AutoMapper.Mapper.CreateMap<EmployerGroupInsuranceVisitType, List<EmployerGroupInsuranceVisitType>>()
-                .ConvertUsing(items => items == null ? null : items.PatientPolicies == null ? null : items.PatientPolicies.ToList());
+                .ConvertUsing(items => items == null ? null : new List<EmployerGroupInsuranceVisitType> { items });
             #endregion
         }
        #endregion
