@@ -364,7 +364,7 @@ namespace Brinotec.Modules.PatientInsurance
                 .ForMember(d=>d.P4ReceiveSameBenefitsRetiree,
                         m=>m.MapFrom(s=>s.P4ReceiveSameBenefitsYou == YesNo.Yes ? AnswerValue.Yes:AnswerValue.No))
                 .ForMember(d=>d.P4ReceiveSameBenefitsRetiree,
-                        m=>m.MapFrom(s=>s.P4ReceiveSameBenefitsSpouse == YesNo.Yes ? AnswerValue.Yes:AnswerValue.No))
+                        m=>m.MapFrom(s=>s.P4ReceiveSameBenefitsYou == YesNo.Yes || s.P4ReceiveSameBenefitsSpouse == YesNo.Yes ? AnswerValue.Yes:AnswerValue.No))
                 .ForMember(d=>d.Notify,
                         m=>m.MapFrom(s=>s.NotifyIfFormats))
                 .ForMember(d=>d.UsedSpouseEmployerHealthPlan,
@@ -530,7 +530,7 @@ namespace Brinotec.Modules.PatientInsurance
                     .ForMember(d => d.SpouseWorkersCompBenefits, m => m.MapFrom(s => s.P4AreYouCurrentlyEntitledToWorkersCompSpouse == YesNo.Yes ? AnswerValue.Yes : AnswerValue.No))
                     .ForMember(d => d.SpouseEmployerEmployeesAtThisLocation, m => m.MapFrom(s => s.P4AreThereOthersEmployedAtThisLocationSpouse == YesNo.Yes ? AnswerValue.Yes : AnswerValue.No))
                     .ForMember(d => d.P4ReceiveSameBenefitsRetiree, m => m.MapFrom(s => s.P4ReceiveSameBenefitsYou == YesNo.Yes ? AnswerValue.Yes : AnswerValue.No))
-                    .ForMember(d => d.P4ReceiveSameBenefitsRetiree, m => m.MapFrom(s => s.P4ReceiveSameBenefitsSpouse == YesNo.Yes ? AnswerValue.Yes : AnswerValue.No))
+                    .ForMember(d => d.P4ReceiveSameBenefitsRetiree, m => m.MapFrom(s => s.P4ReceiveSameBenefitsYou == YesNo.Yes || s.P4ReceiveSameBenefitsSpouse == YesNo.Yes ? AnswerValue.Yes : AnswerValue.No))
                     .ForMember(d => d.Notify, m => m.MapFrom(s => s.NotifyIfFormats))
                     .ForMember(d => d.UsedSpouseEmployerHealthPlan, m => m.MapFrom(s => s.P4GhpBasedOnSpouseEmp == YesNo.Yes ? AnswerValue.Yes : AnswerValue.No))
                     .ForMember(d => d.YouDentalBenefits, m => m.MapFrom(s => s.P4YouDentalBenefits == YesNo.Yes ? YesNo.Yes : YesNo.No))
