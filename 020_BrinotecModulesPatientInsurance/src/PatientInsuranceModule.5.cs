@@ -57,7 +57,7 @@ namespace Brinotec.Modules.PatientInsurance
                             (s.P4GhpBasedOnSpouseEmp.HasValue)
                             && (s.P4GhpBasedOnSpouseEmp.Value)
                             && (s.P4SpouseEmploy20OrMore)
-                        ) ? s.SelectedSpousesGhpP4.PolicyHolder.PolicyHolderName : null
+                        ) ? (bool?)true : s.P4GhpBasedOnSpouseEmp
                     ))
                 .ForMember(c => c.P4NameOfGhpSubscriber, m =>
                     m.MapFrom(s =>
@@ -127,7 +127,12 @@ namespace Brinotec.Modules.PatientInsurance
                     ) ? s.SelectedSpousesEmployerP5.ID.ToString(CultureInfo.InvariantCulture) :
                     (
                         (s.P5IsFmEmployed) && (s.SelectedFamilyMbrEmployer != null)
-                    ) ? s.SelectedFamilyMbrEmployer.ID.ToString(CultureInfo.InvariantCulture) : null)
+                    ) ? s.SelectedFamilyMbrEmployer.ID.ToString(CultureInfo.InvariantCulture) :
+                    (
+                        (s.P5AreYouCurrentlyEmployed.HasValue)
+                        && (s.P5AreYouCurrentlyEmployed.Value)
+                        && (s.SelectedEmployerP5 != null)
+                    ) ? s.SelectedEmployerP5.ID.ToString(CultureInfo.InvariantCulture) : null)
                 ).ForMember(c => c.P5RUsedEmployer, m =>
                      m.MapFrom(s =>
                         (
@@ -198,7 +203,7 @@ namespace Brinotec.Modules.PatientInsurance
                             s.SelectedFamilyMbrGhp.RelationshipToInsured.Id : null
                 ))
                 .ForMember(c => c.P6NoGhp, m =>
-                    m.MapFrom(s => !s.P6NoGhp.HasValue)
+                    m.MapFrom(s => s.P6NoGhp.HasValue && s.P6NoGhp.Value)
                 ).ForMember(c => c.P6InsurerId, m =>
                     m.MapFrom(s => (s.P6NoGhp.HasValue && s.P6NoGhp.Value) ? (long?)null :
                     (s.SelectedGhpP6 != null) ?
