@@ -139,6 +139,20 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
         }
 
         [Fact]
+        public void MedicaidEligibilityRefusesAPeriodThatStartsBeforeAnotherAndRunsIntoIt()
+        {
+            var vm = new MedicaidEligibilityViewModel
+            {
+                StartDate = new DateTime(2020, 1, 1),
+                EndDate = new DateTime(2020, 6, 1),
+                CoverageType = "F",
+                MedicaidEligibility = new MedicaidEligibility(),
+                MedicaidEligibilities = new List<MedicaidEligibility> { new MedicaidEligibility { ID = "1", StartDate = new DateTime(2020, 3, 1), CoverageType = "F" } },
+            };
+            Assert.Equal(new[] { "You have entered a coverage date range which overlaps with another already." }, Messages(new MedicaidEligibilityValidator(), vm));
+        }
+
+        [Fact]
         public void InsurerNeedsNameStatusAndTypeAndAFullZip()
         {
             var vm = new InsuranceMaintenanceItemEditViewModel();

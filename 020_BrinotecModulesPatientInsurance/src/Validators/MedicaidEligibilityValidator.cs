@@ -56,11 +56,13 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                     }
 
                     if (viewModel.CoverageType != null) {
-                        // An overlap means the new start falls strictly after an existing start of
-                        // the same type and before that entry's end, or that entry has no end.
+                        // An overlap means the new start falls before the end of an existing entry of
+                        // the same type (or that entry has no end) and the new end falls after that
+                        // entry's start (or the new entry has no end).
                         // With 3/1–6/1 on file, a start of 4/15 fails, but 6/1 passes because the
-                        // end is exclusive. An equal start is caught by the check above.
-                        if (viewModel.MedicaidEligibilities.Any(cov => cov.CoverageType == viewModel.CoverageType && startDate.Date > cov.StartDate.Date && (!cov.EndDate.HasValue || startDate.Date < cov.EndDate.Value.Date)))
+                        // end is exclusive. An equal start is caught by the check above. An
+                        // inactivated entry (end equal to start) covers no days and never overlaps.
+                        if (viewModel.MedicaidEligibilities.Any(cov => cov.CoverageType == viewModel.CoverageType && cov.EndDate != cov.StartDate && (!cov.EndDate.HasValue || startDate.Date < cov.EndDate.Value.Date) && (!viewModel.EndDate.HasValue || viewModel.EndDate.Value.Date > cov.StartDate.Date)))
                         {
                             return new ValidationFailure("StartDate", "You have entered a coverage date range which overlaps with another already.");
                         }
@@ -76,7 +78,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                     }
                     if (viewModel.CoverageType != null)
                     {
-                        if (viewModel.MedicaidEligibilities.Any(cov => viewModel.CoverageType.Equals(cov.CoverageType) && startDate.Date > cov.StartDate.Date && (!cov.EndDate.HasValue || startDate.Date < cov.EndDate.Value)))
+                        if (viewModel.MedicaidEligibilities.Any(cov => !Equals(cov, viewModel.MedicaidEligibility) && viewModel.CoverageType.Equals(cov.CoverageType) && startDate.Date > cov.StartDate.Date && (!cov.EndDate.HasValue || startDate.Date < cov.EndDate.Value)))
                         {
                             return new ValidationFailure("StartDate", "You have entered a coverage date range which overlaps with another already.");
                         }
