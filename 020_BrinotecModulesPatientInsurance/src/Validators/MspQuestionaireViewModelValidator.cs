@@ -2,6 +2,7 @@ using FluentValidation;
 using Brinotec.Modules.PatientInsurance.Resources;using Brinotec.Modules.PatientInsurance.ViewModels;
 
 using System;
+using System.Globalization;
 
 namespace Brinotec.Modules.PatientInsurance.Validators
 {
@@ -19,7 +20,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // through today are accepted. DateTime.Today.AddDays(1) is worked out once, when this
             // validator is built, so both the bound and the message keep the date of construction.
             RuleFor(viewModel => viewModel.DateSurveyGiven)
-                .GreaterThan(DateTime.Parse("12/31/1870"))
+                .GreaterThan(DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Survey Given", "12/31/1870")
                 .LessThan(DateTime.Today.AddDays(1))
                     .WithMessage(ValidationResources.ValueEarlierThan, "Date Survey Given", DateTime.Today.AddDays(1).ToShortDateString()).WithName("Date Survey Given");
@@ -94,7 +95,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // marked as received. The repeated When conditions are identical, so the result is the
             // same as one.
             RuleFor(viewModel => viewModel.P1DateBlackLungBenefitsBegan)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.P1ReceivingBlBenefits == true)
                 .When(viewModel => viewModel.P1ReceivingBlBenefits == true)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Black Lung Benefits Began", "12/31/1870")
@@ -104,7 +105,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
 
             // This date is optional. Both bounds apply only once a value is entered.
             RuleFor(viewModel => viewModel.P1DateOfInjuryIllness)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.P1DateOfInjuryIllness != null)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Of Injury/Illness", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -121,7 +122,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // therefore needs both conditions: non-work related, and a date entered on a page
             // after 0. The latest-date check needs only the date and the page.
             RuleFor(viewModel => viewModel.P2DateOfAccident)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.P2WasThisNonWorkRelated != null && viewModel.P2WasThisNonWorkRelated.Value == true && viewModel.P2DateOfAccident != null && viewModel.CurrentPage > 0)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date of Accident", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -143,7 +144,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // Page 3 holds the patient's and spouse's retirement dates. Each is checked only when
             // it is entered.
             RuleFor(viewModel => viewModel.P4DateOfRetirement)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 3 && viewModel.P4DateOfRetirement != null)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Of Retirement", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -151,7 +152,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                     .WithMessage(ValidationResources.ValueEarlierThan, "Date Of Retirement", DateTime.Today.AddDays(1).ToShortDateString()).WithName("Date Of Retirement");
 
             RuleFor(viewModel => viewModel.P4SpousesDateOfRetirement)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 3 && viewModel.P4SpousesDateOfRetirement != null)
                     .WithMessage(ValidationResources.ValueLaterThan, "Spouses Date Of Retirement", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -161,7 +162,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // Page 4 repeats the retirement questions under the P5 properties, with the same
             // bounds.
             RuleFor(viewModel => viewModel.P5DateOfRetirement)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 4 && viewModel.P5DateOfRetirement != null)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Of Retirement", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -169,7 +170,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                     .WithMessage(ValidationResources.ValueEarlierThan, "Date Of Retirement", DateTime.Today.AddDays(1).ToShortDateString()).WithName("Date Of Retirement");
 
             RuleFor(viewModel => viewModel.P5SpousesDateOfRetirement)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 4 && viewModel.P5SpousesDateOfRetirement != null)
                     .WithMessage(ValidationResources.ValueLaterThan, "Spouses Date Of Retirement", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -179,7 +180,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // There is no null guard here. While a kidney transplant is marked on page 5, an empty
             // transplant date fails both checks, because a comparison with null is false.
             RuleFor(viewModel => viewModel.P6DateOfTransplant)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 5 && viewModel.P6RecdKidneyTransplant == true)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Of Transplant", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -189,7 +190,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // This check works the same way for the dialysis start date. Once maintenance dialysis
             // is marked, the date is required.
             RuleFor(viewModel => viewModel.P6DateDialysisBegan)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 5 && viewModel.P6RecdMaintDialysisTreat == true)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Dialysis Began", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
@@ -199,7 +200,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // Training is optional even when dialysis is marked. Its date is checked only when one
             // is entered.
             RuleFor(viewModel => viewModel.P6DateTrainingStarted)
-                .Must(date => date > DateTime.Parse("12/31/1870"))
+                .Must(date => date > DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture))
                 .When(viewModel => viewModel.CurrentPage == 5 && viewModel.P6RecdMaintDialysisTreat == true && viewModel.P6DateTrainingStarted != null)
                     .WithMessage(ValidationResources.ValueLaterThan, "Date Training Started", "12/31/1870")
                 .Must(date => date < (DateTime.Today.AddDays(1)))
