@@ -218,6 +218,17 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
         }
 
         [Fact]
+        public void PolicyMemberRefusesAProviderNameWithMoreAfterItsLastFirstPart()
+        {
+            var vm = Blank<PolicyMemberViewModel>();
+            vm.ID = "7-1";
+            vm.RelationshipToInsuredId = "01";
+            vm.EligibilityStartDate = new DateTime(2020, 1, 1);
+            vm.PrimaryCareProvider = "SMITH,JOHN,JR";
+            Assert.Equal(new[] { "PrimaryCareProvider" }, Failed(new PolicyMemberViewModelValidator(), vm));
+        }
+
+        [Fact]
         public void SequenceNeedsACategoryAndAnEffectiveDateWithinTwoYears()
         {
             var vm = new ResourceSequenceEditViewModel();

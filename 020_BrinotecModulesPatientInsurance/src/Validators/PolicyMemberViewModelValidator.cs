@@ -10,9 +10,9 @@ namespace Brinotec.Modules.PatientInsurance.Validators
         public PolicyMemberViewModelValidator()
         {
             RuleFor(viewModel => viewModel.PrimaryCareProvider)
-                .Matches(@"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$").When(viewModel => !string.IsNullOrEmpty(viewModel.PrimaryCareProvider)).WithMessage(ValidationResources.MatchesValidationFormat, "Primary Care Provider", "LAST,FIRST").WithName("Primary Care Provider");
+                .Matches(@"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$").When(viewModel => !string.IsNullOrEmpty(viewModel.PrimaryCareProvider)).WithMessage(ValidationResources.MatchesValidationFormat, "Primary Care Provider", "LAST,FIRST").WithName("Primary Care Provider");
             RuleFor(viewModel => viewModel.RelationshipToInsuredId).NotEmpty().WithMessage(ValidationResources.RequiredField).NotNull().WithMessage(ValidationResources.RequiredField).WithName("Relationship To Insurer");
-            RuleFor(model => model.EligibilityStartDate).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(System.DateTime.Parse("12/31/1870")).WithMessage(ValidationResources.ValueLaterThan, "Eligibility Start Date", "12/31/1870").WithName("Eligibility Start Date");
+            RuleFor(model => model.EligibilityStartDate).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(System.DateTime.Parse("12/31/1870", System.Globalization.CultureInfo.InvariantCulture)).WithMessage(ValidationResources.ValueLaterThan, "Eligibility Start Date", "12/31/1870").WithName("Eligibility Start Date");
             RuleFor(viewModel => viewModel.PersonCode).Length(2, 10).When(viewModel => !string.IsNullOrEmpty(viewModel.PersonCode)).WithMessage(ValidationResources.StringRange).WithName("Person Code");
             // Insured Name is required only while ID is null or empty. Once an ID is set, a
             // missing Member passes.
