@@ -23,12 +23,11 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // own allowed set. Letters such as B, I, L, O, S and Z never appear in the pattern.
             RuleFor(x => x.MbiNumber).Length(11).When(viewModel => !string.IsNullOrEmpty(viewModel.MbiNumber)).WithMessage(ValidationResources.StringLength).Matches("^[1-9][ACDEFGHJKMNPQRTUVWXY][0-9ACDEFGHJKMNPQRTUVWXY][0-9][ACDEFGHJKMNPQRTUVWXY][0-9ACDEFGHJKMNPQRTUVWXY][0-9][ACDEFGHJKMNPQRTUVWXY][ACDEFGHJKMNPQRTUVWXY][0-9][0-9]$").When(viewModel => !string.IsNullOrEmpty(viewModel.MbiNumber)).WithMessage(ValidationResources.MatchesValidationFormat, "Railroad MBI Number", "a 11 character alpha numeric MBI number").WithName("Railroad MBI Number");
 
-            // Accepts "LAST,FIRST" with up to two further space-separated parts. The ^ binds only
-            // to the first alternative and $ only to the last, so the middle alternative is
-            // unanchored and a longer string can match through it.
-            RuleFor(x => x.RailroadName).Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$").When(viewModel => !string.IsNullOrEmpty(viewModel.RailroadName)).WithMessage(ValidationResources.MatchesValidationFormat, "Railroad Name", "LAST,FIRST").WithName("Railroad Name");
+            // Accepts "LAST,FIRST" with up to two further space-separated parts. The ^ and $ bind
+            // to the whole group of alternatives, so the entire string must match one of them.
+            RuleFor(x => x.RailroadName).Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$").When(viewModel => !string.IsNullOrEmpty(viewModel.RailroadName)).WithMessage(ValidationResources.MatchesValidationFormat, "Railroad Name", "LAST,FIRST").WithName("Railroad Name");
 
-            RuleFor(x => x.PrimaryCareProvider).Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$").When(viewModel => !string.IsNullOrEmpty(viewModel.PrimaryCareProvider)).WithMessage(ValidationResources.MatchesValidationFormat, "Primary Care Provider", "LAST,FIRST").WithName("Primary Care Provider");
+            RuleFor(x => x.PrimaryCareProvider).Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$").When(viewModel => !string.IsNullOrEmpty(viewModel.PrimaryCareProvider)).WithMessage(ValidationResources.MatchesValidationFormat, "Primary Care Provider", "LAST,FIRST").WithName("Primary Care Provider");
 
             // Prefix is required only once a railroad number is entered.
             RuleFor(x => x.PrefixId).NotEmpty().When(viewModel => !string.IsNullOrEmpty(viewModel.RailroadNumber)).WithMessage(ValidationResources.RequiredField).NotNull().When(viewModel => !string.IsNullOrEmpty(viewModel.RailroadNumber)).WithMessage(ValidationResources.RequiredField).WithName("Prefix");
