@@ -21,11 +21,10 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                 .WithName("Date of Injury");
 
             // The regex accepts LAST,FIRST with no space after the comma, optionally followed by
-            // up to two more space-separated parts. Example: "Smith,John A B". The ^ anchors only
-            // the first alternative and the $ anchors only the last one, so the middle alternative
-            // can match anywhere in the string.
+            // up to two more space-separated parts. Example: "Smith,John A B". The ^ and $ anchors
+            // apply to all three alternatives, so the whole string must match one of them.
             RuleFor(viewModel => viewModel.ResponsiblePartyName)
-                .Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$")
+                .Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$")
                 .When(viewModel => !string.IsNullOrEmpty(viewModel.ResponsiblePartyName))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Responsible Party Name", "LAST,FIRST")
                 .WithName("Responsible Party Name");
@@ -39,7 +38,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                 .WithName("Responsible Party SSN");
 
             RuleFor(viewModel => viewModel.PatientsAttorney)
-                .Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$")
+                .Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$")
                 .When(viewModel => !string.IsNullOrEmpty(viewModel.PatientsAttorney))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Patient's Attorney", "LAST,FIRST")
                 .WithName("Patient's Attorney");
