@@ -40,7 +40,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // comma fails.
             RuleFor(viewModel => viewModel.PatientsAttorney).Length(3, 30).When(viewModel => !string.IsNullOrEmpty(viewModel.PatientsAttorney))
                 .WithMessage(ValidationResources.StringRange)
-                .Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$").When(viewModel => !string.IsNullOrEmpty(viewModel.PatientsAttorney))
+                .Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$").When(viewModel => !string.IsNullOrEmpty(viewModel.PatientsAttorney))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Patient's Attorney", "LAST,FIRST")
                 .WithName("Patient's Attorney");
         }
