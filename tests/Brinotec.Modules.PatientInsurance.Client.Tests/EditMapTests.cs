@@ -123,6 +123,28 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
                 new object[] { eligibility.ParentId, eligibility.EligibilityId, eligibility.CoverageType, eligibility.GenderId, eligibility.StartDate, eligibility.EndDate });
         }
 
+        [Fact]
+        public void PriorAuthorizationSendsEachAddedContactWithItsOwnFields()
+        {
+            var host = new Host(new PriorAuthorization
+            {
+                ID = "301||1", Patient = new Patient { ID = "301", Name = "INSURED,ALICE" }, EncounterDate = new DateTime(2024, 1, 20), AuthorizationNumber = "AUTH-1",
+                InsuranceCompany = new Insurer { ID = 3 }, AuthorizationType = new AuthorizationType { Id = "I" }, AuthorizationStatus = new AuthorizationStatus { Id = "P" }
+            });
+            var vm = new AddPreAuthViewModel { DataQueryService = host, MessageService = host, PatientWorkspaceService = host, Ref = new ReferenceDataBase { DataQueryService = host }, EventAggregator = new EventAggregator() };
+            vm.Initialize(new NavigationContext(null, new Uri("AddPreAuthView?PriorAuthorizationId=301%7C%7C1", UriKind.Relative)));
+            foreach (var person in new[] { "REVIEWER,ANN", "REVIEWER,BOB" })
+            {
+                vm.OpenAddContactCommand.Execute(null);
+                vm.ContactViewModel.ContactDate = new DateTime(2024, 1, 25);
+                vm.ContactViewModel.ContactPerson = person;
+                vm.SaveContactCommand.Execute(null);
+            }
+            vm.DefaultValidatingCommand.Execute(null);
+
+            Assert.Equal(new[] { "REVIEWER,ANN", "REVIEWER,BOB" }, host.Sent.OfType<AddAuthorizationContact>().Select(contact => contact.ContactPerson));
+        }
+
         /// <summary>
         /// What the screens ask of the client's services: the record the host returns, empty reference lists, no
         /// mandatory fields, no open patient tile; the messages a save sends are kept and never answered.

@@ -51,7 +51,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
             // This is the earliest date the pickers accept. The latest is today, taken once when
             // the view model is built.
-            MinDateValue = DateTime.Parse("12/31/1870");
+            MinDateValue = new DateTime(1870, 12, 31);
             MaxDateValue = DateTime.Today;
 
             IsEnabled = true;
@@ -821,9 +821,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     {
                         Messages = new List<IMessage>();
 
-                        // Each message is built from the current editor view model, not from the
-                        // stored model. If several contacts or visits were added, every message
-                        // carries the fields of the most recently edited one.
+                        // Each message is built from the stored model it belongs to, so every
+                        // added contact or visit is sent with its own fields.
                         foreach (var model in CrudManager.AddedModels)
                         {
                             var item = model as object;
@@ -833,7 +832,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             if (item.GetType().Name == "AuthorizationContact")
                             {
                                 var msg = new AddAuthorizationContact();
-                                Mapper.Map(ContactViewModel, msg);
+                                Mapper.Map(item as AuthorizationContact, msg);
                                 msg.ParentId = PriorAuthorizationId;
                                 msg.PatientId = PatientId;
                                 Messages.Add(msg);
@@ -843,21 +842,22 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             if (item.GetType().Name == "AdditionalDaysAuthorized")
                             {
                                 var msg = new AddAdditionalDaysAuthorized();
-                                Mapper.Map(VisitViewModel, msg);
+                                var visit = item as AdditionalDaysAuthorized;
+                                Mapper.Map(visit, msg);
                                 msg.ParentId = PriorAuthorizationId;
                                 msg.PatientId = PatientId;
                                 // Only one count is sent: days for inpatient, visits for
                                 // outpatient. If neither matching count is set,
                                 // NumberOfAuthorizations keeps whatever was mapped.
-                                if (VisitViewModel.NumberOfDaysAuthorized != null && IsTypeInpatient)
+                                if (visit.NumberOfDaysAuthorized != null && IsTypeInpatient)
                                 {
                                     msg.NumberOfAuthorizations =
-                                        VisitViewModel.NumberOfDaysAuthorized.Value;
+                                        visit.NumberOfDaysAuthorized.Value;
                                 }
-                                if (VisitViewModel.NumberOfVisitsAuthorized != null && IsTypeOutpatient)
+                                if (visit.NumberOfVisitsAuthorized != null && IsTypeOutpatient)
                                 {
                                     msg.NumberOfAuthorizations =
-                                        VisitViewModel.NumberOfVisitsAuthorized.Value;
+                                        visit.NumberOfVisitsAuthorized.Value;
                                 }  
                                 Messages.Add(msg); 
                             }
@@ -925,18 +925,17 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                                 Mapper.Map(msg, message2);
                                 message2.PatientId = PatientId;
 
-                                // The count comes from the visit editor, not from this stored
-                                // model, so every visit gets the count of the most recently edited
-                                // one.
-                                if (VisitViewModel.NumberOfDaysAuthorized != null && IsTypeInpatient)
+                                // The count comes from this stored model, so every visit keeps
+                                // its own count.
+                                if (msg.NumberOfDaysAuthorized != null && IsTypeInpatient)
                                 {
                                     message2.NumberOfAuthorizations =
-                                        VisitViewModel.NumberOfDaysAuthorized.Value;
+                                        msg.NumberOfDaysAuthorized.Value;
                                 }
-                                if (VisitViewModel.NumberOfVisitsAuthorized != null && IsTypeOutpatient)
+                                if (msg.NumberOfVisitsAuthorized != null && IsTypeOutpatient)
                                 {
                                     message2.NumberOfAuthorizations =
-                                        VisitViewModel.NumberOfVisitsAuthorized.Value;
+                                        msg.NumberOfVisitsAuthorized.Value;
                                 }
 
                                 visits.Add(message2);
@@ -951,8 +950,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
                     MessageService.Execute(Messages.ToArray()).Subscribe(res =>
                     {
-                        // Only the first response is checked. When several commands are sent,
-                        // failures after the first are not reported here.
+                        // Only the first response is checked: when a command of the batch fails, the
+                        // command service rolls the batch back and returns that failure alone.
                         if (res[0].ResponseType == ResponseType.Success)
                         {   
                             // Falls back to the selected patient when no patient was in context,
