@@ -156,10 +156,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     // instead of updating it in place.
                     DataSource = new ObservableCollection<ReferenceData>(x.OrderBy(refData => refData.Name));
                 },
+                ex => //  OnError
+                {
+                    IsBusy = false;
+                },
                 () => //  OnCompleted
                 {
-                    // The flag and the busy state change only on completion; if the sequence
-                    // errors or never completes, IsBusy stays true.
+                    // The flag changes only on completion; if the sequence never completes,
+                    // IsBusy stays true.
                     isFirstLoad = false;
                     IsBusy = false;
                 });
