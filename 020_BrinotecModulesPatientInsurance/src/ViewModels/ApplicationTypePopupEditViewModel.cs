@@ -124,6 +124,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         // Completion is signalled whether the call succeeded or failed, so the
                         // default command can be used again after an error.
                         DefaultCommandCompletedObserver.OnCompleted();
+                    },
+                    ex =>
+                    {
+                        WorkspaceService.ShowError("Patient Application Type", ex.Message);
+                        DefaultCommandCompletedObserver.OnCompleted();
                     });
         }
 
