@@ -88,7 +88,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
             // These are the bounds for eligibility dates. The upper bound is the day this instance
             // was created.
-            this.MinEligibilityDate = DateTime.Parse("12/31/1870");
+            this.MinEligibilityDate = new DateTime(1870, 12, 31);
             this.MaxEligibilityDate = DateTime.Today;
             this.ShowAddApplication = false;
             this.ShowSubmittApplication = false;
@@ -407,7 +407,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 // tracked and shown.
                 AutoMapper.Mapper.Map(this.ApplicationViewModel, SelectedCaseApplication);
                 this.CrudManager.AddOrUpdateModel(SelectedCaseApplication);
-                this.CaseApplications.Add(SelectedCaseApplication);
+                if (!this.CaseApplications.Contains(SelectedCaseApplication))
+                    this.CaseApplications.Add(SelectedCaseApplication);
 
                 this.ShowAddApplication = false;
                 this.RaisePropertyChanged(() => this.IsPatientInContext);
