@@ -205,7 +205,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             get
             {
                 yield return new SortExpression<BenefitCoordinatorCase, DateTime>("Date Assigned", (x => x.DateAssigned), ListSortDirection.Ascending);
-                yield return new SortExpression<BenefitCoordinatorCase, string>("Status", (x => x.Status.Name), ListSortDirection.Ascending);
+                yield return new SortExpression<BenefitCoordinatorCase, string>("Status", (x => x.Status == null ? null : x.Status.Name), ListSortDirection.Ascending);
                 yield return new SortExpression<BenefitCoordinatorCase, string>("Patient", (x => x.Patient.Name), ListSortDirection.Ascending);
             }
         }
