@@ -174,6 +174,10 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
                             return;
                         },
+                       ex =>
+                       {
+                           this.IsBusy = false;
+                       },
                        () =>
                        {
                            // Busy is also cleared when the stream completes, covering the case
