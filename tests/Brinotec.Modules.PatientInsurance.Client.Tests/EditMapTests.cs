@@ -96,6 +96,24 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
         }
 
         [Fact]
+        public void EmployerGroupSendsAVisitTypeAddedBeforeTheGroupNumberChangedAsAnAdd()
+        {
+            var host = new ListHost(new EmployerGroupInsurance { ID = 301, GroupName = "ACME GROUP PLAN", GroupNumber = "G-12345" }, new VisitType { ID = 1, Name = "INPATIENT" });
+            var vm = new EmployerGroupInsuranceMaintenanceItemEditViewModel { DataQueryService = host, MessageService = host, EventAggregator = new EventAggregator() };
+            vm.Initialize(new NavigationContext(null, new Uri("EmployerGroupInsuranceMaintenanceItemEditView?GroupInsuranceId=301", UriKind.Relative)));
+
+            vm.AddVisitTypeCommand.Execute(null);
+            vm.VisitTypeViewModel.VisitTypeId = 1;
+            vm.SaveVisitTypeCommand.Execute(null);
+            vm.GroupNumber = "G-54321";
+            vm.DefaultValidatingCommand.Execute(null);
+
+            Assert.Equal(new[] { typeof(ChangeEmployerGroupInsurance), typeof(AddEmployerGroupInsuranceVisitType) }, host.Sent.Select(x => x.GetType()));
+            var add = (AddEmployerGroupInsuranceVisitType)host.Sent[1];
+            Assert.Equal(new object[] { "301", 1L, null }, new object[] { add.GroupInsuranceId, add.VisitTypeId, add.VisitTypeGroupNumber });
+        }
+
+        [Fact]
         public void MedicareIsLoadedAndSavedWithAChangedEligibility()
         {
             var host = new Host(new MedicareEligible
@@ -244,6 +262,24 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
             public void ResetPatientWorkspace(string patientId) { throw new NotSupportedException(); }
 
             public void OpenQuickRegister(PopupValidatingViewModel popupValidatingViewModel, string name) { throw new NotSupportedException(); }
+        }
+
+        /// <summary>
+        /// The host whose searches answer the given items of the type asked for.
+        /// </summary>
+        private class ListHost : Host, IDataQueryService
+        {
+            private readonly object[] items;
+
+            public ListHost(object record, params object[] items) : base(record)
+            {
+                this.items = items;
+            }
+
+            IQbservable<T> IDataQueryService.GetDataItems<T>(string resourceName, params string[] filters)
+            {
+                return items.OfType<T>().ToObservable().AsQbservable();
+            }
         }
     }
 }

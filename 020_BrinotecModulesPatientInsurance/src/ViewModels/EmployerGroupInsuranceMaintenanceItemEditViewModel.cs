@@ -112,19 +112,22 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 if (!string.IsNullOrWhiteSpace(value) && GroupNumbersDontVary)
                 {
                     var itemsToRemove = new ObservableCollection<EmployerGroupInsuranceVisitType>();
-                    // Pending adds and changes are thrown away and rebuilt from the current rows,
-                    // so earlier per-visit-type edits in this session are not sent to the server.
+                    // Pending adds and changes are rebuilt from the current rows, so earlier
+                    // per-visit-type numbers in this session are replaced by the group number.
+                    var pendingAdds = CrudManager.AddedModels.ToList();
+                    var pendingUpdates = CrudManager.UpdatedModels.ToList();
                     CrudManager.AddedModels.Clear();
                     CrudManager.UpdatedModels.Clear();
                     foreach (var groupInsuranceVisitType in GroupInsuranceVisitTypeList)
                     {
-                        // Rows whose visit-specific number already equals the group number are
-                        // left out of the pending lists; every other row has its number cleared
-                        // and is queued as a change if it has an ID, otherwise as an add.
+                        // Rows whose visit-specific number already equals the group number keep
+                        // only their earlier pending state; every other row has its number cleared
+                        // and is queued as an add if it was a pending add, otherwise as a change.
+                        bool isPendingAdd = pendingAdds.Any(x => x.ID == groupInsuranceVisitType.ID);
                         if (groupInsuranceVisitType.GroupNumberVisitSpecific != GroupNumber)
                         {
                             groupInsuranceVisitType.GroupNumberVisitSpecific = null;
-                            if (!string.IsNullOrWhiteSpace(groupInsuranceVisitType.ID))
+                            if (!isPendingAdd)
                             {
                                 CrudManager.UpdatedModels.Add(groupInsuranceVisitType);
                             }
@@ -132,6 +135,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             {
                                 CrudManager.AddedModels.Add(groupInsuranceVisitType);
                             }
+                        }
+                        else if (isPendingAdd)
+                        {
+                            CrudManager.AddedModels.Add(groupInsuranceVisitType);
+                        }
+                        else if (pendingUpdates.Any(x => x.ID == groupInsuranceVisitType.ID))
+                        {
+                            CrudManager.UpdatedModels.Add(groupInsuranceVisitType);
                         }
 
                         itemsToRemove.Add(groupInsuranceVisitType);
@@ -222,17 +233,20 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     GroupNumbersDontVary = true;
 
                     var itemsToRemove = new ObservableCollection<EmployerGroupInsuranceVisitType>();
+                    var pendingAdds = CrudManager.AddedModels.ToList();
+                    var pendingUpdates = CrudManager.UpdatedModels.ToList();
                     CrudManager.AddedModels.Clear();
                     CrudManager.UpdatedModels.Clear();
                     foreach (var groupInsuranceVisitType in GroupInsuranceVisitTypeList)
                     {
                         // Unlike the GroupNumber setter, this also requires a non-blank group
                         // number. Switching back with no group number yet keeps the rows as they
-                        // are, though the pending lists have still been cleared above.
+                        // are, and rows that were pending stay pending.
+                        bool isPendingAdd = pendingAdds.Any(x => x.ID == groupInsuranceVisitType.ID);
                         if (groupInsuranceVisitType.GroupNumberVisitSpecific != GroupNumber && !string.IsNullOrWhiteSpace(GroupNumber))
                         {
                             groupInsuranceVisitType.GroupNumberVisitSpecific = null;
-                            if (!string.IsNullOrWhiteSpace(groupInsuranceVisitType.ID))
+                            if (!isPendingAdd)
                             {
                                 CrudManager.UpdatedModels.Add(groupInsuranceVisitType);
                             }
@@ -240,6 +254,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             {
                                 CrudManager.AddedModels.Add(groupInsuranceVisitType);
                             }
+                        }
+                        else if (isPendingAdd)
+                        {
+                            CrudManager.AddedModels.Add(groupInsuranceVisitType);
+                        }
+                        else if (pendingUpdates.Any(x => x.ID == groupInsuranceVisitType.ID))
+                        {
+                            CrudManager.UpdatedModels.Add(groupInsuranceVisitType);
                         }
 
                         itemsToRemove.Add(groupInsuranceVisitType);
@@ -389,6 +411,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     var newList = new ObservableCollection<EmployerGroupInsuranceVisitType>(GroupInsuranceVisitTypeList);
                     GroupInsuranceVisitTypeList = newList;
                 }
+                else if (GroupInsuranceVisitTypeList.Any(x => x.ID == visitType.ID))
+                {
+                    CrudManager.AddOrUpdateModel(visitType);
+
+                    int itemIndex = GroupInsuranceVisitTypeList.IndexOf(GroupInsuranceVisitTypeList.First(x => x.ID == visitType.ID));
+                    GroupInsuranceVisitTypeList.RemoveAt(itemIndex);
+                    GroupInsuranceVisitTypeList.Insert(itemIndex, visitType);
+                }
                 else
                 {
                     CrudManager.AddedModels.Add(visitType);
@@ -417,11 +447,10 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     // add-or-update path.
                     CrudManager.AddOrUpdateModel(visitType);
 
-                    // IndexOf finds the row only if the collection reports it equal to the newly
-                    // built instance; with the "> 0" test, nothing is replaced when the match is
-                    // at index 0 or is not found.
-                    int itemIndex = GroupInsuranceVisitTypeList.IndexOf(visitType);
-                    if (itemIndex > 0)
+                    // The row is found by ID and replaced in place; nothing is replaced when it
+                    // is not found.
+                    int itemIndex = GroupInsuranceVisitTypeList.IndexOf(GroupInsuranceVisitTypeList.FirstOrDefault(x => x.ID == visitType.ID));
+                    if (itemIndex >= 0)
                     {
                         GroupInsuranceVisitTypeList.RemoveAt(itemIndex);
                         GroupInsuranceVisitTypeList.Insert(itemIndex, visitType);
@@ -511,8 +540,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             var messageList = new List<IMessage>();
             if (GroupNumbersVaryByVisitType)
             {
-                // Each visit type row missing its own number shows an error, but the loop does not
-                // stop the save; the add or change messages below are still built and sent.
+                // The first visit type row missing its own number shows an error and stops the
+                // save; no messages are built or sent.
                 foreach (var item in GroupInsuranceVisitTypeList)
                 {
                     if (string.IsNullOrWhiteSpace(item.GroupNumberVisitSpecific))
@@ -525,6 +554,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             DefaultCommadCanExecuteObserver.OnCompleted();
                             DefaultCommandCompletedObserver.OnCompleted();
                         });
+                        return;
                     }
                 }
             }
