@@ -150,6 +150,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 {
                     ObservableCollection<EmployerGroupInsuranceVisitType> newlist = new ObservableCollection<EmployerGroupInsuranceVisitType>();
 
+                    var pendingAdds = this.CrudManager.AddedModels.ToList();
+                    var pendingUpdates = this.CrudManager.UpdatedModels.ToList();
+
                     this.CrudManager.AddedModels.Clear();
                     this.CrudManager.UpdatedModels.Clear();
 
@@ -159,7 +162,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         {
                             g.GroupNumberVisitSpecific = null;
 
-                            if(!string.IsNullOrWhiteSpace(g.ID))
+                            if(!string.IsNullOrWhiteSpace(g.ID) && !pendingAdds.Contains(g))
                             {
                                 CrudManager.UpdatedModels.Add(g);
                             }
@@ -167,6 +170,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                             {
                                 CrudManager.AddedModels.Add(g);
                             }
+                        }
+                        else if (pendingAdds.Contains(g))
+                        {
+                            CrudManager.AddedModels.Add(g);
+                        }
+                        else if (pendingUpdates.Contains(g))
+                        {
+                            CrudManager.UpdatedModels.Add(g);
                         }
 
                         newlist.Add(g);
@@ -311,7 +322,10 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
 
                 // Pending adds and updates, including ones queued by OnSaveVisitType, are
-                // discarded here and replaced by the entries changed in the loop below.
+                // rebuilt here: they are kept, along with the entries changed in the loop below.
+                var pendingAdds = this.CrudManager.AddedModels.ToList();
+                var pendingUpdates = this.CrudManager.UpdatedModels.ToList();
+
                 this.CrudManager.AddedModels.Clear();
                 this.CrudManager.UpdatedModels.Clear();
 
@@ -319,14 +333,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 {
                     // An entry is changed only when a shared GroupNumber exists and the entry's
                     // own number differs from it. With a blank GroupNumber, every entry is kept as
-                    // is and nothing is queued.
+                    // is and nothing new is queued.
                     if (g.GroupNumberVisitSpecific != GroupNumber && !string.IsNullOrWhiteSpace(GroupNumber))
                     {
                         g.GroupNumberVisitSpecific = null;
 
-                        // An entry with an ID is queued as an update, and one without is queued as
-                        // an add.
-                        if(!string.IsNullOrWhiteSpace(g.ID))
+                        // An entry with an ID is queued as an update, and one without, or one
+                        // pending as an add, is queued as an add.
+                        if(!string.IsNullOrWhiteSpace(g.ID) && !pendingAdds.Contains(g))
                         {
                             CrudManager.UpdatedModels.Add(g);
                         }
@@ -334,6 +348,14 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         {
                             CrudManager.AddedModels.Add(g);
                         }
+                    }
+                    else if (pendingAdds.Contains(g))
+                    {
+                        CrudManager.AddedModels.Add(g);
+                    }
+                    else if (pendingUpdates.Contains(g))
+                    {
+                        CrudManager.UpdatedModels.Add(g);
                     }
 
                     newlist.Add(g);
