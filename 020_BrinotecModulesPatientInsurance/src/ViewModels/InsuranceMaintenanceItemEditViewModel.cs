@@ -420,8 +420,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             {
                 insurerTypeId = value;
 
-                // Only a type whose Code is "K" turns screen display editing on. The lookup needs
-                // InsurerTypeList, which is empty until its query arrives.
+                // Only a type whose Code is "K" allows screen display editing; any other listed
+                // type turns it off and keeps the value. The lookup needs InsurerTypeList, which
+                // is empty until its query arrives.
                 if (value != null)
                 {
                     var insurerTypeOK = InsurerTypeList
@@ -432,6 +433,10 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         if (insurerTypeOK.Code == "K")
                         {
                             CanEditScreenDisplay = true;
+                        }
+                        else
+                        {
+                            CanEditScreenDisplay = false;
                         }
                     }
                 }
@@ -560,11 +565,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     Ref.RxBillingStatus,
                     Ref.InsuranceType).Subscribe(xlist =>
                     {
-                        // Mapping onto this runs each property setter, so every loaded field
-                        // raises change and validates. The InsurerTypeId setter also applies its
-                        // screen display rule.
-                        CopyFromInsurer(xlist[0] as Insurer);
-
                         StateList = xlist[1] as List<ReferenceData>;
                         InsurerStatusList = xlist[2] as List<ReferenceData>;
                         // An "as" cast yields null when the item is not a List<ReferenceData>, and
@@ -584,6 +584,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         RxStatusList = xlist[5] as List<ReferenceData>;
 
                         InsurerTypeList = xlist[6] as List<ReferenceData>;
+
+                        // Mapping onto this runs each property setter, so every loaded field
+                        // raises change and validates. The InsurerTypeId setter also applies its
+                        // screen display rule.
+                        CopyFromInsurer(xlist[0] as Insurer);
                     },
                     () =>
                     {
