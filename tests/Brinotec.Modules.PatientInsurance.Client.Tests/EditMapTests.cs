@@ -114,6 +114,18 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
         }
 
         [Fact]
+        public void GuarantorSearchOfTheInsuranceSelectorListsWhatItFinds()
+        {
+            var host = new ListHost(null, new GuarantorInsurer { ID = "1-E", Name = "ACME CONSTRUCTION", Type = "EMPLOYER" });
+            var vm = new InsuranceSearchSelectorViewModel { DataQueryService = host };
+            vm.Initialize(new NavigationContext(null, new Uri("InsuranceSearchSelectorView?PatientId=301&IsAddGurantor=True", UriKind.Relative)));
+
+            vm.GuarantorSearchCommand.Execute("ACME");
+
+            Assert.Equal(new[] { "1-E" }, vm.Insurers.Select(x => x.ID));
+        }
+
+        [Fact]
         public void MedicareIsLoadedAndSavedWithAChangedEligibility()
         {
             var host = new Host(new MedicareEligible

@@ -47,6 +47,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             this.GuarantorSearchCommand = new DelegateCommand<string>(this.OnGuarantorSearchCommand);
             this.AddGuarantorCommand = new DelegateCommand<GuarantorInsurer>(this.OnAddGuarantorCommand);
             this.InsurerSearchResults = new ObservableCollection<Insurer>();
+            this.Insurers = new ObservableCollection<GuarantorInsurer>();
             this.ErrorNotificationRequest = new InteractionRequest<Confirmation>();
             this.SetDefaultFocus = false;
             this.logger = LogManager.GetCurrentClassLogger();
@@ -117,7 +118,12 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                                 }
                             }
                         },
-                    (e) => this.logger.Error(e),
+                    (e) =>
+                        {
+                            this.logger.Error(e);
+                            this.IsBusy = false;
+                            this.ErrorNotificationRequest.Raise(new Confirmation { Title = "Insurance Selection Error", Content = "The insurer selection could not be completed." });
+                        },
                     () => this.IsBusy = false);
             }
         }
@@ -141,8 +147,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
         private void OnGuarantorSearchCommand(string searchText)
         {
-            // Insurers is never assigned in the shown code, so this throws unless something sets
-            // it before the first search.
+            // Insurers is created in the constructor, so it is available before the first search.
             this.Insurers.Clear();
 
             // An empty or null search text only clears the list; no query is sent.
