@@ -6,6 +6,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
     using Brinotec.Common.Models;
     using Brinotec.Modules.PatientInsurance.Models;
     using Microsoft.Practices.Prism.Regions;
+    using NLog;
 
     /// <summary>
     /// Base for insurance edit screens: it reads the insurance and insurer ids from navigation and
@@ -15,6 +16,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
     {
         #region fields
 
+        private readonly Logger logger = LogManager.GetCurrentClassLogger();
         private string insuranceId;
         private string insurerId;
         private PatientBanner patientInformation;
@@ -91,10 +93,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 480)
             .Subscribe(
                 fields => temp = (List<MandatoryFieldsSite>)fields,
+                ex => this.logger.Error(ex),
                 () =>
                 {
-                    // Rules are added only on completion; if the query errors instead, this never
-                    // runs and the site rules are not added.
+                    // Rules are added only on completion; if the query errors instead, the error is
+                    // logged and the site rules are not added.
                     this.MandatoryFields = temp;
                     this.AddSiteValidationRules();
                 });
