@@ -105,7 +105,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
 
             // These are the bounds for date pickers: birth and card dates from 12/31/1870 and
             // eligibility dates from 1/1/1960.
-            this.MinDate = DateTime.Parse("12/31/1870");
+            this.MinDate = new DateTime(1870, 12, 31);
             this.TodayDate = DateTime.Today;
             this.MinEligibilityDate = DateTime.Parse("1/1/1960");
             // The upper limit is two years after the day the screen is built. For example, a
