@@ -266,12 +266,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             PersonSelectedItemCommand = new DelegateCommand<Person>(OnPersonSelectedItemCommand);
             InsurerSelectedItemCommand = new DelegateCommand<Insurer>(OnInsurerSelectedItemCommand);
 
-            // These strings are parsed with the current culture, so they need a month-first date
-            // format. The eligibility bounds are fixed when the screen is built, from 1/1/1960 to
+            // The eligibility bounds are fixed when the screen is built, from 1/1/1960 to
             // two years after that day.
-            MinDate = DateTime.Parse("12/31/1870");
+            MinDate = new DateTime(1870, 12, 31);
             TodayDate = DateTime.Today;
-            MinEligibilityDate = DateTime.Parse("1/1/1960");
+            MinEligibilityDate = new DateTime(1960, 1, 1);
             MaxEligibilityDate = DateTime.Today.AddYears(2);
             SelectedEligibility = null;
             IsTakingMspShortSurvey = false;
