@@ -395,11 +395,13 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels {
                         }
                     }
 
-                    // This runs even when the incoming list is empty. It assumes the list itself
-                    // is not null, since AddRange and Reset both take it directly.
-                    AlternateResources.AddRange ( pat.AlternateResources );
+                    // This runs even when the incoming list is empty. A null list is treated as
+                    // empty, since AddRange and Reset both take it directly.
+                    var resources = pat.AlternateResources ?? new List<AlternateResource> ( );
 
-                    DataSource.Reset ( pat.AlternateResources );
+                    AlternateResources.AddRange ( resources );
+
+                    DataSource.Reset ( resources );
 
                     AssignmentOfBenefits = pat.CurrentAobDate.GetValueOrDefault();
                     ReleaseOfInformation = pat.CurrentRoiDate.GetValueOrDefault();
