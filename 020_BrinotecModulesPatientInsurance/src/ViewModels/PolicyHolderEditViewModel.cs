@@ -41,9 +41,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             Validator = new PolicyHolderEditViewModelValidator();
             CrudManager = new ModelCrudManager<string>();
             TodayDate = DateTime.Today;
-            MinDateOfBirth = DateTime.Parse("12/31/1870");
+            MinDateOfBirth = new DateTime(1870, 12, 31);
             MaxDateOfBirth = TodayDate;
-            MinEligibilityDate = DateTime.Parse("1/1/1960");
+            MinEligibilityDate = new DateTime(1960, 1, 1);
             MaxEligibilityDate = DateTime.Today.AddYears(2);
             PolicyHolderPatientSearchCommand = new DelegateCommand<AutoCompleteSearchCommandArgs>(OnPolicyHolderPatientSearch);
             PatientSelectedCommand = new DelegateCommand<PatientSearch>(SetPolicyHolderAsPatient);
@@ -1066,8 +1066,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                     if (!string.IsNullOrEmpty(mem.ID))
                     {
                         // The patient key is the member id up to the first '-'. For example, an id
-                        // "1234-5" gives the key "1234". The id is expected to contain a '-'.
-                        mem.PatientKey = mem.ID.Remove(mem.ID.IndexOf('-'));
+                        // "1234-5" gives the key "1234"; an id with no '-' is used whole.
+                        int dashIndex = mem.ID.IndexOf('-');
+                        mem.PatientKey = dashIndex < 0 ? mem.ID : mem.ID.Remove(dashIndex);
                     }
                     CrudManager.AddOrUpdateModel(mem);
                 }
