@@ -52,9 +52,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 if (!string.IsNullOrEmpty(value))
                 {
                     // The patient key is the part before the first '-', e.g. "12345-2" gives
-                    // "12345". A non-empty value with no '-' makes IndexOf return -1, and Remove
-                    // then throws.
-                    this.PatientKey = value.Remove(value.IndexOf('-'));    
+                    // "12345". A non-empty value with no '-' is used whole as the patient key.
+                    int dashIndex = value.IndexOf('-');
+                    this.PatientKey = dashIndex < 0 ? value : value.Remove(dashIndex);
                 }
                 
                 this.id = value;
