@@ -45,9 +45,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             // created; for example, created on 15 March it allows up to 15 March two years later.
             this.MaxEligibilityDate = DateTime.Today.AddYears(2);
             this.TodayDate = DateTime.Today;
-            // Under a day-first culture "12/31/1870" has no month 31 and Parse throws, so this
-            // constructor depends on a month-first culture.
-            this.MinDate = DateTime.Parse("12/31/1870");
+            // The date is built from its parts, so it does not depend on the current culture.
+            this.MinDate = new DateTime(1870, 12, 31);
             this.StartDate = DateTime.Today;
             this.EndDate = DateTime.Today;
             // Date of birth defaults to today, so it holds a value even before the user enters
