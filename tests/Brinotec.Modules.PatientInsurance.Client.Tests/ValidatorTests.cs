@@ -102,6 +102,23 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
         }
 
         [Fact]
+        public void SequenceValidatorIsBuiltUnderADayFirstCulture()
+        {
+            var thread = System.Threading.Thread.CurrentThread;
+            var culture = thread.CurrentCulture;
+            thread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                var vm = new ResourceSequenceEditViewModel { CategoryId = "M", EffectiveDateOfPriority = new DateTime(1870, 12, 31) };
+                Assert.Equal(new[] { "EffectiveDateOfPriority" }, Failed(new ResourceSequenceEditViewModelValidator(), vm));
+            }
+            finally
+            {
+                thread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void MedicareEligibilityChecksItsPeriodAndThePlanOfPartD()
         {
             var vm = Blank<MedicareEligibilityViewModel>();

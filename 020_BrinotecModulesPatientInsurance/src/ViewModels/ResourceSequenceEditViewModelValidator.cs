@@ -26,7 +26,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 .WithMessage(ValidationResources.RequiredField)
                 .NotNull()
                 .WithMessage(ValidationResources.RequiredField)
-                .GreaterThan(DateTime.Parse("12/31/1870"))
+                .GreaterThan(new DateTime(1870, 12, 31))
                 .WithMessage(ValidationResources.ValueLaterThan, "Effective Date Of Priority", "12/31/1870")
                 .LessThanOrEqualTo(DateTime.Today.AddYears(2))
                 .WithMessage(ValidationResources.ValueEarlierThan, "Effective Date Of Priority", DateTime.Today.AddYears(2).ToShortDateString())
