@@ -291,7 +291,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             InsurerSearchResults = new ObservableCollection<Insurer>(); 
 
             // Lower bound for general date pickers.
-            MinDate = DateTime.Parse("12/31/1870");
+            MinDate = new DateTime(1870, 12, 31);
 
             TodayDate = DateTime.Today;
 
