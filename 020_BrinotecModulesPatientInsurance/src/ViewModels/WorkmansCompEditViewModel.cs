@@ -549,10 +549,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 return;
             }
 
-            // A non-null InsuranceId sends a change message and a null one sends an add message.
-            // An empty string takes the change path here, even though Initialize treated it as
-            // new.
-            if (InsuranceId != null)
+            // A non-empty InsuranceId sends a change message and a null or empty one sends an add
+            // message, matching how Initialize treats a new record.
+            if (!String.IsNullOrEmpty(InsuranceId))
             {
                 var message = new ChangeWorkmansCompensationInjury();
 
