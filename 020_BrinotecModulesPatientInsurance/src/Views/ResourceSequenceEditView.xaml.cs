@@ -76,7 +76,7 @@ namespace Brinotec.Modules.PatientInsurance.Views
                 return new List<Sequence>(){
                     new Sequence(1, "1"),
                     new Sequence(2, "2"),
-                    new Sequence(3, "4")
+                    new Sequence(3, "3")
                    };
             }
 
