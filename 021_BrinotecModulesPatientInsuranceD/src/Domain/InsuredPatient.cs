@@ -22,11 +22,13 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Domain
         public virtual DateTime? MedReleaseRevokedDate { get; set; }
 
         /// <summary>
-        /// MspSurveys is not created here, so AddMspSurvey and ChangeMspSurvey need it to be loaded
-        /// or assigned first.
+        /// MspSurveys is created here along with the other lists, so AddMspSurvey and ChangeMspSurvey
+        /// can be used before it is loaded.
         /// </summary>
         public InsuredPatient()
         {
+            MspSurveys = new List<PatientMspSurvey>();
+
             AssignmentOfBenefits = new List<AobDateEntry>();
 
             ReleaseOfInformation = new List<RoiDateEntry>();
