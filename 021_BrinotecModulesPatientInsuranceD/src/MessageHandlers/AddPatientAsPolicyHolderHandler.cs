@@ -69,7 +69,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
                 HoldersAddressStreet = message.Street.Left(30),
                 HoldersAddressCity = message.City.Left(15, 3),
                 HoldersAddressState = state,
-                HoldersAddressZip = string.IsNullOrEmpty(message.Zip) ? "" : message.Zip.Substring(0,5),
+                HoldersAddressZip = string.IsNullOrEmpty(message.Zip) ? "" : message.Zip.Substring(0, Math.Min(5, message.Zip.Length)),
                 HoldersTelephoneNumber = message.HolderPhoneNumber,
                 HoldersEmploymentStatus = employmentStatus ?? patientInsurance.DefaultEmploymentStatus(),
                 Employer = employer,
