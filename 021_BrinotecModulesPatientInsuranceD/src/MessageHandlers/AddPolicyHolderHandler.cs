@@ -48,11 +48,11 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
             if (!string.IsNullOrEmpty(message.PolicyHolderName))
             {
                 // A non-empty Zip is cut to its first five characters, so "123456789" becomes
-                // "12345"; a Zip shorter than five characters makes Substring throw.
+                // "12345"; a Zip of five characters or fewer is kept as it is.
                 policyHolderEntity = new PolicyHolderEntity{NameOfPolicyHolder = message.PolicyHolderName, PatientPointer = patient, InsuranceCompany = insurer, 
                     PolicyNumber = message.PolicyNumber,CoverageType = coverageType,GroupName = groupInsurance, PolicyHoldersSex = sex, 
                     HoldersAddressStreet = message.Street, HoldersAddressCity = message.City,HoldersAddressState = state,
-                HoldersAddressZip = string.IsNullOrEmpty(message.Zip) ? "" : message.Zip.Substring(0,5), HoldersTelephoneNumber = message.HolderPhoneNumber, HoldersEmploymentStatus = employmentStatus, Employer = employer, CardName = message.CardName};
+                HoldersAddressZip = string.IsNullOrEmpty(message.Zip) ? "" : (message.Zip.Length > 5 ? message.Zip.Substring(0,5) : message.Zip), HoldersTelephoneNumber = message.HolderPhoneNumber, HoldersEmploymentStatus = employmentStatus, Employer = employer, CardName = message.CardName};
 
                 // Dates are copied only when present, so absent ones keep the entity's defaults.
                 if (message.EffectiveDate != null)
