@@ -22,7 +22,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.PatientRecordChecks
 		
 		public MedicaidInsuranceChecks(IQueryRepository repository)
 		{
-			nameExpression = new Regex(@"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$");
+			nameExpression = new Regex(@"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$");
 			this.repository = repository;
 		}
 		
