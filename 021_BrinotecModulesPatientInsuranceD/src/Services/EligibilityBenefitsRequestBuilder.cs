@@ -173,7 +173,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Services
             var trn = hl.AddSegment("TRN");
             trn.SetElement(1, "1");
             trn.SetElement(2, request.Id.ToString(CultureInfo.InvariantCulture));
-            trn.SetElement(3, request.Location.Name);
+            trn.SetElement(3, GetTraceOriginatingId(request.Location.Name));
 
 
             var nm1 = hl.AddLoop(new TypedLoopNM1("IL"));
