@@ -17,7 +17,7 @@ namespace Brinotec.Modules.PatientInsurance.Mappings.Overrides
             // same value.
             mapper.Id(x => x.Id).Column("CODE");
 
-            mapper.Map(x => x.Code).Column("CODE");
+            mapper.Map(x => x.Code).Column("CODE").Not.Insert().Not.Update();
 
             mapper.Map(x => x.Name).Column("MEANING");
         }
