@@ -15,7 +15,7 @@ namespace Brinotec.Modules.PatientInsurance.Mappings.Overrides
             mapper.Table("f3P_VISIT_TYPE_SOC_UB92_BILL_TYPE");
             mapper.Id(x => x.Id).Column("CODE");
             // Sharing CODE with the id means Code always equals Id for loaded rows.
-            mapper.Map(x => x.Code).Column("CODE");
+            mapper.Map(x => x.Code).Column("CODE").Not.Insert().Not.Update();
             mapper.Map(x => x.Name).Column("MEANING");
         }
     }
