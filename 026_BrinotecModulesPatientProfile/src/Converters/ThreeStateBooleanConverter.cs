@@ -18,14 +18,14 @@ namespace Brinotec.Modules.PatientProfile.Converters
             {
                 if ((bool)value)
                 {
-                    if (!parameter.ToString().ToUpper().Equals("YESNO"))
+                    if (parameter == null || !parameter.ToString().ToUpper().Equals("YESNO"))
                         return "1";
                     else
                         return "Y";
                 }
                 else
                 {
-                    if (!parameter.ToString().ToUpper().Equals("YESNO"))
+                    if (parameter == null || !parameter.ToString().ToUpper().Equals("YESNO"))
                         return "0";
                     else
                         return "N";
@@ -35,7 +35,7 @@ namespace Brinotec.Modules.PatientProfile.Converters
             {
                 // This check is case-sensitive, unlike the ones above, so "yesno" maps null to
                 // null rather than "E".
-                if(parameter.ToString().Equals("YESNO"))
+                if(parameter != null && parameter.ToString().Equals("YESNO"))
                 {
                     return "E";
                 }
