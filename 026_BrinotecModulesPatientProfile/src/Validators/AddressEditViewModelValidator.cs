@@ -27,7 +27,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
             RuleFor(viewModel => viewModel.CurrentCommunity).NotEmpty().WithMessage(ValidationResources.RequiredField).WithName("Current Community");
             // The date must fall after 12/31/1870 and no later than today. Both bounds report the
             // same message, so either failure reads alike.
-            RuleFor(viewModel => viewModel.CommunityJoiningDate).NotEmpty().WithMessage(ValidationResources.RequiredField).GreaterThan(DateTime.Parse("12/31/1870")).WithMessage(ValidationResources.DateRangeLessToday, "Community Joining Date", "12/31/1870").LessThanOrEqualTo(DateTime.Today).WithMessage(ValidationResources.DateRangeLessToday, "Community Joining Date", "12/31/1870").WithName("Community Joining Date");
+            RuleFor(viewModel => viewModel.CommunityJoiningDate).NotEmpty().WithMessage(ValidationResources.RequiredField).GreaterThan(new DateTime(1870, 12, 31)).WithMessage(ValidationResources.DateRangeLessToday, "Community Joining Date", "12/31/1870").LessThanOrEqualTo(DateTime.Today).WithMessage(ValidationResources.DateRangeLessToday, "Community Joining Date", "12/31/1870").WithName("Community Joining Date");
         }
     }
 }
