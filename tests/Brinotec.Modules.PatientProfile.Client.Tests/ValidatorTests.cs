@@ -156,6 +156,7 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
         [Theory]
         [InlineData("SMITH,JOHN A", false)]
         [InlineData("JOHN SMITH", true)]
+        [InlineData("9SMITH,JOHN A B", true)]
         [InlineData("", true)]
         public void ContactNamesAreLastCommaFirst(string name, bool fails)
         {
