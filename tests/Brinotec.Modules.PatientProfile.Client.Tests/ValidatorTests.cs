@@ -104,6 +104,7 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
         [InlineData("UNK", "1/2", new[] { "IndianBloodQuantum" })]
         [InlineData("3/2", "1/2", new[] { "IndianBloodQuantum" })]
         [InlineData("FULL", "NONE", new string[0])]
+        [InlineData("", "HALF", new[] { "TribeQuantum" })]
         public void TribalQuantumsCompareBloodAndTribe(string blood, string tribe, string[] failed)
         {
             var vm = new TribalEditViewModel { OtherTribe = new Tribe { ID = "7" }, IndianBloodQuantum = blood, TribeQuantum = tribe };

@@ -30,13 +30,13 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 .WithName("Tribal Enrollment Number")
                 .WithMessage(ValidationResources.StringRange);
 
-            // Both the length and pattern checks are skipped whenever the blood quantum is blank.
+            // Both the length and pattern checks are skipped whenever the tribe quantum is blank.
             RuleFor(viewModel => viewModel.TribeQuantum)
                 .Length(1, 15)
-                .When(viewModel => !string.IsNullOrEmpty(viewModel.IndianBloodQuantum))
+                .When(viewModel => !string.IsNullOrEmpty(viewModel.TribeQuantum))
                 .WithMessage(ValidationResources.StringRange)
                 .Matches("^{1}[1-9]{1}[0-9]*/{1}[1-9]{1}[0-9]*$|^FULL$|^F$|^NONE$|^N$|^UNKNOWN$|^UNK$|^UNSPECIFIED$|^UNS$")
-                .When(viewModel => !string.IsNullOrEmpty(viewModel.IndianBloodQuantum))
+                .When(viewModel => !string.IsNullOrEmpty(viewModel.TribeQuantum))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Tribe Quantum", "a fraction (ex. 1/1)")
                 .WithName("Tribe Quantum");
 
