@@ -167,7 +167,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     {
                         LegalDocumentList = xlist[1] as List<EligibilityModifiers>;
                         // Only modifiers with code "L" or "NL" are offered as document choices.
-                        DocumentList.AddRange(LegalDocumentList.Where(x => (x.Code == "L" || x.Code == "NL")));
+                        DocumentList = DocumentList.Concat(LegalDocumentList.Where(x => (x.Code == "L" || x.Code == "NL"))).ToList();
                         PatientsLegalDocs = xlist[0] as PatientsLegalDocs;
                         if (PatientsLegalDocs != null)
                         {
@@ -180,6 +180,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         // becomes the clean baseline.
                         BeginDirtyTracking();
                         IsBusy = false;
+                    },
+                    ex =>
+                    {
+                        IsBusy = false;
+                        RaiseErrorNotification(ToString(), ex.Message);
                     });
             }
             else
@@ -188,7 +193,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 // list is fetched.
                 DataQueryService.GetCachedDataItems<EligibilityModifiers>("EligibilityModifier/Search", "~all", false, 480)
                 .Select(x => x.Where(y => y.Code == "L" || y.Code == "NL"))
-                .Subscribe(DocumentList.AddRange, () =>
+                .Subscribe(DocumentList.AddRange, ex =>
+                {
+                    IsBusy = false;
+                    RaiseErrorNotification(ToString(), ex.Message);
+                }, () =>
                 {
                     // Assigning a fresh copy of the list raises PropertyChanged, so bindings see
                     // the items added by AddRange, which raises no notification itself.
