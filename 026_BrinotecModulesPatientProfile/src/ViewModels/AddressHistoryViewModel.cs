@@ -99,11 +99,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 xlist =>
                     {
                         var list = (List<PatientAddressHistory>)xlist[0];
-                        // With no address history the callback returns early, so previous
-                        // communities and access history are also left unfilled.
+                        // With no address history an empty list is used, so previous
+                        // communities and access history are still filled.
                         if (list == null || list.Count <= 0)
                         {
-                            return;
+                            list = new List<PatientAddressHistory>();
                         }
 
                         var prevCommuinty = ((PatientDemographics)xlist[1]).PreviousCommunities;
