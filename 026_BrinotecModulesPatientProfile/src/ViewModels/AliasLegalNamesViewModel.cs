@@ -71,6 +71,8 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
         private void OnUpdatePreferredName(object obj)
         {
+            if (!this.CanEditPatient || this.Demographics == null)
+                return;
             var value = new Microsoft.Practices.Prism.UriQuery();
             // A null preferred name is sent as an empty string, so the edit view always receives
             // the parameter.
