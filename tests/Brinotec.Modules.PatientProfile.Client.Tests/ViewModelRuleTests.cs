@@ -64,6 +64,15 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
         }
 
         [Fact]
+        public void DeathTimeEnteredBeforeTheDateIsSavedWithIt()
+        {
+            var vm = new DeathInfoEditViewModel();
+            vm.DeathTime = new TimeSpan(14, 30, 0);
+            vm.DateOfDeath = new DateTime(2020, 5, 3);
+            Assert.Equal(new DateTime(2020, 5, 3, 14, 30, 0), vm.DateOfDeath);
+        }
+
+        [Fact]
         public void PersonalDetailAddsRaceRowsFromTheLastAndKeepsOne()
         {
             var vm = new PersonalDetailEditViewModel();

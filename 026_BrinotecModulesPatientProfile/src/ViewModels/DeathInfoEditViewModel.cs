@@ -42,7 +42,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
             // Death dates must fall between 12/31/1870 and today, with today taken when the view
             // model is built.
-            MinDateValue = DateTime.Parse("12/31/1870");
+            MinDateValue = new DateTime(1870, 12, 31);
             MaxDateValue = DateTime.Today;
 
             // Set through the field, so no change notification is raised while constructing.
@@ -225,17 +225,17 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
             // Fetching ICD Codes
 
-            var variable = this.DataQueryService.GetReferenceData("IcdDiagnosis", term).Take<IList<ReferenceData>>(10);
+            var variable = this.DataQueryService.GetReferenceData("IcdDiagnosis", term);
 
-            // Page offset is ten times the page number, so page 2 skips 20.
-            if (args.PageNumber >= 0)
-                variable = variable.Skip(args.PageNumber * 10);
+            // The query answers with one list of every match, so the page of ten is cut from that
+            // list. Page offset is ten times the page number, so page 2 skips 20.
+            var skip = args.PageNumber >= 0 ? args.PageNumber * 10 : 0;
 
             var temp = new List<ReferenceData>();
             variable.Subscribe(
                                 items =>
                                 {
-                                    temp.AddRange(items);
+                                    temp.AddRange(items.Skip(skip).Take(10));
                                 },
                                 () =>
                                 {
@@ -322,11 +322,8 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     // 12:00:01 AM.
                     if (DateOfDeath.Value.TimeOfDay.ToString().Contains("23:59:5")) // for some reason deathtime comes back with seconds 55 or 56
                     {
-                        string deathDateStr = DateOfDeath.Value.Year.ToString()
-                            + "/" + DateOfDeath.Value.Month.ToString()
-                            + "/" + DateOfDeath.Value.Day.ToString() + " 12:00:01 AM";
                         // if the time is 11:59:56 PM then just set the time to 12:00:01 AM so that the dateTimePicker can assign it to appropriate textbox space.
-                        DeathTime = Convert.ToDateTime(deathDateStr).TimeOfDay;
+                        DeathTime = new TimeSpan(0, 0, 1);
                     }
                 }
 
@@ -413,6 +410,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             set
             {
                 _DateOfDeath = value;
+                // A date picked without a time takes the time already entered, if any.
+                if (value.HasValue && value.Value.TimeOfDay == TimeSpan.Zero && deathTime.HasValue)
+                    _DateOfDeath = value.Value.Date + (deathTime.Value == TimeSpan.Zero
+                        ? new TimeSpan(23, 59, 59)
+                        : new TimeSpan(deathTime.Value.Hours, deathTime.Value.Minutes, deathTime.Value.Seconds));
                 RaisePropertyChanged(() => DateOfDeath);
                 Validate();
             }
