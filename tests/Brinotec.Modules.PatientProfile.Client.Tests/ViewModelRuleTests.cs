@@ -59,6 +59,7 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
             var vm = new DemographicsViewModel { Demographics = demographics };
             Assert.Equal(new string('A', 110) + " ....", vm.LocationOfHome);
             Assert.Equal("(ALPHA, BETA)", vm.PatientEligibilityReasonsTooltip);
+            Assert.Equal("(ALPHA, BETA)", vm.PatientEligibilityReasons);
             Assert.Equal("YES on 03/07/2021", vm.PhrAccess);
             Assert.Null(vm.PhrHandout);
         }

@@ -137,18 +137,23 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                                                                                        (current, reason) =>
                                                                                        current + reason.EligibilityModifier.Name + ", ");
 
-                    // If every reason was skipped the string is just "(", and removing two
-                    // characters from a length of one throws.
-                    eligibilityModifers = eligibilityModifers.Remove(eligibilityModifers.Length - 2, 2);
+                    // If every reason was skipped the string is just "(", and there is no ", " to
+                    // remove.
+                    if (eligibilityModifers.Length > 1)
+                        eligibilityModifers = eligibilityModifers.Remove(eligibilityModifers.Length - 2, 2);
                     eligibilityModifers = eligibilityModifers + ")";
-                    // The tooltip always gets the full list; the short text is set only when the
+                    // The tooltip always gets the full list; the short text is cut only when the
                     // list runs past 70 characters.
                     PatientEligibilityReasonsTooltip = eligibilityModifers;
                     if (eligibilityModifers.Length > 70)
                     {
                         // A 90-character list shows 70 characters plus " ....", 75 in all. Lists
-                        // of 70 or fewer leave PatientEligibilityReasons unchanged here.
+                        // of 70 or fewer are shown whole.
                         PatientEligibilityReasons = eligibilityModifers.Substring(0, 70) + " ....";
+                    }
+                    else
+                    {
+                        PatientEligibilityReasons = eligibilityModifers;
                     }
                 }
 
@@ -437,10 +442,17 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                     // Notifies other views of the note flag on every load, not only when the flag
                     // changes.
                     EventAggregator.Publish(new PatientHasNotesChangedEvent(PatientId, xlist.HasNotes));
+                }, ex =>
+                {
+                    logger.Error("Demographics load failed: {0}", ex.Message);
+                    IsBusy = false;
+                    if (loadParams.OnCompleted != null)
+                    {
+                        loadParams.OnCompleted();
+                    }
                 }, () =>
                 {
-                    // IsBusy is cleared only on completion; an error from the query never reaches
-                    // this handler, so the busy state can stay on.
+                    // IsBusy is cleared here on completion and in the handler above on error.
                     IsBusy = false;
                     if (loadParams.OnCompleted != null)
                     {
