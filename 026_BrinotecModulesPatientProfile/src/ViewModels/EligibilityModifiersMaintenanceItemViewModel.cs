@@ -47,6 +47,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             set
             {
                 selectedEligibilityModifier = value;
+                ((DelegateCommand)EditEligibilityModifierCommand).RaiseCanExecuteChanged();
 
                 RaisePropertyChanged(() => SelectedEligibilityModifier);
             }
@@ -225,7 +226,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
         public override void OnDivisionChanged(Client.Infrastructure.Events.DivisionChangedEvent args)
         {
-            // Reloads for the new division.
+            // Reloads for the new division. Before the first load there is nothing to refresh;
+            // the first load uses the current division.
+            if (DataSource == null)
+                return;
+
             DataSource.Refresh(AppContext.CurrentDivision.ID);
         }
 
