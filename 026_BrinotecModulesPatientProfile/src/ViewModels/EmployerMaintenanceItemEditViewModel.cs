@@ -30,7 +30,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
         public EmployerMaintenanceItemEditViewModel()
         {
             Validator = new EmployerMaintenanceItemEditViewModelValidator();
-            // Starts as an empty list so the add path can append states to it directly.
+            // Starts as an empty list so the add path can append states to it.
             StateList = new List<ReferenceData>();
         }
         #endregion
@@ -269,9 +269,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             }
             else
             {
-                // Add mode needs only the states, which are appended to the list created in the
-                // constructor. No property change is raised for those appends.
-                Ref.State.Subscribe(StateList.AddRange,
+                // Add mode needs only the states, which are appended to the current list and
+                // assigned back as a new list so the property change is raised.
+                Ref.State.Subscribe(x => StateList = StateList.Concat(x).ToList(),
                () =>
                {
                    IsBusy = false;
