@@ -189,6 +189,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             // and loaded values do not count as user changes.
             this.Ref.State.Subscribe(this.StateList.AddRange, () =>
             {
+                this.StateList = new List<ReferenceData>(this.StateList);
                 this.IsBusy = false;
                 this.BeginDirtyTracking();
                 this.SetDefaultFocus = true;
