@@ -110,7 +110,8 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                               select AccessTheWebFromList.Where(x => x.Code == method).FirstOrDefault();
           foreach (var selectItem in selectedItems)
           {
-            SelectedAccessTheWebFromList.Add(selectItem);
+            if (selectItem != null)
+              SelectedAccessTheWebFromList.Add(selectItem);
           }
         }
         // The handler is attached after the initial items are added, so loading the stored
