@@ -589,6 +589,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         EnglishProficiencyId = entity.EnglishProficiency != null ? entity.EnglishProficiency.Id : string.Empty;
                         InterpreterRequiredId = entity.InterpreterRequired != null ? entity.InterpreterRequired.Id : string.Empty;
                     },
+                ex =>
+                    {
+                        IsBusy = false;
+                        RaiseErrorNotification(this.ToString(), ex.Message);
+                    },
                 () =>
                     {
                         IsBusy = false;
@@ -638,6 +643,14 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         {
                             RaiseErrorNotification(this.ToString(),
                                                    PatientProfileErrorStrings.ResourceManager.GetString(res[0].ResponseCode));
+                        }
+                    },
+                ex =>
+                    {
+                        RaiseErrorNotification(this.ToString(), ex.Message);
+                        if (DefaultCommandCompletedObserver != null)
+                        {
+                            DefaultCommandCompletedObserver.OnCompleted();
                         }
                     },
                 () =>
