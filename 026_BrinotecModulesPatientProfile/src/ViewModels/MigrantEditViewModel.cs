@@ -36,8 +36,8 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             // The validator is created per instance, and the answer setters call Validate against
             // it.
             this.Validator = new MigrantEditViewModelValidator();
-            MaxDateValue = DateTime.Today.AddYears(-150);
-            MinDateValue = DateTime.Today;
+            MaxDateValue = DateTime.Today;
+            MinDateValue = DateTime.Today.AddYears(-150);
             MigrantWorkerStatusSelectionChangedCommand = new DelegateCommand<object>(OnMigrantWorkerStatusSelectionChanged);
             HomelessStatusSelectionChangedCommand = new DelegateCommand<object>(OnHomelessStatusSelectionChanged);
         }
@@ -241,7 +241,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
                      RegParameters = (RegistrationParameters)xList[5];
                  },
-                 e => { },
+                 e =>
+                 {
+                     IsBusy = false;
+                     RaiseErrorNotification(this.ToString(), e.Message, null);
+                 },
                  () =>
                  {
                      // When no registration parameters arrived, both display flags keep their
