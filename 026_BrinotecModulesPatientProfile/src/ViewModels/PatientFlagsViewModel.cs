@@ -66,7 +66,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
         public PrfAssignment SelectedAssignment
         {
             get { return selectedAssignment; }
-            set { selectedAssignment = value; RaisePropertyChanged(() => SelectedAssignment); }
+            set { selectedAssignment = value; RaisePropertyChanged(() => SelectedAssignment); ((DelegateCommand)EditAssignmentCommand).RaiseCanExecuteChanged(); }
         }
 
         /// <summary>
