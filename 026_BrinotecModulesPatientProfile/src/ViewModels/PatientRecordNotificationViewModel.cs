@@ -190,7 +190,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 // it arrives, and the list is only published in the completion callback, so
                 // bindings never see a partial list.
                 DataQueryService.GetDataItems<ErrorWarningNotification>("PatientRecordNotification", new[] { PatientId, regionToRefresh })
-                                .Subscribe(x => temp.Add(BuildNotificationWrapper(x)), () =>
+                                .Subscribe(x => { var wrapper = BuildNotificationWrapper(x); if (wrapper != null) temp.Add(wrapper); }, () =>
                 {
                     // OrderBy is a stable sort, so entries keep their arrival order within each
                     // status. Which status comes first follows the enum's underlying values.
