@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Modules.PatientProfile.ViewModels;
@@ -86,6 +87,17 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
             Assert.False(vm.AddRaceCommand.CanExecute(first));
             Assert.True(vm.AddRaceCommand.CanExecute(added));
             Assert.True(vm.RemoveRaceCommand.CanExecute(first));
+        }
+
+        [Fact]
+        public void PersonalDetailKeepsTheRepeatedRaceErrorWhileTheRepeatStays()
+        {
+            var vm = new PersonalDetailEditViewModel { RaceList = new List<ReferenceData> { new ReferenceData { Id = "1", Code = "2106-3" }, new ReferenceData { Id = "2", Code = "1002-5" } } };
+            var other = new RaceInformation { RaceId = "2" };
+            vm.SelectedRaceList = new ObservableCollection<RaceInformation> { new RaceInformation { RaceId = "1" }, new RaceInformation { RaceId = "1" }, other };
+            vm.DisplayRaceError = true;
+            vm.RemoveRaceCommand.Execute(other);
+            Assert.True(vm.DisplayRaceError);
         }
     }
 }

@@ -98,8 +98,8 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             EmployerSearchResults = new ObservableCollection<Employer>();
             EmployerSearchCommand = new DelegateCommand<AutoCompleteSearchCommandArgs>(OnEmployerSearch);
             // The birth date picker is bounded from this fixed earliest date up to today.
-            // DateTime.Parse reads the string using the current culture.
-            MinDateValue = DateTime.Parse("12/31/1870");
+            // DateTime.Parse reads the string using the invariant culture.
+            MinDateValue = DateTime.Parse("12/31/1870", CultureInfo.InvariantCulture);
             MaxDateValue = DateTime.Today;
             IsRaceInfoChanged = false;
 
@@ -165,11 +165,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             if (this.DisplayRaceError)
             {
                 // When the conflict error is showing, it is cleared only if no unknown or declined
-                // race remains, or only one row is left. The codes are the ones the existing
-                // inline comment labels Un or Dec.
+                // race remains, or only one row is left, and no race is repeated. The codes are the
+                // ones the existing inline comment labels Un or Dec.
                 var removedOtherRace = RaceList.Join(SelectedRaceList, raceList => raceList.Id, selected => selected.RaceId, (raceList, selected) => raceList).Count(y => y.Code == "0000-0" || y.Code == "9999-4"); // Check selected list to see if Un or Dec is there
 
-                if (removedOtherRace <= 0 || SelectedRaceList.Count <= 1)
+                if ((removedOtherRace <= 0 || SelectedRaceList.Count <= 1) && !SelectedRaceList.Where(x => !string.IsNullOrEmpty(x.RaceId)).GroupBy(x => x.RaceId).Any(g => g.Count() > 1))
                 {
                     this.DisplayRaceError = false;
                     EntityError = null;
@@ -211,9 +211,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 return;
             }
 
-            // The newly picked item is already counted in SelectedRaceList, so a count of 2 means
-            // it appears twice. Anything above 1 is a repeat.
-            var duplicateRace = SelectedRaceList.Count(x => x.RaceId == newRace.Id);
+            // The newly picked item is already counted in SelectedRaceList. The whole list is
+            // checked, so any race held by more than one row is a repeat.
+            var duplicateRace = SelectedRaceList.Where(x => !string.IsNullOrEmpty(x.RaceId)).GroupBy(x => x.RaceId).Select(g => g.Count()).DefaultIfEmpty(0).Max();
             if (duplicateRace > 1)
             {
                 this.DisplayRaceError = true;
@@ -265,10 +265,10 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             if (this.DisplayEthnicityError)
             {
                 // Ethnicity treats "D" as a third unknown or declined code, on top of the two race
-                // codes.
+                // codes. As for race, the error stays while an ethnicity is repeated.
                 var removedOtherEthinicity = EthnicityList.Join(SelectedEthnicityList, ethinicityList => ethinicityList.Id, selected => selected.EthnicityId, (ethinicityList, selected) => ethinicityList).Count(y => y.Code == "D" || y.Code == "0000-0" || y.Code == "9999-4"); // Check selected list to see if Un or Dec is there
 
-                if (removedOtherEthinicity <= 0 || SelectedEthnicityList.Count <= 1)
+                if ((removedOtherEthinicity <= 0 || SelectedEthnicityList.Count <= 1) && !SelectedEthnicityList.Where(x => !string.IsNullOrEmpty(x.EthnicityId)).GroupBy(x => x.EthnicityId).Any(g => g.Count() > 1))
                 {
                     this.DisplayEthnicityError = false;
                     EntityError = null;
@@ -307,8 +307,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 return;
             }
 
-            // The new pick is already in the list, so a count above 1 means a repeat.
-            var duplicateEthnicity = SelectedEthnicityList.Count(x => x.EthnicityId == newEthnicity.Id);
+            // The new pick is already in the list. The whole list is checked, so any ethnicity
+            // held by more than one row is a repeat.
+            var duplicateEthnicity = SelectedEthnicityList.Where(x => !string.IsNullOrEmpty(x.EthnicityId)).GroupBy(x => x.EthnicityId).Select(g => g.Count()).DefaultIfEmpty(0).Max();
             if (duplicateEthnicity > 1)
             {
                 DisplayEthnicityError = true;
