@@ -176,10 +176,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             MessageService.Execute(m.ToArray())
                 .Subscribe(res =>
                     {
-                        // Only the first response decides success. With removals pending that is
-                        // the reply to the first removal message, otherwise the reply to the
-                        // update.
-                        if (res[0].ResponseType == ResponseType.Success)
+                        // Every response must succeed, the removal replies as well as the reply to
+                        // the update.
+                        if (res.All(r => r.ResponseType == ResponseType.Success))
                         {
                             // The profile change is published before the workspace reset so
                             // listeners can refresh the Debtor data.
@@ -192,7 +191,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         {
                             RaiseErrorNotification(
                                 this.ToString(),
-                                Resources.PatientProfileErrorStrings.ResourceManager.GetString(res[0].ResponseCode)
+                                Resources.PatientProfileErrorStrings.ResourceManager.GetString(res.First(r => r.ResponseType != ResponseType.Success).ResponseCode)
                                 );
 
                         }
