@@ -194,8 +194,13 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
 		public override void OnDivisionChanged(DivisionChangedEvent args)
 		{
-			// Relies on DataSource already being loaded; a division change before the first load
-			// would dereference null.
+			// Before the first load there is nothing to refresh; the first load uses the current
+			// division.
+			if (this.DataSource == null)
+			{
+				return;
+			}
+
 			this.DataSource.Refresh(this.AppContext.CurrentDivision.ID);
 		}
 	}
