@@ -1472,7 +1472,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             SetSecondaryFocus = false;
             SetDefaultFocus = true;
 
-            PatientBanner Banner = bannerDict[PatientId];
+            PatientBanner Banner = bannerDict.ContainsKey(PatientId) ? bannerDict[PatientId] : null;
             // The patient's date of birth is the earliest date the pickers allow.
             if (Banner != null)
             {
