@@ -42,9 +42,10 @@ namespace Brinotec.Modules.PatientProfile.Views
                 addButtonCollection.Last().Visibility = Visibility.Visible;
                 var existingContols = RaceItemsControl.ChildrenOfType<RadComboBox>().ToList();
                 var index = existingContols.IndexOf(existingContols.Last());
-                // Focuses the combo box just before the last one, so this needs at least two combo
-                // boxes; with only one, index - 1 is -1 and the indexer throws.
-                existingContols[index - 1].Focus();
+                // Focuses the combo box just before the last one, when there are at least two combo
+                // boxes.
+                if (index > 0)
+                    existingContols[index - 1].Focus();
             }
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
@@ -60,8 +61,8 @@ namespace Brinotec.Modules.PatientProfile.Views
         }
 
         /// <summary>
-        /// Mirrors the race handler for the ethnicity list, with the same two-combo-box requirement
-        /// when focusing after a removal.
+        /// Mirrors the race handler for the ethnicity list, focusing the previous combo box after a
+        /// removal only when there are at least two.
         /// </summary>
         private void SelectedEthnicityListCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -78,7 +79,8 @@ namespace Brinotec.Modules.PatientProfile.Views
                 addButtonCollection.Last().Visibility = Visibility.Visible;
                 var existingContols = EthnicityItemsControl.ChildrenOfType<RadComboBox>().ToList();
                 var index = existingContols.IndexOf(existingContols.Last());
-                existingContols[index - 1].Focus();
+                if (index > 0)
+                    existingContols[index - 1].Focus();
             }
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
