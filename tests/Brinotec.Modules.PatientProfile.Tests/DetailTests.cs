@@ -101,6 +101,17 @@ namespace Brinotec.Modules.PatientProfile.Tests
         }
 
         [Fact]
+        public void A_handout_is_recorded_beside_an_access_date_already_in_the_history()
+        {
+            var id = RegisterPatient();
+            SendOk( new ChangePhrAccessAndReminderInfo { MessageId = "a", PatientId = id, PhrAccess = true, PhrAccessDate = new DateTime( 2024, 1, 5 ) } );
+
+            SendOk( new ChangePhrAccessAndReminderInfo { MessageId = "h", PatientId = id, PhrAccess = true, PhrAccessDate = new DateTime( 2024, 1, 5 ), PhrHandoutDate = new DateTime( 2024, 1, 6 ) } );
+
+            Assert.Equal( new DateTime( 2024, 1, 6 ), (DateTime) Get( "PatientDemographics/" + id )["PhrHandoutHistory"].Single()["PhrHandoutDate"] );
+        }
+
+        [Fact]
         public void Languages_migrant_work_and_homelessness()
         {
             var id = RegisterPatient();

@@ -409,7 +409,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.Domain
                         StreetLine1 = !string.IsNullOrEmpty(Address.StreetLine1) ? Address.StreetLine1.Left(35) : null,
                         StreetLine2 = !string.IsNullOrEmpty(Address.StreetLine2) ? Address.StreetLine2.Left(30) : null,
                         StreetLine3 = !string.IsNullOrEmpty(Address.StreetLine3) ? Address.StreetLine3.Left(30) : null,
-                        ZipCode = !string.IsNullOrEmpty(Address.ZipCode) ? Address.ZipCode.Substring(0,5) : null
+                        ZipCode = !string.IsNullOrEmpty(Address.ZipCode) ? Address.ZipCode.Left(5) : null
                                                   };
 
                     PreviousMailAddresses.Add(previousMailAddress);
@@ -1450,8 +1450,8 @@ namespace Brinotec.Modules.PatientProfile.Domain.Domain
                     if (this.PatientGarralin.PhrAccessHistory.Count > 0)
                     {
                         // Only a missing date reaches the Add below; when that date already has an
-                        // entry, its Access flag is updated in place and the method returns at
-                        // once. A handout date passed in the same call is then never recorded.
+                        // entry, its Access flag is updated in place. A handout date passed in the
+                        // same call is still recorded below.
                         var phrAccessInfo = this.PatientGarralin.PhrAccessHistory.FirstOrDefault(x => x.PhrAccessDate == phrAccessDate);
                         if (phrAccessInfo != null)
                         {
@@ -1459,8 +1459,6 @@ namespace Brinotec.Modules.PatientProfile.Domain.Domain
                             {
                                 phrAccessInfo.Access = access;
                             }
-
-                            return;
                         }
                         else
                         {
