@@ -52,9 +52,9 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
                 } 
                 else
                 {
-                    // Here the error code is passed where the other branches pass null, and no
-                    // Failed type is set.
-                    bus.Reply(new MessageResponse(CommonErrorCodes.UnHandledException.ToString(), null));
+                    // Here the error code is passed the same way as in the other branches, with the
+                    // Failed type set.
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failed, CommonErrorCodes.UnHandledException.ToString()));
                 }
             }
         }
