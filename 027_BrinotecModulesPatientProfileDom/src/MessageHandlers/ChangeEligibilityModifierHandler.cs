@@ -51,9 +51,9 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
                 } 
                 else
                 {
-                    // Unlike the other branches, the error code goes in the first argument and no
-                    // Failed type is set.
-                    bus.Reply(new MessageResponse(CommonErrorCodes.UnHandledException.ToString(), null));
+                    // Anything else is replied as Failed, carrying the request's message id.
+                    bus.Reply(new MessageResponse(message.MessageId, null, ResponseType.Failed,
+                              CommonErrorCodes.UnHandledException.ToString()));
                 }
             }
         }
