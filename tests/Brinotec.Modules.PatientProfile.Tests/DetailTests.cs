@@ -76,6 +76,17 @@ namespace Brinotec.Modules.PatientProfile.Tests
         }
 
         [Fact]
+        public void Notes_of_more_than_fifty_lines_keep_their_lines()
+        {
+            var id = RegisterPatient();
+            var lines = Enumerable.Range( 1, 60 ).Select( x => "LINE " + x ).ToArray();
+
+            SendOk( new ChangePatientNotes { MessageId = "notes", PatientId = id, Notes = string.Join( "\r\n", lines ) } );
+
+            Assert.Equal( string.Join( "\r", lines ), ( (string) Get( "PatientsNotes/" + id )["Notes"] ).TrimEnd( '\r' ) );
+        }
+
+        [Fact]
         public void Internet_access_and_personal_health_record_history()
         {
             var id = RegisterPatient();

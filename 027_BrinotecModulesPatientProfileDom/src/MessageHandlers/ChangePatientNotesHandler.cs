@@ -28,7 +28,7 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
         public void Handle(ChangePatientNotes message)
         {
             //examine whether the message has more than 50 lines
-            var notes = message.Notes.Split(Environment.NewLine.ToCharArray());
+            var notes = message.Notes.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
 
             if (notes.Length > 50)
             {
