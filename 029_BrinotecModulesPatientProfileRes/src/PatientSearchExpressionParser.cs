@@ -45,11 +45,11 @@ namespace Brinotec.Modules.PatientProfile.Resources
                 var item = items[i];
                 long bidNumber = 0;
 
-                // A 9-character SSN match is a bare nine-digit number; the next branch takes the
-                // pseudo form ending in P.
-                if (Regex.IsMatch(item, SsnPattern) && item.Length == 9)
+                // An SSN match with nine digits once separators are removed is a plain SSN, searched
+                // by its digits; the next branch takes the pseudo form ending in P.
+                if (Regex.IsMatch(item, SsnPattern) && item.Replace("-", "").Replace(" ", "").Length == 9)
                 {
-                    query = query.SetParameter(1, item);
+                    query = query.SetParameter(1, item.Replace("-", "").Replace(" ", ""));
                 }
                 else if (Regex.IsMatch(item, SsnPattern) && item.ToUpper().EndsWith("P"))
                 {

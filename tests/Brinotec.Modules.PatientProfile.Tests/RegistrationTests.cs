@@ -174,5 +174,14 @@ namespace Brinotec.Modules.PatientProfile.Tests
             Assert.Equal( "DuplicateSsnNotAllowed", response.ResponseCode );
             Assert.Null( (string) Get( "PatientBanner/" + id )["PreferredName"] );
         }
+
+        [Fact]
+        public void Search_finds_a_patient_by_the_ssn_written_with_dashes()
+        {
+            var ssn = "1" + Digits( 8 );
+            var id = RegisterPatient( x => x.SocialSecurityNumber = ssn );
+
+            Assert.Equal( id, (string) Get( "Patients/Search/" + ssn.Insert( 5, "-" ).Insert( 3, "-" ) ).Single()["ID"] );
+        }
     }
 }
