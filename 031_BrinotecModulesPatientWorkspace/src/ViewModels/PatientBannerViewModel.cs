@@ -56,6 +56,9 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
             {
                 this.patient = value;
                 this.RaisePropertyChanged(() => this.Patient);
+                var prfCommand = this.PrfMenuOpeningCommand as DelegateCommand;
+                if (prfCommand != null)
+                    prfCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -239,8 +242,8 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
 
             this.IsBusy = true; 
 
-            // IsBusy stops a second query while one is running; it is cleared only in the
-            // completion callback, so an error from the query leaves it set.
+            // IsBusy stops a second query while one is running; it is cleared in the
+            // completion and error callbacks.
             this.DataQueryService.GetDataItem<PatientDemographics>("PatientDemographics", this.Patient.ID)
                                  .Subscribe( (tmp) =>{ 
 
@@ -250,6 +253,7 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
                                                  if(tmp.EligibilityModifierReason.Count > 0)
                                                      IsEligibilityReason = true;
                                               },
+                                             (ex) => { this.IsBusy = false; },
                                              () => { this.IsBusy = false; });
         }
 
@@ -360,7 +364,7 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
                 if (!string.IsNullOrEmpty(Patient.SocialSecurityNumber) && !(Patient.SocialSecurityNumber.EndsWith("P")))
                 {
                     if (Int64.TryParse(Patient.SocialSecurityNumber, out long ssn))                    
-                        this.FormattedSSN = string.Format("{0:###-##-####}", ssn);
+                        this.FormattedSSN = string.Format("{0:000-00-0000}", ssn);
                 }
             }
             
