@@ -128,9 +128,10 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
                                 ReportName = "Brinotec.Modules.PatientProfile.Reports.PatientWellnessHandout, Brinotec.Modules.PatientProfile.Reports, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"});
                     }
                 }
-                // When no "Patient Wellness Handout" item was imported this adds null to the
+                // When no "Patient Wellness Handout" item was imported nothing is added to the
                 // collection.
-                this.PatientReportItems.Add(patientWellnessHandout);
+                if (patientWellnessHandout != null)
+                    this.PatientReportItems.Add(patientWellnessHandout);
             }
         }
 
