@@ -382,6 +382,10 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
 								OpenPatientBanner(value.ID);
 								OpenPatientPendingTask(value.ID, result => { });
 							}
+							else
+							{
+								AppContext.PatientId = selectedPatient != null ? selectedPatient.ID : null;
+							}
 				
 			                RaisePropertyChanged(() => SelectedPatient);
 			            }, true);
@@ -540,10 +544,13 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
             DataQueryService.GetDataItem<PatientBanner>("PatientBanner", patientId, false)
                 .Subscribe(p =>
                 {
-                    // Populate the HRN for this division
-                    var hrn = p.HealthRecordNumbers.FirstOrDefault(h => h.Facility.Id.Equals(AppContext.CurrentDivision.ID.ToString(CultureInfo.InvariantCulture)));
+                    if (p != null)
+                    {
+                        // Populate the HRN for this division
+                        var hrn = p.HealthRecordNumbers.FirstOrDefault(h => h.Facility.Id.Equals(AppContext.CurrentDivision.ID.ToString(CultureInfo.InvariantCulture)));
 
-                    p.SetHRN(hrn != null ? hrn.RecordNumber : null, AppContext.CurrentDivision.ID.ToString(CultureInfo.InvariantCulture));
+                        p.SetHRN(hrn != null ? hrn.RecordNumber : null, AppContext.CurrentDivision.ID.ToString(CultureInfo.InvariantCulture));
+                    }
 
                     NavigatePatientSequence(navigationContext, p);
                 });
@@ -587,10 +594,11 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
                 case ProfileData.PatientSecuredType:
                 case ProfileData.PatientSecuredReason:
                     // refresh banner data
-                    DataQueryService.GetDataItem<PatientBanner>("PatientBanner", SelectedPatient.ID, true)
+                    var refreshedPatient = SelectedPatient;
+                    DataQueryService.GetDataItem<PatientBanner>("PatientBanner", refreshedPatient.ID, true)
                         .Subscribe(p =>
                         {
-                            SelectedPatient.Update(p, AppContext.CurrentDivision.ID.ToString());
+                            refreshedPatient.Update(p, AppContext.CurrentDivision.ID.ToString());
                         });
                     break;
                 case ProfileData.Prompts:
@@ -1011,6 +1019,9 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
         private void ExecuteRefreshPatientWorkspaceCommand()
         {
 			var patient = SelectedPatient;
+
+			if (patient == null)
+				return;
 
 			ClosePatient(patient);
 
