@@ -92,7 +92,7 @@ namespace Brinotec.Modules.Scheduling.Services
                 if (!refresh)
                 {
                     // An in-memory hit ends the request with no server call. Only a cached entry
-                    // whose range lies inside the requested range counts as a hit.
+                    // whose range covers the requested range counts as a hit.
                     if (IsSubscribtionInMemory(availabilityData, out key))
                     {
                         // cache contains availability for this week's request, use it instead of fetching from server
@@ -146,7 +146,11 @@ namespace Brinotec.Modules.Scheduling.Services
                                 // recover the version as the dictionary's first key.
                                 invalidBlocks.Add(item.Version, item.AccessBlocks);
                                 TryAddToIsolatedStorage(invalidBlocks, availabilityData);
-                                observer.OnNext(blocks);
+                                var currentObserver = observer;
+                                if (currentObserver != null)
+                                {
+                                    currentObserver.OnNext(blocks);
+                                }
                             }
                         }
                     });
@@ -265,7 +269,7 @@ namespace Brinotec.Modules.Scheduling.Services
             key = null;
             foreach (var kv in cache.Where(kv => kv.Key.ResourceId == availabilityData.ResourceId))
             {
-                if (kv.Key.Start >= availabilityData.Start && kv.Key.End <= availabilityData.End)
+                if (kv.Key.Start <= availabilityData.Start && kv.Key.End >= availabilityData.End)
                 {
                     key = kv.Key;
                     // Found key cached within memory, use this for speed
@@ -366,8 +370,9 @@ namespace Brinotec.Modules.Scheduling.Services
 
 
         /// <summary>
-        /// Only one observer is held; a second Subscribe replaces the first. TrackAvailability
-        /// calls OnNext without a null check, so it assumes an observer is set.
+        /// Only one observer is held; a second Subscribe replaces the first. The cached answers
+        /// TrackAvailability sends at once assume an observer is set; a server answer that
+        /// arrives after the subscription is disposed is dropped.
         /// </summary>
         public IDisposable Subscribe(IObserver<IList<Slot>> obs)
         {
