@@ -150,7 +150,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 return;
             }
 
-            PatientsOnWaitingList(SelectedPatient.ID, ClinicId);
+            PatientsOnWaitingList(item.ID, ClinicId);
         }
 
         public ObservableCollection<PatientSearch> PatientSearchResults
