@@ -359,10 +359,10 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
         private void QueryWaitingList(string clinicId)
         {
-            // A DelimitingDateTime of 1 March 00:00 gives a start of 1 March 00:01 and an end at
+            // A DelimitingDateTime of 1 March 00:00 gives a start of 1 March 00:00 and an end at
             // the close of 31 March, so a recall date at exactly midnight on the first day falls
-            // outside the range.
-            var start = DelimitingDateTime.Date.AddMinutes(1);
+            // inside the range.
+            var start = DelimitingDateTime.Date;
             var end = DelimitingDateTime.LastDayOfMonth().EndOfDay();
             // Each query replaces the whole view, and the handlers below attach to the new one.
             // Patients already removed from the list are filtered out here rather than on screen.
