@@ -122,6 +122,12 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 // Completion is signalled on both success and failure, so the command does not
                 // stay pending.
                 this.DefaultCommandCompletedObserver.OnCompleted();
+            },
+            ex =>
+            {
+                IsBusy = false;
+                WorkspaceService.ShowError(this.ToString(), ex.Message);
+                this.DefaultCommandCompletedObserver.OnCompleted();
             });
         }
 
