@@ -150,7 +150,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                          // Only the first response is read. A success publishes the change only
                          // when the server returned an id. A failure code doubles as the key into
                          // SchedulingErrorStrings.
-                         if (res[0].ResponseType == ResponseType.Message)
+                         if (res[0].ResponseType == ResponseType.Success)
                          {
                              string letterId = res[0].EntityId;
                              if (!string.IsNullOrEmpty(letterId))
