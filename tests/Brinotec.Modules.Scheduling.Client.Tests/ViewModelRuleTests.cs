@@ -132,5 +132,17 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
             user.CanOverbook = true;
             Assert.True(vm.Dirty());
         }
+
+        [Fact]
+        public void AppointmentButtonsAskAgainWhenTheSelectionChanges()
+        {
+            var vm = new PatientAppointmentsViewModel();
+            var asked = 0;
+            vm.CheckInAppointmentCommand.CanExecuteChanged += (s, e) => asked++;
+
+            vm.SelectedAppointments.Add(new Appointment());
+
+            Assert.Equal(1, asked);
+        }
     }
 }

@@ -5,6 +5,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
     using System.ComponentModel;
     using System.ComponentModel.Composition;
     using System.Linq;
@@ -127,8 +128,28 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
             set
             {
+                if (this.selectedAppointments != null)
+                    this.selectedAppointments.CollectionChanged -= this.OnSelectedAppointmentsCollectionChanged;
                 this.selectedAppointments = value;
+                if (this.selectedAppointments != null)
+                    this.selectedAppointments.CollectionChanged += this.OnSelectedAppointmentsCollectionChanged;
                 this.RaisePropertyChanged(() => this.SelectedAppointments);
+                this.RaiseSelectionCommandsCanExecuteChanged();
+            }
+        }
+
+        private void OnSelectedAppointmentsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.RaiseSelectionCommandsCanExecuteChanged();
+        }
+
+        private void RaiseSelectionCommandsCanExecuteChanged()
+        {
+            foreach (var command in new ICommand[] { this.PrintAppointmentLetterCommand, this.PrintFutureAppointmentLetterCommand, this.PrintNoShowLetterCommand, this.PrintCancelClinicLetterCommand, this.PrintCancelPatientLetterCommand, this.CheckInAppointmentCommand, this.CheckOutAppointmentCommand, this.CancelAppointmentCommand, this.NoShowAppointmentCommand, this.FixAppointmentCommand })
+            {
+                var delegateCommand = command as DelegateCommandBase;
+                if (delegateCommand != null)
+                    delegateCommand.RaiseCanExecuteChanged();
             }
         }
 
