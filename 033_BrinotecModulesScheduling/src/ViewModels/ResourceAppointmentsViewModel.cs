@@ -491,8 +491,10 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             if (apt == null)
                 return false;
 
-            // Modify rights are checked against the clinic of the first selected appointment only.
+            // Modify rights are required at the clinic of every selected appointment.
             // The other check methods below do the same.
+            if (SelectedAppointments.Any(a => !State.Resources.Any(x => x.Resource.HospitalLocation.ID == a.ClinicId && x.CanModifyAppointments)))
+                return false;
             var rAccess = State.Resources.FirstOrDefault(x => x.Resource.HospitalLocation.ID == apt.ClinicId);
             if (rAccess == null)
                 return false;
@@ -578,6 +580,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 {
                     // No-show allows several appointments, all Scheduled and none later than
                     // today.
+                    if (SelectedAppointments.Any(a => !State.Resources.Any(x => x.Resource.HospitalLocation.ID == a.ClinicId && x.CanModifyAppointments)))
+                        return false;
                     return !this.SelectedAppointments.Any(x => x.AppointmentDateTime.IsAfter(DateTime.Now.EndOfDay()));
                 }
             }
@@ -729,8 +733,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             if (State.Resources != null)
             {
                 State.Resources.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(OnResourcesChanged);
-                // clinicFilter is only created here. GetResourcesFromState dereferences it, so a
-                // load or resource change before this point has no filter to fill.
+                // clinicFilter is created here, or by GetResourcesFromState if a load runs
+                // before this point.
                 clinicFilter = new FilterExpression<Appointment>("Clinic", null, FilterMode.Conjunction);
                 // With no clinics yet, loading is left to OnResourcesChanged, which reloads once
                 // resources arrive.
@@ -820,12 +824,15 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
         private void GetResourcesFromState()
         {
+            if (clinicFilter == null)
+                clinicFilter = new FilterExpression<Appointment>("Clinic", null, FilterMode.Conjunction);
             clinicFilter.Expressions.Clear();
 
             // Taken after the Clear, so this count is zero and the reload below runs whenever
             // State.Resources supplies at least one clinic.
             int cfCount = clinicFilter.Expressions.Count();
 
+            if (State.Resources != null)
             foreach (var r in State.Resources)
             {
                 var temp = r.Resource.HospitalLocation.ID;
