@@ -1,13 +1,30 @@
-// Stand-in for Prism 4's DelegateCommand and DelegateCommand<T>: ICommand over an execute delegate and an optional can-execute delegate.
+// Stand-in for Prism 4's DelegateCommandBase, DelegateCommand and DelegateCommand<T>: ICommand over an execute delegate and an optional can-execute delegate.
 using System;
 using System.Windows.Input;
 
 namespace Microsoft.Practices.Prism.Commands
 {
     /// <summary>
+    /// Base of the delegate commands: lets a view model tell the bound controls to ask CanExecute again.
+    /// </summary>
+    public abstract class DelegateCommandBase
+    {
+        public event EventHandler CanExecuteChanged;
+
+        public void RaiseCanExecuteChanged()
+        {
+            var handler = this.CanExecuteChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    /// <summary>
     /// Command whose parameter is cast to T; a null parameter becomes default(T).
     /// </summary>
-    public class DelegateCommand<T> : ICommand
+    public class DelegateCommand<T> : DelegateCommandBase, ICommand
     {
         private readonly Action<T> executeMethod;
         private readonly Func<T, bool> canExecuteMethod;
@@ -26,8 +43,6 @@ namespace Microsoft.Practices.Prism.Commands
             this.executeMethod = executeMethod;
             this.canExecuteMethod = canExecuteMethod;
         }
-
-        public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(T parameter)
         {
