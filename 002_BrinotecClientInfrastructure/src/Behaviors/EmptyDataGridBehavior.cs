@@ -14,16 +14,12 @@ namespace Brinotec.Client.Infrastructure.Behaviors
     /// </summary>
     public class EmptyDataGridBehavior : Behavior<DataGrid>
     {
-        /// <summary>
-        /// Registered with owner type object, so the "Source" and "InvisibleContent" names are
-        /// shared by the two empty-list behaviors.
-        /// </summary>
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.RegisterAttached("Source", typeof(object), typeof(object),
+            DependencyProperty.RegisterAttached("Source", typeof(object), typeof(EmptyDataGridBehavior),
             new PropertyMetadata(null, OnSourceChanged));
 
         public static readonly DependencyProperty InvisibleContentProperty =
-            DependencyProperty.RegisterAttached("InvisibleContent", typeof(DataTemplate), typeof(object),
+            DependencyProperty.RegisterAttached("InvisibleContent", typeof(DataTemplate), typeof(EmptyDataGridBehavior),
             new PropertyMetadata(null));
 
         protected override void OnAttached()
