@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Interactivity;
@@ -29,7 +30,22 @@ namespace Brinotec.Client.Infrastructure.Behaviors
         {
             // Follows the control's ItemsSource so OnSourceChanged sees each new collection.
             BindingOperations.SetBinding(this, SourceProperty, new Binding("ItemsSource") { Source = AssociatedObject });
+            ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged += OnItemsChanged;
             base.OnAttached();
+        }
+
+        protected override void OnDetaching()
+        {
+            ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged -= OnItemsChanged;
+            base.OnDetaching();
+        }
+
+        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (AssociatedObject.Items.Count > 0)
+            {
+                AssociatedObject.Visibility = Visibility.Visible;
+            }
         }
 
         public static object GetSource(DependencyObject dependencyObj)
@@ -51,8 +67,8 @@ namespace Brinotec.Client.Infrastructure.Behaviors
         }
 
         /// <summary>
-        /// Collapses the control when an empty ICollection is assigned. A null or non-collection
-        /// source, or items added later, leave the visibility unchanged.
+        /// Collapses the control when an empty ICollection is assigned. Any other source, or an
+        /// added item, makes it visible again.
         /// </summary>
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -65,6 +81,10 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                 if (collection != null && collection.Count == 0)
                 {
                     headeredItemsControl.Visibility = Visibility.Collapsed;
+                }
+                else
+                {
+                    headeredItemsControl.Visibility = Visibility.Visible;
                 }
             }
         }
