@@ -146,10 +146,13 @@ namespace Brinotec.Client.Infrastructure.Controls.GridViewEx
         /// <summary>
         /// A paged view is handed to the pager, and the grid receives its rows only through
         /// SourcePageChanged. Any other source is bound to the grid directly, and the pager keeps
-        /// whatever state it had.
+        /// whatever state it had. An earlier paged source no longer updates the grid.
         /// </summary>
         protected virtual void OnItemsSourceChanged(object oldValue, object newValue)
         {
+            if (oldValue is IPagedCollectionView)
+                ((IPagedCollectionView)oldValue).PageChanged -= SourcePageChanged;
+
             // A null source empties the grid and the pager and hides the pager.
             if (newValue == null)
             {
