@@ -178,7 +178,11 @@ namespace Brinotec.Client.Infrastructure
         #endregion
 
         #region - INotifyPropertyChanged -
-        public event PropertyChangedEventHandler PropertyChanged;
+        public new event PropertyChangedEventHandler PropertyChanged
+        {
+            add { base.PropertyChanged += value; }
+            remove { base.PropertyChanged -= value; }
+        }
 
         /// <summary>
         /// Raise PropertyChanged event for specified property
@@ -195,10 +199,7 @@ namespace Brinotec.Client.Infrastructure
             if (propertyExpression.Body.NodeType == ExpressionType.MemberAccess)
             {
                 var propertyName = (propertyExpression.Body as MemberExpression).Member.Name;
-                if (PropertyChanged != null)
-                {
-                    PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-                }
+                OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
             }
         }
         #endregion
