@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using AutoMapper;
+using Brinotec.Client.Infrastructure.Messages;
 using Brinotec.Client.Infrastructure.Services;
+using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Adt.Messages;
 using Brinotec.Modules.Adt.Shared.Models;
@@ -155,6 +158,33 @@ namespace Brinotec.Modules.Adt.Client.Tests
             Assert.Equal(1010, discharge.DischargeId);
             Assert.Equal(18, discharge.FacilityMovementTypeId);
             Assert.Equal(101, discharge.TransferFacilityId);
+        }
+
+        [Fact]
+        public void TheReactivateBedCommandStaysBusyUntilTheReactivationIsAnswered()
+        {
+            var messages = new Unanswered();
+            var vm = new ReactivateBedViewModel { MessageService = messages, RoomBedId = 7, InactivationRecord = new OutOfServiceDate { ID = "7||1" } };
+            Assert.True(vm.DefaultValidatingCommand.CanExecute(null));
+
+            vm.DefaultValidatingCommand.Execute(null);
+
+            Assert.Equal("7||1", Assert.IsType<ReactivateBed>(messages.Sent.Single()).OutOfServiceDateId);
+            Assert.False(vm.DefaultValidatingCommand.CanExecute(null));
+        }
+
+        /// <summary>
+        /// Keeps the messages a save sends and never answers them.
+        /// </summary>
+        private class Unanswered : IMessageService
+        {
+            public readonly List<IMessage> Sent = new List<IMessage>();
+
+            public IObservable<List<MessageResponse>> Execute(params IMessage[] messages)
+            {
+                Sent.AddRange(messages);
+                return Observable.Never<List<MessageResponse>>();
+            }
         }
 
         [Fact]

@@ -412,7 +412,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
             }
         }
 
-        bool IsValid;
+        bool IsValid = true;
 
         /// <summary>
         /// Uses Validator, which must be set once tracking has begun, or ValidateInternal throws
