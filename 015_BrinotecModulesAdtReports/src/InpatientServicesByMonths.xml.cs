@@ -41,12 +41,12 @@ namespace Brinotec.Modules.Adt.Reports
 
 
                 // The outer select derives report figures from the single row of named subqueries
-                // below. TOC divides total patient days by DateDiff('d', first, last) and by total
-                // beds, then scales to a percentage. DateDiff gives 30 for a 31-day month. The
+                // below. TOC divides total patient days by DateDiff('d', first, last) plus one, the
+                // number of days in the range, and by total beds, then scales to a percentage. The
                 // length-of-stay and daily-load ratios divide by deaths plus discharges or by that
-                // same day span. Each CASE turns a zero divisor into 1, so empty months yield the
+                // same number of days. Each CASE turns a zero divisor into 1, so empty months yield the
                 // numerator itself instead of a division error.
-                vQuery.Append(@"select round(nvl((SDays/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') / case SBeds when 0 then 1 when null then 1 else SBeds end) * 100,0),2) TOC, SDays, AADays ADays,PPDays PDays,NNDays NDays,ICU,PCU,Discharged, Total_los, round((ODays + ADays)/case ODeathDsch + ADeathDsch when 0 then 1 when null then 1 else ODeathDsch + ADeathDsch end ,2) ALOSA, round(PDays/case PDeathDsch when 0 then 1 when null then 1 else PDeathDsch end ,2) PLOSA, round(NDays/case NDeathDsch when 0 then 1 when null then 1 else NDeathDsch end ,2) NLOSA, round((ODays + ADays)/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') ,2) AADPL, round(PDays/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') ,2) PADPL, round((ODays + NDays)/DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') ,2) NADPL from (");
+                vQuery.Append(@"select round(nvl((SDays/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') + 1) / case SBeds when 0 then 1 when null then 1 else SBeds end) * 100,0),2) TOC, SDays, AADays ADays,PPDays PDays,NNDays NDays,ICU,PCU,Discharged, Total_los, round((ODays + ADays)/case ODeathDsch + ADeathDsch when 0 then 1 when null then 1 else ODeathDsch + ADeathDsch end ,2) ALOSA, round(PDays/case PDeathDsch when 0 then 1 when null then 1 else PDeathDsch end ,2) PLOSA, round(NDays/case NDeathDsch when 0 then 1 when null then 1 else NDeathDsch end ,2) NLOSA, round((ODays + ADays)/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') + 1) ,2) AADPL, round(PDays/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') + 1) ,2) PADPL, round((ODays + NDays)/(DateDiff('d', '" + fromDate.ToString("yyyy-MM-dd") + "','" + toDate.ToString("yyyy-MM-dd") + "') + 1) ,2) NADPL from (");
 
                 // AADays, PPDays and NNDays are shown as ADays, PDays and NDays in the outer
                 // select. The inner ADays and PDays columns have their own definitions, and only
