@@ -22,9 +22,9 @@ namespace Brinotec.Modules.Adt.Services
         /// </summary>
         public List<AdsData> GetAdsStats(DateTime id, long institutionId, int type)
         {
-            // Both bounds are inclusive. For id = midnight on a day, the window runs from 00:00:01
+            // Both bounds are inclusive. For id = midnight on a day, the window runs from 00:00:00
             // to 23:59:59 of that day.
-            var start = id.AddSeconds(1);
+            var start = id;
             var end = id.AddDays(1).AddSeconds(-1);
            
             var ms10 = new List<AdsData>();
