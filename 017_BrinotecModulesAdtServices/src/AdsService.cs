@@ -24,9 +24,9 @@ namespace Brinotec.Modules.Adt.Services
 
         public List<ClientModel> GetAdsStats(DateTime date, long institutionId)
         {
-            // Both ends are inclusive: for midnight of the 5th the window runs 00:00:01 to
-            // 23:59:59, so a movement stamped exactly at midnight falls in neither day.
-            DateTime startDate = date.AddSeconds(1);
+            // Both ends are inclusive: for midnight of the 5th the window runs 00:00:00 to
+            // 23:59:59, and the day before ends at 23:59:59 of the 4th.
+            DateTime startDate = date;
             DateTime endDate = date.AddDays(1).AddSeconds(-1);            
             DateTime previousEnd = endDate.AddDays(-1);
 
