@@ -17,7 +17,7 @@ namespace Brinotec.Modules.Adt.Validators
             RuleFor(vm => vm.WardLocationId).NotEmpty().WithMessage(ValidationResources.RequiredField).WithName("Ward Location");
             RuleFor(vm => vm.Datetime.Date)
                 .NotEmpty().WithMessage(ValidationResources.RequiredField)
-                .GreaterThan(DateTime.Parse("12/31/1870")).WithMessage(ValidationResources.ValueLaterThan, "Transfer Datetime", "12/31/1870")
+                .GreaterThan(new DateTime(1870, 12, 31)).WithMessage(ValidationResources.ValueLaterThan, "Transfer Datetime", "12/31/1870")
                 .LessThanOrEqualTo(DateTime.Today).WithMessage(ValidationResources.ValueEarlierThanOrEqualTo, "Transfer Datetime", DateTime.Today.ToShortDateString())
                 .WithName("Transfer Datetime");
 
