@@ -22,7 +22,7 @@ namespace Brinotec.Modules.Adt.Validators
             RuleFor(vm => vm.Datetime.Date)
                 .NotNull().WithMessage(ValidationResources.RequiredField)
                 .NotEmpty().WithMessage(ValidationResources.RequiredField)
-               .GreaterThan(DateTime.Parse("12/31/1870")).WithMessage(ValidationResources.ValueLaterThan, "Transfer Datetime", "12/31/1870")
+               .GreaterThan(new DateTime(1870, 12, 31)).WithMessage(ValidationResources.ValueLaterThan, "Transfer Datetime", "12/31/1870")
                .LessThanOrEqualTo(DateTime.Today).WithMessage(ValidationResources.ValueEarlierThanOrEqualTo, "Transfer Datetime", DateTime.Today.ToShortDateString())
                .WithName("Transfer Datetime");
         }
