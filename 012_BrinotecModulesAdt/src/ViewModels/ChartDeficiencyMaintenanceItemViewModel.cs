@@ -206,9 +206,10 @@ namespace Brinotec.Modules.Adt.ViewModels
 
         public override void OnDivisionChanged(DivisionChangedEvent args)
         {
-            // Switching division reloads the list for the new division ID; this assumes DataSource
-            // has already been created by a load.
-            DataSource.Refresh(AppContext.CurrentDivision.ID);
+            // Switching division reloads the list for the new division ID. Before the first load
+            // has created DataSource there is nothing to reload; that load reads the new division.
+            if (DataSource != null)
+                DataSource.Refresh(AppContext.CurrentDivision.ID);
         }
 
         #endregion
