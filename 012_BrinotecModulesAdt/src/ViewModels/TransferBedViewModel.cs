@@ -97,7 +97,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                         // Beds with no ward matching the admission's current ward are removed, so
                         // only same-ward beds remain selectable.
                         this.RoomBeds.DeleteAll(x => !x.Wards.Any(y => y.ID == this.InpatientAdmission.CurrentWardLocation.ID));
-                    }, () => { this.IsBusy = false; });
+                    }, ex => { this.IsBusy = false; }, () => { this.IsBusy = false; });
         }
 
         protected override void ExecuteDefaultCommand(object obj)
