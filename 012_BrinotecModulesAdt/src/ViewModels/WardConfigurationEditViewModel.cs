@@ -416,7 +416,7 @@ namespace Brinotec.Modules.Adt.ViewModels
 				 DataQueryService.GetDataItems<CurrentInpatientAdmission>("CurrentInpatientAdmission")
 				.Where(x => x.CurrentWardLocation != null && x.CurrentWardLocation.ID == ward)
 			  .Buffered()
-			  .Subscribe(x => list = x.ToList(), () =>
+			  .Subscribe(x => list = x.ToList(), e => { IsBusy = false; }, () =>
 			  {
 				  IsBusy = false;
 				  // list is assigned only when the buffered query emits. If the query completes
