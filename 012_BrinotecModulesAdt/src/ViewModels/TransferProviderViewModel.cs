@@ -82,10 +82,10 @@ namespace Brinotec.Modules.Adt.ViewModels
                         //send the status changed event
                         InpatientStatusChanged statusChangedEvent = new InpatientStatusChanged();
                         statusChangedEvent.PatientId = Patient.ID;
-                        // The status event uses the admission's current ward and bed, so both must
-                        // be set or this throws.
-                        statusChangedEvent.WardLocationId = InpatientAdmission.CurrentWardLocation.ID;
-                        statusChangedEvent.RoomBedId = InpatientAdmission.CurrentRoomBed.ID;
+                        // The status event uses the admission's current ward and bed; a missing
+                        // one is sent as 0.
+                        statusChangedEvent.WardLocationId = InpatientAdmission.CurrentWardLocation != null ? InpatientAdmission.CurrentWardLocation.ID : 0;
+                        statusChangedEvent.RoomBedId = InpatientAdmission.CurrentRoomBed != null ? InpatientAdmission.CurrentRoomBed.ID : 0;
                         statusChangedEvent.AdmissionId = this.InpatientAdmission.ID;
                         statusChangedEvent.IsInpatient = true;
                         EventAggregator.Publish(statusChangedEvent);
