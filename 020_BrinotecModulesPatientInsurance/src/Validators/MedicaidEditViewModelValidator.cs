@@ -12,11 +12,10 @@ namespace Brinotec.Modules.PatientInsurance.Validators
     public class MedicaidEditViewModelValidator : AbstractValidator<MedicaidEditViewModel>
     {
         /// <summary>
-        /// The alternation is unanchored except at the start of the first branch and the end of the
-        /// last, so the middle branch can match anywhere in the string; FluentValidation's Matches
-        /// succeeds on any substring match.
+        /// The ^ and $ anchors apply to the whole group of alternatives, so the entire string must
+        /// match one of them.
         /// </summary>
-        private const string LastCommaFirstNamePattern = @"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$";
+        private const string LastCommaFirstNamePattern = @"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$";
 
         private const string LowCalendarBoundaryDate = "12/31/1870";
 
