@@ -20,7 +20,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
             // letter-only words. An empty case worker is allowed because the rule runs only when a
             // value is present.
             RuleFor(viewModel => viewModel.CaseWorker)
-                .Matches(@"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$")
+                .Matches(@"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$")
                 .When(viewModel => !string.IsNullOrEmpty(viewModel.CaseWorker))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Case Worker","LAST,FIRST")
                 .WithName("Case Worker");
