@@ -67,14 +67,14 @@ namespace Brinotec.Modules.PatientInsurance.Validators
 
             //Name
             RuleFor(viewModel => viewModel.MedicareName)
-                .Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$")
+                .Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$")
                 .When(viewModel => !string.IsNullOrEmpty(viewModel.MedicareName))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Medicare Name", "LAST,FIRST")
                 .WithName("Medicare Name");
 
             //Primary Care Provider
             RuleFor(viewModel => viewModel.PrimaryCareProvider)
-                .Matches("^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$")
+                .Matches("^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}\\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$")
                 .When(viewModel => !string.IsNullOrEmpty(viewModel.PrimaryCareProvider))
                 .WithMessage(ValidationResources.MatchesValidationFormat, "Primary Care Provider", "LAST,FIRST")
                 .WithName("Primary Care Provider");
