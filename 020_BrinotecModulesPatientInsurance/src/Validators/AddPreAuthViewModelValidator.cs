@@ -14,8 +14,8 @@ namespace Brinotec.Modules.PatientInsurance.Validators
     {
         /// <summary>
         /// The encounter date has a lower bound of 12/31/1870 but no upper bound, so future
-        /// encounters pass. The literal is parsed with the current culture, so it depends on
-        /// month/day order.
+        /// encounters pass. The date is built from its parts, so it does not depend on the current
+        /// culture.
         /// </summary>
         public AddPreAuthViewModelValidator()
         {
@@ -24,7 +24,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                             WithName("Patient");
 
             // Encounter Date
-            RuleFor(viewModel => viewModel.EncounterDate).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(DateTime.Parse("12/31/1870")).
+            RuleFor(viewModel => viewModel.EncounterDate).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(new DateTime(1870, 12, 31)).
                                                           WithMessage(ValidationResources.ValueLaterThan, "Encounter Date", "12/31/1870").
                                                           WithName("Encounter Date");
 
