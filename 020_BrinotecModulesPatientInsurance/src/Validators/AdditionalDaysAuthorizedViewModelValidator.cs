@@ -14,13 +14,13 @@ namespace Brinotec.Modules.PatientInsurance.Validators
     {
         /// <summary>
         /// DateTime.Today is read when the validator is built, so an instance kept past midnight
-        /// compares against the earlier day. DateTime.Parse uses the current culture, so the fixed
-        /// date string assumes month/day order.
+        /// compares against the earlier day. The fixed date is built from its parts, so it does not
+        /// depend on the current culture.
         /// </summary>
         public AdditionalDaysAuthorizedViewModelValidator()
         {
             // Date Authorization Obtained
-            RuleFor(viewModel => viewModel.DateAuthObtained).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(DateTime.Parse("12/31/1870")).
+            RuleFor(viewModel => viewModel.DateAuthObtained).NotNull().WithMessage(ValidationResources.RequiredField).GreaterThan(new DateTime(1870, 12, 31)).
                 WithMessage(ValidationResources.ValueLaterThan, "Date Authorization Obtained", "12/31/1870").LessThanOrEqualTo(DateTime.Today).
                 WithMessage(ValidationResources.ValueEarlierThanOrEqualTo, "Date Authorization Obtained", DateTime.Today.ToShortDateString()).WithName("Date Authorization Obtained");
 
