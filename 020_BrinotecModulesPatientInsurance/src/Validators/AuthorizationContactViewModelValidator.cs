@@ -11,8 +11,8 @@ namespace Brinotec.Modules.PatientInsurance.Validators
         {
             string earliestServiceDateString = "12/31/1870";
             // The cutoff is kept as a string as well because the same text is shown in the error
-            // message.
-            DateTime earliestServiceDate = DateTime.Parse(earliestServiceDateString);
+            // message. The date is built from its parts, so it does not depend on the culture.
+            DateTime earliestServiceDate = new DateTime(1870, 12, 31);
 
             // A valid contact date is strictly after the cutoff, so 12/31/1870 itself fails. It
             // must also be no later than today, so a date tomorrow fails.
