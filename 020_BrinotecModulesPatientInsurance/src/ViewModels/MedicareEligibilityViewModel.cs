@@ -36,9 +36,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         {
             this.IsDCoverageType = false;
             this.Validator = new MedicareEligibilityValidator();
-            // Parse is culture-dependent: "12/31/1870" needs a month-first culture, and a
-            // day-first culture throws a FormatException here.
-            this.MinDate = DateTime.Parse("12/31/1870");
+            // The date is built from its parts, so it does not depend on the current culture.
+            this.MinDate = new DateTime(1870, 12, 31);
             this.TodayDate = DateTime.Today;
             this.MinEligibilityDate = DateTime.Parse("1/1/1960");
             // Eligibility dates may run up to two years past the creation date; for example,
