@@ -18,9 +18,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         {
             Validator = new MspShortSurveyViewModelValidator();
             
-            // DateTime.Parse reads this string under the current culture, so a culture that orders
-            // day before month would fail to parse it (there is no 31st month) and throw here.
-            MinDate = DateTime.Parse("12/31/1870");
+            // The date is built from its parts, so it does not depend on the current culture.
+            MinDate = new DateTime(1870, 12, 31);
             TodayDate = DateTime.Today;
             
             // Tracking starts only after the validator and date limits are set, so those setup
