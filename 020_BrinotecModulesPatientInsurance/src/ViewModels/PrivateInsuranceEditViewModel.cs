@@ -230,9 +230,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         public PrivateInsuranceEditViewModel()
         {
             Validator = new PrivateInsuranceEditViewModelValidator();
-            // DateTime.Parse uses the current culture, so these month/day strings assume a
-            // month-first date format.
-            MinDate = DateTime.Parse("12/31/1870");
+            // The earliest date is built from its parts, so it does not depend on the current culture;
+            // "1/1/1960" reads the same whether the culture puts month or day first.
+            MinDate = new DateTime(1870, 12, 31);
             TodayDate = DateTime.Today;
             MinEligibilityDate = DateTime.Parse("1/1/1960");
             // Eligibility dates may range from 1960 to two years after the date this screen was
