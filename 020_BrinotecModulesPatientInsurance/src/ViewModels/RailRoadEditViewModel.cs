@@ -1012,7 +1012,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             MinEligibilityDate = DateTime.Parse("1/1/1960");
             MaxEligibilityDate = DateTime.Today.AddYears(2);
             TodayDate = DateTime.Today;
-            MinDate = DateTime.Parse("12/31/1870");
+            MinDate = new DateTime(1870, 12, 31);
 
             GroupInsuranceSearchCommand = new DelegateCommand<AutoCompleteSearchCommandArgs>(OnGroupInsuranceSearch);
             GroupInsuranceSearchResults = new ObservableCollection<EmployerGroupInsurance>();
