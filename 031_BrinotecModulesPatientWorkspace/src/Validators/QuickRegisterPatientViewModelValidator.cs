@@ -28,7 +28,7 @@ namespace Brinotec.Modules.PatientWorkspace.Validators
             RuleFor(viewModel => viewModel.HealthRecordNumber).Matches(@"^(T\d{5}|\d{1,6})$").WithMessage(ValidationResources.MatchesValidationFormat, "Health Record Number", "12345 Or T12345").WithName("Health Record Number");
             // The upper bound uses DateTime.Today when the validator is built, so an instance kept
             // past midnight still compares against the earlier day.
-            RuleFor(viewModel => viewModel.DateOfBirth).GreaterThan(DateTime.Parse("12/31/1870")).WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", "12/31/1870").LessThanOrEqualTo(DateTime.Today).WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", DateTime.Today.ToShortDateString()).WithName("Date of Birth");
+            RuleFor(viewModel => viewModel.DateOfBirth).GreaterThan(new DateTime(1870, 12, 31)).WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", "12/31/1870").LessThanOrEqualTo(DateTime.Today).WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", DateTime.Today.ToShortDateString()).WithName("Date of Birth");
             RuleFor(viewModel => viewModel.GenderId).NotEmpty().WithMessage(ValidationResources.RequiredField).WithName("Sex");
         }
     }
