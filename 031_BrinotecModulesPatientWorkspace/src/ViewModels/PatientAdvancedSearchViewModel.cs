@@ -32,10 +32,9 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
             SearchPatientCommand = new DelegateCommand(OnSearchPatient);
             PatientSelectedCommand = new DelegateCommand(OnPatientSelected);
             DoubleClickCommand = new DelegateCommand<object>(OnDoubleClick);
-            // This is the earliest birth date the picker accepts. The string is parsed with the
-            // current culture, so a culture that is not month-first may read it differently or
-            // fail.
-            MinDateValue = DateTime.Parse("12/31/1870");
+            // This is the earliest birth date the picker accepts. It is built from its parts, so it
+            // does not depend on the current culture.
+            MinDateValue = new DateTime(1870, 12, 31);
             // The latest allowed birth date is fixed to the day the view model was created and
             // does not advance while the app stays open.
             MaxDateValue = DateTime.Today;
