@@ -184,8 +184,8 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 // "All" has no predicate, so choosing it clears the status filter; open and closed
                 // match status ids "O" and "C".
                 yield return new FilterExpression<BenefitCoordinatorCase>("Status").Add(new FilterExpression<BenefitCoordinatorCase>("All"))
-                                .Add(new FilterExpression<BenefitCoordinatorCase>("Open", x => x.Status.Id == "O"))
-                                .Add(new FilterExpression<BenefitCoordinatorCase>("Closed", x => x.Status.Id == "C"));
+                                .Add(new FilterExpression<BenefitCoordinatorCase>("Open", x => x.Status != null && x.Status.Id == "O"))
+                                .Add(new FilterExpression<BenefitCoordinatorCase>("Closed", x => x.Status != null && x.Status.Id == "C"));
                 
              
                 // The current user is read when the filter runs, not when it is built.
@@ -201,7 +201,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             get
             {
                 yield return new SortExpression<BenefitCoordinatorCase, DateTime>("Date Assigned", x => x.DateAssigned);
-                yield return new SortExpression<BenefitCoordinatorCase, string>("Status", x => x.Status.Name);
+                yield return new SortExpression<BenefitCoordinatorCase, string>("Status", x => x.Status == null ? null : x.Status.Name);
             }
         }
        
