@@ -230,8 +230,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         public PrivateInsuranceEditViewModel()
         {
             Validator = new PrivateInsuranceEditViewModelValidator();
-            // The earliest date is built from its parts, so it does not depend on the current culture;
-            // "1/1/1960" reads the same whether the culture puts month or day first.
             MinDate = new DateTime(1870, 12, 31);
             TodayDate = DateTime.Today;
             MinEligibilityDate = DateTime.Parse("1/1/1960");
@@ -765,7 +763,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             Messages = new List<IMessage>();
 
             //We are editing an existing record
-            if (InsuranceId != null)
+            if (!string.IsNullOrEmpty(InsuranceId))
             {
                 //Existing Private Insurance - Adding a new policy holder
                 if (PolicyHolder.ID == 0)
