@@ -18,7 +18,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         {
             Validator = new MspShortSurveyViewModelValidator();
             
-            // The date is built from its parts, so it does not depend on the current culture.
             MinDate = new DateTime(1870, 12, 31);
             TodayDate = DateTime.Today;
             
