@@ -36,7 +36,6 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
         {
             this.IsDCoverageType = false;
             this.Validator = new MedicareEligibilityValidator();
-            // The date is built from its parts, so it does not depend on the current culture.
             this.MinDate = new DateTime(1870, 12, 31);
             this.TodayDate = DateTime.Today;
             this.MinEligibilityDate = DateTime.Parse("1/1/1960");
