@@ -25,7 +25,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.PatientRecordChecks
 			// Accepts "Last,First" with up to two further space-separated parts, using only
 			// letters, spaces, apostrophes and hyphens. For example, "Lee,Ann" and "De-Vries,Jan
 			// Pieter" match.
-			nameExpression = new Regex(@"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$");
+			nameExpression = new Regex(@"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$");
 			this.repository = repository;
 		}
 		

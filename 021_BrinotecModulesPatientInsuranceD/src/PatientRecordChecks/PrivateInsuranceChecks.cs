@@ -23,10 +23,9 @@ namespace Brinotec.Modules.PatientInsurance.Domain.PatientRecordChecks
         public PrivateInsuranceChecks(IQueryRepository repository, IPatientEligibilities patientEligibilities)
         {
             // Accepts "Last,First", "Last,First Middle" or "Last,First Middle Suffix" with no
-            // space after the comma. Only the first alternative is anchored at the start and only
-            // the last at the end, so the middle forms can match anywhere in the text.
+            // space after the comma. The whole text must match one of the forms.
             nameExpression = 
-                new Regex(@"^[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}$");
+                new Regex(@"^(?:[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}\s[a-zA-Z]{1,25}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29}\s[a-zA-Z]{1,26}|[a-zA-Z '-]{1,29},[a-zA-Z'-]{1,29})$");
             this.repository = repository;
         }
 
