@@ -64,9 +64,9 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
             //Location of Home
             if (!string.IsNullOrEmpty(message.LocationOfHome))
             {
-                // Every character of Environment.NewLine is a separator, so a "\r\n" break gives
-                // an extra empty entry. Those empty entries count toward the limit of 50.
-                string[] inputList = message.LocationOfHome.Split(System.Environment.NewLine.ToCharArray());
+                // The text is split into its lines at CRLF, CR or LF; the lines count toward the
+                // limit of 50.
+                string[] inputList = message.LocationOfHome.Split(new[] { "\r\n", "\r", "\n" }, System.StringSplitOptions.None);
                 if (inputList.Length > 50)
                 {
                     // Lines are written in chunks of 50, each joined by carriage returns. For
