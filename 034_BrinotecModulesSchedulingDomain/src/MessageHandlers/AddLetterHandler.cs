@@ -55,9 +55,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             var divider = 50;
             if (!string.IsNullOrEmpty(message.InitialSectionOfLetter))
             {
-                // Splitting on both '\r' and '\n' turns a CRLF into an empty entry between them,
-                // so a CRLF text counts about twice its visible lines against the divider.
-                var value = message.InitialSectionOfLetter.Split(Environment.NewLine.ToCharArray());
+                // The text is split into its lines at CRLF, CR or LF.
+                var value = message.InitialSectionOfLetter.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
                 if (value.Length > divider)
                 {
                     var set = value.Split(divider);
@@ -70,8 +69,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                         foreach (var subItem in item) {
                             content.Append(subItem + '\r');
                         }
-                        // Lines are rejoined with '\r' and only the trailing separator is removed;
-                        // empty entries from CRLF splitting stay as extra separators.
+                        // Lines are rejoined with '\r' and only the trailing separator is removed.
                         var val = content.ToString().TrimEnd('\r');
                         service.SetWordProcessingField(407.5, 2, long.Parse(newLetterEntity.Id.ToString()), val, methodFlag, false);
                         methodFlag = true;
@@ -88,7 +86,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             // field 2.
             if (!string.IsNullOrEmpty(message.FinalSectionOfLetter)) {
 
-                var value = message.FinalSectionOfLetter.Split(Environment.NewLine.ToCharArray());
+                var value = message.FinalSectionOfLetter.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
                 if (value.Length > divider)
                 {
                     var set = value.Split(divider);

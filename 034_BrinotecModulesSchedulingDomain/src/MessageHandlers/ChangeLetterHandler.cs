@@ -44,10 +44,9 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
             if (!string.IsNullOrEmpty(message.InitialSectionOfLetter))
             {
-                // The text is split on both '\r' and '\n' separately, so each CRLF yields an empty
-                // element between lines. For example, "a\r\nb" becomes ["a", "", "b"], three
-                // elements.
-                var init = message.InitialSectionOfLetter.Split(Environment.NewLine.ToCharArray());
+                // The text is split into its lines at CRLF, CR or LF. For example, "a\r\nb"
+                // becomes ["a", "b"].
+                var init = message.InitialSectionOfLetter.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
                 if (init.Length > 50)
                 {
                     // Sections longer than 50 elements are sent in batches of 50. The first batch
@@ -81,7 +80,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
             if (!string.IsNullOrEmpty(message.FinalSectionOfLetter))
             {
-                var final = message.FinalSectionOfLetter.Split(Environment.NewLine.ToCharArray());
+                var final = message.FinalSectionOfLetter.Split(new[] { "\r\n", "\r", "\n" }, StringSplitOptions.None);
                 if (final.Length > 50)
                 {
                     var arraysOf50Element = final.Split(50);
