@@ -387,14 +387,14 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
         private void ExecuteMessage(IMessage message)
         {
-            // Clears the busy flag on every response. Any response other than a plain message is
+            // Clears the busy flag on every response. Any response other than a success is
             // treated as an error: the view is force-refreshed and the error is shown, looked up
             // by its response code.
             MessageService.Execute(message).Subscribe(x =>
             {
                 IsBusy = false;
 
-                if (x[0].ResponseType != ResponseType.Message)
+                if (x[0].ResponseType != ResponseType.Success)
                 {
                     var reason = x[0].ResponseCode;
                     ForceRefreshAppointmentsViewCommand.Execute(null);
