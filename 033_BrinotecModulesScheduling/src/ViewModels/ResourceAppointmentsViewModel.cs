@@ -150,8 +150,24 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             get { return selectedAppointments; }
             set
             {
+                if (selectedAppointments != null)
+                    selectedAppointments.CollectionChanged -= OnSelectedAppointmentsCollectionChanged;
                 selectedAppointments = value;
+                if (selectedAppointments != null)
+                    selectedAppointments.CollectionChanged += OnSelectedAppointmentsCollectionChanged;
                 RaisePropertyChanged(() => SelectedAppointments);
+                OnSelectedAppointmentsCollectionChanged(null, null);
+            }
+        }
+
+        private void OnSelectedAppointmentsCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            // The buttons and menu items ask CanExecute again whenever the selection changes.
+            foreach (var command in new ICommand[] { PrintAppointmentLetterCommand, PrintFutureAppointmentLetterCommand, PrintNoShowLetterCommand, PrintCancelClinicLetterCommand, PrintCancelPatientLetterCommand, CheckInAppointmentCommand, CheckOutAppointmentCommand, CancelAppointmentCommand, NoShowAppointmentCommand, FixAppointmentCommand })
+            {
+                var delegateCommand = command as DelegateCommandBase;
+                if (delegateCommand != null)
+                    delegateCommand.RaiseCanExecuteChanged();
             }
         }
 
