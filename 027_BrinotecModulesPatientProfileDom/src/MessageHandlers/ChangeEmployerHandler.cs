@@ -66,10 +66,10 @@ namespace Brinotec.Modules.PatientProfile.Domain.MessageHandlers
                     else if (ex.InnerException.GetType().IsSubclassOf(typeof(ADOException)))
                         bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.EMPLOYER_DB_EXCEPTION_OCCURED.ToString()));
                     else
-                        bus.Reply(new MessageResponse(CommonErrorCodes.SYSTEM_EXCEPTION.ToString()));
+                        bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.SYSTEM_EXCEPTION.ToString()));
                 }
                 else
-                    bus.Reply(new MessageResponse(CommonErrorCodes.SYSTEM_EXCEPTION.ToString()));
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.SYSTEM_EXCEPTION.ToString()));
             }
         }
     }
