@@ -187,8 +187,13 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
         public override void OnDivisionChanged(DivisionChangedEvent args)
         {
-            // Assumes the first load has already created DataSource; before that this would
-            // dereference null.
+            // Before the first load there is nothing to refresh; the first load uses the current
+            // division.
+            if (this.DataSource == null)
+            {
+                return;
+            }
+
             this.DataSource.Refresh(this.AppContext.CurrentDivision.ID);
         }
     }
