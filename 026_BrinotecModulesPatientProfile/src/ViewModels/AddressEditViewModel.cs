@@ -35,7 +35,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
         public AddressEditViewModel()
         {
             Validator = new AddressEditViewModelValidator();
-            MinDateValue = DateTime.Parse("12/31/1870");
+            MinDateValue = new DateTime(1870, 12, 31);
             MaxDateValue = DateTime.Today;
             CommunitySearchResults = new ObservableCollection<Community>();
             CommunitySearchCommand = new DelegateCommand<AutoCompleteSearchCommandArgs>(OnCommunitySearch);
