@@ -43,12 +43,10 @@ namespace Brinotec.Modules.PatientProfile.Validators
                 .WithName("Reason For No SSN");
 
             // The rule runs on PatientsDateOfBirth, but both range checks read DateOfBirth.
-            // DateTime.Parse follows the current culture, so "12/31/1870" depends on a
-            // month/day/year culture.
             this.RuleFor(vm => vm.PatientsDateOfBirth)
                 .NotEmpty()
                 .WithMessage(ValidationResources.RequiredField)
-                .Must((vm, dob) => vm.DateOfBirth > DateTime.Parse("12/31/1870"))
+                .Must((vm, dob) => vm.DateOfBirth > new DateTime(1870, 12, 31))
                 .WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", "12/31/1870")
                 .Must((vm, dob) => vm.DateOfBirth <= DateTime.Today)
                 .WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", DateTime.Today)
