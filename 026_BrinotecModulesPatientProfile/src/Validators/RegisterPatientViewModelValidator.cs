@@ -89,7 +89,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
             // DEMOGRAPHICS
 
             RuleFor(viewModel => viewModel.DateOfBirth)
-                .GreaterThan(System.DateTime.Parse("12/31/1870"))
+                .GreaterThan(new System.DateTime(1870, 12, 31))
                 .WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", "12/31/1870")
                 .LessThanOrEqualTo(System.DateTime.Today)
                 .WithMessage(ValidationResources.DateRangeLessToday, "Date of Birth", System.DateTime.Today.ToShortDateString())
@@ -166,7 +166,7 @@ namespace Brinotec.Modules.PatientProfile.Validators
             // The comparison dates are fixed when the validator is built, so an instance kept past
             // midnight still uses the earlier day as today.
             RuleFor(viewModel => viewModel.PresentCommunityjoiningDate)
-                .GreaterThan(System.DateTime.Parse("12/31/1870"))
+                .GreaterThan(new System.DateTime(1870, 12, 31))
                 .WithMessage(ValidationResources.DateRangeLessToday, "Community joining date", "12/31/1870")
                 .LessThanOrEqualTo(System.DateTime.Today)
                 .WithMessage(ValidationResources.DateRangeLessToday, "Community joining date", "12/31/1870")
