@@ -28,10 +28,8 @@ namespace Brinotec.Modules.Adt.Services
         {
             //for reporting purposes, the day starts exactly at id
             var start = id;
-            // With id at midnight, start is 00:00:00 and end is 23:59:59 of the same day, so
-            // previousEnd is 23:59:59 of the day before.
+            // With id at midnight, start is 00:00:00 and end is 23:59:59 of the same day.
             var end = id.AddDays(1).AddSeconds(-1);
-            var previousEnd = end.AddDays(-1);
 
             // Patients carried over from the prior day: the movement is dated before start
             // and is either still open or has a discharge time on or after start.

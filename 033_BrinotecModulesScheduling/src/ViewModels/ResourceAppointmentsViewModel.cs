@@ -507,8 +507,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             if (apt == null)
                 return false;
 
-            // Modify rights are required at the clinic of every selected appointment.
-            // The other check methods below do the same.
+            // Modify rights are required at the clinic of every selected appointment. No-show,
+            // which also takes several appointments, does the same; check-in and check-out take one.
             if (SelectedAppointments.Any(a => !State.Resources.Any(x => x.Resource.HospitalLocation.ID == a.ClinicId && x.CanModifyAppointments)))
                 return false;
             var rAccess = State.Resources.FirstOrDefault(x => x.Resource.HospitalLocation.ID == apt.ClinicId);
