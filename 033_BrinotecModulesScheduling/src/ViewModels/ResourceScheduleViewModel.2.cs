@@ -296,7 +296,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         private void ExecuteFixAppointmentCommand(object obj)
         {
             var selectedApp = obj as ScheduleViewAppointment;
-            if (selectedApp != null && selectedApp.AppointmentData != null)
+            if (selectedApp != null && selectedApp.AppointmentData != null
+                && selectedApp.AppointmentData.Patient != null && selectedApp.AppointmentData.PurposeOfVisit != null)
             {
                 // IsBusy is cleared only in the success callback. It stays set if the message
                 // stream ends without a result.
