@@ -158,7 +158,17 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 				{
 					this.ErrorNotification.Raise(
 						new Confirmation { Content = ConfirmationStrings.InactiveClinic, Title = "Inactive Clinic" },
-						c => this.State.SelectedClinics.Remove(resourceAccess));
+						c =>
+							{
+								if (this.State.CurrentViewMode == ScheduleViewMode.Month && this.State.SelectedClinicForMonth == resourceAccess)
+								{
+									this.State.SelectedClinicForMonth = null;
+								}
+								else
+								{
+									this.State.SelectedClinics.Remove(resourceAccess);
+								}
+							});
 
 					this.IsModalBusy = false;
 					return;
