@@ -463,11 +463,11 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         {
             var appointment = obj as ScheduleViewAppointment;
 
-            if (appointment != null)
+            if (appointment != null && appointment.AppointmentData != null && appointment.AppointmentData.Patient != null)
             {
                 var printLetters = new PrintLetters(PopupUseCaseService);
-                // This letter is keyed by the patient's ID and name, not the appointment's. This
-                // line reads Patient directly, before the null check on the last argument.
+                // This letter is keyed by the patient's ID and name, not the appointment's. An
+                // appointment without a patient prints nothing.
                 printLetters.PrintLetter(
                     appointment.AppointmentData.Patient.ID, 
                     PrintLetterType.FutureAppointment,
