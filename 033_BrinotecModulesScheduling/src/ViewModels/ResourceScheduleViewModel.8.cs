@@ -59,9 +59,9 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
             var appointment = radScheduleView.SelectedAppointment as ScheduleViewAppointment;
 
-            // This check comes after the appointment lookup, but the appointment itself is never
-            // null-checked; the handout below dereferences it for the patient id.
-            if (originalSourceMenuItem is null)
+            // This check comes after the appointment lookup and also requires an appointment,
+            // since the handout below dereferences it for the patient id.
+            if (originalSourceMenuItem is null || appointment == null)
             {
                 return;
             }
