@@ -99,14 +99,14 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         /// <param name="args">The args.</param>
         public override void Initialize(params object[] args)
         {
-            // A null argument list leaves the default title unset; an empty array would throw on
-            // the index below.
+            // A null argument list leaves the default title unset; an empty array is treated as
+            // no slot.
             if (args == null)
             {
                 return;
             }
 
-            var slot = args[0] as Slot;
+            var slot = args.Length > 0 ? args[0] as Slot : null;
 
             // Default title, kept when no slot is passed.
             Title = $"Schedule Block";
