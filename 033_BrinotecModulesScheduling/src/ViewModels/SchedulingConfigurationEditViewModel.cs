@@ -585,6 +585,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             // When nothing is dirty, the screen closes without asking.
             if(GeneralConfigViewModel.Dirty() ||
                SchedulingConfigViewModel.Dirty() ||
+               LettersConfigViewModel.Dirty() ||
                UsersConfigViewModel.Dirty())
             {
                 ConfirmationRequest.Raise(this.ConfirmationItem, conf =>
