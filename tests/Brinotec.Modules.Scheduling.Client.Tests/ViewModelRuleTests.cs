@@ -144,5 +144,19 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
 
             Assert.Equal(1, asked);
         }
+
+        [Fact]
+        public void ClinicEditButtonsAskAgainWhenTheSelectionChanges()
+        {
+            var vm = new SchedulingConfigurationViewModel();
+            var asked = 0;
+            vm.EditHospitalLocationCommand.CanExecuteChanged += (s, e) => asked++;
+            vm.EditAvailibilityCommand.CanExecuteChanged += (s, e) => asked++;
+
+            vm.SelectedHospitalLocation = new SchedulingClinic { Resources = new List<SchedulingResource> { new SchedulingResource() } };
+
+            Assert.Equal(2, asked);
+            Assert.True(vm.EditHospitalLocationCommand.CanExecute() && vm.EditAvailibilityCommand.CanExecute());
+        }
     }
 }

@@ -119,6 +119,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 // Any non-null selection enables editing, regardless of the permission checked for
                 // adding clinics.
                 CanEditHospitalLocation = value != null;
+                this.EditHospitalLocationCommand.RaiseCanExecuteChanged();
+                this.EditAvailibilityCommand.RaiseCanExecuteChanged();
             }
         }
 
