@@ -2,11 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Xml.Linq;
+using Brinotec.Client.Infrastructure.Messages;
+using Brinotec.Client.Infrastructure.Services;
+using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
 using Brinotec.Modules.Scheduling.ExtensionMethods;
 using Brinotec.Modules.Scheduling.Model;
 using Brinotec.Modules.Scheduling.Models;
 using Brinotec.Modules.Scheduling.ViewModels;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Telerik.Windows.Controls;
 using Xunit;
 
@@ -157,6 +163,49 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
 
             Assert.Equal(2, asked);
             Assert.True(vm.EditHospitalLocationCommand.CanExecute() && vm.EditAvailibilityCommand.CanExecute());
+        }
+
+        [Fact]
+        public void AHolidayDeleteThatFailsEndsTheWait()
+        {
+            var vm = new SchedulingHolidayConfigurationViewModel { MessageService = new Unreachable(), SelectedHoliday = new Holiday { ID = "12" } };
+            vm.ConfirmationRequest.Raised += (s, e) => { ((Confirmation)e.Context).Confirmed = true; e.Callback(); };
+
+            vm.DeleteFederalHolidayCommand.Execute(null);
+
+            Assert.False(vm.IsBusy);
+        }
+
+        /// <summary>
+        /// A server that can't be reached: every query and command fails.
+        /// </summary>
+        private class Unreachable : IDataQueryService, IMessageService
+        {
+            public const string Error = "The remote server returned an error: NotFound.";
+
+            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class
+            {
+                return Observable.Throw<T>(new InvalidOperationException(Error));
+            }
+
+            public IObservable<List<MessageResponse>> Execute(params IMessage[] messages)
+            {
+                return Observable.Throw<List<MessageResponse>>(new InvalidOperationException(Error));
+            }
+
+            public IObservable<XElement> GetModuleCatalog() { throw new NotSupportedException(); }
+
+            public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = "~all") { throw new NotSupportedException(); }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, params string[] filters) where T : class { throw new NotSupportedException(); }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, string searchText = null) where T : class { throw new NotSupportedException(); }
+
+            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+
+            public void RemoveCachedReferenceData(string resourceName) { throw new NotSupportedException(); }
+
+            public IObservable<TResult> GetData<T, TResult>(string resourceName, T searchParams) where T : class where TResult : class { throw new NotSupportedException(); }
         }
     }
 }

@@ -193,11 +193,11 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
                                      Deployment.Current.Dispatcher.BeginInvoke(() =>
                                      {
-                                         PopupUseCaseService.CloseChildUseCase(this);
+                                         WorkspaceService.ShowError("Delete Holiday", "The holiday could not be deleted. (" + x + ")");
                                      });
                                 }
                             },
-                            (Action)(() => IsBusy = false));      
+                            (Action<Exception>)(ex => IsBusy = false));      
                     }
                 }
                 );
