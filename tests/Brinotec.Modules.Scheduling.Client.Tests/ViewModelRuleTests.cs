@@ -166,6 +166,19 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
         }
 
         [Fact]
+        public void AHolidayThatCannotBeLoadedEndsTheWaitWithAnError()
+        {
+            var vm = new SchedulingHolidayEditViewModel { DataQueryService = new Unreachable() };
+            string shown = null;
+            vm.ErrorNotificationRequest.Raised += (s, e) => shown = (string)e.Context.Content;
+
+            vm.Initialize("12");
+
+            Assert.False(vm.IsBusy);
+            Assert.Equal(Unreachable.Error, shown);
+        }
+
+        [Fact]
         public void AHolidayDeleteThatFailsEndsTheWait()
         {
             var vm = new SchedulingHolidayConfigurationViewModel { MessageService = new Unreachable(), SelectedHoliday = new Holiday { ID = "12" } };

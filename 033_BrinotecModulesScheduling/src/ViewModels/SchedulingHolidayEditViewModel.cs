@@ -85,8 +85,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 this.CanEdit = false;
                 this.Title = "Edit Holiday";
 
-                // Busy is cleared only on completion, so an error from this query leaves the popup
-                // busy.
+                // Busy is cleared on completion or when the query fails.
                 this.DataQueryService.GetDataItem<Holiday>("FederalHolidays", holidayId.ToString())
                     .Subscribe(
                     x =>
@@ -94,6 +93,11 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                         this.Holiday = x;
                         this.HolidayName = x.Name;
                         this.HolidayDate = x.DateTime;
+                    },
+                    ex =>
+                    {
+                        this.IsBusy = false;
+                        this.RaiseErrorNotification(this.ToString(), ex.Message, null);
                     },
                     () => { this.IsBusy = false; });
             }
@@ -159,6 +163,12 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                         this.RaiseErrorNotification(this.ToString(), SchedulingErrorStrings.ResourceManager.GetString(message), null);
                     }
 
+                    this.DefaultCommandCompletedObserver.OnCompleted();
+                },
+                ex =>
+                {
+                    this.IsBusy = false;
+                    this.RaiseErrorNotification(this.ToString(), ex.Message, null);
                     this.DefaultCommandCompletedObserver.OnCompleted();
                 },
                 () =>
