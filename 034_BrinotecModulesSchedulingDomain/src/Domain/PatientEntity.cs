@@ -59,7 +59,8 @@ namespace Brinotec.Modules.Scheduling.Domain.Domain
                         DesiredDateOfAppointment = aptDateDesired == null ? (DateTime?)null : aptDateDesired.Value.Date,
                         PurposeOfVisit = purposeOfVisit,
                         DataEntryClerk = dataEntryClerk,
-                        DateAppointmentMade = DateTime.Today
+                        DateAppointmentMade = DateTime.Today,
+                        RealAppointment = 1
                     };
                     Appointments.Add(patientAppointment);
                 }
