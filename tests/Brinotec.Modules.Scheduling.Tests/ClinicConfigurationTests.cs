@@ -115,6 +115,24 @@ namespace Brinotec.Modules.Scheduling.Tests
         }
 
         [Fact]
+        public void Changes_of_this_week_only_leave_a_next_week_with_blocks_of_its_own_as_it_is()
+        {
+            var clinicId = OpenClinic();
+            var resourceId = (string) Get( "ClinicResource/" + clinicId )["ID"];
+            var later = Week.AddDays( 7 );
+            var week = Blocks( resourceId, Week );
+            var tuesday = week.Single( x => (int) x["DayOfWeek"] == 2 );
+            SendOk( OnWeek( new AddAccessBlocks { MessageId = "own", ClinicId = clinicId, AccessBlocks = new List<AddAccessBlock> { new AddAccessBlock { AccessTypeId = "1", StartDateTime = later.AddDays( 3 ).AddHours( 13 ), EndDateTime = later.AddDays( 3 ).AddHours( 14 ), Slots = 1 } } }, later ) );
+
+            SendOk( OnWeek( new RemoveAccessBlocks { MessageId = "remove", ClinicId = clinicId, WillChangeAffectThisWeekOnly = true, AccessBlocks = new List<RemoveAccessBlock> { new RemoveAccessBlock { AccessBlockId = (string) week.Single( x => (int) x["DayOfWeek"] == 1 )["ID"] } } } ) );
+            SendOk( OnWeek( new AddAccessBlocks { MessageId = "add", ClinicId = clinicId, WillChangeAffectThisWeekOnly = true, AccessBlocks = new List<AddAccessBlock> { new AddAccessBlock { AccessTypeId = "1", StartDateTime = Week.AddDays( 6 ).AddHours( 13 ), EndDateTime = Week.AddDays( 6 ).AddHours( 14 ), Slots = 1 } } } ) );
+            SendOk( OnWeek( new ChangeAccessBlocks { MessageId = "change", ClinicId = clinicId, WillChangeAffectThisWeekOnly = true, AccessBlocks = new List<ChangeAccessBlock> { new ChangeAccessBlock { AccessBlockId = (string) tuesday["ID"], AccessTypeId = "1", StartDateTime = (DateTime) tuesday["StartTime"], EndDateTime = (DateTime) tuesday["EndTime"], Slots = 3 } } } ) );
+
+            Assert.Equal( new[] { 2, 3, 4, 5, 6 }, Blocks( resourceId, Week ).Select( x => (int) x["DayOfWeek"] ).OrderBy( x => x ) );
+            Assert.Equal( new[] { 3 }, Blocks( resourceId, later ).Select( x => (int) x["DayOfWeek"] ) );
+        }
+
+        [Fact]
         public void A_change_of_the_blocks_reaches_a_later_week_already_loaded()
         {
             var clinicId = OpenClinic();

@@ -15,7 +15,7 @@ using System.Linq;
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 {
     /// <summary>
-    /// Handles AddAccessBlocks, optionally copying the following week's blocks onto themselves.
+    /// Handles AddAccessBlocks, optionally giving the following week the blocks it repeated before the change.
     /// </summary>
     public class AddAccessBlocksHandler : IMessageHandler<AddAccessBlocks>
     {
@@ -41,13 +41,13 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                 clinic.Resource.AddAccessBlock(accessBlock.StartDateTime, accessBlock.EndDateTime, accessBlock.Slots, abAccessType);
             }
            
-            // When set, the blocks already stored for the week after this one are fetched and
-            // re-added with the same weekday and time of day.
+            // When set, the blocks the week after this one repeats from an earlier week are fetched
+            // and re-added in it with the same weekday and time of day; its own blocks stay as they are.
             if (message.WillChangeAffectThisWeekOnly)
             {
                 var weekStart = message.WeekStartDateTime.AddDays(7);
                 var weekEnd = message.WeekEndDateTime.AddDays(7);
-                var originalAccessBlocks = service.GetAccessBlocks(clinic.Resource.Id.ToString(), weekStart, weekEnd);
+                var originalAccessBlocks = service.GetAccessBlocks(clinic.Resource.Id.ToString(), weekStart, weekEnd).Where(x => x.StartTime < weekStart);
                 var absToAdd = new List<AccessBlock>();
 
                 // Each block is mapped to the range day with the same weekday; e.g. a Tuesday
