@@ -76,8 +76,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
                 var aid = visitService.MakeAppointment(message.PatientId, message.NewClinicId, dateTime, message.LengthOfAppointment, message.OtherInfo, message.PurposeOfVisitId, message.NumberOfSlots, message.Overbook, user,context.Facility);
 
-                // No reply is sent on this path, or when the guard fails; only the capacity check
-                // above replies.
+                // The reply below carries the new appointment's id; none is sent when removal or
+                // cancellation failed.
                 if (!string.IsNullOrEmpty(aid))
                 {
                     DomainEvents.Raise<PatientAppointmentScheduled>(new PatientAppointmentScheduled()
@@ -92,6 +92,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                         OldClinicId = message.ClinicId
                     });
                 }
+
+                bus.Reply(new MessageResponse(message.MessageId, aid, Common.Messages.ResponseType.Success));
             }
         }
 
