@@ -20,12 +20,12 @@ namespace Brinotec.Modules.Scheduling.Domain.Services
 
         public bool IsUserPrivileged(string userId, long clinicId)
         {
-            // Only the first resource whose clinic matches is checked, so users linked to any
-            // other resource of the same clinic are not counted as privileged.
-            var resource = this.queryRepository.Query<Resource>().FirstOrDefault(x => x.Clinic != null && x.Clinic.Id == clinicId);
+            // Every resource whose clinic matches is checked, so users linked to any resource
+            // of the clinic are counted as privileged.
+            var resources = this.queryRepository.Query<Resource>().Where(x => x.Clinic != null && x.Clinic.Id == clinicId).ToList();
 
             // A clinic with no resource gives false rather than an error.
-            return resource != null && resource.ResourceUsers.Any(x => x.User != null && x.User.Id == userId);
+            return resources.Any(resource => resource.ResourceUsers.Any(x => x.User != null && x.User.Id == userId));
         }
 
         public PatientAppointmentEntity GetPatientAppointmentEntity(long patientId, DateTime appointmentDateTime)
