@@ -217,8 +217,10 @@ namespace Brinotec.Modules.Scheduling.Reports
         {
             var patientNameArray = patientName.Split(',');
             // Expects "Last,First Middle" and keeps only the first word after the comma. A name
-            // with no comma throws, and a space right after the comma leaves the first name empty.
-            var patientNameInFormat = patientNameArray[1].Split(' ')[0] + " " + patientNameArray[0];
+            // with no comma is used as it is, and a space right after the comma leaves the first name empty.
+            var patientNameInFormat = patientNameArray.Length > 1
+                ? patientNameArray[1].Split(' ')[0] + " " + patientNameArray[0]
+                : patientName;
 
             TextInfo textInfo = Thread.CurrentThread.CurrentCulture.TextInfo;
             // The name is lowered first so that all-caps input is also title-cased.
