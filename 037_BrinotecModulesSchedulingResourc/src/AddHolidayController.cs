@@ -53,18 +53,18 @@ namespace Brinotec.Modules.Scheduling.Resources
                 }
             }
 
-            // The returned list always covers the current calendar year.
-            return BuildFederalHolidays().AsQueryable();
+            // The returned list covers the searched year, or the current calendar year when none is given.
+            int year;
+            return BuildFederalHolidays(int.TryParse(search, out year) ? year : DateTime.Today.Year).AsQueryable();
         }
 
         /// <summary>
         /// Builds ten holidays in calendar order. Fixed-date holidays are moved off weekends, and
         /// the others are the nth (or last) weekday of their month.
         /// </summary>
-        private List<Holiday> BuildFederalHolidays()
+        private List<Holiday> BuildFederalHolidays(int year)
         {
             var federalHolidays = new List<Holiday>();
-            var year = DateTime.Today.Year;
 
             // New Year's Day
             var newYears = new DateTime(year, 1, 1);

@@ -42,6 +42,14 @@ namespace Brinotec.Modules.Scheduling.Tests
         }
 
         [Fact]
+        public void The_federal_holidays_of_the_searched_year_are_offered()
+        {
+            var holidays = Get( "AddHoliday/Search/2031" );
+
+            Assert.Equal( new DateTime( 2031, 11, 27 ), (DateTime) holidays.Single( x => (string) x["Name"] == "Thanksgiving Day" )["DateTime"] );
+        }
+
+        [Fact]
         public void A_new_clinics_resource_is_found_by_every_resource_search()
         {
             var clinicId = OpenClinic();
