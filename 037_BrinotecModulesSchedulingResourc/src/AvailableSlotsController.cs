@@ -72,12 +72,12 @@ namespace Brinotec.Modules.Scheduling.Resources
 
             foreach (var currentDate in dateRange)
             {
-                // Each Sunday replaces the block list with that single day's blocks, which are
-                // then kept until the next Sunday.
+                // Each Sunday replaces the block list with that week's blocks, Sunday to Saturday,
+                // which are then kept until the next Sunday.
                 if (currentDate.DayOfWeek == DayOfWeek.Sunday)
                 {
                     accessBlocks = schedulingService
-                        .GetAvailableSlots(ids.ToString(), currentDate, currentDate)
+                        .GetAvailableSlots(ids.ToString(), currentDate, AccessBlockUtility.EndOfWeek(currentDate, DayOfWeek.Saturday))
                         .ToList();
 
                     // Only blocks on the requested weekdays are kept.
