@@ -442,11 +442,12 @@ namespace Brinotec.Security.ViewModels
 
             // Here "failed" only means incomplete input: any empty code, or no database selected,
             // blocks Enter.
-            AuthenticationFailed = (string.IsNullOrWhiteSpace(AccessCode)
+            var incomplete = (string.IsNullOrWhiteSpace(AccessCode)
                 || string.IsNullOrWhiteSpace(VerifyCode)
                 || SelectedFacility == null);
+            AuthenticationFailed = incomplete;
 
-            LoginEnabled = (!AuthenticationFailed)
+            LoginEnabled = (!incomplete)
                 && SelectedFacility != null && SelectedFacility.Id != null;
         }
 
@@ -454,11 +455,12 @@ namespace Brinotec.Security.ViewModels
         {
             VerifyCode =  ((PasswordBox)e.OriginalSource).Password;
 
-            AuthenticationFailed = (string.IsNullOrWhiteSpace(VerifyCode)
+            var incomplete = (string.IsNullOrWhiteSpace(VerifyCode)
                 || string.IsNullOrWhiteSpace(AccessCode)
                 || SelectedFacility == null);
+            AuthenticationFailed = incomplete;
 
-            LoginEnabled = !AuthenticationFailed
+            LoginEnabled = !incomplete
                 && SelectedFacility != null && SelectedFacility.Id != null;
         }
 
@@ -515,8 +517,11 @@ namespace Brinotec.Security.ViewModels
             LoginEnabled = false;
 
             modulesToLoad = 0;
-            // Handlers are added before the attempt; they are only removed again on the
-            // failed-login path, so each successful login leaves another pair attached.
+            loadedModuleCount = 0;
+            // Handlers are detached and then added before the attempt, so handlers left from an
+            // earlier attempt are not attached twice.
+            ModuleManager.LoadModuleCompleted -= ModuleManagerLoadModuleCompleted;
+            ModuleManager.ModuleDownloadProgressChanged -= ModuleManagerModuleDownloadProgressChanged;
             ModuleManager.LoadModuleCompleted += ModuleManagerLoadModuleCompleted;
             ModuleManager.ModuleDownloadProgressChanged += ModuleManagerModuleDownloadProgressChanged;
             var validByModel = Validate();
@@ -539,8 +544,13 @@ namespace Brinotec.Security.ViewModels
                         },
                         error =>
                         {
-                            // On a service error no failure message is shown, and Authenticating
-                            // and LoginEnabled are left as they are.
+                            // On a service error the error message is shown and login is enabled
+                            // again.
+                            IsBusy = false;
+                            this.Authenticating = false;
+                            AuthenticationFailed = true;
+                            LoginMessage = error.Message;
+                            LoginEnabled = true;
                             DefaultCommandCompletedObserver.OnCompleted();
                         },
                         () =>
@@ -626,7 +636,7 @@ namespace Brinotec.Security.ViewModels
                                 }
 
                                 LoginEnabled = true;
-                                // Handlers are removed only on failure, so the next attempt
+                                // Handlers are also removed on failure, so the next attempt
                                 // attaches them again without stacking.
                                 DefaultCommandCompletedObserver.OnCompleted();
                                 ModuleManager.LoadModuleCompleted -= ModuleManagerLoadModuleCompleted;
