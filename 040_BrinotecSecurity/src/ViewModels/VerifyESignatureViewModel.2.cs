@@ -64,7 +64,7 @@ namespace Brinotec.Security.ViewModels
         protected override void ExecuteDefaultCommand(object obj)
         {
 
-            // Busy is cleared only on completion; an error leaves IsBusy set.
+            // Busy is cleared on completion or on error.
             IsBusy = true;
             
             // The old error is cleared on the UI thread before the new check.
@@ -72,7 +72,12 @@ namespace Brinotec.Security.ViewModels
 
             var result = SecurityService.VerifyESignature(ESignatures);
             bool returnResult=false;
-            result.Subscribe(res => { returnResult = res; }, error => DefaultCommandCompletedObserver.OnCompleted(), () =>
+            result.Subscribe(res => { returnResult = res; }, error =>
+            {
+                IsBusy = false;
+                EntityError = error.Message;
+                DefaultCommandCompletedObserver.OnCompleted();
+            }, () =>
             {
                 IsBusy = false;
 
