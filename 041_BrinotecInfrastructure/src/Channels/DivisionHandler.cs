@@ -77,6 +77,20 @@ namespace Brinotec.Infrastructure.Channels
                     }
                     long userIdLong;
                     long.TryParse(userId, out userIdLong);
+
+                    //// the claimed user and roles must match the authenticated ticket
+                    var ticketIdentity = identity as System.Web.Security.FormsIdentity;
+                    if (ticketIdentity == null)
+                    {
+                        return;
+                    }
+
+                    var ticketData = new UserDataCookie(ticketIdentity.Ticket.UserData);
+                    if (ticketData.UserId == null || Convert.ToInt64(ticketData.UserId) != userIdLong || roleList.Any(r => r.Length > 0 && !ticketData.Roles.Contains(r)))
+                    {
+                        return;
+                    }
+
                     context.Initialize(serverId, division, userIdLong, roleList, session);
                 }
             }
