@@ -103,7 +103,10 @@ namespace Brinotec.Infrastructure.Core
 
         public string LoadUserName()
         {
-            StartSession();
+            if (transaction == null)
+            {
+                StartSession();
+            }
 
             var query = new StringBuilder();
             query.Append("select Name from BMW.NEW_PERSON where IEN = ?");
