@@ -18,7 +18,9 @@ namespace Brinotec.Infrastructure.DI
 
         public IEnumerable<IBindingWhenInNamedWithOrOnSyntax<object>> CreateBindings(Type type, IBindingRoot bindingRoot)
         {
-            yield return (IBindingWhenInNamedWithOrOnSyntax<object>)bindingRoot.Bind(type).ToSelf().Intercept().With<LoggingInterceptor>();
+            var binding = bindingRoot.Bind(type).ToSelf();
+            binding.Intercept().With<LoggingInterceptor>();
+            yield return binding;
         }
     }
 }
