@@ -19,7 +19,7 @@ namespace Brinotec.Infrastructure.Domain
             return ReferenceEquals(this, obj) 
                 ? true 
                 : GetType() == obj.GetType() 
-                    ? obj.Id.Equals(Id) 
+                    ? obj.Id != null && obj.Id.Equals(Id) 
                     : false;
         }
 
