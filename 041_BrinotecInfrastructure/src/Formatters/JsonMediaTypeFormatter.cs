@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Brinotec.Infrastructure.Json;
 using NLog;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Brinotec.Infrastructure.Formatters
 {
@@ -35,6 +36,7 @@ namespace Brinotec.Infrastructure.Formatters
       var readSetting = new JsonSerializerSettings()
       {
          TypeNameHandling = TypeNameHandling.All,
+         SerializationBinder = new BrinotecTypesBinder(),
          ObjectCreationHandling = ObjectCreationHandling.Replace
       };
 
@@ -109,6 +111,7 @@ namespace Brinotec.Infrastructure.Formatters
                                            catch (Exception ex)
                                            {
                                              log.Error("SERIALIZE FAILED!", ex);
+                                             throw;
                                            }
                                          }
                                        }
@@ -121,5 +124,20 @@ namespace Brinotec.Infrastructure.Formatters
       }
     }
 
+    /// <summary>
+    /// Binds the type names that a request carries to Brinotec's own types only.
+    /// </summary>
+    private class BrinotecTypesBinder : DefaultSerializationBinder
+    {
+      public override Type BindToType(string assemblyName, string typeName)
+      {
+        if (assemblyName == null || !assemblyName.StartsWith("Brinotec"))
+        {
+          throw new JsonSerializationException("Type " + typeName + " is not one of Brinotec's.");
+        }
+
+        return base.BindToType(assemblyName, typeName);
+      }
+    }
   }
 }
