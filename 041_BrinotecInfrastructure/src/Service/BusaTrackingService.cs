@@ -28,31 +28,33 @@ namespace Brinotec.Infrastructure.Service
 		/// </summary>
 		public void SetBusaTracking(string userIen, string facilityIen, string patientIen, string controllerName, string controllerDescription, string action)
 		{
-			var session = sessionFactory.OpenSession();
-			session.FlushMode = FlushMode.Manual;
-			if (String.IsNullOrEmpty(userIen) || long.Parse(userIen) <= 0)
+			using (var session = sessionFactory.OpenSession())
 			{
-				return;
-			}
+				session.FlushMode = FlushMode.Manual;
+				if (String.IsNullOrEmpty(userIen) || long.Parse(userIen) <= 0)
+				{
+					return;
+				}
 
-			if (String.IsNullOrEmpty(controllerName))
-			{
-				return;
-			}
+				if (String.IsNullOrEmpty(controllerName))
+				{
+					return;
+				}
 
-			if (String.IsNullOrEmpty(controllerDescription))
-			{
-				return;
-			}
+				if (String.IsNullOrEmpty(controllerDescription))
+				{
+					return;
+				}
 
-			var query = session.GetNamedQuery(CustomSql);
-			query.SetParameter(0, userIen);
-			query.SetParameter(1, facilityIen);
-			query.SetParameter(2, patientIen);
-			query.SetParameter(3, controllerName);
-			query.SetParameter(4, controllerDescription);
-			query.SetParameter(5, action);
-			query.UniqueResult();
+				var query = session.GetNamedQuery(CustomSql);
+				query.SetParameter(0, userIen);
+				query.SetParameter(1, facilityIen);
+				query.SetParameter(2, patientIen);
+				query.SetParameter(3, controllerName);
+				query.SetParameter(4, controllerDescription);
+				query.SetParameter(5, action);
+				query.UniqueResult();
+			}
 		}
 	}
 
