@@ -13,9 +13,9 @@ namespace Brinotec.Infrastructure.ServiceExtensions
          
             public OrderByLambdanizer(string orderByRawValue)
             {
-                // Splits on every comma without trimming, so "Name, Age" yields " Age" with a
-                // leading space; a null value throws here.
-                m_nodes = orderByRawValue.Split(',');
+                // Splits on every comma and trims each node, so "Name, Age" yields "Age";
+                // a null value throws here.
+                m_nodes = orderByRawValue.Split(',').Select(n => n.Trim()).ToList();
             }
 
             /// <summary>
