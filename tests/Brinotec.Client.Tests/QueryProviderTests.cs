@@ -82,6 +82,17 @@ namespace Brinotec.Client.Tests
         }
 
         [Fact]
+        public void AnOrGroupUnderAndKeepsItsParentheses()
+        {
+            var mark = HostClient.ReadLog().Length;
+            var communities = SignedInClient.Wait(client.DataQueryService.GetDataItems<Community>("Community", "Search", "~all")
+                .Where(x => x.ID > 1 && (x.Name.StartsWith("W") || x.ID == 1)));
+
+            Assert.Contains("Community/Search/~all?$filter=ID gt 1 and (startswith(Name,'W') eq true or ID eq 1 )&div=500", SentSince(mark));
+            Assert.Equal(new[] { "WOLFETOWN" }, communities.Select(x => x.Name));
+        }
+
+        [Fact]
         public void UnsupportedQueryShapesRaiseTheirMessages()
         {
             var languages = client.DataQueryService.GetDataItems<Languages>("Language", "Search", "~all");

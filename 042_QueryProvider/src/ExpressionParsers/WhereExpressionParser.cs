@@ -55,14 +55,14 @@ namespace QueryProvider.ExpressionParsers
 
         protected override Expression VisitBinary(BinaryExpression binaryExpression)
         {
-            // Operands are visited left then right with no parentheses, so grouping in the source
-            // tree is lost: a && (b || c) yields "a and b or c", which reads with different
-            // precedence.
+            // Operands are visited left then right; an "or" under an "and" is wrapped in
+            // parentheses, so grouping in the source tree is kept: a && (b || c) yields
+            // "a and (b or c )".
             if (binaryExpression.NodeType == ExpressionType.AndAlso)
             {
-                this.Visit(binaryExpression.Left);
+                this.VisitAndOperand(binaryExpression.Left);
                 commandBuilder.Append("and ");
-                this.Visit(binaryExpression.Right);
+                this.VisitAndOperand(binaryExpression.Right);
             }
             else if (binaryExpression.NodeType == ExpressionType.OrElse)
             {
@@ -124,6 +124,21 @@ namespace QueryProvider.ExpressionParsers
                 whereClauses.Add(new WhereClause(clauseItems[0], clauseItems[1], whereOperator));
             }
             return binaryExpression;
+        }
+
+        private void VisitAndOperand(Expression operand)
+        {
+            bool isOrGroup = operand.NodeType == ExpressionType.OrElse;
+            if (isOrGroup)
+            {
+                commandBuilder.Append("(");
+            }
+
+            this.Visit(operand);
+            if (isOrGroup)
+            {
+                commandBuilder.Append(") ");
+            }
         }
 
         /// <summary>
