@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace QueryProvider.Helpers {
     /// <summary>
@@ -32,7 +33,7 @@ namespace QueryProvider.Helpers {
                     // Embedded quotes are doubled, so O'Brien becomes 'O''Brien'.
                     return "'" + value.ToString().Replace("'", "''") + "'";
                 default:
-                    return value.ToString();
+                    return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
         }
     }
