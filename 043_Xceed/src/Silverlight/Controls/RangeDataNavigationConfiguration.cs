@@ -185,6 +185,11 @@ namespace Xceed.Silverlight.Controls
       // Step is stored as a magnitude, and the loop direction comes from comparing start and end.
       calculatedStep = Math.Abs( Convert.ToDouble( step ) );
 
+      if( ( calculatedStep == 0.0 ) && ( calculatedStart != calculatedEnd ) )
+      {
+        throw new InvalidOperationException( "The step value of the RangeDataNavigationConfiguration cannot be zero when the start and end values differ." );
+      }
+
       return dataType;
     }
 
