@@ -377,9 +377,8 @@ namespace Xceed.Silverlight.DragDrop
 				{
 					//Cease the capture for the mouse if one was being done.
 					draggedElement.ReleaseMouseCapture();
+					draggedElement.Cursor = m_previousCursor;
 				}
-
-				draggedElement.Cursor = m_previousCursor;
 			}
 
 			//Close the DragDropAdorner
@@ -586,6 +585,9 @@ namespace Xceed.Silverlight.DragDrop
 				}
 			}
 
+			if( m_isDragActive == false )
+				return;
+
 			//Drag (and hence drop) is still allowed, no need to do anything more...
 			//Call the user's code on drag/dragover
 			System.Windows.Point currentMousePosition = e.GetPosition( null );
@@ -601,6 +603,8 @@ namespace Xceed.Silverlight.DragDrop
 			DataTemplate customCursorTemplate = null;
 			DragDropMoveEventArgs eargs = new DragDropMoveEventArgs( m_dragContext, currentMouseOffset, cursor );
 			m_dragContext.OnDragMove( eargs );
+			if( m_isDragActive == false )
+				return;
 
 			// DragMove handlers may replace the cursor through eargs.Cursor.
 			if( eargs.Cursor != cursor )
