@@ -104,6 +104,7 @@ namespace Xceed.Silverlight.DragDrop
         {
             this.CreateDragDropContainer();
 
+            DragDropContext previousDragContext = m_dragContext;
             m_dragContext = dragContext;
             m_draggedElement = dragContext.DraggedElement;
 
@@ -160,7 +161,9 @@ namespace Xceed.Silverlight.DragDrop
                     m_fadeOutDraggedAdornersStoryboard.Stop();
 
                 //No fading when dragging.  Don't know why this is the case, but it only works this way
+                m_dragContext = previousDragContext;
                 this.ClearDraggedPopup();
+                m_dragContext = dragContext;
             }
 
             //Create a root for the dragged popup
