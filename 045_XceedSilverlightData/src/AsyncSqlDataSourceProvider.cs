@@ -211,9 +211,9 @@ namespace Xceed.Silverlight.Data
       // BeginGetStatResult.
       if( ( countFunction != null ) && ( this.CanCount ) )
       {
-        // This dereferences the filter request without a null check, so this path needs a non-null
-        // Filter.
-        FilterExpressionBase sourceFilterExpression = sourceFilterRequest.Expression;
+        // A missing filter request is treated as no filtering.
+        FilterExpressionBase sourceFilterExpression = 
+          sourceFilterRequest != null ? sourceFilterRequest.Expression : null;
         // Single() throws unless the count function names exactly one source property.
         string memberName = countFunction.GetSourcePropertyNames().Single();
 
