@@ -968,13 +968,14 @@ namespace Xceed.Silverlight.Data
       RelativeOffset endPositionOffset = null;
       EstimateInt64 totalCount = null;
 
-      if( childResult.EndPositionOffset == null )
+      if( childResult.EndPositionOffset == null &&
+          ( childResult.ActualMoveCount != null || cacheAsyncResult.CacheMove == cacheAsyncResult.ExpectedMoveCount ) )
       {
         long offsetValue = childResult.GetFetchDisplacement();
 
         // The end offset is derived from the cache's end offset plus the child's displacement when
         // the child gives none.
-        if( cacheAsyncResult.CacheMove != childResult.ActualMoveCount.Value )
+        if( cacheAsyncResult.CacheMove != cacheAsyncResult.ExpectedMoveCount )
           offsetValue += childResult.ActualMoveCount.Value;
         else
           offsetValue += childResult.GetFetchUnit();
@@ -1268,7 +1269,7 @@ namespace Xceed.Silverlight.Data
                 pivotOffset = new EstimateInt64( testMoveCount.Value + result.GetFetchDisplacement(), isEstimate );
 
                 if( !isEstimate && result.FetchedItems != null )
-                  fetchedItemStartIndex = pivotIndex.Value + result.ActualMoveCount.Value;
+                  fetchedItemStartIndex = pivotIndex.Value + testMoveCount.Value;
               }
             }
           }
@@ -1592,8 +1593,8 @@ namespace Xceed.Silverlight.Data
 
       lock( SyncRoot )
       {
-        // Based on the old size, so the ratio applies to the items above the limit being trimmed.
-        var keepCount = Math.Max( 0, m_cachedItems.Count - this.CacheSize );
+        // Based on the new size, so the ratio applies to the items above the limit being trimmed.
+        var keepCount = Math.Max( 0, m_cachedItems.Count - size );
         var topLimitTrim = ( int )( keepCount * topTrimRatio );
         this.SetCacheSize( size, topLimitTrim );
       }
