@@ -196,6 +196,7 @@ namespace Xceed.Silverlight.Data
 
       private bool m_isCompleted;
       private ManualResetEvent m_waitHandle;
+      private readonly object m_waitHandleLock = new object();
       private TResult m_result;
       private Exception m_error;
 
@@ -238,9 +239,12 @@ namespace Xceed.Silverlight.Data
         {
           // The event is created on first request and starts signaled if the call has already
           // completed.
-          if( m_waitHandle == null )
+          lock( m_waitHandleLock )
           {
-            m_waitHandle = new ManualResetEvent( m_isCompleted );
+            if( m_waitHandle == null )
+            {
+              m_waitHandle = new ManualResetEvent( m_isCompleted );
+            }
           }
 
           return m_waitHandle;
@@ -389,11 +393,14 @@ namespace Xceed.Silverlight.Data
 
         // Marked complete before the handle is signaled, so a waiter that wakes up sees
         // IsCompleted as true.
-        m_isCompleted = true;
-
-        if( m_waitHandle != null )
+        lock( m_waitHandleLock )
         {
-          m_waitHandle.Set();
+          m_isCompleted = true;
+
+          if( m_waitHandle != null )
+          {
+            m_waitHandle.Set();
+          }
         }
         if( m_callback != null )
         {
