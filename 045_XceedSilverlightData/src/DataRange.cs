@@ -271,8 +271,8 @@ namespace Xceed.Silverlight.Data
 
     /// <summary>
     /// Compares one sort's value from each side and flips the sign for descending sorts. When only
-    /// one side has the value, the result is -1 for ascending and 1 for descending whichever side
-    /// is missing it. When neither side has it, the result is 0. The inclusive flags are not used
+    /// one side has the value, the result is 0, so a bound holding a prefix of the sorts matches.
+    /// When neither side has it, the result is 0. The inclusive flags are not used
     /// here.
     /// </summary>
     private static int CompareValueHelper( bool isFirstValueFound, object firstValue, bool isFirstRangeInclusive, bool isSecondValueFound, object secondValue, bool isSecondRangeInclusive, SortDescription sortDesc )
@@ -292,7 +292,7 @@ namespace Xceed.Silverlight.Data
       if( ( !isFirstValueFound && isSecondValueFound )
       || ( isFirstValueFound && ( !isSecondValueFound ) ) )
       {
-        return ( sortDesc.Direction == ListSortDirection.Ascending ) ? -1 : 1;
+        return 0;
       }
 
       return 0;
