@@ -120,6 +120,12 @@ namespace Xceed.Silverlight.Data
 			if( firstPosition.IsAfterLast )
 				return 1;
 
+			if( secondPosition.IsBeforeFirst )
+				return 1;
+
+			if( secondPosition.IsAfterLast )
+				return -1;
+
 			// Same reference and boundary cases were settled above; only item and sort positions
 			// remain.
 			var firstItemPosition = firstPosition as ItemPosition;
