@@ -440,6 +440,8 @@ namespace Xceed.Silverlight.Data
     {
       asyncResult.ValidateCallEnd( JumpMoveAndFetchOneWayCallId );
       var dataQueryResult = asyncResult.GetCallResult<DataQueryResult>();
+      if( dataQueryResult == null )
+        return null;
 
       long? actualMoveCount = null;
       EstimateInt64 totalCount = null;
