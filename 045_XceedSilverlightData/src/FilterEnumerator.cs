@@ -513,6 +513,7 @@ namespace Xceed.Silverlight.Data
         {
           moveCount = expectedMoveCount;
           fetchCount = 0;
+          remainingMoveCount = 0;
         }
         else
         {
