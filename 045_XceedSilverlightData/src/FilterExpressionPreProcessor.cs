@@ -195,7 +195,7 @@ namespace Xceed.Silverlight.Data
 
     /// <summary>
     /// A child that became TargetAll or TargetNone has a null expression. In that case m_result
-    /// keeps the child's target without inverting it.
+    /// takes the inverse of the child's target.
     /// </summary>
     protected internal override void Visit( NotFilterExpression expression )
     {
@@ -214,6 +214,14 @@ namespace Xceed.Silverlight.Data
         var newResult = new NotFilterExpression( resultExpression );
         m_result = new FilterExpressionPreProcessorResult( newResult );
       }
+      else if( result.Target == PreProcessResult.TargetAll )
+      {
+        m_result = FilterExpressionPreProcessorResult.TargetNone;
+      }
+      else if( result.Target == PreProcessResult.TargetNone )
+      {
+        m_result = FilterExpressionPreProcessorResult.TargetAll;
+      }
     }
     
     /// <summary>
@@ -225,7 +233,7 @@ namespace Xceed.Silverlight.Data
     {
       if( value != null )
       {
-        valueType = targetType;
+        valueType = targetType ?? value.GetType();
         if( DataUtils.IsNullableStruct( valueType ) )
           valueType = Nullable.GetUnderlyingType( valueType );
         
