@@ -120,7 +120,7 @@ namespace Xceed.Silverlight.Data
             {
               base.ChildDataItemChanged( itemChangedInfo );
             }
-            else if( OldPath.Depth >= GroupDescriptionsCount )
+            else if( OldPath.Depth > newItem.Depth )
             {
               throw new DataInternalException();
             }
@@ -138,7 +138,7 @@ namespace Xceed.Silverlight.Data
               bool? NewRaise = ( CollapsedDepth == 0 );
               int? NewIndex = null;
 
-              if( NewRaise.Value )
+              if( NewRaise.Value && ( this.CachedItems.Count > 0 ) )
                 NewIndex = this.GetInsertIndex( CurrentContext, newItem );
 
               this.HandleItemChangeCore( remove, OldIndex, NewRaise, NewIndex, newItem );
@@ -550,7 +550,10 @@ namespace Xceed.Silverlight.Data
       {
         IList<GroupDescription> GroupDescriptions = context.GroupContext.GroupDescriptions;
 
-        // Compares against the first cached item only, so the cache must not be empty here.
+        // Compares against the first cached item only; with an empty cache the side is unknown.
+        if( this.CachedItems.Count == 0 )
+          return null;
+
         DataPath compareTo = this.CachedItems[ 0 ];
 
         int? method = null;
