@@ -1060,8 +1060,8 @@ namespace Xceed.Silverlight.Data
 					// or hidden, the exact count cannot be derived here.
 					if( groupCollapsix || ( ( parameters.StartPosition != null ) && AddOrRemoveItems( groupContext ) ) )
           {
-            // totalCount is still null at this point, so this result carries no value.
-            return new DependentCallResult( new CountResult( totalCount.ToEstimate() ) );
+            // Only the child's count, as an estimate, can be given here.
+            return new DependentCallResult( new CountResult( childResult.Count.ToEstimate() ) );
           }
 
           totalCount = childResult.Count;
@@ -2179,6 +2179,7 @@ namespace Xceed.Silverlight.Data
     {
       // A reset invalidates item counts; the event itself passes on unchanged.
       this.m_subCountCache.Clear();
+      this.m_subGroupCountsCache.Clear();
 
       return new DataSourceChangedEventArgs[] { e };
     }
@@ -2341,7 +2342,7 @@ namespace Xceed.Silverlight.Data
         }
         createGroup = newItem;
       }
-      else if( isNewItemCollapsed )
+      else if( isNewItemCollapsed && object.Equals( collapsedPath, newPath ) )
       {
         if( newCount == 1 )
         {
