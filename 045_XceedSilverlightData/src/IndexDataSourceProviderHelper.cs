@@ -509,7 +509,7 @@ namespace Xceed.Silverlight.Data
           {
             indexForward = dataSourceSize - targetIndex;
             // A size that does not fit the target and page is dropped instead of returned.
-            if( ( indexForward < 0 ) || ( indexForward.Value + indexedItems.Count > dataSourceSize ) )
+            if( ( indexForward < 0 ) || ( startIndex + indexedItems.Count > dataSourceSize ) )
               indexForward = null;
           }
         }
@@ -587,7 +587,7 @@ namespace Xceed.Silverlight.Data
               // Backward: counts from the group start through the target. Example: group start 20,
               // target 25 gives skip 20, take 6. A target before the group gives take 0.
               skipCount = Math.Min( targetIndex, groupStartIndex );
-              takeCount = Math.Max( 0, targetIndex - groupStartIndex + 1 );
+              takeCount = Math.Max( 0, Math.Min( groupDataSourceSize, targetIndex - groupStartIndex + 1 ) );
             }
           }
           else
