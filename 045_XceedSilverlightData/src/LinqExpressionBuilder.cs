@@ -103,8 +103,10 @@ namespace Xceed.Silverlight.Data {
         
         protected internal override void Visit(OrFilterExpression expression) {
             List<Expression> comparision = new List<Expression>();
+            bool hasChild = false;
             foreach (FilterExpressionBase childExpression in expression.ChildExpressions) {
                 this.Visit(childExpression);
+                hasChild = true;
                 Expression res = this.m_result;
                 // TrueExpression is null, so a child that yields no condition also short-circuits
                 // the whole Or to true.
@@ -119,9 +121,10 @@ namespace Xceed.Silverlight.Data {
                     comparision.Add(res);
                 }
             }
-            // If every child was false, the list is empty and the result is null, which reads as
-            // true rather than false.
-            this.m_result = LinqExpressionBuilder.BalanceExpressionTree(comparision, Expression.OrElse);
+            // If every child was false, the list is empty and the result is FalseExpression.
+            this.m_result = ((comparision.Count == 0) && hasChild)
+                        ? LinqExpressionBuilder.FalseExpression
+                        : LinqExpressionBuilder.BalanceExpressionTree(comparision, Expression.OrElse);
         }
         
         protected internal override void Visit(NotFilterExpression expression) {
