@@ -329,6 +329,11 @@ namespace Xceed.Silverlight.Data
 
       int groupIndex;
       bool found = this.FindGroupIndex( groupValue.Value, reverseOrder, skipStartingItem, out groupIndex );
+      if( !found && reverseOrder )
+      {
+        groupIndex--;
+      }
+
       var groupCountNext = groupCount.Next;
       bool retVal = false;
 
