@@ -132,7 +132,7 @@ namespace Xceed.Silverlight.Data
       // The comparer can land on an equal but different item or miss, so a fallback scan by
       // reference equality looks for the exact item; an item not found is ignored.
       int index = m_dataSource.BinarySearch( dataItem, m_configuration.ItemComparer );
-      if( index < 0 )
+      if( ( index < 0 ) || !object.ReferenceEquals( m_dataSource[ index ], dataItem ) )
       {
         index = m_dataSource.IndexOf( dataItem );
         if( index < 0 )
