@@ -677,10 +677,10 @@ namespace Xceed.Silverlight.Data
                 {
                     var filterValues = GetFilterGroupValues( queryParameters.FilterGroup.Values );
 
-                    // The inline count taken without including the group gives the number of items
-                    // before the group's end. The count taken with the group included gives the
-                    // number of items before its start, and the difference between them is the
-                    // group size.
+                    // The inline count runs from the start position to the end of the list: taken
+                    // from the group's first item (skipStartingItem false) it holds the group and all
+                    // after it, taken past the group it holds only the items after it, and the
+                    // difference between them is the group size.
                     var preResults = index.GetDataItems( filterValues, reverse, false );
                     totalCount = preResults.InlineCount;
 
@@ -1053,7 +1053,7 @@ namespace Xceed.Silverlight.Data
 
             // One count is reported per sort level, either all 0 or all 1, following the same
             // rules as the single-item data query.
-            var sortOrderCount = queryParameters.Sort.SortDescriptions.Count;
+            var sortOrderCount = ( queryParameters.Sort != null ) ? queryParameters.Sort.SortDescriptions.Count : 0;
             if( includeJumpItemInCount
                 || ( preItem == null ) || ( Equals( preItem, postItem ) )
                 || ( ( queryParameters.Skip != null ) && ( queryParameters.Skip.Count > 0 ) )
