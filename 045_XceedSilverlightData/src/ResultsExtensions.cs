@@ -122,6 +122,9 @@ namespace Xceed.Silverlight.Data
           extendedBack += 1;
         }
 
+        if( extendedBack == null )
+          return null;
+
         // At least one item has been fetched since FetchedItems is not null,
         // hence we must fetch at least more than with ExpectedFetchCount.
         long maxFetchCount = System.Math.Abs( jumpResult.ExpectedFetchCount ) + ( extendedBack.Value - 1 );
