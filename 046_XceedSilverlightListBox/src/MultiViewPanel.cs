@@ -242,6 +242,7 @@ namespace Xceed.Silverlight.ListBox
       if( oldListBox != null )
       {
         oldListBox.ClearValue( MultiViewPanel.ActiveViewProperty );
+        oldListBox.ClearValue( MultiViewPanel.PanelViewsProperty );
       }
 
       // Cleared unconditionally, so detaching (new ListBox null) leaves no stale PanelViews on the
