@@ -1332,8 +1332,8 @@ namespace Xceed.Silverlight.ListBox {
 
           if( !LayoutUtils.AreClose( scrollOffsetToBeInBringIntoViewPosition, 0 ) ) {
             // The enumerator moves by whole items and the remaining fraction is added to the
-            // offset. For example, 2.3 moves it by 3 and adds -0.7.
-            long enumeratorMoveValue = (long)Math.Ceiling( Math.Abs( scrollOffsetToBeInBringIntoViewPosition ) ) * Math.Sign( scrollOffsetToBeInBringIntoViewPosition );
+            // offset. For example, 2.3 moves it by 2 and adds 0.3.
+            long enumeratorMoveValue = (long)Math.Floor( scrollOffsetToBeInBringIntoViewPosition );
             this.EnumeratorHelper.Move( enumeratorMoveValue, forceMove: true );
             newIndex = this.EnumeratorHelper.CurrentIndex + scrollOffsetToBeInBringIntoViewPosition - enumeratorMoveValue;
           }
@@ -2537,18 +2537,17 @@ namespace Xceed.Silverlight.ListBox {
         DataSourceWrapper dataSource = parentListBox.DataSourceWrapper;
         DataSourceEnumeratorWrapper dataSourceEnumerator = parentListBox.DataSourceEnumeratorWrapper;
 
+        // This null check comes before any of the enumerator's members are accessed.
+        if( dataSourceEnumerator == null ) {
+          return null;
+        }
+
         // A caching enumerator first gets an unbounded cache so the layout pass can read any item.
         // It is shrunk again once the real count is known.
         if( dataSourceEnumerator.IsCachingEnumerator ) {
           // Cache all items if the enumerator is caching enumerator.
           // This case occurs when the Panel is resetted.
           dataSourceEnumerator.SetCacheSize( int.MaxValue );
-        }
-
-        // This null check comes after the enumerator's member has already been accessed above, so
-        // it only protects the code that follows.
-        if( dataSourceEnumerator == null ) {
-          return null;
         }
         if( dataSourceEnumerator.ItemCount == 0 ) {
           return containerDescriptions;
@@ -2697,7 +2696,7 @@ namespace Xceed.Silverlight.ListBox {
             currentDescription.ScrollIndexAsTopItem -= groupOffset;
           }
 
-          foundNonGroupHeader = containerIsHeader;
+          foundNonGroupHeader |= !containerIsHeader;
 
           if( !containerIsHeader ) {
             effectiveItemIndex++;
