@@ -20,6 +20,9 @@ namespace Xceed.Silverlight.ListBox
     private double ApplyLinearInterpolation( double x, double x1, double x2, double y1, double y2 )
     {
       double h = x2 - x1;
+      if( h == 0 )
+        return y1;
+
       double k = ( y2 - y1 ) / h;
       double n = y1 - ( k * x1 );
       return ( k * x ) + n;
