@@ -79,7 +79,7 @@ namespace Xceed.Silverlight.ListBox
 
         // Keeps looping while requests finish synchronously; the first pending one ends this call
         // and the callback resumes the work.
-        if( asyncResult.IsCompleted )
+        if( work || asyncResult.CompletedSynchronously )
         {
           var getNextResult = m_enumerator.EndGetNext( asyncResult );
           hasNext = getNextResult.Success;
