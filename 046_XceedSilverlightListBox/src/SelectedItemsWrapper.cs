@@ -79,7 +79,7 @@ namespace Xceed.Silverlight.ListBox
 
       if( selectAll )
       {
-        if( m_listBox.IsUnbound )
+        if( m_listBox.IsUnbound && !selectedRanges.Any( r => r.SelectionType == SelectionType.Unselection ) )
         {
           // Unbound lists copy Items directly, so no background pass is needed.
           m_selectedItems.AddRange( m_listBox.Items.Cast<object>() );
