@@ -367,7 +367,7 @@ namespace Xceed.Silverlight.ListBox
 		}
 
 		/// <summary>
-		/// Every sort property must have a key value in both bounds, otherwise this throws. XOR
+		/// Missing or null key values in either bound are left out of the hash. XOR
 		/// ignores order, and equal start and end values cancel each other out. With no sort
 		/// descriptions the hash is always 17.
 		/// </summary>
@@ -381,15 +381,11 @@ namespace Xceed.Silverlight.ListBox
 			{
 				hashCode ^= sortDescription.GetHashCode();
 
-				if( !StartRangeInfos.TryGetValue( sortDescription.PropertyName, out value ) )
-					throw new InvalidOperationException( "The data in the SelectionRange is not consistent." );
+				if( StartRangeInfos.TryGetValue( sortDescription.PropertyName, out value ) && ( value != null ) )
+					hashCode ^= value.GetHashCode();
 
-				hashCode ^= value.GetHashCode();
-
-				if( !EndRangeInfos.TryGetValue( sortDescription.PropertyName, out value ) )
-					throw new InvalidOperationException( "The data in the SelectionRange is not consistent." );
-
-				hashCode ^= value.GetHashCode();
+				if( EndRangeInfos.TryGetValue( sortDescription.PropertyName, out value ) && ( value != null ) )
+					hashCode ^= value.GetHashCode();
 			}
 
 			return hashCode;
