@@ -442,7 +442,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         {
             var appt = this.SelectedAppointments.FirstOrDefault();
 
-            if (appt != null)
+            if (appt != null && appt.Patient != null && appt.PurposeOfVisit != null)
             {
                 this.DataSource.IsBusy = true;
 
