@@ -692,7 +692,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         private void ExecuteFixAppointmentCommand(object obj)
         {
             var appt = SelectedAppointments.FirstOrDefault();
-            if (appt != null)
+            if (appt != null && appt.Patient != null && appt.PurposeOfVisit != null)
             {
                 DataSource.IsBusy = true;
                 FixAppointment message = new FixAppointment()
