@@ -149,8 +149,9 @@ namespace Brinotec.Client.Infrastructure.LockScreen
             // binding.
             VerifyCode = ((System.Windows.Controls.PasswordBox)e.OriginalSource).Password;
             // Blank or whitespace counts as failed. This also gates Enter on the grid.
-            AuthenticationFailed = string.IsNullOrWhiteSpace(VerifyCode);
-            LoginEnabled = !AuthenticationFailed;
+            var incomplete = string.IsNullOrWhiteSpace(VerifyCode);
+            AuthenticationFailed = incomplete;
+            LoginEnabled = !incomplete;
         }
         private bool isLoginCommandExecuted;
 
