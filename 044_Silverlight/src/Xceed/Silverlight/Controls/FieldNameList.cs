@@ -30,7 +30,7 @@ namespace Xceed.Silverlight.Controls
     {
       get
       {
-        return m_values != null;
+        return false;
       }
     }
 
