@@ -400,7 +400,11 @@ namespace Xceed.Silverlight.Data
       {
         // special case, check if the filter overflows
         int groupIndex;
-        this.FindGroupIndex( groupValue.Value, reverseOrder, false, out groupIndex );
+        bool groupFound = this.FindGroupIndex( groupValue.Value, reverseOrder, false, out groupIndex );
+        if( !groupFound && reverseOrder )
+        {
+          groupIndex--;
+        }
 
         // The start value already lies past the filtered group in the walk direction, so nothing
         // inside the filter can be counted.
@@ -410,7 +414,7 @@ namespace Xceed.Silverlight.Data
         }
 
         // results != groupValue, forget about the rest
-        if( filterGroupIndex != groupIndex )
+        if( !groupFound || ( filterGroupIndex != groupIndex ) )
         {
           groupValueOrNothing = null;
           skipStartingItem = false;
