@@ -15,8 +15,8 @@ using Brinotec.Modules.Scheduling.Service;
 namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 {
    /// <summary>
-   /// Removes the listed access blocks from a clinic resource and can copy the following week's
-   /// blocks onto this week's dates.
+   /// Removes the listed access blocks from a clinic resource and can give the following week, as
+   /// blocks of its own, those it repeated before the change.
    /// </summary>
    public class RemoveAccessBlocksHandler : IMessageHandler<RemoveAccessBlocks>
     {
@@ -47,7 +47,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
                 var start = message.WeekStartDateTime.AddDays(7);
                 var end = message.WeekEndDateTime.AddDays(7);
-                var result = service.GetAccessBlocks(clinic.Resource.Id.ToString(), start, end);
+                var result = service.GetAccessBlocks(clinic.Resource.Id.ToString(), start, end).Where(x => x.StartTime < start);
                 var list = new List<AccessBlock>();
                 var dateRange = AccessBlockUtility.GetDateRange(start, end);
                 foreach (var item in result)
