@@ -43,13 +43,13 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                 clinic.Resource.ChangeAccessBlock(accessBlock.AccessBlockId, accessBlock.StartDateTime, accessBlock.EndDateTime, accessBlock.Slots, abAccessType);
             }
 
-            // When set, the week after this one is read back and each of its blocks is re-added as
-            // a new block with a null ID.
+            // When set, the week after this one is read back and each block it repeats from an
+            // earlier week is re-added as a new block with a null ID; its own blocks stay as they are.
             if (message.WillChangeAffectThisWeekOnly)
             {
                 var weekStart = message.WeekStartDateTime.AddDays(7);
                 var weekEnd = message.WeekEndDateTime.AddDays(7);
-                var originalAccessBlocks = service.GetAccessBlocks(clinic.Resource.Id.ToString(), weekStart, weekEnd);
+                var originalAccessBlocks = service.GetAccessBlocks(clinic.Resource.Id.ToString(), weekStart, weekEnd).Where(x => x.StartTime < weekStart);
                 var absToAdd = new List<AccessBlock>();
 
                 var dateRange = AccessBlockUtility.GetDateRange(weekStart, weekEnd);
