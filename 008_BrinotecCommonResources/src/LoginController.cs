@@ -144,7 +144,7 @@ namespace Brinotec.Common.Resources
                 Id = validatedUser.Id.ToString(CultureInfo.InvariantCulture)
             };
 
-            var site = this.repository.Query<MasParameters>().SingleOrDefault(x => x.ID == (long)1);
+            var site = this.repository.Query<MasParameters>().SingleOrDefault(x => x.ID == 1);
             if (site != null && site.RestrictPatientRecordAccess)
             {
                 user.SSN = validatedUser.SSN;
