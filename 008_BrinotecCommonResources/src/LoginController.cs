@@ -152,9 +152,9 @@ namespace Brinotec.Common.Resources
 
             user.Roles.AddRange(roles);
 
-            foreach (var accessibleDivisions in validatedUser.AccessibleDivisions.Select(accessibleDivision => accessibleDivision.Division).Where(div => div != null))
+            foreach (var division in validatedUser.AccessibleDivisions.Select(accessibleDivision => accessibleDivision.Division).Where(div => div != null))
             {
-                user.AccessibleDivisions.Add(new Institution { ID = accessibleDivisions.ID, Name = accessibleDivisions.Name, ShortName = accessibleDivisions.ShortName, StationNumber = accessibleDivisions.StationNumber });
+                user.AccessibleDivisions.Add(new Institution { ID = division.ID, Name = division.Name, ShortName = division.ShortName, StationNumber = division.StationNumber });
             }
 
             var defaultDivision = validatedUser.AccessibleDivisions.FirstOrDefault(x => x.Default);
