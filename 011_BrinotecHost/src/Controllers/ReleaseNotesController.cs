@@ -12,11 +12,11 @@ namespace Brinotec.Host.Controllers
         public ActionResult Index()
         {
             // Only assemblies already loaded in the AppDomain are scanned.
-            var releaseNotes = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.FullName.Contains(".Resources"));
+            var resourceAssemblies = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.FullName.Contains(".Resources"));
             var serializer = new XmlSerializer(typeof(ReleaseNotes));
             var releaseNotesList = new List<ReleaseNotes>();
 
-            foreach (var assembly in releaseNotes)
+            foreach (var assembly in resourceAssemblies)
             {
                 // Only the first manifest resource of each assembly is read, so it must be the
                 // release notes XML.

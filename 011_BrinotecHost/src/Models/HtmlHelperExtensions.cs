@@ -14,9 +14,9 @@ namespace Brinotec.Host.Models
             if (value.Contains("IQueryable"))
             {
                 var start = value.IndexOf("IQueryable");
-                var start2 = value.Insert(start,"<b>");
-                int end = start2.LastIndexOf("IQueryable") + 10;
-                return new MvcHtmlString(start2.Insert(end, "</b>"));
+                var withOpeningTag = value.Insert(start,"<b>");
+                int end = withOpeningTag.LastIndexOf("IQueryable") + 10;
+                return new MvcHtmlString(withOpeningTag.Insert(end, "</b>"));
             }
             return new MvcHtmlString(value);
         }
