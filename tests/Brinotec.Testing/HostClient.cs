@@ -123,8 +123,7 @@ namespace Brinotec.Testing
         public List<MessageResponse> Send( params IMessage[] messages )
         {
             var content = new StringContent( JsonConvert.SerializeObject( messages, messageSettings ), Encoding.UTF8, "application/json" );
-            var response = client.PostAsync( "CommandService?div=" + Division, content ).Result;
-            return JsonConvert.DeserializeObject<List<MessageResponse>>( Read( response ) );
+            return JsonConvert.DeserializeObject<List<MessageResponse>>( Read( client.PostAsync( "CommandService?div=" + Division, content ).Result ) );
         }
 
         /// <summary>The host's log as it is now (the host keeps writing to it).</summary>
