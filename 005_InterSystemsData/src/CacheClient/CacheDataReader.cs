@@ -594,7 +594,7 @@ namespace InterSystems.Data.CacheClient
 		/// Closes through Dispose and then suppresses finalization. KeepAlive keeps the object
 		/// reachable until Dispose has returned.
 		/// </summary>
-		internal void xxxclose()
+		internal void DisposeAndSuppressFinalize()
 		{
 			Dispose(true);
 			GC.KeepAlive(this);
@@ -665,7 +665,7 @@ namespace InterSystems.Data.CacheClient
 			closed = true;
 			// Runs Dispose(true), which detaches the command and may close the connection.
 			// Everything above that needs the command must come before this call.
-			xxxclose();
+			DisposeAndSuppressFinalize();
 		}
 
 		/// <summary>
@@ -1781,7 +1781,7 @@ namespace InterSystems.Data.CacheClient
 		/// Tracks the ADO.NET-side read state. SingleRow behaviour marks that no more results
 		/// follow after the first row.
 		/// </summary>
-		internal bool xxxRead()
+		internal bool UpdateReadState()
 		{
 			if (IsClosed)
 			{
@@ -1876,7 +1876,7 @@ namespace InterSystems.Data.CacheClient
 			currentColumn = 0;
 			currentRow++;
 
-			xxxRead();
+			UpdateReadState();
 
 			return true;
 		}
