@@ -86,8 +86,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
             cfg.SetListener(ListenerType.PostLoad, new LifeCycleLoadEventListener());
             cfg.SetListener(ListenerType.SaveUpdate, new LifeCycleSaveOrUpdateEventListener());
             cfg.SetListener(ListenerType.PostUpdate, new PostUpdateListener());
-            var sessionFactory = cfg.BuildSessionFactory();
-            return sessionFactory;
+            return cfg.BuildSessionFactory();
         }
 
         /// <summary>

@@ -76,9 +76,7 @@ namespace Brinotec.Infrastructure.FluentNHibernate
             // BuildSessionFactory, which fixes them.
             cfg.SetListener(ListenerType.PostLoad, new LifeCycleLoadEventListener());
             cfg.SetListener(ListenerType.SaveUpdate, new LifeCycleSaveOrUpdateEventListener());
-            var sessionFactory =  cfg.BuildSessionFactory();
-            
-            return sessionFactory;
+            return cfg.BuildSessionFactory();
         }
     }
 }

@@ -75,8 +75,7 @@ namespace Brinotec.Infrastructure.Util
         {
             return Regex.Replace(input, "'", x =>
             {
-                String value = x.Value;
-                switch (value)
+                switch (x.Value)
                 {
                     case "'":
                         return "''";
