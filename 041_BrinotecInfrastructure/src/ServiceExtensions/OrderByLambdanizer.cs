@@ -41,8 +41,7 @@ namespace Brinotec.Infrastructure.ServiceExtensions
                     var definition = GetOrderingMethod<T>(props.Item2, a != null, lambda);
                     // The generic method is static, so the target is null; the first call receives
                     // the source query, later calls the ordered result.
-                    var method = definition.Invoke(null, new object[2]{(object)a ?? query, lambda});
-                    return method as IOrderedQueryable<T>;
+                    return definition.Invoke(null, new object[2]{a ?? query, lambda}) as IOrderedQueryable<T>;
                 });
             }
 
