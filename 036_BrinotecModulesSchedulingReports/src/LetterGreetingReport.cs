@@ -103,10 +103,10 @@ namespace Brinotec.Modules.Scheduling.Reports
             this.textBox4 = new Telerik.Reporting.TextBox();
             this.LetterDS = new Telerik.Reporting.ObjectDataSource();
             ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
-            ((Telerik.Reporting.ReportSectionBase)(this.detail)).Height = Telerik.Reporting.Drawing.Unit.Inch(0.2D);
-            ((Telerik.Reporting.ReportItemBase)(this.detail)).Items.AddRange(new Telerik.Reporting.ReportItemBase[] {
+            this.detail.Height = Telerik.Reporting.Drawing.Unit.Inch(0.2D);
+            this.detail.Items.AddRange(new Telerik.Reporting.ReportItemBase[] {
             this.textBox4});
-            ((Telerik.Reporting.ReportItemBase)(this.detail)).Name = "detail";
+            this.detail.Name = "detail";
 
             formattingRule1.Filters.Add(new Telerik.Reporting.Filter("= Parameters.rpFontSize.Value", Telerik.Reporting.FilterOperator.Equal, "1"));
             formattingRule1.Style.Font.Name = "Calibri";
@@ -117,15 +117,15 @@ namespace Brinotec.Modules.Scheduling.Reports
             formattingRule3.Filters.Add(new Telerik.Reporting.Filter("= Parameters.rpFontSize.Value", Telerik.Reporting.FilterOperator.Equal, "3"));
             formattingRule3.Style.Font.Name = "Calibri";
             formattingRule3.Style.Font.Size = Telerik.Reporting.Drawing.Unit.Point(17D);
-            ((Telerik.Reporting.ReportItemBase)(this.textBox4)).ConditionalFormatting.AddRange(new Telerik.Reporting.Drawing.FormattingRule[] {
+            this.textBox4.ConditionalFormatting.AddRange(new Telerik.Reporting.Drawing.FormattingRule[] {
             formattingRule1,
             formattingRule2,
             formattingRule3});
-            ((Telerik.Reporting.ReportItem)(this.textBox4)).Location = new Telerik.Reporting.Drawing.PointU(Telerik.Reporting.Drawing.Unit.Inch(0D), Telerik.Reporting.Drawing.Unit.Inch(0D));
-            ((Telerik.Reporting.ReportItemBase)(this.textBox4)).Name = "textBox4";
-            ((Telerik.Reporting.ReportItem)(this.textBox4)).Size = new Telerik.Reporting.Drawing.SizeU(Telerik.Reporting.Drawing.Unit.Inch(6.3D), Telerik.Reporting.Drawing.Unit.Inch(0.2D));
-            ((Telerik.Reporting.ReportItemBase)(this.textBox4)).Style.Font.Name = "Calibri";
-            ((Telerik.Reporting.ReportItemBase)(this.textBox4)).Style.Font.Size = Telerik.Reporting.Drawing.Unit.Point(13D);
+            this.textBox4.Location = new Telerik.Reporting.Drawing.PointU(Telerik.Reporting.Drawing.Unit.Inch(0D), Telerik.Reporting.Drawing.Unit.Inch(0D));
+            this.textBox4.Name = "textBox4";
+            this.textBox4.Size = new Telerik.Reporting.Drawing.SizeU(Telerik.Reporting.Drawing.Unit.Inch(6.3D), Telerik.Reporting.Drawing.Unit.Inch(0.2D));
+            this.textBox4.Style.Font.Name = "Calibri";
+            this.textBox4.Style.Font.Size = Telerik.Reporting.Drawing.Unit.Point(13D);
             this.textBox4.Value = "= Brinotec.Modules.Scheduling.Reports.UtilityFunctions.GetGreetings(Fields.Greetings, Parameters.rpPatientName.Value) + \',\'";
             // LetterDS
             this.LetterDS.DataMember = "GetLetterInfo";
