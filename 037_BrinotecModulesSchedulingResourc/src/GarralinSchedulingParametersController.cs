@@ -43,9 +43,7 @@ namespace Brinotec.Modules.Scheduling.Resources
                 throw new ArgumentException();
 
             // When no division's institution matches, null is returned rather than an error.
-            var garralinSchedulingParameters = repository.Query<GarralinSchedulingParameters>().FirstOrDefault(x => x.Division.Institution.ID == Convert.ToInt32(id));
-
-            return garralinSchedulingParameters;
+            return repository.Query<GarralinSchedulingParameters>().FirstOrDefault(x => x.Division.Institution.ID == Convert.ToInt32(id));
         }
     }
 }

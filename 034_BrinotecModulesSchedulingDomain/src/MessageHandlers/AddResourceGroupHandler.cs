@@ -40,8 +40,7 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
             // Convert throws.
             if (message.GrouvellaTosAdded != null)
             {
-                var newGrouvellaTosEntries = message.GrouvellaTosAdded.Select(resId => this.repository.GetById<ResourceGrouvellaTo>(Convert.ToInt64(resId))).ToList();
-                resourceGroup.GrouvellaTos = newGrouvellaTosEntries;
+                resourceGroup.GrouvellaTos = message.GrouvellaTosAdded.Select(resId => this.repository.GetById<ResourceGrouvellaTo>(Convert.ToInt64(resId))).ToList();
             }
 
             repository.SaveChanges(resourceGroup);

@@ -39,9 +39,7 @@ namespace Brinotec.Modules.Scheduling.Domain.Services
         {
             // Throws if the clinic has more than one slot at this exact time; no slot gives null.
             var slot = this.queryRepository.Query<ResourceAppointmentSlotEntity>().SingleOrDefault(x => x.Clinic.Id == clinicId && x.AppointmentDateTime == appointmentDateTime);
-            var appt = slot != null ? this.queryRepository.Query<ResourceAppointmentEntity>().SingleOrDefault(x => x.Patient.Id == patientId && x.Parent.Id == slot.Id) : null;
-
-            return appt;
+            return slot != null ? this.queryRepository.Query<ResourceAppointmentEntity>().SingleOrDefault(x => x.Patient.Id == patientId && x.Parent.Id == slot.Id) : null;
         }
 
         public IEnumerable<ResourceAppointmentEntity> GetAllResourceAppointmentEntities(long patientId, long clinicId, DateTime appointmentDateTime)

@@ -95,8 +95,7 @@ namespace Brinotec.Modules.Scheduling.Service
 
                 var dateRange = GetDateRange(mostCurrent.endDate.Date, mostCurrent.startDate.Date);
 
-                var orderedDates = dates;
-                foreach (var appDate in orderedDates)
+                foreach (var appDate in dates)
                 {
                     // filter date range to get the systematic date
                     var currentAvailabilityDate = dateRange.Where(x => x.DayOfWeek == appDate.DayOfWeek).FirstOrDefault();
