@@ -546,13 +546,13 @@ namespace Brinotec.Modules.Scheduling.Domain.Domain
             {
                 // The match is by substring: a time scale of 1 matches any increment name
                 // containing "1", so the first such entry wins.
-                var incrementsPerHour1 = incrementsPerHour.FirstOrDefault(x => x.Name.Contains(this.Resource.TimeScale.Value.ToString()));
+                var displayIncrementsPerHour = incrementsPerHour.FirstOrDefault(x => x.Name.Contains(this.Resource.TimeScale.Value.ToString()));
 
-                if (incrementsPerHour1 != null)
+                if (displayIncrementsPerHour != null)
                 {
                     // Both display increments and appointment length change only when a matching
                     // increment was found.
-                    this.ClinicConfiguration.DisplayIncrementsPerHour = incrementsPerHour1;
+                    this.ClinicConfiguration.DisplayIncrementsPerHour = displayIncrementsPerHour;
                     this.ClinicConfiguration.AppointmentLength = this.Resource.TimeScale.Value;
                 }
             }

@@ -127,11 +127,11 @@ namespace Brinotec.Modules.Scheduling.Domain.Domain
             {
                 // Only open entries (no removal date) for the patient are closed, so earlier
                 // removals keep their original resolution.
-                var patient1 = WaitingListItems.Where(x => x.Patient.Id == patientId && !x.DateRemovedFromList.HasValue).ToList();
+                var openItems = WaitingListItems.Where(x => x.Patient.Id == patientId && !x.DateRemovedFromList.HasValue).ToList();
 
-                if (patient1.Count > 0)
+                if (openItems.Count > 0)
                 {
-                    foreach (var val in patient1)
+                    foreach (var val in openItems)
                     {
                         val.DateRemovedFromList = DateTime.Now;
                         val.Resolution = resolution;

@@ -207,8 +207,8 @@ namespace Brinotec.Modules.Scheduling.Service
             holidays.Add(SpecificDayOfWeekHolidayHelper(year, 5, DayOfWeek.Monday));
 
             // Indepenence day
-            var holiday2 = new DateTime(year, 7, 4);
-            holidays.Add(SpecificDateHolidayHelper(holiday2));
+            var independenceDay = new DateTime(year, 7, 4);
+            holidays.Add(SpecificDateHolidayHelper(independenceDay));
 
             // Labor day
             holidays.Add(SpecificDayOfWeekHolidayHelper(year, 9, DayOfWeek.Monday, 1));
@@ -217,15 +217,15 @@ namespace Brinotec.Modules.Scheduling.Service
             holidays.Add(SpecificDayOfWeekHolidayHelper(year, 10, DayOfWeek.Monday, 2));
 
             // Veteran's day
-            var holiday3 = new DateTime(year, 11, 11);
-            holidays.Add(SpecificDateHolidayHelper(holiday3));
+            var veteransDay = new DateTime(year, 11, 11);
+            holidays.Add(SpecificDateHolidayHelper(veteransDay));
 
             // Thanksgiving day
             holidays.Add(SpecificDayOfWeekHolidayHelper(year, 11, DayOfWeek.Thursday, 4));
 
             // Christmas day
-            var holiday4 = new DateTime(year, 12, 25);
-            holidays.Add(SpecificDateHolidayHelper(holiday4));
+            var christmas = new DateTime(year, 12, 25);
+            holidays.Add(SpecificDateHolidayHelper(christmas));
             return holidays;
         }
 
