@@ -227,8 +227,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 			{
 				var firstAvailability = availabilities.First();
 
-				var resourceName = ((IResource)firstAvailability.Resources[0]).ResourceName;
-				this.MasterSlot.RemoveAll(x => ((IResource)x.Resources[0]).ResourceName == resourceName);
+				var resourceName = firstAvailability.Resources[0].ResourceName;
+				this.MasterSlot.RemoveAll(x => x.Resources[0].ResourceName == resourceName);
 
 				this.MasterSlot.AddRange(availabilities);
 

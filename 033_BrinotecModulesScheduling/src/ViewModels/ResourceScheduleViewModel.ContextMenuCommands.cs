@@ -102,7 +102,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 // Only the first master slot covering the start time of the slot's first resource
                 // is tested. A block already there stops a second block, whatever comes later in
                 // the list.
-                if (MasterSlot.Where(x => ((IResource)x.Resources[0]).ResourceName == ((IResource)slot.Resources[0]).ResourceName
+                if (MasterSlot.Where(x => x.Resources[0].ResourceName == slot.Resources[0].ResourceName
                  && x.Start <= slot.Start && x.End > slot.Start).FirstOrDefault() is AccessBlockSlot)
                     return false;
             }
@@ -129,7 +129,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                     return;
                 }
 
-                var blockingResource = slot.Resources.FirstOrDefault() as IResource;
+                var blockingResource = slot.Resources.FirstOrDefault();
                 if (blockingResource == null)
                     return;
 
@@ -435,7 +435,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             // Master slots are matched on weekday and time of day only, not date, so the master
             // pattern repeats every week. Example: a master slot 09:00–12:00 on Monday covers a
             // 10:30 slot on any Monday.
-            var matchingSlots = MasterSlot.Where(x => ((IResource)x.Resources[0]).ResourceName == ((IResource)slot.Resources[0]).ResourceName
+            var matchingSlots = MasterSlot.Where(x => x.Resources[0].ResourceName == slot.Resources[0].ResourceName
                 && x.Start.DayOfWeek == slot.Start.DayOfWeek
                 && x.Start.TimeOfDay <= slot.Start.TimeOfDay
                 && x.End.TimeOfDay > slot.Start.TimeOfDay).ToList();

@@ -214,7 +214,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
         {
             // The slot's first resource decides both lookups; First throws when the slot has no
             // resources.
-            var resource = (IResource)slot.Resources.First();
+            var resource = slot.Resources.First();
             // Resources are matched by their combined id against the resource name; no match
             // leaves null.
             resourceParameters = State.Resources.FirstOrDefault(x => x.Resource.CombinedId == resource.ResourceName);

@@ -44,7 +44,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             var message = new UndoCancelAppointment
             {
                 AppointmentDateTime = selectedAppointment.AppointmentData.AppointmentDateTime,
-                PatientId = (string)selectedAppointment.AppointmentData.Patient.ID,
+                PatientId = selectedAppointment.AppointmentData.Patient.ID,
                 ClinicId = selectedAppointment.AppointmentData.ClinicId,
                 LengthOfAppointment = selectedAppointment.AppointmentData.LengthOfAppt,
                 OtherInfo = selectedAppointment.AppointmentData.Other,
@@ -154,7 +154,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                 // An end that differs from stored start plus stored length means the bottom edge
                 // was dragged, so this is a length change rather than a move. For example, a 9:00
                 // appointment of 30 minutes ending at 9:45 gives 45 minutes.
-                if (appointment.End != appointment.AppointmentData.AppointmentDateTime.AddMinutes((long) appointment.AppointmentData.LengthOfAppt))
+                if (appointment.End != appointment.AppointmentData.AppointmentDateTime.AddMinutes(appointment.AppointmentData.LengthOfAppt))
                 {
                     var r = appointment.Resources.FirstOrDefault();
 

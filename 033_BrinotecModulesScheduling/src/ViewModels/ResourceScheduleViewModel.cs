@@ -189,7 +189,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
           // matches and one at 12:00 does not. Both slots must have at least one resource, and the
           // first must be an IResource, or this query throws.
           var accessBlockSlot = (from x in MasterSlot
-                                 where ((x.Resources[0] as IResource).ResourceName == (value.Resources[0] as IResource).ResourceName)
+                                 where (x.Resources[0].ResourceName == value.Resources[0].ResourceName)
                                  where (x.Start.DayOfWeek == value.Start.DayOfWeek)
                                  where (x.Start.TimeOfDay <= value.Start.TimeOfDay)
                                  where (x.End.TimeOfDay > value.Start.TimeOfDay)

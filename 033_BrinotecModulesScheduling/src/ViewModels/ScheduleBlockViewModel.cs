@@ -113,7 +113,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
 
             if (slot is { })
             {
-                var resource = (IResource)slot.Resources[0];
+                var resource = slot.Resources[0];
                 Title = $"Schedule Block - {resource.DisplayName}";
                 // The clinic id is the part of the resource name before the first hyphen; a name
                 // with no hyphen is used whole.

@@ -197,7 +197,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                                      });
                                 }
                             },
-                            (Action<Exception>)(ex => IsBusy = false));      
+                            ex => IsBusy = false);      
                     }
                 }
                 );
@@ -221,7 +221,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
             // existing view in place.
             if (DataSource == null)
             {
-                Deployment.Current.Dispatcher.BeginInvoke((Action)(() =>
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     // Raised before the view is created so the bound filter controls get the Year
                     // options.
@@ -238,7 +238,7 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                     {
                         loadParams.OnCompleted();
                     }
-                }));
+                });
             }
             else if (!DataSource.IsBusy)
             {

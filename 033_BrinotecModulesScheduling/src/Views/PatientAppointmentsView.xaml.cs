@@ -41,7 +41,7 @@ namespace Brinotec.Modules.Scheduling.Views {
         private void RadContextMenuOpening(object sender, RadRoutedEventArgs e) {
             // The clicked row is selected before the menu shows, so commands that work on the
             // selected appointment target the row the user right-clicked.
-            var rowSelected = ((RadContextMenu)sender).GetClickedElement<GridViewRow>() as GridViewRow;
+            var rowSelected = ((RadContextMenu)sender).GetClickedElement<GridViewRow>();
             // The cast gives null when the click is over a header or empty grid area; in that case
             // the existing selection is kept.
             if (rowSelected != null) {
