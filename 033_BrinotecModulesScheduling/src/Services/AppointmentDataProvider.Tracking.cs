@@ -68,7 +68,7 @@ namespace Brinotec.Modules.Scheduling.Services
         /// A pushed appointment change reloads the tracked range of its clinic, and of the clinic
         /// it was moved from.
         /// </summary>
-        private void oq(AppointmentSignal signal)
+        private void OnAppointmentSignal(AppointmentSignal signal)
         {
             this.Reload(signal.ClinicId, signal.AppointmentDateTime);
 

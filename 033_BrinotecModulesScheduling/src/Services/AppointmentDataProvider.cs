@@ -164,7 +164,7 @@ namespace Brinotec.Modules.Scheduling.Services
         {
                 // The handler is registered on the "AppointmentsHub" proxy for the "say" method
                 // once MEF has set the imports, because SignalService is null before that.
-                this.SignalService.GetProxy("AppointmentsHub").On<AppointmentSignal>("say", oq); 
+                this.SignalService.GetProxy("AppointmentsHub").On<AppointmentSignal>("say", OnAppointmentSignal); 
         }
 
         private class Unsubscriber : IDisposable
