@@ -77,7 +77,7 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                     var rootElement = sender as UserControl;
                     if (rootElement != null)
                     {
-                        var button = ((FrameworkElement)rootElement).FindName(DefaultButtonName) as Button;
+                        var button = rootElement.FindName(DefaultButtonName) as Button;
                         // The IsEnabled check keeps Enter from running a button that the style has
                         // disabled, for example while it is collapsed.
                         if (button != null &&

@@ -181,8 +181,8 @@ namespace Brinotec.Client.Infrastructure.Behaviors
 
                 switch (input[1])
                 {
-                    case '+': return DateTime.Today.AddDays((double)numberOfDays);
-                    case '-': return DateTime.Today.AddDays((double)(-1 * numberOfDays));
+                    case '+': return DateTime.Today.AddDays(numberOfDays);
+                    case '-': return DateTime.Today.AddDays(-1 * numberOfDays);
                     default: break;
                 }
             }
@@ -215,7 +215,7 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                 // Values below 24 are whole hours: "9" gives 09:00.
                 if (time < 24)
                 {
-                    date = new DateTime(date.Year, date.Month, date.Day).AddHours((double)time);
+                    date = new DateTime(date.Year, date.Month, date.Day).AddHours(time);
                 }
                 else
                 {
@@ -246,7 +246,7 @@ namespace Brinotec.Client.Infrastructure.Behaviors
                     
                     if (int.TryParse(hourString, out hours) && int.TryParse(minuteString, out minutes))
                     {
-                        date = new DateTime(date.Year, date.Month, date.Day).AddHours((double)hours).AddMinutes((double)minutes);
+                        date = new DateTime(date.Year, date.Month, date.Day).AddHours(hours).AddMinutes(minutes);
                     }
                 }
             }

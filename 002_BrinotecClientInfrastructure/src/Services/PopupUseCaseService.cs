@@ -56,9 +56,9 @@ namespace Brinotec.Client.Infrastructure.Services
             if (view is RadWindow && !popups.Values.Any(x => x.GetType() == view.GetType()))
             {
                 // The window's DataContext must be a PopupViewModel, or the cast throws.
-                PopupViewModel viewModel = (PopupViewModel)((RadWindow)(view as RadWindow)).DataContext;
+                PopupViewModel viewModel = (PopupViewModel)(view as RadWindow).DataContext;
 
-                popups[viewModel] = (RadWindow)(view as RadWindow);
+                popups[viewModel] = view as RadWindow;
 
                 (view as RadWindow).AddHandler(UIElement.MouseLeftButtonUpEvent, OnMouseUpHandler, true);
                 (view as RadWindow).AddHandler(UIElement.KeyDownEvent, OnKeyDownHandler, true);
@@ -91,9 +91,9 @@ namespace Brinotec.Client.Infrastructure.Services
             // for the same view model.
             if (view is RadWindow)
             {
-                PopupViewModel viewModel = (PopupViewModel)((RadWindow)(view as RadWindow)).DataContext;
+                PopupViewModel viewModel = (PopupViewModel)(view as RadWindow).DataContext;
 
-                popups[viewModel] = (RadWindow)(view as RadWindow);
+                popups[viewModel] = view as RadWindow;
 
                 (view as RadWindow).AddHandler(UIElement.MouseLeftButtonUpEvent, OnMouseUpHandler, true);
                 (view as RadWindow).AddHandler(UIElement.KeyDownEvent, OnKeyDownHandler, true);

@@ -51,7 +51,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
                 return false;
             }
 
-            return (string)navigationContext.Parameters["PatientId"] == this.PatientId;
+            return navigationContext.Parameters["PatientId"] == this.PatientId;
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
@@ -60,7 +60,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
             // once, or Revisit on later visits.
             if (string.IsNullOrEmpty(this.PatientId))
             {
-                this.PatientId = (string)navigationContext.Parameters["PatientId"];
+                this.PatientId = navigationContext.Parameters["PatientId"];
                 this.PatientRegionManager = navigationContext.RegionManager;
             }
 

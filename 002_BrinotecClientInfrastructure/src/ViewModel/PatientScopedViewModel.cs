@@ -175,7 +175,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
         /// </summary>
         public override bool IsNavigationTarget(NavigationContext navigationContext)
         {
-            return this.KeepAlive && (string)navigationContext.Parameters["PatientId"] == this.PatientId;
+            return this.KeepAlive && navigationContext.Parameters["PatientId"] == this.PatientId;
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
@@ -185,7 +185,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
             // newly opened patient forces a refresh.
             if (string.IsNullOrEmpty(this.PatientId))
             {
-                this.PatientId = (string)navigationContext.Parameters["PatientId"];
+                this.PatientId = navigationContext.Parameters["PatientId"];
                 this.PatientRegionManager = navigationContext.RegionManager;
                 if (this.PatientWorkspaceService.OpenPatientTiles.ContainsKey(this.PatientId))
                 {

@@ -34,7 +34,7 @@ namespace Brinotec.Client.Infrastructure.ViewModel
             base.Initialize(navigationContext);
             // Reads the optional "ReturnUri" navigation parameter. It is null when the parameter
             // is absent, and a non-string value would throw on the cast.
-            returnUri = (string)navigationContext.Parameters["ReturnUri"];
+            returnUri = navigationContext.Parameters["ReturnUri"];
         }
 
 
