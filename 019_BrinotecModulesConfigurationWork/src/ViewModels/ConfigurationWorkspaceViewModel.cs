@@ -26,7 +26,7 @@ namespace Brinotec.Modules.ConfigurationWorkspace.ViewModels {
             }
             set {
                 _selectedConfigurationItem = value;
-                RaisePropertyChanged((System.Linq.Expressions.Expression<System.Func<Brinotec.Client.Infrastructure.IConfigurationItem>>)(() => SelectedConfigurationItem));
+                RaisePropertyChanged(() => SelectedConfigurationItem);
             }
         }
         public System.Windows.Input.ICommand ConfigurationItemChanged {

@@ -25,7 +25,7 @@ namespace Brinotec.Modules.ConfigurationWorkspace.ViewModels {
             }
             set {
                 tableMaintenanceItems = value;
-                RaisePropertyChanged((System.Linq.Expressions.Expression<System.Func<System.Collections.ObjectModel.ObservableCollection<Brinotec.Client.Infrastructure.ITableMaintenanceItem>>>)(() => TableMaintenanceItems));
+                RaisePropertyChanged(() => TableMaintenanceItems);
             }
         }
         public int PageSize {
@@ -34,7 +34,7 @@ namespace Brinotec.Modules.ConfigurationWorkspace.ViewModels {
             }
             set {
                 pageSize = value;
-                RaisePropertyChanged((System.Linq.Expressions.Expression<System.Func<System.Int32>>)(() => PageSize));
+                RaisePropertyChanged(() => PageSize);
             }
         }
         public System.Windows.Input.ICommand ViewMaintenanceItemCommand {
