@@ -102,7 +102,7 @@ namespace Brinotec.Modules.PatientWorkspace.ViewModels
 
             // Requires a selected patient; the tabs come from that patient's own region manager.
             PatientWorkspaceRegionManager = PatientWorkspaceService.GetPatientRegionManager(PatientWorkspaceService.SelectedPatient.ID);
-            PatientWorkspaceRegion = PatientWorkspaceRegionManager.Regions["PatientWorkspaceRegion"] as IRegion;
+            PatientWorkspaceRegion = PatientWorkspaceRegionManager.Regions["PatientWorkspaceRegion"];
             // ToList takes a snapshot, so views added to the region later are not listed.
             List<NavigationTab> navTabs = PatientWorkspaceRegion.Views.ToList().Select(x => new NavigationTab() { View = x }).ToList();
             foreach (NavigationTab navigationTab in navTabs)
