@@ -134,8 +134,7 @@ namespace Brinotec.Client.Infrastructure
             }
             if (e.PageInfo.HasError)
             {
-                string message = e.PageInfo.Error;
-                System.Console.Error.WriteLine(message);
+                System.Console.Error.WriteLine(e.PageInfo.Error);
                 return;
             }
         }

@@ -85,8 +85,7 @@ namespace Brinotec.Client.Infrastructure.Extensions
         /// </summary>
         public static IObservable<IList<T>> Buffered<T>(this IQbservable<T> source, int buffer = 500)
         {
-            var buffered = source.AsObservable().Buffer(buffer);
-            return buffered;
+            return source.AsObservable().Buffer(buffer);
         }
 
     }

@@ -92,8 +92,7 @@ namespace Brinotec.Client.Infrastructure.Messages
 
 		private string CreateDivisionQuery()
 		{
-			var divisionId = AppContext.CurrentDivision.ID;
-			return "?div=" + divisionId;
+			return "?div=" + AppContext.CurrentDivision.ID;
 		}
 
 	}

@@ -21,8 +21,7 @@ namespace Brinotec.Client.Infrastructure.Services
         {
             get
             {
-                Uri addr = new Uri(new Uri(this.HostUri, "/").ToString().TrimEnd('/'));
-                return addr;
+                return new Uri(new Uri(this.HostUri, "/").ToString().TrimEnd('/'));
             }
         }
 
