@@ -49,8 +49,7 @@ namespace Brinotec.Modules.PatientWorkspace.DesignData
 		{
 			get
 			{
-				var items = new List<string> { "Profile", "Benefits" };
-				return items;
+				return new List<string> { "Profile", "Benefits" };
 			}
 		}
 
