@@ -57,8 +57,8 @@ namespace Brinotec.Security.ViewModels
             // The button is enabled only when all four codes are non-blank; this runs on key
             // release because the confirm box is a PasswordBox whose text is read here rather than
             // bound.
-            var loginEnable = string.IsNullOrWhiteSpace(VerifyCode) || string.IsNullOrWhiteSpace(AccessCode) || string.IsNullOrWhiteSpace(OldVerifyCode) || string.IsNullOrWhiteSpace(ConfirmVerifyCode);
-            LoginEnabled = !loginEnable;
+            var anyCodeBlank = string.IsNullOrWhiteSpace(VerifyCode) || string.IsNullOrWhiteSpace(AccessCode) || string.IsNullOrWhiteSpace(OldVerifyCode) || string.IsNullOrWhiteSpace(ConfirmVerifyCode);
+            LoginEnabled = !anyCodeBlank;
         }
 
         public bool LoginEnabled
