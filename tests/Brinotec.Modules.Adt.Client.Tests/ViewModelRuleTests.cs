@@ -21,7 +21,7 @@ namespace Brinotec.Modules.Adt.Client.Tests
     /// <summary>
     /// The rules the module's view models apply to what they show and send. The module's AutoMapper
     /// maps are not run here (AutoMapper reflects over every view model member, some of them WPF types
-    /// Mono does not have); the member maps of AdtModule.3 are called as AutoMapper calls them.
+    /// Mono does not have); the member maps of AdtModule.Lambdas are called as AutoMapper calls them.
     /// </summary>
     public class ViewModelRuleTests
     {

@@ -100,7 +100,7 @@ namespace Brinotec.Modules.Adt.Tests
         public void A_transfer_in_admission_takes_the_transfer_facility_by_the_name_the_admit_screen_sends()
         {
             // The admit screen shows its transfer facility box for the admission type of MAS movement type TransferIn and
-            // sends the picked facility's name (AdtModule.3 MapAdmitTransferFacilityName); no GET reads it back.
+            // sends the picked facility's name (AdtModule.Lambdas MapAdmitTransferFacilityName); no GET reads it back.
             var transferIn = Get( "FacilityMovementType/1" ).Single( x => (long) x["MovementType"]["ID"] == MasMovementType.TransferIn );
             var facility = Get( "TransferFacility/Search/COUNTY?$filter=InactivationDate eq null&$top=10" ).Single();
             var patient = NewPatient();

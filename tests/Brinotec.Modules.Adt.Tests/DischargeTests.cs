@@ -38,7 +38,7 @@ namespace Brinotec.Modules.Adt.Tests
         public void A_transfer_out_discharge_sent_by_its_code_records_the_transfer_facility()
         {
             // The discharge popup lists the discharge types that have a GARRALIN CODE, shows its transfer facility box for MAS
-            // movement type TransferOut and sends the type's code with the facility's ID (AdtModule.3 MapDischargeMovementTypeCode).
+            // movement type TransferOut and sends the type's code with the facility's ID (AdtModule.Lambdas MapDischargeMovementTypeCode).
             var transferOut = Get( "FacilityMovementType/3?$filter=GarralinCode ne null" ).Single( x => (long) x["MovementType"]["ID"] == MasMovementType.TransferOut );
             var facility = Get( "TransferFacility/Search/COUNTY?$filter=InactivationDate eq null&$top=10" ).Single();
             var ward = NewWard( 1 );

@@ -15,7 +15,7 @@ namespace Brinotec.Modules.Adt.Tests
         public void The_site_parameter_screen_loads_the_parameters_of_its_division_and_saves_them_as_a_change()
         {
             // The screen loads the parameters of the signed-in institution; as they have an ID, its save is a
-            // ChangeGarralinAdtParameters mapped from them by name (AdtModule.5, AdtModule.CreateMaps) with the user's edit.
+            // ChangeGarralinAdtParameters mapped from them by name (AdtModule.SetupMapper, AdtModule.CreateMaps) with the user's edit.
             var parameters = Get( "GarralinAdtParameters/" + Host.Division );
             Assert.Equal( DivisionId, (string) parameters["Division"]["ID"] );
             var change = parameters.ToObject<ChangeGarralinAdtParameters>();

@@ -120,7 +120,7 @@ namespace Brinotec.Modules.Adt.ViewModels
 
         #endregion
 
-        #region One deficiency's fields (the IncompleteChartProvider map of AdtModule.5 fills them)
+        #region One deficiency's fields (the IncompleteChartProvider map of AdtModule.SetupMapper fills them)
 
         public string ProviderId { get; set; }
 
