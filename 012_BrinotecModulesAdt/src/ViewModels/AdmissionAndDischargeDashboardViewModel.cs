@@ -163,7 +163,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                {
                    this.ClientModels.Clear();
                    // An empty result becomes a single placeholder row so the grid shows a message.
-                   // That row has no Service, so the Service != null filters in DoShit leave it
+                   // That row has no Service, so the Service != null filters in BuildAdsPieChartData leave it
                    // out of every pie total.
                    if (x.Count > 0)
                    {
@@ -178,7 +178,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                    }
                }, e =>
                {
-                   DoShit();
+                   BuildAdsPieChartData();
                    this.IsBusy = false;
                }, () =>
                {
@@ -186,7 +186,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                    // reads the final ClientModels. IsBusy is cleared here or on error, so the busy state
                    // ends when this query finishes, regardless of the ward and chart-status
                    // queries.
-                   DoShit();
+                   BuildAdsPieChartData();
                    this.IsBusy = false;
                });
 
@@ -211,7 +211,7 @@ namespace Brinotec.Modules.Adt.ViewModels
         /// Builds the admission/discharge pie from ClientModels, with one slice each for
         /// observation, admitted and newborn counts.
         /// </summary>
-        private void DoShit()
+        private void BuildAdsPieChartData()
         {
             var piedata = new List<PieChartData>();
             
