@@ -842,7 +842,7 @@ namespace Brinotec.Modules.Adt
 						// Order of this array sets the order of the mapped list, one entry per bed
 						// type that has any authorization; codes absent from it are dropped even
 						// if present in the source.
-						string[] array = new string[11]
+						string[] bedTypeCodes = new string[11]
 						{
 							"AM",
 							"AS",
@@ -856,35 +856,35 @@ namespace Brinotec.Modules.Adt
 							"IC",
 							"PC"
 						};
-						List<AuthorizationDate> list = new List<AuthorizationDate>();
-						foreach (string bedTypeCode in array)
+						List<AuthorizationDate> latestAuthorizations = new List<AuthorizationDate>();
+						foreach (string bedTypeCode in bedTypeCodes)
 						{
 							// Each entry's BedType is dereferenced without a null check, so an
 							// authorization with a null BedType throws here rather than being
 							// skipped.
-							List<AuthorizationDate> list2 = s.WardDefinition.AuthorizationDates.Where((AuthorizationDate x) => x.BedType.Code == bedTypeCode).ToList();
-							if (list2.Count != 0)
+							List<AuthorizationDate> authorizationsOfType = s.WardDefinition.AuthorizationDates.Where((AuthorizationDate x) => x.BedType.Code == bedTypeCode).ToList();
+							if (authorizationsOfType.Count != 0)
 							{
 								// A single match is added directly; the Max path would give the
 								// same result, this only skips the extra pass.
-								if (list2.Count == 1)
+								if (authorizationsOfType.Count == 1)
 								{
-									list.Add(list2[0]);
+									latestAuthorizations.Add(authorizationsOfType[0]);
 								}
 								else
 								{
 									// When a bed type has several authorizations, the one with the
 									// latest DateOfAuthorization wins. With dates of the 1st, 5th
 									// and 3rd, the 5th is kept.
-									DateTime maxDate = list2.Max((AuthorizationDate x) => x.DateOfAuthorization);
+									DateTime maxDate = authorizationsOfType.Max((AuthorizationDate x) => x.DateOfAuthorization);
 									// On a tie for the latest date the first such entry in source
 									// order is taken, so ties resolve by list position, not by any
 									// other field.
-									list.Add(list2.FirstOrDefault((AuthorizationDate x) => x.DateOfAuthorization == maxDate));
+									latestAuthorizations.Add(authorizationsOfType.FirstOrDefault((AuthorizationDate x) => x.DateOfAuthorization == maxDate));
 								}
 							}
 						}
-						result = list;
+						result = latestAuthorizations;
 					}
 					return result;
 				}
