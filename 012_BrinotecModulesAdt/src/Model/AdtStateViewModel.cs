@@ -134,10 +134,10 @@ namespace Brinotec.Modules.Adt.Model
     {
       // The event can arrive off the UI thread; Wards is bound to the view, so it is cleared on
       // the dispatcher.
-      Deployment.Current.Dispatcher.BeginInvoke((Action)(() =>
+      Deployment.Current.Dispatcher.BeginInvoke(() =>
       {
         Wards.Clear();        
-      }));
+      });
     }
 
     /// <summary>

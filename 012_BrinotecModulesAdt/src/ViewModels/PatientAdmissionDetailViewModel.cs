@@ -296,8 +296,8 @@ namespace Brinotec.Modules.Adt.ViewModels
         public override void Initialize(NavigationContext navigationContext)
         {
             base.Initialize(navigationContext);
-            var admissionId = (string)navigationContext.Parameters[AdtParameterNames.InpatientAdmissionId];
-            var wardId = (string)navigationContext.Parameters[AdtParameterNames.WardId];
+            var admissionId = navigationContext.Parameters[AdtParameterNames.InpatientAdmissionId];
+            var wardId = navigationContext.Parameters[AdtParameterNames.WardId];
             IsBusy = true;
 
             var stay = DataQueryService.GetDataItem<InpatientAdmission>("InpatientAdmission", admissionId, true, 5);

@@ -176,7 +176,7 @@ namespace Brinotec.Modules.Adt.ViewModels
         public override void Initialize(NavigationContext navigationContext)
         {
             base.Initialize(navigationContext);
-            IncompleteChartId = (string)navigationContext.Parameters[AdtParameterNames.IncompleteChartId];
+            IncompleteChartId = navigationContext.Parameters[AdtParameterNames.IncompleteChartId];
             IsBusy = true;
 
             var chart = DataQueryService.GetDataItem<IncompleteChart>("IncompleteChart", IncompleteChartId, true, 5);
