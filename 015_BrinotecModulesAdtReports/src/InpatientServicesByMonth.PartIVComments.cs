@@ -171,9 +171,7 @@ namespace Brinotec.Modules.Adt.Reports
 
                   // The adapter only holds the SQL text and the connection, which is cast to the
                   // Caché connection type. The query runs when the adapter is filled.
-                  CacheDataAdapter dataAdapter = new CacheDataAdapter(sb.ToString(), (CacheADOConnection)(con));                 
-
-                  return dataAdapter;
+                  return new CacheDataAdapter(sb.ToString(), (CacheADOConnection)(con));
               }
 
 

@@ -30,8 +30,7 @@ namespace Brinotec.Modules.Adt.Resources
             // The facility id must be numeric. A null or non-numeric value throws here, before the
             // service is called.
             var facilityId = long.Parse(context.Facility);
-            var dashboard = adsService.GetAdsStats(id, facilityId);
-            return dashboard;
+            return adsService.GetAdsStats(id, facilityId);
         }
     }
 }

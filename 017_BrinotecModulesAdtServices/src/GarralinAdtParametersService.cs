@@ -45,8 +45,7 @@ namespace Brinotec.Modules.Adt.Services
         /// </summary>
         public GarralinAdtParameters ParametersForDivision(long institutionIen)
         {
-            var parameters = this.repository.Query<GarralinAdtParameters>().FirstOrDefault(x => x.Division.Institution.ID == institutionIen);
-            return parameters;
+            return this.repository.Query<GarralinAdtParameters>().FirstOrDefault(x => x.Division.Institution.ID == institutionIen);
         }
     }
 }

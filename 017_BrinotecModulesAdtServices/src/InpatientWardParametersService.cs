@@ -25,8 +25,7 @@ namespace Brinotec.Modules.Adt.Services
         public InpatientWardParameters ParametersForWard(long wardId)
         {
             // Returns null when no settings are stored for the ward.
-            var parameters = this.repository.Query<InpatientWardParameters>().FirstOrDefault(x => x.Ward.ID == wardId);
-            return parameters;
+            return this.repository.Query<InpatientWardParameters>().FirstOrDefault(x => x.Ward.ID == wardId);
         }
     }
 }

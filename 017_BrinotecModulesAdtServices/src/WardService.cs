@@ -19,8 +19,7 @@ namespace Brinotec.Modules.Adt.Services
         /// </summary>
         public bool IsWardNameTaken(string name)
         {
-            var isWardNameTaken = queryRepository.Query<Ward>().Any(x => x.Name == name);
-            return isWardNameTaken;
+            return queryRepository.Query<Ward>().Any(x => x.Name == name);
         }
     }
 }

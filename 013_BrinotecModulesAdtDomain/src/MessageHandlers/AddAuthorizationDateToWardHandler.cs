@@ -57,10 +57,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
       repository.SaveChanges(wardDef);
 
       // Saving the ward definition fills in the new entry's id.
-      var createdEntity = newEntry;
-
-
-      bus.Reply(new MessageResponse(message.MessageId, createdEntity.Id, ResponseType.Success ));
+      bus.Reply(new MessageResponse(message.MessageId, newEntry.Id, ResponseType.Success ));
 
     }
   }

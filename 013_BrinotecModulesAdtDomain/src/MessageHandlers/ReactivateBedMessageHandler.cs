@@ -44,8 +44,7 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
             if (result != null)
             {
                 this.repository.SaveChanges(bedId);
-                var response = new MessageResponse(message.MessageId, result.Id, ResponseType.Success, null);
-                bus.Reply(response);
+                bus.Reply(new MessageResponse(message.MessageId, result.Id, ResponseType.Success, null));
             }
             else
             {
