@@ -41,12 +41,12 @@ namespace Brinotec.Modules.Adt.Services
 
         public FacilityMovementType GetProviderSpecialtyChangeMovementType()
         {
-            return repository.Query<FacilityMovementType>().FirstOrDefault(x => x.MovementType.ID == 20);
+            return repository.Query<FacilityMovementType>().FirstOrDefault(x => x.MovementType.ID == MasMovementType.ProviderSpecialtyChange);
         }
 
         public FacilityMovementType GetWardTransferMovementType()
         {
-            return repository.Query<FacilityMovementType>().FirstOrDefault(x => x.MovementType.ID == 4);
+            return repository.Query<FacilityMovementType>().FirstOrDefault(x => x.MovementType.ID == MasMovementType.InterwardTransfer);
         }
 
         public FacilityMovementType GetBedChangeMovementType()

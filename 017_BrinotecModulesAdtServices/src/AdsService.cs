@@ -128,13 +128,13 @@ namespace Brinotec.Modules.Adt.Services
                     if (dict.ContainsKey(service))
                     {
                         ClientModel value = dict[service];
-                        value.DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == 12);
-                        value.DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != 12);
+                        value.DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == MasMovementType.Death);
+                        value.DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != MasMovementType.Death);
                         dict[service] = value;
                     }
                     else
                     {
-                        dict[service] = new ClientModel() { Service = service, DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == 12), DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != 12) };
+                        dict[service] = new ClientModel() { Service = service, DeathCount = admissionGroup.Count(x => x.MasMovementType.ID == MasMovementType.Death), DischargeCount = admissionGroup.Count(x => x.MasMovementType.ID != MasMovementType.Death) };
                     }
                 }
             }

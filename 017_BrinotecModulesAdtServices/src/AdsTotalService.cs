@@ -173,16 +173,16 @@ namespace Brinotec.Modules.Adt.Services
                     case "OBSERVATION":
                         // Each discharge movement goes to exactly one column: MasMovementType ID
                         // 12 goes to DeathCount, and any other ID goes to DischargeCount.
-                        result[1].DeathCount += group.Count(x => x.MasMovementType.ID == 12);
-                        result[1].DischargeCount += group.Count(x => x.MasMovementType.ID != 12);
+                        result[1].DeathCount += group.Count(x => x.MasMovementType.ID == MasMovementType.Death);
+                        result[1].DischargeCount += group.Count(x => x.MasMovementType.ID != MasMovementType.Death);
                         break;
                     case "NEWBORN":
-                        result[3].DeathCount += group.Count(x => x.MasMovementType.ID == 12);
-                        result[3].DischargeCount += group.Count(x => x.MasMovementType.ID != 12);
+                        result[3].DeathCount += group.Count(x => x.MasMovementType.ID == MasMovementType.Death);
+                        result[3].DischargeCount += group.Count(x => x.MasMovementType.ID != MasMovementType.Death);
                         break;
                     default:
-                        result[0].DeathCount += group.Count(x => x.MasMovementType.ID == 12);
-                        result[0].DischargeCount += group.Count(x => x.MasMovementType.ID != 12);
+                        result[0].DeathCount += group.Count(x => x.MasMovementType.ID == MasMovementType.Death);
+                        result[0].DischargeCount += group.Count(x => x.MasMovementType.ID != MasMovementType.Death);
                         break;
                 }
             }

@@ -202,7 +202,7 @@ namespace Brinotec.Modules.Adt.ViewModels
                 // other type, or a null type, clears SelectedTransferFacility as well as hiding
                 // the box, so a facility picked earlier is never carried over to a non-transfer
                 // admission.
-                if (value != null && value.MovementType != null && value.MovementType.ID == 9)
+                if (value != null && value.MovementType != null && value.MovementType.ID == MasMovementType.TransferIn)
                     ShowTransferTextBox = true;
                 else
                 {

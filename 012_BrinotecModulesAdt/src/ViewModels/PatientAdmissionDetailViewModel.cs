@@ -358,8 +358,8 @@ namespace Brinotec.Modules.Adt.ViewModels
 
             var movements = stay.InpatientMovements ?? new List<InpatientMovement>();
             Transfers.Clear();
-            Transfers.AddRange(movements.Where(m => m.TransactionType != null && (m.TransactionType.Id == "2" || m.TransactionType.Id == "6")).OrderBy(m => m.Datetime));
-            var changes = movements.Where(m => m.TransactionType != null && m.TransactionType.Id == "6").ToList();
+            Transfers.AddRange(movements.Where(m => m.TransactionType != null && (m.TransactionType.Id == AdtMovementTypes.Transfer || m.TransactionType.Id == AdtMovementTypes.SpecialtyTransfer)).OrderBy(m => m.Datetime));
+            var changes = movements.Where(m => m.TransactionType != null && m.TransactionType.Id == AdtMovementTypes.SpecialtyTransfer).ToList();
             LastProviderSpecialtyChangeDateTime = changes.Count > 0 ? changes.Max(m => m.Datetime) : default(DateTime);
 
             var discharge = movements.FirstOrDefault(m => stay.DischargeCheckOutMovement.HasValue && m.ID == stay.DischargeCheckOutMovement.Value);
