@@ -50,12 +50,12 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
             var inpatientWardParameters = this.repository.GetById<InpatientWardParametersEntity>(message.InpatientWardParametersId);
             var ward = this.repository.GetById<Ward>(message.WardId);
             // A blank optional id leaves that setting null rather than loading a record.
-            var defaultStartDateCalculationId = string.IsNullOrWhiteSpace(message.DefaultStartDateCalculationId) ? null : this.repository.GetById<InpatientDefaultStartDateCalc>(message.DefaultStartDateCalculationId);
-            var labelForWardId = string.IsNullOrWhiteSpace(message.LabelForWardStaffId) ? null : this.repository.GetById<InpatientLabelForWardStaff>(message.LabelForWardStaffId);
-            var labelForPharmacyId = string.IsNullOrWhiteSpace(message.LabelForPharmacyId) ? null : this.repository.GetById<InpatientLabelForPharmacy>(message.LabelForPharmacyId);
+            var defaultStartDateCalc = string.IsNullOrWhiteSpace(message.DefaultStartDateCalculationId) ? null : this.repository.GetById<InpatientDefaultStartDateCalc>(message.DefaultStartDateCalculationId);
+            var labelForWardStaff = string.IsNullOrWhiteSpace(message.LabelForWardStaffId) ? null : this.repository.GetById<InpatientLabelForWardStaff>(message.LabelForWardStaffId);
+            var labelForPharmacy = string.IsNullOrWhiteSpace(message.LabelForPharmacyId) ? null : this.repository.GetById<InpatientLabelForPharmacy>(message.LabelForPharmacyId);
             // The argument order must match SetupParameters exactly, since neighbouring values
             // share types.
-            inpatientWardParameters.SetupParameters(defaultStartDateCalculationId, labelForWardId, labelForPharmacyId, ward, message.DaysUntilStopDatetime, message.SameStopDateOnAllOrders, message.TimeOfDayThatOrdersStop, message.StartTimeFor24HourMar, message.StopTimeForMar, message.DaysNewLabelsLast, message.WardLabelPrinter, message.PharmacyLabelPrinter, message.LabelOnAutoDiscontinue, message.MarHeaderLabels, message.SelfMedInOrderEntry, message.PreExchangeEnvelopes, message.MarOrderSelectionDefault, message.PrintPendingOrdersOnMar, message.DaysUntilStopForOneTime);
+            inpatientWardParameters.SetupParameters(defaultStartDateCalc, labelForWardStaff, labelForPharmacy, ward, message.DaysUntilStopDatetime, message.SameStopDateOnAllOrders, message.TimeOfDayThatOrdersStop, message.StartTimeFor24HourMar, message.StopTimeForMar, message.DaysNewLabelsLast, message.WardLabelPrinter, message.PharmacyLabelPrinter, message.LabelOnAutoDiscontinue, message.MarHeaderLabels, message.SelfMedInOrderEntry, message.PreExchangeEnvelopes, message.MarOrderSelectionDefault, message.PrintPendingOrdersOnMar, message.DaysUntilStopForOneTime);
             // There is no error handling here: a save failure propagates and no reply is sent.
             this.repository.SaveChanges(inpatientWardParameters);
             this.bus.Reply(new MessageResponse(message.MessageId, inpatientWardParameters.Id.ToString()));

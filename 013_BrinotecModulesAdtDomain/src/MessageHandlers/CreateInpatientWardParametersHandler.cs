@@ -45,11 +45,11 @@ namespace Brinotec.Modules.Adt.Domain.MessageHandlers
             // parameter sets for the ward.
             InpatientWardParametersEntity inpatientWardParameters = new InpatientWardParametersEntity();
             var ward = this.repository.GetById<Ward>(message.WardId);
-            var defaultStartDateCalculationId = string.IsNullOrWhiteSpace(message.DefaultStartDateCalculationId) ? null : this.repository.GetById<InpatientDefaultStartDateCalc>(message.DefaultStartDateCalculationId);
-            var labelForWardId = string.IsNullOrWhiteSpace(message.LabelForWardStaffId) ? null : this.repository.GetById<InpatientLabelForWardStaff>(message.LabelForWardStaffId);
-            var labelForPharmacyId = string.IsNullOrWhiteSpace(message.LabelForPharmacyId) ? null : this.repository.GetById<InpatientLabelForPharmacy>(message.LabelForPharmacyId);
+            var defaultStartDateCalc = string.IsNullOrWhiteSpace(message.DefaultStartDateCalculationId) ? null : this.repository.GetById<InpatientDefaultStartDateCalc>(message.DefaultStartDateCalculationId);
+            var labelForWardStaff = string.IsNullOrWhiteSpace(message.LabelForWardStaffId) ? null : this.repository.GetById<InpatientLabelForWardStaff>(message.LabelForWardStaffId);
+            var labelForPharmacy = string.IsNullOrWhiteSpace(message.LabelForPharmacyId) ? null : this.repository.GetById<InpatientLabelForPharmacy>(message.LabelForPharmacyId);
             // The argument order must match SetupParameters exactly.
-            inpatientWardParameters.SetupParameters(defaultStartDateCalculationId, labelForWardId, labelForPharmacyId, ward, message.DaysUntilStopDatetime, message.SameStopDateOnAllOrders, message.TimeOfDayThatOrdersStop, message.StartTimeFor24HourMar, message.StopTimeForMar, message.DaysNewLabelsLast, message.WardLabelPrinter, message.PharmacyLabelPrinter, message.LabelOnAutoDiscontinue, message.MarHeaderLabels, message.SelfMedInOrderEntry, message.PreExchangeEnvelopes, message.MarOrderSelectionDefault, message.PrintPendingOrdersOnMar, message.DaysUntilStopForOneTime);
+            inpatientWardParameters.SetupParameters(defaultStartDateCalc, labelForWardStaff, labelForPharmacy, ward, message.DaysUntilStopDatetime, message.SameStopDateOnAllOrders, message.TimeOfDayThatOrdersStop, message.StartTimeFor24HourMar, message.StopTimeForMar, message.DaysNewLabelsLast, message.WardLabelPrinter, message.PharmacyLabelPrinter, message.LabelOnAutoDiscontinue, message.MarHeaderLabels, message.SelfMedInOrderEntry, message.PreExchangeEnvelopes, message.MarOrderSelectionDefault, message.PrintPendingOrdersOnMar, message.DaysUntilStopForOneTime);
             this.repository.SaveChanges(inpatientWardParameters);
             // The reply uses the id assigned by SaveChanges, so it must come after the save.
             this.bus.Reply(new MessageResponse(message.MessageId, inpatientWardParameters.Id.ToString()));
