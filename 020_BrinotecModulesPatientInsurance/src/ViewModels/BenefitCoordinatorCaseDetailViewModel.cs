@@ -737,7 +737,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         ApplicationTypes = xlist.ApplicationTypes as List<ReferenceData>;
                         OverallStatusList = xlist.OverallStatusList as List<ReferenceData>;
                         SubmittedViaList = xlist.SubmittedVia as List<ReferenceData>;
-                        Case = xlist.Case as BenefitCoordinatorCase;
+                        Case = xlist.Case;
                     },
                     () =>
                     {
@@ -792,11 +792,11 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                         ApplicationTypes = xlist.ApplicationTypes as List<ReferenceData>;
                         OverallStatusList = xlist.OverallStatusList as List<ReferenceData>;
                         SubmittedViaList = xlist.SubmittedVia as List<ReferenceData>;
-                        Case = xlist.Case as BenefitCoordinatorCase;
+                        Case = xlist.Case;
 
                         // A case opened without a patient takes its patient from the case itself,
                         // so bencase.Patient must be present.
-                        var bencase = xlist.Case as BenefitCoordinatorCase;
+                        var bencase = xlist.Case;
                         SelectedPatient = new PatientSearch { ID = bencase.Patient.ID, Name = bencase.Patient.Name, DateOfBirth = bencase.Patient.DateOfBirth };
                     },
                     () =>

@@ -717,7 +717,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             MessageService.Execute(messageList.ToArray()).Subscribe(x =>
             {
                 // handle the response
-                MessageResponse response = x.FirstOrDefault() as MessageResponse;
+                MessageResponse response = x.FirstOrDefault();
 
                 // Only the first response in the batch decides success or failure.
                 if (response.ResponseType == ResponseType.Success)
@@ -729,7 +729,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 }
                 else
                 {
-                    string responseCode = ((MessageResponse)response).ResponseCode;
+                    string responseCode = response.ResponseCode;
 
                     // The error text is looked up in the module's resource strings using the
                     // response code as the key.

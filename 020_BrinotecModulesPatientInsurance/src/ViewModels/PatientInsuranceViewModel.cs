@@ -314,9 +314,9 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels {
                 return;
             }
 
-            // The insurer is cast to Model<long> to read its numeric ID. It is formatted with the
-            // invariant culture so the query value does not depend on the user's locale.
-            uriQuery.Add ( "InsurerId", ( (Model<long>)selectedIns.Insurer ).ID.ToString ( CultureInfo.InvariantCulture ) );
+            // The insurer's numeric ID is formatted with the invariant culture so the query value
+            // does not depend on the user's locale.
+            uriQuery.Add ( "InsurerId", selectedIns.Insurer.ID.ToString ( CultureInfo.InvariantCulture ) );
 
             PatientWorkspaceService.OpenPatientUseCase ( PatientId, "PrivateInsuranceEditView", uriQuery );
         }

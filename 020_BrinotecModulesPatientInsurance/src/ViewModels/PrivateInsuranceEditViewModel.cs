@@ -290,7 +290,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 // date copied by the map above. A holder with no expiration leaves the end date
                 // null.
                 if (value.PolicyHolder != null)
-                    EligibilityEndDate = value.PolicyHolder.ExpirationDate == null ? (DateTime?) null : value.PolicyHolder.ExpirationDate;
+                    EligibilityEndDate = value.PolicyHolder.ExpirationDate == null ? null : value.PolicyHolder.ExpirationDate;
 
                 
             }
