@@ -25,8 +25,7 @@ namespace Brinotec.Modules.PatientInsurance.Reports
 
             using (session)
             {
-                var name = session.LoadFacilityName(facilityId);
-                return name;
+                return session.LoadFacilityName(facilityId);
             }
         }
 
@@ -35,8 +34,7 @@ namespace Brinotec.Modules.PatientInsurance.Reports
         /// </summary>
         public static DateTime ConvertToDate(string cacheDate)
         {
-            var date = cacheDate.FromInternal();
-            return date;
+            return cacheDate.FromInternal();
         }
     }
 }

@@ -316,8 +316,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                                BeneficiaryList = xlist[1] as List<ReferenceData>;
                                GenderList = xlist[2] as List<ReferenceData>;
                                MspSecondaryReasonList = xlist[3] as List<ReferenceData>;
-                               var eligible = xlist[4] as MedicareEligible;
-                               MedicareEligible = eligible;
+                               MedicareEligible = xlist[4] as MedicareEligible;
                            },
             () =>
             {
@@ -414,8 +413,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             {
                 if (mod.StartDate != null)
                 {
-                    var addTime = add.StartDate.Value.Date;
-                    return addTime.Equals(mod.StartDate.Value.Date);
+                    return add.StartDate.Value.Date.Equals(mod.StartDate.Value.Date);
                 }
             }
             return false;
