@@ -27,7 +27,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
         /// </summary>
         public MedicareEditViewModelValidator()
         {
-            #region Validation Rules - Required Field (TFS item # 16698, 2014-01-22)
+            #region Validation Rules - Required Field
 
             //Suffix
             RuleFor(viewModel => viewModel.SuffixId)
@@ -86,7 +86,7 @@ namespace Brinotec.Modules.PatientInsurance.Validators
                 .NotNull()
                 .WithMessage(ValidationResources.RequiredField)
                 .WithName("Med Release Date");
-            #endregion //Validation Rules - Required Field (TFS item # 16698, 2014-01-22)
+            #endregion //Validation Rules - Required Field
 
             // These checks run on the whole view model after the property rules above. Each
             // returns null to pass or a single failure.
