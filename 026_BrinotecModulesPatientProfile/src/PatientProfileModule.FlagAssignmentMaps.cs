@@ -25,7 +25,7 @@ namespace Brinotec.Modules.PatientProfile
     [ModuleExport(typeof(PatientProfileModule))
     // ReSharper restore RedundantNameQualifier
     ]
-    public class PatientProfileModule : IModule
+    public partial class PatientProfileModule : IModule
     {
         #region Implementation of IModule
 
