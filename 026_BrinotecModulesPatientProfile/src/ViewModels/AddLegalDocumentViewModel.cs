@@ -157,11 +157,11 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             {
                 string patientLegalDocId = navigationContext.Parameters["PatientLegalDocId"];
                 var dataItem = DataQueryService.GetDataItem<PatientsLegalDocs>("PatientLegalDocs", patientLegalDocId.ToString(), true, 5);
-                var xdataItems = DataQueryService.GetCachedDataItems<EligibilityModifiers>("EligibilityModifier/Search", "~all", false, 480);
+                var eligibilityModifiers = DataQueryService.GetCachedDataItems<EligibilityModifiers>("EligibilityModifier/Search", "~all", false, 480);
 
                 // CombineLatest emits only after both sources have produced a value, and the array
                 // keeps argument order: index 0 is the legal document, index 1 the modifier list.
-                Observable.CombineLatest<object>(dataItem, xdataItems)
+                Observable.CombineLatest<object>(dataItem, eligibilityModifiers)
                 .Subscribe(
                     xlist =>
                     {

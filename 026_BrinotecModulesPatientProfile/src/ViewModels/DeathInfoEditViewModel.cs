@@ -225,14 +225,14 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
             // Fetching ICD Codes
 
-            var variable = this.DataQueryService.GetReferenceData("IcdDiagnosis", term);
+            var icdDiagnoses = this.DataQueryService.GetReferenceData("IcdDiagnosis", term);
 
             // The query answers with one list of every match, so the page of ten is cut from that
             // list. Page offset is ten times the page number, so page 2 skips 20.
             var skip = args.PageNumber >= 0 ? args.PageNumber * 10 : 0;
 
             var temp = new List<ReferenceData>();
-            variable.Subscribe(
+            icdDiagnoses.Subscribe(
                                 items =>
                                 {
                                     temp.AddRange(items.Skip(skip).Take(10));

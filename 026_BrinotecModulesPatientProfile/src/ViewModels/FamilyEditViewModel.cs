@@ -264,10 +264,10 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             this.IsBusy = true;
 
             // Get the patient profile and the registration parameters
-            var ssl = this.DataQueryService.GetDataItem<PatientsProfile>("PatientProfile", this.PatientId, false, 5);
+            var profile = this.DataQueryService.GetDataItem<PatientsProfile>("PatientProfile", this.PatientId, false, 5);
 
             // The registration parameters are looked up by the Id of the current division.
-            var rkl = this.DataQueryService.GetDataItem<RegistrationParameters>("RegistrationParameters", AppContext.CurrentDivision.ID.ToString(), false, 480);
+            var registrationParameters = this.DataQueryService.GetDataItem<RegistrationParameters>("RegistrationParameters", AppContext.CurrentDivision.ID.ToString(), false, 480);
 
             // CombineLatest emits only after all four sources have produced a value, then again
             // whenever any one of them produces a new value. Each emission reassigns the lists,
@@ -277,7 +277,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             Observable.CombineLatest<object>(
                     this.Ref.State,
                     this.Ref.HouseholdIncomePeriod,
-                   ssl,rkl).Subscribe(
+                   profile,registrationParameters).Subscribe(
                        xlist =>
                        {
                            // The "as" casts yield null instead of throwing if a source emits an

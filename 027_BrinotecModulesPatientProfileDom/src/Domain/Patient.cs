@@ -1477,8 +1477,8 @@ namespace Brinotec.Modules.PatientProfile.Domain.Domain
                 {
                     // Handout is always true here; removal goes through RemovePhrAccess, which
                     // deletes the entry instead of clearing the flag.
-                    var phil = new PhrHandoutEntity { Patient = this.PatientGarralin, PhrHandoutDate = phrHandoutDate.Value, IEN = phrHandoutDate.Value, Handout = true };
-                    this.PatientGarralin.PhrHandoutHistory.Add(phil);
+                    var phrHandout = new PhrHandoutEntity { Patient = this.PatientGarralin, PhrHandoutDate = phrHandoutDate.Value, IEN = phrHandoutDate.Value, Handout = true };
+                    this.PatientGarralin.PhrHandoutHistory.Add(phrHandout);
                 }
         }
 
