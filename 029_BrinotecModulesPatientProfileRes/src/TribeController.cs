@@ -48,7 +48,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
                 if (options.Filter != null)
                 {
                     query = (IQueryable<Tribe>)options.Filter.ApplyTo(
-                        (IQueryable)query,
+                        query,
                         new ODataQuerySettings());
                 }
                 if (options.OrderBy != null)
@@ -121,7 +121,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
             if (options.Filter != null)
             {
                 tribes = (IQueryable<Tribe>)options.Filter.ApplyTo(
-                    (IQueryable)tribes,
+                    tribes,
                     new ODataQuerySettings());
             }
             if (options.OrderBy != null)

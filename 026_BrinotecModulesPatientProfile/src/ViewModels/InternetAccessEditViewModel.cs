@@ -194,7 +194,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
           {
             // The message carries the selected item's Id, whereas loading matches stored methods
             // against Code.
-            msg.InternetAccessQuestionInternetAccessMethod.Add((string)selectedItem.Id);
+            msg.InternetAccessQuestionInternetAccessMethod.Add(selectedItem.Id);
           }
         }
       

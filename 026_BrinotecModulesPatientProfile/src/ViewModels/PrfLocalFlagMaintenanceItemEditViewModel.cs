@@ -71,8 +71,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 			{
 				if (value != null )
 				{
-					// The cast makes AutoMapper map onto this exact type and not a base type.
-					AutoMapper.Mapper.Map(value, (PrfLocalFlagMaintenanceItemEditViewModel)this);
+					AutoMapper.Mapper.Map(value, this);
 				}
 			}
 		}
