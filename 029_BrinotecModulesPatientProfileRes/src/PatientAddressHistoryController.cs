@@ -35,8 +35,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
             }
 
             // Newest change first; callers may apply further query options to this ordering.
-            var queryable2 = queryable.OrderByDescending(x => x.DateChanged);
-            return queryable2;
+            return queryable.OrderByDescending(x => x.DateChanged);
         }
     }
 }

@@ -22,9 +22,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
         [PatientLogging]
         public PatientDemographics Get(string id)
         {
-            var patientDemographics = patientRepository.GetById<PatientDemographics>(id);
-
-            return patientDemographics;
+            return patientRepository.GetById<PatientDemographics>(id);
         }
 
     }

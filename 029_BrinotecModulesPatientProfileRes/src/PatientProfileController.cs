@@ -22,9 +22,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
         [PatientLogging]
         public PatientsProfile Get(string id)
         {
-            var patientDemographics = repository.GetById<PatientsProfile>(id);
-
-            return patientDemographics;
+            return repository.GetById<PatientsProfile>(id);
         }
     }
 }

@@ -70,9 +70,7 @@ namespace Brinotec.Modules.PatientProfile.Resources
 
             // The list is read here, so the returned IQueryable is in memory and any further OData
             // options act only on this page.
-            var result = query.List().Cast<PatientSearch>();
-
-            return result.AsQueryable();
+            return query.List().Cast<PatientSearch>().AsQueryable();
         }
     }
 }

@@ -117,8 +117,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             {
                 StateList = xlist[0] as List<ReferenceData>;
                 PatientResidenceList = xlist[1] as List<ReferenceData>;
-                var demo = xlist[2] as PatientDemographics;
-                Demographics = demo;
+                Demographics = xlist[2] as PatientDemographics;
                 if (CurrentCommunity != null)
                 {
                     CommunitySearchResults.Clear();

@@ -946,10 +946,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         // Demographics must be assigned after EligibilityModifierList, because its
                         // setter looks up the patient's modifier reasons in that list.
                         Demographics = xlist[13] as PatientDemographics;
-                        var regParamsY = xlist[14] as RegistrationParameters;
                         // This must run after Demographics so the site's required rules are added
                         // to the validator once the record values are in place.
-                        OnRegistrationParametersLoaded(regParamsY);
+                        OnRegistrationParametersLoaded(xlist[14] as RegistrationParameters);
                     },
                     () =>
                     {
