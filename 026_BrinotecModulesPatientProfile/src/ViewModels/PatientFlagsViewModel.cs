@@ -111,9 +111,9 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
 
             // The selected row's ID travels as the PrfAssignmentId query parameter; without it the
             // edit view is opened the same way as for a new flag.
-            UriQuery calltakerId = new UriQuery {{"PrfAssignmentId", SelectedAssignment.ID.ToString()}};
+            UriQuery uriQuery = new UriQuery {{"PrfAssignmentId", SelectedAssignment.ID.ToString()}};
 
-            PatientWorkspaceService.OpenPatientUseCase(PatientId, "PatientFlagsEditView", calltakerId);
+            PatientWorkspaceService.OpenPatientUseCase(PatientId, "PatientFlagsEditView", uriQuery);
         }
 
         /// <summary>
