@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds, starts, stops and tests Brinotec: the host (011_BrinotecHost) under Debian's fastcgi-mono-server4 behind
+# Builds, starts, stops and tests Brinotec: the host (Brinotec.Host) under Debian's fastcgi-mono-server4 behind
 # nginx on 127.0.0.1, over the PostgreSQL stand-in of stubs/database. Run files and logs go to .run/.
 #   ./brinotec.sh start   build, start the database and the host, print the address
 #   ./brinotec.sh stop    stop the host and the database
@@ -8,8 +8,8 @@ set -euo pipefail
 
 repo="$(cd "$(dirname "$0")" && pwd)"
 run="$repo/.run"
-app="$repo/011_BrinotecHost"
-port=55480          # nginx (011_BrinotecHost/nginx.conf)
+app="$repo/Brinotec.Host"
+port=55480          # nginx (Brinotec.Host/nginx.conf)
 fastcgi_port=55490  # fastcgi-mono-server4, reached by nginx only
 export BRINOTEC_URL="http://127.0.0.1:$port/"
 export BRINOTEC_LOG="$run/brinotec.log"

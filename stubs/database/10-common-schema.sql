@@ -1,5 +1,5 @@
 -- Stand-in for the Caché files of Brinotec.Common (Caché can't be had; PostgreSQL 15 stands in): the tables and
--- views that the Brinotec.Common.Models automapping with the overrides of Brinotec.Common.Mappings (006) and the
+-- views that the Brinotec.Common.Models automapping with the overrides of Brinotec.Common.Mappings and the
 -- AuthenticatedUser/AccessibleDivision maps read, taken from their SchemaExport and fixed by hand for the Caché
 -- layout. Module files that map more fields of the same files (NEW_PERSON, VA_PATIENT, PATIENT, HOSPITAL_LOCATION,
 -- WARD_LOCATION, MEDICAL_CENTER_DIVISION, MAS_PARAMETERS, LOCATION, EMPLOYER, PRF_ASSIGNMENT, ...) add their columns

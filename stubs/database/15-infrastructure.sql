@@ -1,6 +1,6 @@
 -- Stand-in for the infrastructure's Caché routines (Caché can't be had; PostgreSQL 15 stands in): sign-on,
 -- role mapping, BUSA audit, patient context, sensitive record access, electronic signature, word-processing
--- fields and the patient events. The named queries of 041 (src/NamedQueries/Infrastructure.hbm.xml) and its
+-- fields and the patient events. The named queries of Brinotec.Server.Infrastructure (src/NamedQueries/Infrastructure.hbm.xml) and its
 -- StoreProcedures constants call them. Needs the tables of the mappings (NEW_PERSON and the others it names).
 
 -- Sign-on codes of NEW_PERSON, kept as bmw_bsf_sp.core_codehash(code).

@@ -1,6 +1,6 @@
 -- Stand-in for the Caché files of the PatientProfile module (Caché can't be had; PostgreSQL 15 stands in): the
--- tables that the PatientProfile domain maps (028 Mappers) and the Brinotec.Modules.PatientProfile.Models
--- automapping with the 028 overrides write and read, taken from their SchemaExport and fixed by hand for the Caché
+-- tables that the PatientProfile domain maps (Brinotec.Modules.PatientProfile.Mappings Mappers) and the Brinotec.Modules.PatientProfile.Models
+-- automapping with the Brinotec.Modules.PatientProfile.Mappings overrides write and read, taken from their SchemaExport and fixed by hand for the Caché
 -- layout of 10-common-schema.sql: a top-level file has IEN and ROWID, the same number, drawn from the file's
 -- sequence (bmw_bsf_sp.core_setien); a sub-file row's ROWID is "parent||child" and its IEN the child number (a
 -- generated column where the mapping does not write IEN, as CompositeIncrementGenerator reads max(IEN));

@@ -1,5 +1,5 @@
 -- Stand-in for the Caché views the PatientProfile read models map (Caché can't be had; PostgreSQL 15 stands in),
--- built over 20-patientprofile-1-schema.sql and the common files. Column names are those of the 028 overrides and
+-- built over 20-patientprofile-1-schema.sql and the common files. Column names are those of the Brinotec.Modules.PatientProfile.Mappings overrides and
 -- the automapping conventions; pointers stay IENs, flags are turned into the form each mapping's user type reads.
 
 -- The race and ethnicity entries carry the names of their race, ethnicity and collection method, as the

@@ -1,6 +1,6 @@
 -- Stand-in for the Caché files of the PatientInsurance module (Caché can't be had; PostgreSQL 15 stands in): the
--- tables that the PatientInsurance domain maps (022 Mappers) and the Brinotec.Modules.PatientInsurance.Models
--- automapping with the 022 overrides write and read, taken from their SchemaExport and fixed by hand for the Caché
+-- tables that the PatientInsurance domain maps (Brinotec.Modules.PatientInsurance.Mappings Mappers) and the Brinotec.Modules.PatientInsurance.Models
+-- automapping with the Brinotec.Modules.PatientInsurance.Mappings overrides write and read, taken from their SchemaExport and fixed by hand for the Caché
 -- layout of 10-common-schema.sql: a top-level file has IEN and ROWID, the same number, drawn from the file's
 -- sequence (bmw_bsf_sp.core_setien); a sub-file row's ROWID is "parent||child" and its IEN the child number (a
 -- generated column where the mapping does not write IEN, as CompositeIncrementGenerator reads max(IEN));

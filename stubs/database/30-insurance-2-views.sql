@@ -1,10 +1,10 @@
 -- Stand-in for the Caché views of the PatientInsurance module (Caché can't be had; PostgreSQL 15 stands in): the
--- AG_* views its read models map (022 overrides), over the files of 30-insurance-1-schema.sql. IDs and pointers
+-- AG_* views its read models map (Brinotec.Modules.PatientInsurance.Mappings overrides), over the files of 30-insurance-1-schema.sql. IDs and pointers
 -- keep the Caché layout: a sub-record's id is "parent||child".
 
 -- AG_ALTERNATE_RESOURCE_VIEW: every coverage of a patient (AlternateResource, PatientBenefits.AlternateResources),
 -- keyed "<record id>:<insurer>:<file>" (the record id comes first, the client opens the record by it); TYPE tells
--- the file it comes from. The file marks are the ones the insurance reports (001) look for in the key: "MC" Medicare,
+-- the file it comes from. The file marks are the ones the insurance reports (Brinotec.Modules.PatientProfile.Reports) look for in the key: "MC" Medicare,
 -- "MD" Medicaid, "R" railroad, "P" private. SUBSCRIBER is the name on the card, INSURER_NAME the insurer's.
 create view bmw_bsf_vw.ag_alternate_resource_view as
     select m.ien || ':' || coalesce(m.insurer_pointer::text, '') || ':MCR' as rowid, m.patient_name as patient,
@@ -77,7 +77,7 @@ create view bmw_bsf_vw.ag_resource_eligibility_view as
     from bmw.effective_date_9000043_0101c9000043_0111 e
     join bmw.guarantor_9000043c9000043_0101 g on g.rowid = e.guarantor_9000043c9000043_0101;
 
--- The same two views under schema BMW, where the young patients report (001 YNGReport) reads them.
+-- The same two views under schema BMW, where the young patients report (Brinotec.Modules.PatientProfile.Reports YNGReport) reads them.
 create view bmw.ag_alternate_resource_view as select * from bmw_bsf_vw.ag_alternate_resource_view;
 create view bmw.ag_resource_eligibility_view as select * from bmw_bsf_vw.ag_resource_eligibility_view;
 

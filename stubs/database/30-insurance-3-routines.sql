@@ -1,5 +1,5 @@
 -- Stand-in for the Caché routines the PatientInsurance module calls through the named queries of
--- 022 NamedQueries/PatientInsurance.hbm.xml (Caché can't be had; PostgreSQL 15 stands in). Each takes the
+-- Brinotec.Modules.PatientInsurance.Mappings NamedQueries/PatientInsurance.hbm.xml (Caché can't be had; PostgreSQL 15 stands in). Each takes the
 -- caller's positional parameters as text and returns its text result.
 
 -- SetMBI(patient, MBI, source): stores the patient's Medicare beneficiary identifier, as given on his Medicare

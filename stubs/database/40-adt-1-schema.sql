@@ -1,5 +1,5 @@
 -- Stand-in for the Caché files of the ADT module (Caché can't be had; PostgreSQL 15 stands in): the tables that the
--- ADT domain maps (014 Mappers) and the Brinotec.Modules.Adt.Shared.Models automapping with the 014 overrides write
+-- ADT domain maps (Brinotec.Modules.Adt.Mappings Mappers) and the Brinotec.Modules.Adt.Shared.Models automapping with the Brinotec.Modules.Adt.Mappings overrides write
 -- and read, taken from their SchemaExport and fixed by hand for the Caché layout of 10-common-schema.sql: a
 -- top-level file has IEN and ROWID, the same number, drawn from the file's sequence (bmw_bsf_sp.core_setien); a
 -- sub-file row's ROWID is "parent||child" and its IEN the child number; pointers to a file are bigint IENs;
@@ -543,7 +543,7 @@ create trigger setien before insert on bmw.garralin_adt_parameters
     for each row execute function bmw_bsf_sp.bdg_setparametersienq();
 
 -- Code tables whose values the code names: movement transactions 1-6, MAS movement types 4 (interward transfer),
--- 9 (transfer in), 10 (transfer out), 12 (death) and 20 (provider/specialty change) as 018 MasMovementType names them,
+-- 9 (transfer in), 10 (transfer out), 12 (death) and 20 (provider/specialty change) as Brinotec.Modules.Adt.Shared MasMovementType names them,
 -- the facility movement types the clerks pick (one per MAS type; a discharge type is sent by its GARRALIN CODE),
 -- conditions D/S/B, LOCATION TYPE 3 (ward), ROOM-BED DESCRIPTION 1 (none), final A-sheet default 1.
 insert into bmw.mas_movement_transaction_type (ien, name, inactive) values

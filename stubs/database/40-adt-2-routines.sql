@@ -1,5 +1,5 @@
 -- Stand-in for the Caché routines of the ADT module (Caché can't be had; PostgreSQL 15 stands in): the procedures
--- that the ADT named queries (014 NamedQueries/Adt.hbm.xml) and the setup check call, as PL/pgSQL functions, and
+-- that the ADT named queries (Brinotec.Modules.Adt.Mappings NamedQueries/Adt.hbm.xml) and the setup check call, as PL/pgSQL functions, and
 -- the triggers that keep the derived fields of PATIENT MOVEMENT, ROOM-BED and WARD LOCATION the way the mappings
 -- read them. Dates arrive as stored internal date strings (3240305.143 = 5 March 2024 14:30). A routine that
 -- refuses answers "0^reason" and writes nothing; every argument has a default, as the setup check calls them bare.

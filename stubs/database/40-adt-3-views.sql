@@ -1,5 +1,5 @@
 -- Stand-in for the Caché views and computed classes the ADT read models map (Caché can't be had; PostgreSQL 15
--- stands in), built over 40-adt-1-schema.sql. Column names are those of the 014 overrides and the automapping
+-- stands in), built over 40-adt-1-schema.sql. Column names are those of the Brinotec.Modules.Adt.Mappings overrides and the automapping
 -- conventions; flags are turned into the form each mapping's user type reads (YesNo 'Y'/'N'). "Latest" movement
 -- means latest by date/time, then by IEN.
 

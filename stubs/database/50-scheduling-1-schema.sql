@@ -1,5 +1,5 @@
 -- Stand-in for the Caché files of the Scheduling module (Caché can't be had; PostgreSQL 15 stands in): the tables
--- that the Scheduling domain maps (035 Mappers) and the Brinotec.Modules.Scheduling.Models automapping with the 035
+-- that the Scheduling domain maps (Brinotec.Modules.Scheduling.Mappings Mappers) and the Brinotec.Modules.Scheduling.Models automapping with the Brinotec.Modules.Scheduling.Mappings
 -- overrides write and read, taken from their SchemaExport and fixed by hand for the Caché layout of
 -- 10-common-schema.sql: a top-level file has IEN and ROWID, the same number, drawn from the file's sequence
 -- (bmw_bsf_sp.core_setien); a sub-file row's ROWID is "parent||child" and its IEN the child number (generated from

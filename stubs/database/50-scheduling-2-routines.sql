@@ -1,4 +1,4 @@
--- Stand-in for the Caché routines the Scheduling named queries (035 NamedQueries/Scheduling.hbm.xml) and the
+-- Stand-in for the Caché routines the Scheduling named queries (Brinotec.Modules.Scheduling.Mappings NamedQueries/Scheduling.hbm.xml) and the
 -- scheduling setup check call (Caché can't be had; PostgreSQL 15 stands in), as PL/pgSQL functions over the module's
 -- tables. Appointment times arrive in the internal form YYYMMDD.HHMM (fm_timestamp), a midnight one as YYYMMDD.24.
 -- Every parameter has a default, as the setup check calls each routine without arguments.

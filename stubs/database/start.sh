@@ -10,7 +10,7 @@ repo="$(cd "$here/../.." && pwd)"
 bin=/usr/lib/postgresql/15/bin
 data="$repo/.run/pg"
 port=55432
-facilities="$repo/011_BrinotecHost/Config/Facilities.xml"
+facilities="$repo/Brinotec.Host/Config/Facilities.xml"
 
 # PostgreSQL refuses to run as root, so root runs the cluster as the postgres user.
 run() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }

@@ -13,7 +13,7 @@ using Xunit;
 namespace Brinotec.Client.Tests
 {
     /// <summary>
-    /// The query provider (042) as the client's services use it against the started host: LINQ queries sent as the
+    /// The query provider as the client's services use it against the started host: LINQ queries sent as the
     /// OData options the host applies (the request lines read back from the host's log).
     /// </summary>
     [Collection("Client services")]

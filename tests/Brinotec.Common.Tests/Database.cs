@@ -14,7 +14,7 @@ namespace Brinotec.Common.Tests
         /// <summary>Runs the statement with @p0, @p1 ... bound to the values and returns its first value.</summary>
         public static object Scalar( string sql, params object[] values )
         {
-            var server = XElement.Load( Path.Combine( HostClient.RepositoryRoot, "011_BrinotecHost", "Config", "Facilities.xml" ) ).Element( "Server" );
+            var server = XElement.Load( Path.Combine( HostClient.RepositoryRoot, "Brinotec.Host", "Config", "Facilities.xml" ) ).Element( "Server" );
             var connectionString = string.Format( "Host={0};Port={1};Database={2};Username={3};Password={4}",
                 (string) server.Element( "ServerName" ), (string) server.Element( "Port" ), (string) server.Element( "Namespace" ),
                 (string) server.Element( "UserName" ), (string) server.Element( "Password" ) );

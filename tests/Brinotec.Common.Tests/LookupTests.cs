@@ -9,7 +9,7 @@ namespace Brinotec.Common.Tests
 {
     /// <summary>
     /// The lists and searches the client's pick lists and search boxes read, with the query options
-    /// 042_QueryProvider writes ($filter, $orderby, $skip, $top, then div).
+    /// QueryProvider writes ($filter, $orderby, $skip, $top, then div).
     /// </summary>
     public class LookupTests : IDisposable
     {
@@ -150,7 +150,7 @@ namespace Brinotec.Common.Tests
             Assert.Equal( 900, (int) Read( "SystemParameters" )["LockOutTime"] );
         }
 
-        /// <summary>The query 042's ExpressionParser writes for Where/OrderBy/Skip/Take.</summary>
+        /// <summary>The query QueryProvider's ExpressionParser writes for Where/OrderBy/Skip/Take.</summary>
         private static string Options( string filter, string orderBy, int? skip, int? top )
         {
             var options = new List<string>();
@@ -161,7 +161,7 @@ namespace Brinotec.Common.Tests
             return string.Join( "&", options );
         }
 
-        /// <summary>GET with the division appended as 042 appends it.</summary>
+        /// <summary>GET with the division appended as QueryProvider appends it.</summary>
         private JToken Read( string path )
         {
             return host.Get( path + ( path.Contains( "?" ) ? "&" : "?" ) + "div=" + host.Division );

@@ -24,7 +24,7 @@ namespace Brinotec.Host.Tests
         [Fact]
         public void ConfiguredFacility_lists_the_servers_of_Facilities_xml()
         {
-            var servers = XElement.Load( Path.Combine( HostClient.RepositoryRoot, "011_BrinotecHost", "Config", "Facilities.xml" ) )
+            var servers = XElement.Load( Path.Combine( HostClient.RepositoryRoot, "Brinotec.Host", "Config", "Facilities.xml" ) )
                 .Elements( "Server" ).Select( x => x.Attribute( "Id" ).Value + " " + x.Element( "ShortName" ).Value );
 
             using ( var host = new HostClient() )

@@ -9,7 +9,7 @@ namespace Brinotec.Modules.PatientInsurance.Tests
 {
     /// <summary>
     /// Benefit coordinator cases with their applications, and prior authorizations with their contacts and added
-    /// days, as the case and authorization screens send them and list them ($filter as 042 writes it).
+    /// days, as the case and authorization screens send them and list them ($filter as QueryProvider writes it).
     /// </summary>
     public class CaseTests : InsuranceTest
     {
