@@ -24,9 +24,7 @@ namespace Brinotec.Modules.Adt.Resources
 
             var admissionConnection = BrinotecSetupChecksContainerProvider.Instance.GetDataBaseConnection(configurations.First());
 
-            var results = CheckStoredProcedures(admissionConnection);
-
-            return results;
+            return CheckStoredProcedures(admissionConnection);
         }
 
         /// <summary>

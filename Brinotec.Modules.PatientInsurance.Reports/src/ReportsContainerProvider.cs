@@ -96,9 +96,7 @@ namespace Brinotec.Modules.PatientInsurance.Reports
                 command.Parameters.Add(new CacheParameter { ParameterName = "UserId", Value = userId });
                 command.Parameters.Add(new CacheParameter { ParameterName = "Facility", Value = facilityId });
 
-                var dataAdapter = new CacheDataAdapter(command);
-
-                return dataAdapter;
+                return new CacheDataAdapter(command);
             }
         }
     }
