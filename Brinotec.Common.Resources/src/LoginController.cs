@@ -128,13 +128,11 @@ namespace Brinotec.Common.Resources
             var roles = validatedUser.GetRoles(this.roleMapping).ToList();
 
             UserDataCookie data = new UserDataCookie(facilityConfiguration.Id, returnedUserId.ToString(CultureInfo.InvariantCulture), divisions, roles);
-            FormsAuthenticationTicket authTicket = new FormsAuthenticationTicket(1, credentials.AccessCode, DateTime.Now, DateTime.Now.AddMinutes(1000), true, data.ToString());
+            FormsAuthenticationTicket authTicket = new FormsAuthenticationTicket(1, credentials.AccessCode, DateTime.Now, DateTime.Now.AddMinutes(1000), false, data.ToString());
             HttpCookie authCookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(authTicket));
 
-            //HttpOnly is set to false so that javascript has access to the cookie, which parts of the site currently require.
-            //This leaves room for XSS holes to be exploited; once javascript no longer needs the cookie, set HttpOnly
-            //back to true for security purposes.
-            authCookie.HttpOnly = false;
+            //The client's HTTP stack sends the cookie; no script reads it.
+            authCookie.HttpOnly = true;
 
             HttpContext.Current.Response.AppendCookie(authCookie);
 

@@ -17,10 +17,6 @@ namespace Brinotec.Common.Services
             setPatientContextSQL.SetParameter(0, patientId);
             setPatientContextSQL.SetParameter(1, userId);
             setPatientContextSQL.SetParameter(2, facilityIen);
-            // The query runs twice; the first result is discarded and only the second is returned,
-            // so any side effect happens twice.
-            setPatientContextSQL.UniqueResult();
-
             var result = setPatientContextSQL.UniqueResult();
 
             return result.ToString();

@@ -4,9 +4,11 @@ using Brinotec.Common.Messages;
 namespace Brinotec.Modules.PatientProfile.Messages
 {
     [MessageDoc("For Modifying a Patient's Social Security Number")]
-    public class ChangePatientSocialSecurity : IMessage
+    public class ChangePatientSocialSecurity : IMessage, IPatientMessage
     {
         public string MessageId { get; set; }
+
+        public string PatientId { get; set; }
 
         public string SocialSecurityNumber { get; set; }
 

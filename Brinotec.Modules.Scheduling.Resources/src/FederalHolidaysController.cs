@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 using System.Web;
@@ -37,11 +38,11 @@ namespace Brinotec.Modules.Scheduling.Resources
         public IQueryable<Holiday> GetHolidaysByYear(int year )
         {
             // The range spans two calendar years. For example, 2015 gives 01/01/2015 through
-            // 12/31/2016. Both strings are month-first and parsed with the current culture, and
+            // 12/31/2016. Both strings are month-first and parsed with the invariant culture, and
             // dateTo is midnight at the start of its day.
             var nextYear = year + 1;
-            var dateFrom = Convert.ToDateTime("01/01/" + year);
-            var dateTo = Convert.ToDateTime("12/31/" + nextYear);
+            var dateFrom = Convert.ToDateTime("01/01/" + year, CultureInfo.InvariantCulture);
+            var dateTo = Convert.ToDateTime("12/31/" + nextYear, CultureInfo.InvariantCulture);
             return repository.Query<Holiday>().Where(x => x.DateTime != null && (x.DateTime >= dateFrom && x.DateTime <= dateTo));
         }
 
@@ -69,8 +70,8 @@ namespace Brinotec.Modules.Scheduling.Resources
             // "~all" drops the date bounds. Any other value is read as a year from 1 January to 31
             // December. Because this runs before the blank check, a blank or non-year search
             // throws FormatException here.
-            var dateFrom = search == "~all" ? DateTime.MinValue : Convert.ToDateTime("01/01/" + search);
-            var dateTo = search == "~all" ? DateTime.MaxValue : Convert.ToDateTime("12/31/" + search);
+            var dateFrom = search == "~all" ? DateTime.MinValue : Convert.ToDateTime("01/01/" + search, CultureInfo.InvariantCulture);
+            var dateTo = search == "~all" ? DateTime.MaxValue : Convert.ToDateTime("12/31/" + search, CultureInfo.InvariantCulture);
 
             if (string.IsNullOrWhiteSpace(search))
                 throw new ArgumentNullException();

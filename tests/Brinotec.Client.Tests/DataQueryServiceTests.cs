@@ -36,5 +36,15 @@ namespace Brinotec.Client.Tests
             Assert.NotSame(banner, refreshed);
             Assert.Equal("666000101", SignedInClient.Wait(refreshed).Single().SocialSecurityNumber);
         }
+
+        [Fact]
+        public void SingleItemThatFailsIsAskedForAgain()
+        {
+            var service = client.DataQueryService;
+            var failed = service.GetDataItem<PatientBanner>("NoSuchResource", "1");
+            Assert.ThrowsAny<Exception>(() => SignedInClient.Wait(failed));
+
+            Assert.NotSame(failed, service.GetDataItem<PatientBanner>("NoSuchResource", "1"));
+        }
     }
 }

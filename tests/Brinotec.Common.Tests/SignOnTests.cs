@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using System.Xml.Linq;
 using Brinotec.Common.Models;
 using Brinotec.Testing;
@@ -29,6 +31,14 @@ namespace Brinotec.Common.Tests
                 Assert.Contains( "AdtClerk", user.Roles );
                 Assert.Contains( "SchedulingSupervisor", user.Roles );
                 Assert.Equal( 900, user.LockTime );
+            }
+
+            // The sign-on cookie is sent by the client's HTTP stack and kept from script.
+            using ( var http = new HttpClient( new HttpClientHandler { UseCookies = false } ) )
+            {
+                var body = new StringContent( "{\"FacilityId\":\"500\",\"AccessCode\":\"BRINO1234\",\"VerifyCode\":\"BRINOTEC#1\"}", Encoding.UTF8, "application/json" );
+                var answer = http.PostAsync( HostClient.BaseAddress + "Login", body ).Result;
+                Assert.Contains( "HttpOnly", answer.Headers.GetValues( "Set-Cookie" ).Single() );
             }
         }
 

@@ -172,5 +172,18 @@ namespace Brinotec.Modules.PatientInsurance.Tests
             Assert.Equal( new DateTime( 2024, 8, 1 ), (DateTime) injury["ExpirationDate"] );
             Assert.Single( Get( "PatientInsurance/" + id ) );
         }
+
+        [Fact]
+        public void Changing_an_earlier_workmans_compensation_injury_replies_with_its_id()
+        {
+            var id = RegisterPatient();
+            var first = SendOk( new AddWorkmansCompensationInjury { MessageId = "a", PatientId = id, InsurerId = BlueShield, PatientsEmployerId = "1", ClaimStatusId = "O", ClaimNumber = "WC-1", DateOfInjury = new DateTime( 2024, 2, 3 ), EffectiveDate = new DateTime( 2024, 2, 3 ) } );
+            SendOk( new AddWorkmansCompensationInjury { MessageId = "b", PatientId = id, InsurerId = BlueShield, PatientsEmployerId = "1", ClaimStatusId = "O", ClaimNumber = "WC-3", DateOfInjury = new DateTime( 2024, 5, 6 ), EffectiveDate = new DateTime( 2024, 5, 6 ) } );
+
+            var changed = SendOk( new ChangeWorkmansCompensationInjury { MessageId = "c", PatientId = id, WorkmansCompId = first.Replace( "||", "-" ), InsurerId = BlueShield, PatientsEmployerId = "1", ClaimStatusId = "O", ClaimNumber = "WC-2", DateOfInjury = new DateTime( 2024, 2, 3 ), EffectiveDate = new DateTime( 2024, 2, 3 ) } );
+
+            Assert.Equal( first, changed );
+            Assert.Equal( "WC-2", (string) Get( "WorkmansCompensation/" + first )["ClaimNumber"] );
+        }
     }
 }

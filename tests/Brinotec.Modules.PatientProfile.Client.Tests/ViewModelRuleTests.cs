@@ -1,9 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Xml.Linq;
+using Brinotec.Client.Infrastructure;
+using Brinotec.Client.Infrastructure.Events;
+using Brinotec.Client.Infrastructure.Services;
+using Brinotec.Client.Infrastructure.ViewModel;
 using Brinotec.Common.Models;
 using Brinotec.Modules.PatientProfile.Models;
 using Brinotec.Modules.PatientProfile.ViewModels;
+using Microsoft.Practices.Prism;
+using Microsoft.Practices.Prism.Regions;
 using Xunit;
 
 namespace Brinotec.Modules.PatientProfile.Client.Tests
@@ -98,6 +107,87 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
             vm.DisplayRaceError = true;
             vm.RemoveRaceCommand.Execute(other);
             Assert.True(vm.DisplayRaceError);
+        }
+
+        [Fact]
+        public void RecordNotificationsReloadTheRegionOfTheChangedInsurance()
+        {
+            var host = new Host();
+            host.OpenPatientTiles["7"] = new PatientBanner { DateOfLastUpdate = DateTime.Today };
+            var vm = new PatientRecordNotificationViewModel { PatientWorkspaceService = host, DataQueryService = host, PatientId = "7" };
+
+            vm.OnPatientInsuranceChanged(new PatientAlternateResourcesChangedEvent("7", AlternateResourceData.Medicaid));
+            vm.OnPatientInsuranceChanged(new PatientAlternateResourcesChangedEvent("7", AlternateResourceData.Medicare));
+
+            Assert.Equal(new[] { "7 MCD", "7 MCR" }, host.Queried);
+        }
+
+        /// <summary>
+        /// Records the record-check queries a view model sends; they never answer.
+        /// </summary>
+        private class Host : IDataQueryService, IPatientWorkspaceService
+        {
+            public readonly List<string> Queried = new List<string>();
+
+            private readonly Dictionary<string, PatientBanner> tiles = new Dictionary<string, PatientBanner>();
+
+            public Dictionary<string, PatientBanner> OpenPatientTiles { get { return tiles; } }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, params string[] filters) where T : class
+            {
+                Queried.Add(string.Join(" ", filters));
+                return Observable.Never<T>().AsQbservable();
+            }
+
+            public IObservable<XElement> GetModuleCatalog() { throw new NotSupportedException(); }
+
+            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+
+            public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = "~all") { throw new NotSupportedException(); }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, string searchText = null) where T : class { throw new NotSupportedException(); }
+
+            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+
+            public void RemoveCachedReferenceData(string resourceName) { throw new NotSupportedException(); }
+
+            public IObservable<TResult> GetData<T, TResult>(string resourceName, T searchParams) where T : class where TResult : class { throw new NotSupportedException(); }
+
+            public IRegionManager PatientWorkspaceRegionManager { get; set; }
+
+            public Dictionary<string, WeakReference> PatientActiveInsuranceCache { get; set; }
+
+            public PatientBanner SelectedPatient { get { return null; } }
+
+            public bool IsPatientWorkspaceInEditMode { get { return false; } }
+
+            public void OpenPatientWorkspace(string patientId) { }
+
+            public void OpenPatientWorkspace(string patientId, Action<NavigationResult> navigationCallback) { }
+
+            public void OpenPatientWorkspace(PatientBanner patient) { }
+
+            public void OpenPatientWorkspace(PatientBanner patient, Action<NavigationResult> navigationCallback) { }
+
+            public void ClosePatientWorkspace(string patientId) { }
+
+            public void AddPatientWorkspaceItem(string patientId, string itemUri, UriQuery query = null) { }
+
+            public void OpenPatientUseCase(string patientId, string usecaseUri, UriQuery query = null) { }
+
+            public void OpenPatientUseCase(string patientId, string usecaseUri, Action<NavigationResult> navigationCallback, UriQuery query = null) { }
+
+            public void OpenPendingTask(PendingTaskNavigationItem item, Action<NavigationResult> navigationCallback) { }
+
+            public void AddPatientRegionManager(string patientId, IRegionManager regionManager) { }
+
+            public void RemovePatientRegionManager(string patientId) { }
+
+            public IRegionManager GetPatientRegionManager(string patientId) { return null; }
+
+            public void ResetPatientWorkspace(string patientId) { }
+
+            public void OpenQuickRegister(PopupValidatingViewModel popupValidatingViewModel, string name) { }
         }
     }
 }

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Xml.Linq;
 using Brinotec.Client.Infrastructure.Messages;
 using Brinotec.Client.Infrastructure.Services;
 using Brinotec.Common.Messages;
 using Brinotec.Common.Models;
+using Brinotec.Modules.Scheduling.Behaviors;
 using Brinotec.Modules.Scheduling.ExtensionMethods;
 using Brinotec.Modules.Scheduling.Model;
 using Brinotec.Modules.Scheduling.Models;
@@ -187,6 +189,62 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
             vm.DeleteFederalHolidayCommand.Execute(null);
 
             Assert.False(vm.IsBusy);
+        }
+
+        [Fact]
+        public void AHolidayLoadedForEditIsNotAChange()
+        {
+            var host = new SlowHost();
+            var vm = new SchedulingHolidayEditViewModel { DataQueryService = host, MessageService = host };
+            vm.Initialize("12");
+            host.Holiday.OnNext(new Holiday { ID = "12", Name = "FOUNDERS DAY", DateTime = new DateTime(2031, 3, 14) });
+            host.Holiday.OnCompleted();
+
+            vm.ExecuteDefaultValidatingCommandObservable(null);
+
+            Assert.Empty(host.Sent);
+        }
+
+        [Fact]
+        public void TheScheduleReadsTheNumberOfVisibleDays()
+        {
+            var element = new RadSchedulerExtension();
+            Assert.Equal(0, RadSchedulerExtension.GetVisibleDays(element));
+        }
+
+        /// <summary>
+        /// A server whose holiday answer comes after the popup opened; commands are kept, never answered.
+        /// </summary>
+        private class SlowHost : IDataQueryService, IMessageService
+        {
+            public readonly Subject<Holiday> Holiday = new Subject<Holiday>();
+
+            public readonly List<IMessage> Sent = new List<IMessage>();
+
+            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class
+            {
+                return (IObservable<T>)(object)Holiday;
+            }
+
+            public IObservable<List<MessageResponse>> Execute(params IMessage[] messages)
+            {
+                Sent.AddRange(messages);
+                return Observable.Never<List<MessageResponse>>();
+            }
+
+            public IObservable<XElement> GetModuleCatalog() { throw new NotSupportedException(); }
+
+            public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = "~all") { throw new NotSupportedException(); }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, params string[] filters) where T : class { throw new NotSupportedException(); }
+
+            public IQbservable<T> GetDataItems<T>(string resourceName, string searchText = null) where T : class { throw new NotSupportedException(); }
+
+            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+
+            public void RemoveCachedReferenceData(string resourceName) { throw new NotSupportedException(); }
+
+            public IObservable<TResult> GetData<T, TResult>(string resourceName, T searchParams) where T : class where TResult : class { throw new NotSupportedException(); }
         }
 
         /// <summary>

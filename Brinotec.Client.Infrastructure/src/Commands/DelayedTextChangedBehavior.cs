@@ -118,15 +118,12 @@ namespace Brinotec.Client.Infrastructure.Commands
           CommandParameterProperty = DependencyProperty.RegisterAttached("CommandParameter", typeof(object), typeof(DelayedTextChange),
           new PropertyMetadata(CommandParameterProperty_Changed));
 
-        /// <summary>
-        /// The parameter is read and written as ICommand, although the property is typed object.
-        /// </summary>
-        public static ICommand GetCommandParameter(DependencyObject obj)
+        public static object GetCommandParameter(DependencyObject obj)
         {
-            return (ICommand)obj.GetValue(CommandParameterProperty);
+            return obj.GetValue(CommandParameterProperty);
         }
 
-        public static void SetCommandParameter(DependencyObject obj, ICommand value)
+        public static void SetCommandParameter(DependencyObject obj, object value)
         {
             obj.SetValue(CommandParameterProperty, value);
         }

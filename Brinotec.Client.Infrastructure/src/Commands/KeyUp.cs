@@ -42,15 +42,12 @@ namespace Brinotec.Client.Infrastructure.Commands
             CommandParameterProperty = DependencyProperty.RegisterAttached("CommandParameter", typeof(object), typeof(KeyUp),
             new PropertyMetadata(CommandParameterProperty_Changed));
 
-        /// <summary>
-        /// Typed as ICommand, though the property holds any object.
-        /// </summary>
-        public static ICommand GetCommandParameter(DependencyObject obj)
+        public static object GetCommandParameter(DependencyObject obj)
         {
-            return (ICommand)obj.GetValue(CommandParameterProperty);
+            return obj.GetValue(CommandParameterProperty);
         }
 
-        public static void SetCommandParameter(DependencyObject obj, ICommand value)
+        public static void SetCommandParameter(DependencyObject obj, object value)
         {
             obj.SetValue(CommandParameterProperty, value);
         }

@@ -206,7 +206,8 @@ namespace Brinotec.Client.Infrastructure.Services
                     this.observablesInFlight[key] = result;
                 }
                 // The in-flight entry is removed and the item cached on the first value; a request
-                // that errors or completes empty never clears its in-flight entry.
+                // that errors or completes empty clears its in-flight entry too, and its error is
+                // left to the callers' own subscriptions.
                 result.Subscribe(
                     p =>
                         {
@@ -219,6 +220,20 @@ namespace Brinotec.Client.Infrastructure.Services
                                     // server again.
                                     this.CacheManager.MemoryCache.Add(key, p, TimeSpan.FromMinutes(minutesInCache));
                                 }
+                            }
+                        },
+                    ex =>
+                        {
+                            lock (this.observablesInFlight)
+                            {
+                                this.observablesInFlight.Remove(key);
+                            }
+                        },
+                    () =>
+                        {
+                            lock (this.observablesInFlight)
+                            {
+                                this.observablesInFlight.Remove(key);
                             }
                         });   
             }
@@ -305,14 +320,21 @@ namespace Brinotec.Client.Infrastructure.Services
                     this.observablesInFlight[key] = result;
                 }
 
-                // Here the in-flight entry is cleared only on completion, so an erroring request
-                // stays registered under its key.
+                // The in-flight entry is cleared on completion or error; the error is left to the
+                // callers' own subscriptions.
                 result.Subscribe(
                     p =>
                         {
                             if (p != null)
                             {
                                 this.CacheManager.MemoryCache.Add(key, p, TimeSpan.FromMinutes(minutesInCache));
+                            }
+                        },
+                    ex =>
+                        {
+                            lock (this.observablesInFlight)
+                            {
+                                this.observablesInFlight.Remove(key);
                             }
                         },
                     () =>

@@ -607,11 +607,12 @@ namespace Brinotec.Modules.Adt.Domain.Domain
             }
 
             // Both checks compare references, and they carry no null guard. A null facility
-            // therefore overwrites the stored value instead of being ignored. The MAS movement type
-            // follows the movement type, as it does when the discharge is made.
+            // therefore overwrites the stored value instead of being ignored. The transaction and
+            // MAS movement type follow the movement type, as they do when the discharge is made.
             if (patientTransfer.TypeOfMovement != movementType)
             {
                 patientTransfer.TypeOfMovement = movementType;
+                patientTransfer.Transaction = movementType.TransactionType;
                 patientTransfer.MasMovementType = movementType.MovementType;
 
                 anyChanges = true;

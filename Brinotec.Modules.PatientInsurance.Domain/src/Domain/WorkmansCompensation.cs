@@ -23,9 +23,9 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Domain
         /// <summary>
         /// Upsert by entry Id. An id that matches nothing, or is null, appends a new entry. Every
         /// field passed in replaces the stored value, nulls included. DateCaseClosed is not touched
-        /// here.
+        /// here. Returns the entry changed or added.
         /// </summary>
-        public virtual void ChangeWorkmansCompensationInjury(string workmansCompId,
+        public virtual WorkmansCompensationInjuryEntry ChangeWorkmansCompensationInjury(string workmansCompId,
             Insurer insurer, Employer employer, EmployerGroupInsurance employerGroupInsurance, ClaimStatus claimStatus, bool claimFiled,
             string claimNumber, string contactInfo, DateTime? dateLastWorked, DateTime? dateOfInjury, string descOfInjury,
             DateTime? disabilityEndDate, DateTime? disabilityStartDate, DateTime? effectiveDate, DateTime? expirationDate,
@@ -63,6 +63,7 @@ namespace Brinotec.Modules.PatientInsurance.Domain.Domain
             detail.PatientsAttorney = patientsAttorney;
             detail.TypeOfAccident = typeOfAccident;
             detail.WorkReturnAuthDate = workReturnAuthDate;
+            return detail;
         }
     }
 }

@@ -46,17 +46,15 @@ namespace Brinotec.Modules.PatientInsurance.Domain.MessageHandlers
             var claimStatus = string.IsNullOrEmpty(message.ClaimStatusId) ? null : this.repository.GetById<ClaimStatus>(message.ClaimStatusId);
 
             // "-" in the entry id becomes the "||" key separator; a null id passes through.
-            wce.ChangeWorkmansCompensationInjury(message.WorkmansCompId == null ? null : message.WorkmansCompId.Replace("-", "||"), insurer, 
+            var workmansCompInjuryEntity = wce.ChangeWorkmansCompensationInjury(message.WorkmansCompId == null ? null : message.WorkmansCompId.Replace("-", "||"), insurer, 
                 employer, groupInsurance, claimStatus, message.ClaimFiled, message.ClaimNumber, 
                 message.ContactInfo, message.DateLastWorked, message.DateOfInjury, 
                 message.DescOfInjury, message.DisabilityEndDate, message.DisabilityStartDate, 
                 message.EffectiveDate, message.ExpirationDate, message.Notes, message.PatientsAttorney, 
                 message.TypeOfAccident, message.WorkReturnAuthDate);
 
+            // The entry changed or added is read after saving, so a new entry has its Id.
             repository.SaveChanges(wce);
-            // Takes the last entry as the one just changed or added, read after saving so a new
-            // entry has its Id. An empty list gives null and the reply line throws.
-            var workmansCompInjuryEntity = wce.WorkmansCompensationInjuryEntries.LastOrDefault();
             var response = new MessageResponse(message.MessageId, workmansCompInjuryEntity.Id, ResponseType.Done, null);
             this.bus.Reply(response);
 

@@ -235,10 +235,10 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                 switch (args.DataChanged)
                 {
                     case AlternateResourceData.Medicaid:
-                        regionToRefresh = "MCR";
+                        regionToRefresh = "MCD";
                         break;
                     case AlternateResourceData.Medicare:
-                        regionToRefresh = "MCD";
+                        regionToRefresh = "MCR";
                         break;
                     case AlternateResourceData.Railroad:
                         regionToRefresh = "RLD";

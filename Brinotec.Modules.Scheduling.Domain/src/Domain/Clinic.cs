@@ -146,6 +146,12 @@ namespace Brinotec.Modules.Scheduling.Domain.Domain
 
             if (appointment != null)
             {
+                // Checked-in time comes from the caller, while the entry time is taken from the
+                // local clock at the moment of the call.
+                appointment.CheckedIn = checkinTime;
+                appointment.CheckInEntered = DateTime.Now;
+                appointment.CheckInUser = user;
+
                 // Only a non-empty value replaces the existing note; passing null or empty keeps
                 // what was there.
                 if (!string.IsNullOrEmpty(otherInfo))
@@ -157,8 +163,6 @@ namespace Brinotec.Modules.Scheduling.Domain.Domain
                 // Ids are converted first.
                 var purposeOfVisit = service.GetAppointmentPurposeOfVisit(patient.Id.ToString(), Id.ToString(), appointmentDateTime);
 
-                // Check-in itself only raises this event; no check-in fields on the appointment
-                // are set in this method.
                 DomainEvents.Raise(new PatientCheckedIn
                     {
                         ClinicId = this.Id.ToString(),

@@ -48,14 +48,14 @@ namespace Brinotec.Modules.Scheduling.Behaviors
                 typeof(RadSchedulerExtension),
                 new PropertyMetadata(0, OnVisibleDaysChanged));
 
-        public static DateTime GetVisibleDays(DependencyObject element)
+        public static int GetVisibleDays(DependencyObject element)
         {
             if (element == null)
             {
                 throw new ArgumentNullException("element");
             }
 
-            return (DateTime)element.GetValue(VisibleDaysProperty);
+            return (int)element.GetValue(VisibleDaysProperty);
         }
 
         public static void SetVisibleDays(DependencyObject element, int value)

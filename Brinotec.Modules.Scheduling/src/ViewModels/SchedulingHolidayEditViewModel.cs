@@ -93,6 +93,8 @@ namespace Brinotec.Modules.Scheduling.ViewModels
                         this.Holiday = x;
                         this.HolidayName = x.Name;
                         this.HolidayDate = x.DateTime;
+                        // Values loaded after tracking began are not a user change.
+                        this.IsDirty = false;
                     },
                     ex =>
                     {

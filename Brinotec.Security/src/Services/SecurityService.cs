@@ -23,7 +23,9 @@ namespace Brinotec.Security.Services
         //===============================================================
         #region Fields
 
-        private string PasswordSalt = "PASSWORD_SALT_PLACEHOLDER";
+        // A new random salt for each run of the client: the hashes are kept only in memory for this
+        // session's checks, so none can be worked out ahead.
+        private static readonly byte[] PasswordSalt = Guid.NewGuid().ToByteArray();
         private bool logoutProgress = false;
 
         #endregion
@@ -56,9 +58,9 @@ namespace Brinotec.Security.Services
             byte[] key = new byte[64];
             HMACSHA256 hmac;
 
-            // The key is derived from the code itself with the fixed salt, then used to HMAC that
-            // same code; equal inputs always give equal hashes, which is what Verify relies on.
-            var pdkbdf = new Rfc2898DeriveBytes(thisPassword, Encoding.UTF8.GetBytes(PasswordSalt));
+            // The key is derived from the code with this run's salt, then used to HMAC that same
+            // code; equal inputs give equal hashes within the run, which is what Verify relies on.
+            var pdkbdf = new Rfc2898DeriveBytes(thisPassword, PasswordSalt);
             key = pdkbdf.GetBytes(64);
             hmac = new HMACSHA256(key);
             var passBytes = Encoding.UTF8.GetBytes(thisPassword);
