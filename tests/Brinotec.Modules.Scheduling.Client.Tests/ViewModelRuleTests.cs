@@ -215,36 +215,22 @@ namespace Brinotec.Modules.Scheduling.Client.Tests
         /// <summary>
         /// A server whose holiday answer comes after the popup opened; commands are kept, never answered.
         /// </summary>
-        private class SlowHost : IDataQueryService, IMessageService
+        private class SlowHost : Unreachable, IDataQueryService, IMessageService
         {
             public readonly Subject<Holiday> Holiday = new Subject<Holiday>();
 
             public readonly List<IMessage> Sent = new List<IMessage>();
 
-            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class
+            public new IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class
             {
                 return (IObservable<T>)(object)Holiday;
             }
 
-            public IObservable<List<MessageResponse>> Execute(params IMessage[] messages)
+            public new IObservable<List<MessageResponse>> Execute(params IMessage[] messages)
             {
                 Sent.AddRange(messages);
                 return Observable.Never<List<MessageResponse>>();
             }
-
-            public IObservable<XElement> GetModuleCatalog() { throw new NotSupportedException(); }
-
-            public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = "~all") { throw new NotSupportedException(); }
-
-            public IQbservable<T> GetDataItems<T>(string resourceName, params string[] filters) where T : class { throw new NotSupportedException(); }
-
-            public IQbservable<T> GetDataItems<T>(string resourceName, string searchText = null) where T : class { throw new NotSupportedException(); }
-
-            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
-
-            public void RemoveCachedReferenceData(string resourceName) { throw new NotSupportedException(); }
-
-            public IObservable<TResult> GetData<T, TResult>(string resourceName, T searchParams) where T : class where TResult : class { throw new NotSupportedException(); }
         }
 
         /// <summary>
