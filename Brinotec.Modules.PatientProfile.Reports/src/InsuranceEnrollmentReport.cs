@@ -135,9 +135,9 @@ namespace Brinotec.Modules.PatientProfile.Reports {
                 // that group.
                 if (resourceType.Contains("Medicare"))
                 {
-                    // The insurer kind is read from text inside ar.rowid. "%R%" and "%P%" are
-                    // single letters, so they can also match rows meant for another kind whose
-                    // rowid holds that letter.
+                    // Medicare and Medicaid are read from text inside ar.rowid; railroad and
+                    // private coverage from ar.TYPE, as a single letter in the rowid would also
+                    // match rows of another kind.
                     commandText.Append(" ( ar.rowid LIKE '%MC%'  ");
                     commandText.Append(" and ( ");
                     if (resourceType.Contains("Medicare Part A"))
@@ -166,7 +166,7 @@ namespace Brinotec.Modules.PatientProfile.Reports {
                 }
                 if (resourceType.Contains("Railroad"))
                 {
-                    commandText.Append(" ( ar.rowid LIKE '%R%'  ");
+                    commandText.Append(" ( ar.TYPE = 'RAIL ROAD'  ");
                     commandText.Append(" and ( ");
                     if (resourceType.Contains("Railroad Part A"))
                     {
@@ -193,7 +193,7 @@ namespace Brinotec.Modules.PatientProfile.Reports {
                 }
                 if (resourceType.Contains("Private"))
                 {
-                    commandText.Append("  ar.rowid LIKE '%P%' OR ");
+                    commandText.Append("  ar.TYPE = 'PRIVATE' OR ");
                 }
                 // Strips the final "OR" left by the last appended branch so the outer group closes
                 // cleanly. Each branch ends with "OR " for this reason, and any new branch must

@@ -76,16 +76,16 @@ namespace Brinotec.Modules.PatientProfile.Reports {
                     sb.Append("  ar.rowid LIKE '%MC%' OR ");
                 }
                 if (resourceType.ToString().Contains("Railroad")) {
-                    sb.Append(" ar.rowid LIKE '%R%' OR ");
+                    sb.Append(" ar.TYPE = 'RAIL ROAD' OR ");
                 }
                 if (resourceType.ToString().Contains("Medicaid")) {
                     sb.Append(" ar.rowid LIKE '%MD%' OR ");
                 }
                 if (resourceType.ToString().Contains("Private")) {
-                    sb.Append("  ar.rowid LIKE '%P%' OR ");
+                    sb.Append("  ar.TYPE = 'PRIVATE' OR ");
                 }
                 // Every coverage clause ends in "OR ", so the last three characters are "OR " and
-                // the first two of them are cut. This leaves "... LIKE '%P%'  ) ". If no coverage
+                // the first two of them are cut. This leaves "... = 'PRIVATE'  ) ". If no coverage
                 // word matched, the text ends in "( " and nothing is removed.
                 if (sb.ToString().Substring(sb.Length - 3, 2) == "OR") {
                     sb.Remove(sb.Length - 3, 2);

@@ -302,7 +302,7 @@ namespace Xceed.Silverlight.Data
     /// Returns the direction of the first sort whose value differs between the two bounds, or that
     /// only one bound carries; that sort decides which bound comes first. Defaults to ascending
     /// when every sort is equal or absent, e.g. sorts [A, B] with start {A=1, B=2} and end {A=1,
-    /// B=5} give B's direction, as long as the two A values are the same reference.
+    /// B=5} give B's direction.
     /// </summary>
     private ListSortDirection GetSortAffectingDataRangeDirection()
     {
@@ -325,9 +325,9 @@ namespace Xceed.Silverlight.Data
         if( isStartSortFound
         && isEndSortFound )
         {
-          // This compares references, so two boxed values that are equal but distinct count as
-          // different and this sort is taken as the deciding one.
-          sortAffectsInitialRange = ( startValue != endValue );
+          // Values are compared by Equals, so two boxed values that are equal but distinct count
+          // as the same and a later sort decides.
+          sortAffectsInitialRange = !object.Equals( startValue, endValue );
         }
         else if( !isStartSortFound
         && !isEndSortFound )

@@ -76,9 +76,9 @@ namespace Xceed.Silverlight.ListBox
 
       var operationsRect = ComputeOperationsRect( addedContainers );
 
-      // Horizontal orientation shifts along Y by the added block's height; vertical shifts along X
+      // Vertical orientation shifts along Y by the added block's height; horizontal shifts along X
       // by its width. The other axis is NaN.
-      if( Orientation == Orientation.Horizontal )
+      if( Orientation == Orientation.Vertical )
       {
         m_translation.X = Double.NaN;
         m_translation.Y = operationsRect.Height;

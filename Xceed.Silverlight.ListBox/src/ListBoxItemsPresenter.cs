@@ -52,14 +52,12 @@ namespace Xceed.Silverlight.ListBox
 			// template; the list box is found as that root's visual parent.
 			while( currentScope != null )
 			{
-				currentScope = currentScope.Parent as Windows.FrameworkElement;
-
-				// A scope that becomes null inside the loop is dereferenced here, so the walk
-				// depends on the template root being reached first.
 				if( currentScope.Parent == null )
 				{
 					break;
 				}
+
+				currentScope = currentScope.Parent as Windows.FrameworkElement;
 			}
 
 			if( currentScope == null )

@@ -32,7 +32,7 @@ namespace Xceed.Silverlight.ListBox
       // field but never passed on in this class.
       m_opacityEasing = ( IEasingFunction )powerEase1;
       m_animatedItemsMovementEasing = ( IEasingFunction )powerEase2;
-      // Defaults to Horizontal; callers change it to scroll along X instead.
+      // Defaults to Horizontal, which scrolls along X; callers set the panel's scroll orientation.
       this.Orientation = Orientation.Horizontal;
     }
 
@@ -73,9 +73,9 @@ namespace Xceed.Silverlight.ListBox
       // offset for every container, and added/removed bounds are ignored.
       if( elementChanges.Count() > 0 )
       {
-        // Horizontal orientation scrolls along Y, so only Y carries an offset; vertical scrolls
+        // Vertical orientation scrolls along Y, so only Y carries an offset; horizontal scrolls
         // along X.
-        if( this.Orientation == Orientation.Horizontal )
+        if( this.Orientation == Orientation.Vertical )
         {
           m_scrollingOffsetInPixels.X = double.NaN;
           m_scrollingOffsetInPixels.Y = elementChanges.First().YChange;
@@ -109,7 +109,7 @@ namespace Xceed.Silverlight.ListBox
       double maxY;
       double minY;
 
-      if( this.Orientation == Orientation.Horizontal )
+      if( this.Orientation == Orientation.Vertical )
       {
         maxY = addOperationRect.Y;
 

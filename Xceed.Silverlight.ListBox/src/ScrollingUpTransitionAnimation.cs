@@ -31,7 +31,7 @@ namespace Xceed.Silverlight.ListBox
 
       m_opacityEasing = opacityEasing;
       m_animatedItemsMovementEasing = movementEasing;
-      // Horizontal orientation moves items along Y, vertical along X; the other axis is set to
+      // Vertical orientation moves items along Y, horizontal along X; the other axis is set to
       // NaN.
       this.Orientation = System.Windows.Controls.Orientation.Horizontal;
     }
@@ -84,7 +84,7 @@ namespace Xceed.Silverlight.ListBox
       // every container and the added/removed geometry is ignored.
       if( changedElements.Count() > 0 )
       {
-        if( this.Orientation == System.Windows.Controls.Orientation.Horizontal )
+        if( this.Orientation == System.Windows.Controls.Orientation.Vertical )
         {
           m_scrollingOffsetInPixels.X = double.NaN;
           m_scrollingOffsetInPixels.Y = changedElements.First().YChange;
@@ -114,7 +114,7 @@ namespace Xceed.Silverlight.ListBox
 
       System.Windows.Rect addedElementsRect = this.ComputeOperationsRect( addedElements );
 
-      if( this.Orientation == System.Windows.Controls.Orientation.Horizontal )
+      if( this.Orientation == System.Windows.Controls.Orientation.Vertical )
       {
         m_scrollingOffsetInPixels.X = double.NaN;
         // Example: removed rect at Y=0 and added rect at Y=-100 with height 100 gives 0 - 100 -

@@ -106,6 +106,7 @@ namespace Brinotec.Modules.Adt.Tests
             Assert.Equal( day.AddHours( 6 ), (DateTime) moved["Datetime"] );
             Assert.Equal( ward.Beds[2], (long) moved["RoomBed"] );
             Assert.Equal( ward.Beds[2], (long) Get( "CurrentInpatientAdmission/" + admission )["CurrentRoomBed"]["ID"] );
+            Assert.Equal( OtherProvider, (string) Movements( admission.ToString(), 20 ).Single( x => (long) x["ID"] == companion )["PrimaryPhysician"]["Id"] );
 
             SendOk( new UpdateSwitchBedTransfer { MessageId = "bed", AdmissionId = admission, TransferId = transferId, TransferDateTime = day.AddHours( 7 ), RoomBedId = ward.Beds[1] } );
             SendOk( new UpdateProviderTransfer { MessageId = "provider", AdmissionId = admission, TransferId = companion, TransferDateTime = day.AddHours( 8 ), AttendingPhysicianId = Provider } );

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Windows.Threading;
@@ -111,6 +112,26 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
             Assert.Equal(new[] { typeof(ChangeEmployerGroupInsurance), typeof(AddEmployerGroupInsuranceVisitType) }, host.Sent.Select(x => x.GetType()));
             var add = (AddEmployerGroupInsuranceVisitType)host.Sent[1];
             Assert.Equal(new object[] { "301", 1L, null }, new object[] { add.GroupInsuranceId, add.VisitTypeId, add.VisitTypeGroupNumber });
+        }
+
+        [Fact]
+        public void ANewEmployerGroupSendsItsVisitTypesOnceItHasItsId()
+        {
+            var host = new AnsweringHost(new VisitType { ID = 1, Name = "INPATIENT" });
+            var vm = new EmployerGroupInsuranceMaintenanceItemEditViewModel { DataQueryService = host, MessageService = host, EventAggregator = new EventAggregator() };
+            vm.Initialize(new NavigationContext(null, new Uri("EmployerGroupInsuranceMaintenanceItemEditView", UriKind.Relative)));
+
+            vm.GroupName = "NEW GROUP PLAN";
+            vm.AddVisitTypeCommand.Execute(null);
+            vm.VisitTypeViewModel.VisitTypeId = 1;
+            vm.VisitTypeViewModel.VisitTypeGroupNumber = "V-1";
+            vm.SaveVisitTypeCommand.Execute(null);
+            vm.DefaultValidatingCommand.Execute(null);
+            host.AnswerDone("302");
+
+            Assert.Equal(new[] { typeof(AddEmployerGroupInsurance), typeof(ChangeEmployerGroupInsurance), typeof(AddEmployerGroupInsuranceVisitType) }, host.Batches.SelectMany(x => x).Select(x => x.GetType()));
+            var add = (AddEmployerGroupInsuranceVisitType)host.Batches[1][1];
+            Assert.Equal(new object[] { "302", 1L, "V-1" }, new object[] { add.GroupInsuranceId, add.VisitTypeId, add.VisitTypeGroupNumber });
         }
 
         [Fact]
@@ -291,6 +312,31 @@ namespace Brinotec.Modules.PatientInsurance.Client.Tests
             IQbservable<T> IDataQueryService.GetDataItems<T>(string resourceName, params string[] filters)
             {
                 return items.OfType<T>().ToObservable().AsQbservable();
+            }
+        }
+
+        /// <summary>
+        /// The list host that keeps every batch a save sends, and answers the last one as done when told to.
+        /// </summary>
+        private class AnsweringHost : ListHost, IMessageService
+        {
+            public readonly List<IMessage[]> Batches = new List<IMessage[]>();
+
+            private Subject<List<MessageResponse>> answer;
+
+            public AnsweringHost(params object[] items) : base(null, items)
+            {
+            }
+
+            public void AnswerDone(string entityId)
+            {
+                answer.OnNext(new List<MessageResponse> { new MessageResponse(null, entityId, ResponseType.Success) });
+            }
+
+            IObservable<List<MessageResponse>> IMessageService.Execute(params IMessage[] messages)
+            {
+                Batches.Add(messages);
+                return answer = new Subject<List<MessageResponse>>();
             }
         }
     }

@@ -122,12 +122,30 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
             Assert.Equal(new[] { "7 MCD", "7 MCR" }, host.Queried);
         }
 
+        [Fact]
+        public void AddressHistoryShowsThePreviousCommunitiesThatArrive()
+        {
+            var moved = new PreviousCommunityModel { DateMoved = new DateTime(2010, 1, 1) };
+            var host = new Host { Record = new PatientDemographics { PreviousCommunities = new List<PreviousCommunityModel> { moved }, PhrAccessHistory = new List<PhrAccess>() } };
+            var vm = new AddressHistoryViewModel { DataQueryService = host, PatientId = "7" };
+            var changed = new List<string>();
+            vm.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            vm.Initialize(new NavigationContext(null, new Uri("AddressHistoryView", UriKind.Relative)));
+
+            Assert.Contains("PreviousCommunities", changed);
+            Assert.Equal(new[] { moved }, vm.PreviousCommunities);
+        }
+
         /// <summary>
-        /// Records the record-check queries a view model sends; they never answer.
+        /// Records the record-check queries a view model sends, which never answer; the item and cached lists a view
+        /// model asks for answer with the record and no rows.
         /// </summary>
         private class Host : IDataQueryService, IPatientWorkspaceService
         {
             public readonly List<string> Queried = new List<string>();
+
+            public object Record { get; set; }
 
             private readonly Dictionary<string, PatientBanner> tiles = new Dictionary<string, PatientBanner>();
 
@@ -141,13 +159,13 @@ namespace Brinotec.Modules.PatientProfile.Client.Tests
 
             public IObservable<XElement> GetModuleCatalog() { throw new NotSupportedException(); }
 
-            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+            public IObservable<T> GetDataItem<T>(string resourceName, string uniqueId, bool refresh = false, int minutesInCache = 5) where T : class { return Observable.Return((T)Record); }
 
             public IObservable<IList<ReferenceData>> GetReferenceData(string resourceName, string searchText = "~all") { throw new NotSupportedException(); }
 
             public IQbservable<T> GetDataItems<T>(string resourceName, string searchText = null) where T : class { throw new NotSupportedException(); }
 
-            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { throw new NotSupportedException(); }
+            public IObservable<IList<T>> GetCachedDataItems<T>(string resourceName, string searchText = null, bool refresh = false, int minutesInCache = 5) where T : class { return Observable.Return<IList<T>>(new List<T>()); }
 
             public void RemoveCachedReferenceData(string resourceName) { throw new NotSupportedException(); }
 

@@ -147,6 +147,12 @@ namespace Brinotec.Reports.Tests
 
             AssertRows( Render( Profile + "InsuranceEnrollmentReport", "rpFacilityId=500", "ReportType=All Patients", "PatientStatus=All", "InsuranceType=Patients With Insurance" ),
                         "name=INSURED,ALICE; printable_ssn=666-00-0301", "subscriber=INSURED,ALICE; type=MEDICARE; insurer_name=MEDICARE" );
+
+            // Railroad and private coverage are told by their own kind, not by a letter anywhere in the key.
+            var railroad = Render( Profile + "InsuranceEnrollmentReport", "rpFacilityId=500", "ReportType=All Patients", "PatientStatus=All", "InsuranceType=Patients With Insurance", "ResourceType=Railroad Part A", "ResourceType=Private" );
+            AssertRows( railroad, "type=RAIL ROAD", "type=PRIVATE" );
+            Assert.DoesNotContain( Squeeze( "type=MEDICARE" ), railroad );
+            Assert.DoesNotContain( Squeeze( "type=THIRD PARTY LIABILITY" ), railroad );
         }
 
         [Fact]

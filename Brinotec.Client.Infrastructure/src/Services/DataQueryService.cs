@@ -309,8 +309,8 @@ namespace Brinotec.Client.Infrastructure.Services
                          WebQbservableContext.Query<T>(resourceName, divisionId, patientId, "application/json", searchText) :
                          WebQbservableContext.Query<T>(resourceName, divisionId, patientId, "application/json")).AsObservable();
 
-            // Buffer(500) emits lists of up to 500 items; each list is added under the same key,
-            // so a result longer than 500 leaves only the last chunk cached.
+            // Buffer(500) emits lists of up to 500 items; each list is added to those already
+            // cached under the key, so a result longer than 500 is cached whole.
             var result = queryResult.Buffer(500);
 
             if (key != null)
@@ -327,7 +327,7 @@ namespace Brinotec.Client.Infrastructure.Services
                         {
                             if (p != null)
                             {
-                                this.CacheManager.MemoryCache.Add(key, p, TimeSpan.FromMinutes(minutesInCache));
+                                this.CacheManager.MemoryCache.Add(key, (this.CacheManager.MemoryCache.Get<List<T>>(key) ?? new List<T>()).Concat(p).ToList(), TimeSpan.FromMinutes(minutesInCache));
                             }
                         },
                     ex =>

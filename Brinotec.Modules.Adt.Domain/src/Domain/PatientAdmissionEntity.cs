@@ -472,6 +472,7 @@ namespace Brinotec.Modules.Adt.Domain.Domain
                 providerSpecialtyChange.AttendingPhysician.Id != attendingPhysician.Id)
             {
                 providerSpecialtyChange.AttendingPhysician = attendingPhysician;
+                providerSpecialtyChange.PrimaryPhysician = attendingPhysician;
 
                 anyChanges = true;
             }

@@ -560,7 +560,7 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
             }
 
             // A new record sends only the add message. Visit type rows and pending changes are
-            // sent only when an existing record is changed.
+            // sent as a change of the record, so a new record's rows go once it has its id.
             if (string.IsNullOrWhiteSpace(GroupInsuranceId))
             {
                 var message = new AddEmployerGroupInsurance()
@@ -620,6 +620,13 @@ namespace Brinotec.Modules.PatientInsurance.ViewModels
                 // insurance message itself.
                 if (x[0].ResponseType == ResponseType.Successful)
                 {
+                    if (string.IsNullOrWhiteSpace(GroupInsuranceId) && CrudManager.AddedModels.Any())
+                    {
+                        GroupInsuranceId = x[0].EntityId;
+                        ExecuteDefaultCommand(obj);
+                        return;
+                    }
+
                     EventAggregator.Publish(new TableMaintenanceItemChangedEvent());
                     KeepAlive = false;
                     GoBack();

@@ -91,7 +91,8 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
             var addressHistory = DataQueryService.GetCachedDataItems<PatientAddressHistory>("PatientAddressHistory", PatientId, true, 5);
             var demographics = DataQueryService.GetDataItem<PatientDemographics>("PatientDemographics", PatientId, false, 5);
             var queryItems = Observable.CombineLatest<object>(addressHistory, demographics);
-            // The lists are emptied before subscribing; the callback only appends to them.
+            // The lists are emptied before subscribing; the callback only appends to them, the
+            // previous communities as a new list so that a bound view sees them.
             AddressHistoryList.Clear();
             PreviousCommunities.Clear();
 
@@ -112,7 +113,7 @@ namespace Brinotec.Modules.PatientProfile.ViewModels
                         prevCommuinty = prevCommuinty != null && prevCommuinty.Count > 0
                                             ? prevCommuinty.OrderByDescending(x => x.DateMoved).ToList()
                                             : new List<PreviousCommunityModel>();
-                        PreviousCommunities.AddRange(prevCommuinty);
+                        PreviousCommunities = PreviousCommunities.Concat(prevCommuinty).ToList();
 
                         list = list.OrderByDescending(x => x.DateChanged).ToList();
                         AddressHistoryList.AddRange(list);

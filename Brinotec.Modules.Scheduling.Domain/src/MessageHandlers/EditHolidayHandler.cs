@@ -58,8 +58,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
                 }
                 else
                 {
-                    // Any other failure replies Failure with the SystemErrorWhenCreatingClinic code.
-                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.SystemErrorWhenCreatingClinic.ToString()));
+                    // Any other failure replies Failure with the Unknown code.
+                    bus.Reply(new MessageResponse(null, null, ResponseType.Failure, CommonErrorCodes.Unknown.ToString()));
                 }
             }
         }

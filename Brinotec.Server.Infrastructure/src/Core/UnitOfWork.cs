@@ -108,7 +108,7 @@ namespace Brinotec.Infrastructure.Core
                 {
                     if (!transaction.WasCommitted)
                     {
-                        transaction.Commit();
+                        transaction.Rollback();
                     }
                 }
             }
