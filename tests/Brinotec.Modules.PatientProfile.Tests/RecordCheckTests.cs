@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Brinotec.Common.Messages;
+using Brinotec.Common.Models;
+using Brinotec.Common.Tests;
 using Brinotec.Modules.PatientProfile.Messages;
 using Xunit;
 
@@ -33,6 +35,24 @@ namespace Brinotec.Modules.PatientProfile.Tests
             Assert.DoesNotContain( "048", codes );
             Assert.DoesNotContain( "035", codes );
             Assert.Contains( "008", codes );
+        }
+
+        [Fact]
+        public void A_site_that_requires_race_counts_a_missing_race_as_an_error()
+        {
+            var id = Send( new QuickRegisterPatient { MessageId = "quick", LastName = UniqueName(), FirstName = "ADULT", GenderId = "F", DateOfBirth = DateTime.Today.AddYears( -40 ), ReasonForNoSsnId = "1", DivisionId = Host.Division.ToString(), HealthRecordNumber = Digits( 6 ) } ).EntityId;
+            Database.Scalar( "insert into bmw.mandatory_fields_site_9009061c9009061_11 values ('500||2', 2, '500', 'VA PATIENT'); " +
+                             "insert into bmw.required_field_name_9009061_11c9009061_1101 values ('500||2||1', 1, '500||2', 'RACE', '1')" );
+            try
+            {
+                var race = Get( "PatientRecordNotification/" + id + "/PRO" ).Single( x => (string) x["NotificationId"] == "052" );
+                Assert.Equal( (int) RecordNotificationStatus.Error, (int) race["Status"] );
+            }
+            finally
+            {
+                Database.Scalar( "delete from bmw.required_field_name_9009061_11c9009061_1101 where rowid = '500||2||1'; " +
+                                 "delete from bmw.mandatory_fields_site_9009061c9009061_11 where rowid = '500||2'" );
+            }
         }
     }
 }

@@ -46,9 +46,9 @@ namespace Brinotec.Modules.PatientProfile.Domain.PatientRecordChecks
             // runs but reports only a warning.
             var isRaceRequired = mandatoryFieldsSite != null && mandatoryFieldsSite["RACE"].Required;
 
-            // The same code is raised either way; only the status differs: Incomplete when the
-            // site requires race, Warning otherwise.
-            var notification = new ErrorWarningNotification("052", Region, isRaceRequired ? RecordNotificationStatus.Incomplete : RecordNotificationStatus.Warning);
+            // The same code is raised either way; only the status differs: ERROR when the
+            // site requires race, WARNING otherwise.
+            var notification = new ErrorWarningNotification("052", Region, isRaceRequired ? RecordNotificationStatus.ERROR : RecordNotificationStatus.WARNING);
 
             var patient = patientRecordChecks.GetPatient(patientId);
 

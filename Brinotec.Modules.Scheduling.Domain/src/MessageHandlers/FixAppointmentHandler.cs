@@ -67,7 +67,8 @@ namespace Brinotec.Modules.Scheduling.Domain.MessageHandlers
 
            
             // The patient's appointment is cancelled and saved before the clinic slots are cleared
-            // and before the new booking; a failed booking does not undo these.
+            // and before the new booking; a failed booking replies an error, and the command service
+            // then rolls the whole batch back.
             oldPatient.CancelPatientAppointmentForFixAppointment(appointmentQueryService, theClinic, message.AppointmentDateTime, wasCancelled);
             repository.SaveChanges(oldPatient);
 
